@@ -1,0 +1,88 @@
+namespace Pelvitia.COBOL.Tools.Configuration.UI
+{
+    using System.Windows.Forms;
+
+    /// <summary>
+    /// 作業ディレクトリ環境設定テーブル入力ビューオブジェクトを表します。
+    /// </summary>
+    internal class EnvironmentSetupView : DataGridView
+    {
+        /// <summary>
+        /// テーブルデータまたはコントロールデータがキー入力のプレビューを前処理するためにツリーを処理する時に、メッセージの処理を行います。
+        /// 子をツリー上でたどる処理の手順を指定するための変数msgを何度も受け取ります。
+        /// </summary>
+        /// <param name="m">処理するWindowsメッセージ。</param>
+        /// <returns>メッセージが処理された場合は true。それ以外の場合は false。</returns>
+        protected override bool ProcessKeyPreview(ref Message m)
+        {
+            // Only the two message ids tested here are handled. WParam is read as a key code and
+            // combined with the current modifier keys.
+            if (m.Msg == 256 || m.Msg == 260)
+            {
+                KeyEventArgs kargs = new KeyEventArgs((Keys)((int)m.WParam | (int)ModifierKeys));
+                // Escape while editing an existing row puts the cell's formatted value back into
+                // the editor and ends the edit, discarding the change. The new row is left to the
+                // grid's default handling.
+                if (kargs.KeyCode == Keys.Escape && this.IsCurrentCellInEditMode && this.CurrentCell.RowIndex != this.NewRowIndex)
+                {
+                    ((IDataGridViewEditingControl)this.EditingControl).EditingControlFormattedValue = this.CurrentCell.FormattedValue;
+                    this.EndEdit(DataGridViewDataErrorContexts.Parsing | DataGridViewDataErrorContexts.InitialValueRestoration);
+                    return true;
+                }
+            }
+
+            return base.ProcessKeyPreview(ref m);
+        }
+
+        /// <summary>
+        /// 実装に応じたメッセージがコントロールにディスパッチされる前に、メッセージを前処理を行います 。
+        /// 子をツリー上でたどる処理の手順を指定するための変数msgを何度も受け取ります。 
+        /// IMessageFilterインスタントを共通とするフォームまたは ApplicationContext によって、
+        /// メッセージ ポンプ内で呼び出されます。
+        /// </summary>
+        /// <param name="msg">処理される Windows メッセージ。</param>
+        /// <returns>
+        /// 処理内容が現在のメッセージで事後処理を行う場合は true、それ以外の場合は false。
+        /// </returns>
+        public override bool PreProcessMessage(ref Message msg)
+        {
+            if (msg.Msg == 256 || msg.Msg == 260)
+            {
+                KeyEventArgs kargs = new KeyEventArgs((Keys)((int)msg.WParam | (int)ModifierKeys));
+                if (kargs.KeyCode == Keys.Escape)
+                {
+                    // Escape is consumed here so the hosting form never sees it.
+                    return true;
+                }
+                // Enter on a current cell starts editing instead of moving down a row.
+                if (kargs.KeyCode == Keys.Return && this.CurrentCell != null)
+                {
+                    if (!this.IsCurrentCellInEditMode)
+                    {
+                        this.BeginEdit(true);
+                    }
+                    return true;
+                }
+            }
+
+            return base.PreProcessMessage(ref msg);
+        }
+
+        /// <summary>
+        /// コントロールに指定したキーと関連付けられる処理の実装。
+        /// </summary>
+        /// <param name="keyData">ディスパッチ対象となるキー。</param>
+        /// <returns>プロセスに指定したキーが属する場合は true、それ以外の場合は false。</returns>
+        protected override bool ProcessDialogKey(Keys keyData)
+        {
+            if (keyData == Keys.Return && this.IsCurrentCellInEditMode)
+            {
+                // Enter while editing commits and moves like Tab, to the next cell rather than the
+                // next row.
+                keyData = Keys.Tab;
+            }
+
+            return base.ProcessDialogKey(keyData);
+        }
+    }
+}

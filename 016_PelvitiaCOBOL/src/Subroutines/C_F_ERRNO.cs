@@ -1,0 +1,25 @@
+using Pelvitia.COBOL.Runtime.ProgramControl;
+
+namespace Pelvitia.COBOL.Subroutines
+{
+    /// <summary>
+    /// Returns the file-handler error number held by the driver of the current run.
+    /// </summary>
+    public sealed class C_F_ERRNO : Program
+    {
+        private C_F_ERRNO() { }
+
+        [CBLRoutine("C$F_ERRNO", Returning = "ERROR-CODE", TypeName = "BINARY-LONG SIGNED")]
+        [AcRoutine()]
+        [return : COBOLData("{;3;;4;8:10:0;21}")]
+        public static int Procedure()
+        {
+            return SRI_IO.Invoke((RCB rcb) =>
+            {
+                return rcb.RCBWPCBA.PCBWACIOOBJ.C_F_ERRNO();
+            });
+        }
+
+        public static new void __Cancel() { }
+    }
+}
