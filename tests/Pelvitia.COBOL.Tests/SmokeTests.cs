@@ -1,0 +1,10 @@
+using Xunit;
+
+namespace Pelvitia.COBOL.Tests
+{
+    public class SmokeTests
+    {
+        [Fact]
+        public void Runs() { Assert.Equal(2, 1 + 1); }
+    }
+}
