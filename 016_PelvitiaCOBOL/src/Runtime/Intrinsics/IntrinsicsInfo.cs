@@ -1,6 +1,5 @@
 using System.Diagnostics;
 
-using fjcobol_err_set = Pelvitia.COBOL.Runtime.CobRTS.fjcobol_err_set;
 
 namespace Pelvitia.COBOL.Runtime.Intrinsics
 {

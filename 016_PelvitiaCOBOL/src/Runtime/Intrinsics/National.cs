@@ -196,9 +196,9 @@ public sealed class National
         }
         else
         {
-            // The MODE3/MODE4 suffix is honoured only for the optimize and standard libraries; the
-            // others read just the first mode.
-            if ((LibraryType.LT_OPTIMIZE == zaili.ILILIAA.LIACODE) || (LibraryType.LT_STANDARD == zaili.ILILIAA.LIACODE))
+            // The MODE3/MODE4 suffix is honoured only when national data is UCS-2 (code types
+            // LIAUCS2 and LIAACPUCS2); with LIAACP just the first mode is read.
+            if ((LIA.LIAACPUCS2 == zaili.ILILIAA.LIACODE) || (LIA.LIAUCS2 == zaili.ILILIAA.LIACODE))
             {
                 if (6 == zlk)
                 {
@@ -252,9 +252,9 @@ public sealed class National
             }
         }
 
-        // The two byte-indexed tables serve only the easy library; all others use the Unicode
-        // table.
-        if (LibraryType.LT_EASY == zaili.ILILIAA.LIACODE)
+        // The two byte-indexed tables serve only code type LIAACP (national data in the code
+        // page); the others use the Unicode table.
+        if (LIA.LIAACP == zaili.ILILIAA.LIACODE)
         {
             if (1 == zlmode)
             {
@@ -279,7 +279,7 @@ public sealed class National
         int zlpzoc2 = zloutntp;
 
         /* Determine type of external data representation and process */
-        if ((LibraryType.LT_OPTIMIZE == zaili.ILILIAA.LIACODE) || (LibraryType.LT_STANDARD == zaili.ILILIAA.LIACODE))
+        if ((LIA.LIAACPUCS2 == zaili.ILILIAA.LIACODE) || (LIA.LIAUCS2 == zaili.ILILIAA.LIACODE))
         {
             // The national destination is decoded first so that positions which are never
             // converted keep their current characters until the padding loop overwrites them.

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using static Pelvitia.COBOL.Runtime.Intrinsics.Globals;
-using static Pelvitia.COBOL.Runtime.ProgramControl.Globals;
 using static Pelvitia.COBOL.Runtime.Intrinsics.Median;
 using Pelvitia.COBOL.Runtime.ProgramControl;
 

@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using static Pelvitia.COBOL.Runtime.Intrinsics.Globals;
-using static Pelvitia.COBOL.Runtime.ProgramControl.Globals;
 using Pelvitia.COBOL.Runtime.ProgramControl;
 
 namespace Pelvitia.COBOL.Runtime.Intrinsics

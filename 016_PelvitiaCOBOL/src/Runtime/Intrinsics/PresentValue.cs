@@ -282,18 +282,19 @@ namespace Pelvitia.COBOL.Runtime.Intrinsics
         internal static
             void JMP8PVFF (RCB zarcb)
         {
-            // PVFF and PVFX share the accumulation rule t = (t + a) × v for each element, so the
-            // first element is discounted by the highest power of v.
+            // PVFF and PVFX share the accumulation rule t = (t + a) × v, applied from the last
+            // element back to the first, so the first element is discounted once and the last by
+            // the highest power of v.
             double t;
             int i;
             IntrinsicsInfo intrinsics_info = (IntrinsicsInfo)zarcb.RCBW8FAA;
             t = 0.0;
             double_list dl_p = intrinsics_info.intr_flk;
             // The lists are held newest first, so the most recently gathered table is processed
-            // first. The element order within each list is kept.
+            // first, and each list is walked from its last element.
             while (dl_p != null)
             {
-                for (i = 0; i < dl_p.car.Length; i++)
+                for (i = dl_p.car.Length - 1; i >= 0; i--)
                 {
                     t += dl_p.car[i];
                     t *= intrinsics_info.intr_vF;
@@ -332,10 +333,10 @@ namespace Pelvitia.COBOL.Runtime.Intrinsics
             fixbuf_list fl_p = intrinsics_info.intr_xlk;
             while (fl_p != null)
             {
-                for (i = 0; i < fl_p.car.Length; i++)
+                for (i = fl_p.car.Length - 1; i >= 0; i--)
                 {
-                    // Example: with v = 0.5 and elements 10 then 20, t becomes (0+10)×0.5 = 5,
-                    // then (5+20)×0.5 = 12.5.
+                    // Example: with v = 0.5 and elements 10 then 20, t becomes (0+20)×0.5 = 10,
+                    // then (10+10)×0.5 = 10.
                     FixedPoint.JMP8ADDX (zarcb, t, fl_p.car [i], t);
                     FixedPoint.JMP8MULX (zarcb, t, intrinsics_info.intr_vX, t);
                 }

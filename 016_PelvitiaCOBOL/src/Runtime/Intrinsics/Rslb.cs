@@ -1,9 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using static Pelvitia.COBOL.Runtime.Intrinsics.Globals;
-using static Pelvitia.COBOL.Runtime.ProgramControl.Globals;
 using static Pelvitia.COBOL.Runtime.ProgramControl.COBOLMessage;
-using Pelvitia.COBOL.Runtime.IntrinsicsInformation;
 using Pelvitia.COBOL.Runtime.ProgramControl;
 
 namespace Pelvitia.COBOL.Runtime.Intrinsics

@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using static Pelvitia.COBOL.Runtime.Intrinsics.Globals;
-using static Pelvitia.COBOL.Runtime.ProgramControl.Globals;
 using static Pelvitia.COBOL.Runtime.Intrinsics.Variance;
 using static Pelvitia.COBOL.Runtime.Intrinsics.FixedPoint;
 using static Pelvitia.COBOL.Runtime.Intrinsics.Median;

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using Pelvitia.COBOL.Runtime.Messaging;
 using Pelvitia.COBOL.Runtime.ProgramControl;
 
 namespace Pelvitia.COBOL.Runtime.Nucleus

@@ -1,3 +1,5 @@
+using System;
+
 namespace Pelvitia.COBOL.Runtime.OmeLib
 {
     public static class CONVCOB

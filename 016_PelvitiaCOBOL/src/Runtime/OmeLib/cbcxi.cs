@@ -1,6 +1,6 @@
 using System;
 using Pelvitia.COBOL.Runtime;
-using static Pelvitia.COBOL.Runtime.CONVCOB;
+using static Pelvitia.COBOL.Runtime.OmeLib.CONVCOB;
 
 namespace Pelvitia.COBOL.Runtime.OmeLib {
     /// <summary>

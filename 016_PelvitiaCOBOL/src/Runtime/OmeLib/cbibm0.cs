@@ -1,5 +1,5 @@
 using System;
-using static Pelvitia.COBOL.Runtime.CONVCOB;
+using static Pelvitia.COBOL.Runtime.OmeLib.CONVCOB;
 
 
 namespace Pelvitia.COBOL.Runtime.OmeLib {

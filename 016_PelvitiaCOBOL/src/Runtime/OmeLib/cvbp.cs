@@ -148,7 +148,7 @@ namespace Pelvitia.COBOL.Runtime.OmeLib
 
                 for (iloop = 0; iloop < Limit2; iloop++)
                 {
-                    CobolBin.ByteMul(OPD1, OPD1_OFS, OPD1_L, (ushort)100);
+                    CobolBin.ByteMul(OPD1, OPD1_OFS, OPD1_L, (byte)100);
                     work_byte = (byte)(
                         ((OPD2[opd2_pos] & 0xF0) >> 4) * 10
                         + (OPD2[opd2_pos] & 0x0F));
@@ -157,7 +157,7 @@ namespace Pelvitia.COBOL.Runtime.OmeLib
                 }
             }
             /* Convert the last byte */
-            CobolBin.ByteMul(OPD1, OPD1_OFS, OPD1_L, (ushort)10);
+            CobolBin.ByteMul(OPD1, OPD1_OFS, OPD1_L, (byte)10);
             work_byte = (byte)((OPD2[opd2_pos] & 0xF0) >> 4);
             CobolBin.ByteAdd(OPD1, OPD1_OFS, OPD1_L, work_byte);
             /* Negate the number if it's negative */

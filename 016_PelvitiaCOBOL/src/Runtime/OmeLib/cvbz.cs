@@ -162,7 +162,7 @@ namespace Pelvitia.COBOL.Runtime.OmeLib
 
             for (iloop = 0; iloop < OPD2_N; iloop++)
             {
-                CobolBin.ByteMul(OPD1, OPD1_OFS, OPD1_L, (ushort)10);
+                CobolBin.ByteMul(OPD1, OPD1_OFS, OPD1_L, (byte)10);
                 work_byte = (byte)(OPD2[opd2_pos] & 0xF);
                 CobolBin.ByteAdd(OPD1, OPD1_OFS, OPD1_L, work_byte);
                 opd2_pos++;

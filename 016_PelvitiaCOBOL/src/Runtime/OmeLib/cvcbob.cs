@@ -1,5 +1,4 @@
 using System;
-using static Pelvitia.COBOL.Runtime.OmeLib.cmp;
 using static System.Net.Mime.MediaTypeNames;
 
 namespace Pelvitia.COBOL.Runtime.OmeLib

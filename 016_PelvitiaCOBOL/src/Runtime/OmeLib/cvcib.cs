@@ -1,4 +1,3 @@
-using static Pelvitia.COBOL.Runtime.OmeLib.cmp;
 using static System.Net.Mime.MediaTypeNames;
 
 namespace Pelvitia.COBOL.Runtime.OmeLib

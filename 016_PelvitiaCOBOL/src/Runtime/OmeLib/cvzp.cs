@@ -1,7 +1,5 @@
 using Pelvitia.COBOL.Runtime;
-using Pelvitia.COBOL.Common;
 using System;
-using static Pelvitia.COBOL.Runtime.StringFunctions;
 using System.Data.Common;
 
 namespace Pelvitia.COBOL.Runtime.OmeLib

@@ -1,8 +1,6 @@
 using Pelvitia.COBOL.Runtime;
-using Pelvitia.COBOL.Common;
 using System;
 using System.Security.Cryptography;
-using System.Text.Json.Serialization;
 
 namespace Pelvitia.COBOL.Runtime.OmeLib
 {

@@ -1,5 +1,4 @@
 using Pelvitia.COBOL.Runtime;
-using Pelvitia.COBOL.Common;
 
 namespace Pelvitia.COBOL.Runtime.OmeLib
 {
