@@ -17,7 +17,7 @@ namespace Pelvitia.COBOL.Tools.Configuration
         /// <summary>
         /// Name of the tool
         /// </summary>
-        private const string ToolName = "CBRToConfig command for NetCOBOL for .NET";
+        private const string ToolName = "CBRToConfig command for Pelvitia COBOL";
 
         /// <summary>
         /// Argumant names
@@ -164,7 +164,9 @@ namespace Pelvitia.COBOL.Tools.Configuration
                 }
                 else
                 {
-                    config.SaveAs(outfile);
+                    XmlDocument doc = new XmlDocument();
+                    doc.Load(config.FilePath);
+                    doc.Save(outfile);
                 }
             }
             catch (UsageException)

@@ -8,9 +8,9 @@ namespace Pelvitia.COBOL.Tools.Configuration
         // Loading info of this assembly 
         #region Assembly Loading Info
         /// <summary>
-        /// NetCOBOL for .NET
+        /// Pelvitia COBOL
         /// </summary>
-        public const string ProductNameDisplayText = "NetCOBOL for .NET";
+        public const string ProductNameDisplayText = "Pelvitia COBOL";
 
         /// <summary>
         /// Copyright display text

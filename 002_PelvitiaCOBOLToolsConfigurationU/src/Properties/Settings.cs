@@ -51,7 +51,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI.Properties {
         
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("Pelvitia NetCOBOL for .NET V3.0")]
+        [global::System.Configuration.DefaultSettingValueAttribute("Pelvitia COBOL V3.0")]
         public string HelpFilter {
             get {
                 return ((string)(this["HelpFilter"]));

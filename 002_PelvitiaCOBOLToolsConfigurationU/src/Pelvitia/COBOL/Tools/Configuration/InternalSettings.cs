@@ -6,7 +6,7 @@ namespace Pelvitia.COBOL.Tools.Configuration
   internal static class InternalSettings
   {
     #region Constants
-    public const string ProductNameDisplayText = "NetCOBOL for .NET";
+    public const string ProductNameDisplayText = "Pelvitia COBOL";
     public const string CopyrightDisplayText = "Copyright 2001-2014 PELVITIA LIMITED";
     public const string VersionDisplayText = "V6.0.0";
     #endregion

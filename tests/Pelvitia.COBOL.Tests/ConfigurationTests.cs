@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using Pelvitia.COBOL.Configuration;
+using Xunit;
+
+namespace Pelvitia.COBOL.Tests
+{
+    /// <summary>
+    /// C8: a program reads its configuration sections through ConfigurationService, merged with a
+    /// mapped file that CBRToConfig wrote. The program runs in an application domain of its own,
+    /// with its own .config, so the merged state of ConfigurationService stays there.
+    /// </summary>
+    public class ConfigurationTests
+    {
+        [Fact]
+        public void ProgramReadsItsConfigMergedWithConvertedFile()
+        {
+            // The declarations of the pelvitia.cobol group come from machine.config.
+            Assert.True(File.Exists(Path.Combine(Environment.GetEnvironmentVariable("MONO_CFG_DIR") ?? "", "mono/4.5/machine.config")),
+                "run the tests with MONO_CFG_DIR=<bin>/etc");
+            using (ToolsTests files = new ToolsTests())
+            {
+                Assert.Equal(0, ToolsTests.Run(files.Dir, "/nologo /section:MYAPP /out:mapped.config app.cbr").Code);
+                string program = Path.Combine(files.Dir, "program.exe.config");
+                File.WriteAllText(program,
+                    "<configuration><pelvitia.cobol>" +
+                    "<runtime><environmentSettings><add key=\"ENV1\" value=\"program\" /><add key=\"ENV2\" value=\"program2\" /></environmentSettings></runtime>" +
+                    "<extensions><adonetProviderInfoPlugins><plugin name=\"Npgsql\" type=\"System.Text.StringBuilder\" /></adonetProviderInfoPlugins></extensions>" +
+                    "</pelvitia.cobol></configuration>");
+
+                AppDomainSetup setup = new AppDomainSetup
+                {
+                    ApplicationBase = Path.GetDirectoryName(new Uri(typeof(ConfigurationService).Assembly.CodeBase).LocalPath),
+                    ConfigurationFile = program,
+                };
+                AppDomain domain = AppDomain.CreateDomain("program", null, setup);
+                try
+                {
+                    domain.SetData("mapped", Path.Combine(files.Dir, "mapped.config"));
+                    domain.DoCallBack(ReadSections);
+                    Assert.Equal("program|True| value one|program2|prog1.dll|pgdsn|APPLICATION_DOMAIN|True|System.Text.StringBuilder|",
+                        (string)domain.GetData("result"));
+                }
+                finally
+                {
+                    AppDomain.Unload(domain);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Runs in the program's domain: reads its own settings, merges the mapped file (whose keys
+        /// win) and reads the runtime sections and an ADO.NET provider plug-in.
+        /// </summary>
+        private static void ReadSections()
+        {
+            AppDomain domain = AppDomain.CurrentDomain;
+            string before = ConfigurationService.GetEnvironmentSettings()["ENV1"].Value;
+            bool noEntries = ConfigurationService.GetEntrySettings().Count == 0;
+            ConfigurationService.ValidateMappedConfiguration((string)domain.GetData("mapped"));
+            domain.SetData("result", string.Join("|",
+                before,
+                noEntries,
+                ConfigurationService.GetEnvironmentSettings()["ENV1"].Value,
+                ConfigurationService.GetEnvironmentSettings()["ENV2"].Value,
+                ConfigurationService.GetEntrySettings()["PROG1"].Value,
+                ConfigurationService.GetSqlServerList()["SRV1"].Informations["@SQL_DATASRC"].Value,
+                ConfigurationService.GetSqlConnectionScope()["@SQL_CONNECTION_SCOPE"].Value,
+                ConfigurationService.GetSqlDefaultInf()["@SQL_SERVER"] != null,
+                ConfigurationService.GetAdonetProviderInfoPluginType("Npgsql"),
+                ConfigurationService.GetAdonetProviderInfoPluginType("Other")));
+        }
+    }
+}
