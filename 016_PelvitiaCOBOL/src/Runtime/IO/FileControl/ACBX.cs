@@ -1,4 +1,4 @@
-using Pelvitia.COBOL.Runtime.IO.RecordFile.IndexedFile;
+using static Pelvitia.COBOL.Runtime.IO.RecordFile.IndexedFile;
 namespace Pelvitia.COBOL.Runtime.IO.FileControl
 {
     /// <summary>

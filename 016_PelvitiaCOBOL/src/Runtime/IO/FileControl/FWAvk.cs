@@ -1,6 +1,5 @@
 using Pelvitia.COBOL.Runtime.IO.RecordFile;
 using Pelvitia.COBOL.Runtime.ProgramControl;
-using Pelvitia.COBOL.Runtime.Util;
 
 namespace Pelvitia.COBOL.Runtime.IO.FileControl
 {

@@ -723,7 +723,7 @@ namespace Pelvitia.COBOL.Runtime.IO.FileControl
                     if ((zwlen2 != zwlen1) ||
                         (0 != ByteBlock.Compare(
                             zafmbi,
-                            zwlen0,
+                            zafmbiofs + zwlen0,
                             zafmbe.fmefmbiref,
                             zafmbe.fmeln1dat,
                             zwlen2)))
@@ -781,7 +781,7 @@ namespace Pelvitia.COBOL.Runtime.IO.FileControl
                     if ((zwlen2 != zwlen1)
                         || (0 != ByteBlock.Compare(
                             zafmbi,
-                            zwlen0,
+                            zafmbiofs + zwlen0,
                             zafmbe.fmefmbiref,
                             zafmbe.fmeln2dat,
                             zwlen2)))
@@ -840,7 +840,7 @@ namespace Pelvitia.COBOL.Runtime.IO.FileControl
                     if ((zwlen2 != zwlen1)
                         || (0 != ByteBlock.Compare(
                             zafmbi,
-                            zwlen0,
+                            zafmbiofs + zwlen0,
                             zafmbe.fmefmbiref,
                             zafmbe.fmeln3dat,
                             zwlen2)))
@@ -899,7 +899,7 @@ namespace Pelvitia.COBOL.Runtime.IO.FileControl
                     if ((zwlen2 != zwlen1)
                         || (0 != ByteBlock.Compare(
                             zafmbi,
-                            zwlen0,
+                            zafmbiofs + zwlen0,
                             zafmbe.fmefmbiref,
                             zafmbe.fmeln4dat,
                             zwlen2)))

@@ -180,6 +180,14 @@ public sealed class FileCommon
     internal const byte ZCFFWA = 8; //割当てなしFreeFWA()
 
     /// <summary>
+    /// fm1sttu2 bits that IOerror sets: FC1SCND skips the remaining steps of the statement,
+    /// FC1STCL closes the file again, FC1STPS takes the error tail.
+    /// </summary>
+    internal const byte FC1SCND = 0x04;
+    internal const byte FC1STCL = 0x20;
+    internal const byte FC1STPS = 0x40;
+
+    /// <summary>
     /// ZCFUNMSK keeps the high byte of zafunccd, which JMP5IOER compares with ZCUSUALY and
     /// ZCONLYMG.
     /// </summary>

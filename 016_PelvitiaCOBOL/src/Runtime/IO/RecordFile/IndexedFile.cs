@@ -1,8 +1,5 @@
 using System;
 
-using Pelvitia.COBOL.Runtime.CommonRoutine;
-using Pelvitia.COBOL.Runtime.Core;
-using Pelvitia.COBOL.Runtime.IO.Execution;
 using Pelvitia.COBOL.Runtime.IO.FileControl;
 using Pelvitia.COBOL.Runtime.ProgramControl;
 
@@ -1276,7 +1273,7 @@ namespace Pelvitia.COBOL.Runtime.IO.RecordFile
 				rdtl = rdtl | 0x00040000;
 			}
 
-			int ilipoint = RecordFileCommon.IOget(zaili.ILIRCBA, (FWA)fm1fwa, rdcd, rdtl, (int)((FWAvk)fm1fwa).fwkkeyno);
+			int ilipoint = RecordFileCommon.IOget(zaili.ILIRCBA, (FWAcom)fm1fwa, rdcd, rdtl, (int)((FWAvk)fm1fwa).fwkkeyno);
 
 			if(ilipoint != 0)
             {
@@ -1440,7 +1437,7 @@ namespace Pelvitia.COBOL.Runtime.IO.RecordFile
 				rdtl = rdtl | 0x00040000; 
 			}
 
-			int ilipoint = RecordFileCommon.IOget(zaili.ILIRCBA, (FWA)fm1fwa, rdcd, rdtl, (int)((FWAvk)fm1fwa).fwkkeyno);
+			int ilipoint = RecordFileCommon.IOget(zaili.ILIRCBA, (FWAcom)fm1fwa, rdcd, rdtl, (int)((FWAvk)fm1fwa).fwkkeyno);
 
 
             if(ilipoint != 0)
@@ -1522,7 +1519,7 @@ namespace Pelvitia.COBOL.Runtime.IO.RecordFile
 				rdtl = rdtl | 0x00040000; 
 			}
 
-			int ilipoint = RecordFileCommon.IOget(zaili.ILIRCBA, (FWA)fm1fwa, rdcd, rdtl, (int)((FWAvk)fm1fwa).fwkkeyno);
+			int ilipoint = RecordFileCommon.IOget(zaili.ILIRCBA, (FWAcom)fm1fwa, rdcd, rdtl, (int)((FWAvk)fm1fwa).fwkkeyno);
 
 			if(ilipoint != 0)
             {
@@ -1697,7 +1694,7 @@ namespace Pelvitia.COBOL.Runtime.IO.RecordFile
             uint wrcd = 0x10810000;
             uint wrtl = 0x00000000;
 
-			int ilipoint = RecordFileCommon.IOput(zaili.ILIRCBA, (FWA)fm1fwa, wrcd, wrtl, fm1crecl, 0);
+			int ilipoint = RecordFileCommon.IOput(zaili.ILIRCBA, (FWAcom)fm1fwa, wrcd, wrtl, fm1crecl, 0);
 			if(ilipoint != 0)
             {
                 yioerr(zaili , ilipoint);
@@ -1761,7 +1758,7 @@ namespace Pelvitia.COBOL.Runtime.IO.RecordFile
 			uint wrcd = 0x08810000;
 			uint wrtl = 0x00000000;
 
-			int ilipoint = RecordFileCommon.IOput(zaili.ILIRCBA, (FWA)fm1fwa, wrcd, wrtl, fm1crecl, 0);
+			int ilipoint = RecordFileCommon.IOput(zaili.ILIRCBA, (FWAcom)fm1fwa, wrcd, wrtl, fm1crecl, 0);
 			// On failure the current position bit stays clear.
 			if(ilipoint != 0)
             {
@@ -1810,7 +1807,7 @@ namespace Pelvitia.COBOL.Runtime.IO.RecordFile
             uint wrcd = 0x08810000;
             uint wrtl = 0x00000000;
 
-			int ilipoint = RecordFileCommon.IOput(zaili.ILIRCBA, (FWA)fm1fwa, wrcd, wrtl, fm1crecl, 0);
+			int ilipoint = RecordFileCommon.IOput(zaili.ILIRCBA, (FWAcom)fm1fwa, wrcd, wrtl, fm1crecl, 0);
 			if(ilipoint != 0)
             {
                 ((FWAvk)fm1fwa).fwxsttus = (ushort)(((FWAvk)fm1fwa).fwxsttus & ~0x4000);
@@ -1860,7 +1857,7 @@ namespace Pelvitia.COBOL.Runtime.IO.RecordFile
             uint wrcd = 0x10810000;
             uint wrtl = 0x00000000;
 
-			int ilipoint = RecordFileCommon.IOput(zaili.ILIRCBA, (FWA)fm1fwa, wrcd, wrtl, fm1crecl, 0);
+			int ilipoint = RecordFileCommon.IOput(zaili.ILIRCBA, (FWAcom)fm1fwa, wrcd, wrtl, fm1crecl, 0);
 			if(ilipoint != 0)
             {
                 ((FWAvk)fm1fwa).fwxsttus = (ushort)(((FWAvk)fm1fwa).fwxsttus & ~0x4000);
@@ -1993,7 +1990,7 @@ namespace Pelvitia.COBOL.Runtime.IO.RecordFile
 			uint wrcd = 0x10410000;
 			uint wrtl = 0x80000000;
 
-			int ilipoint = RecordFileCommon.IOput(zaili.ILIRCBA, (FWA)fm1fwa, wrcd, wrtl, fm1crecl, 0);
+			int ilipoint = RecordFileCommon.IOput(zaili.ILIRCBA, (FWAcom)fm1fwa, wrcd, wrtl, fm1crecl, 0);
 			if(ilipoint != 0)
             {
                 yioerr(zaili , ilipoint);
@@ -2091,7 +2088,7 @@ namespace Pelvitia.COBOL.Runtime.IO.RecordFile
                     wrcd = 0x08510000;
 				    wrtl = 0x00000000;
                 }
-				ilipoint = RecordFileCommon.IOput(zaili.ILIRCBA, (FWA)fm1fwa, wrcd, wrtl, fm1crecl, 0);
+				ilipoint = RecordFileCommon.IOput(zaili.ILIRCBA, (FWAcom)fm1fwa, wrcd, wrtl, fm1crecl, 0);
 				if (ilipoint != 0)
 				{
 					yioerr(zaili, ilipoint);
@@ -2190,7 +2187,7 @@ namespace Pelvitia.COBOL.Runtime.IO.RecordFile
 			uint dlcd = 0x10400000;
 			uint dltl = 0x80000000;
 
-			int ilipoint = RecordFileCommon.IOerase(zaili.ILIRCBA, (FWA)fm1fwa, dlcd, dltl, 0);
+			int ilipoint = RecordFileCommon.IOerase(zaili.ILIRCBA, (FWAcom)fm1fwa, dlcd, dltl, 0);
 			if(ilipoint != 0)
             {
                 yioerr(zaili , ilipoint);
@@ -2269,7 +2266,7 @@ namespace Pelvitia.COBOL.Runtime.IO.RecordFile
                     dltl = 0x00000000;
                 }
 
-				int ilipoint = RecordFileCommon.IOerase(zaili.ILIRCBA, (FWA)fm1fwa, dlcd, dltl, 0);
+				int ilipoint = RecordFileCommon.IOerase(zaili.ILIRCBA, (FWAcom)fm1fwa, dlcd, dltl, 0);
 				if(ilipoint != 0)
                 {
                     yioerr(zaili , ilipoint);
@@ -2447,7 +2444,7 @@ namespace Pelvitia.COBOL.Runtime.IO.RecordFile
             ((FWAvk)fm1fwa).fwksdbrv = null;
             ((FWAvk)fm1fwa).fwarplx[((FWAvk)fm1fwa).fwkkeyno].rxckeyle = ((FWAvk)fm1fwa).fwarplx[((FWAvk)fm1fwa).fwkkeyno].rxrkeyle  = fm1stprm[2];
 
-            int ilipoint = RecordFileCommon.IOpoint(zaili.ILIRCBA, (FWA)fm1fwa, stcd, sttl, (int)((FWAvk)fm1fwa).fwkkeyno);
+            int ilipoint = RecordFileCommon.IOpoint(zaili.ILIRCBA, (FWAcom)fm1fwa, stcd, sttl, (int)((FWAvk)fm1fwa).fwkkeyno);
             // A generic start that lands on a key whose first fm1stprm[2] bytes differ from the
             // argument is turned into 32516, no record found.
             if(fm1coflg == 0x20

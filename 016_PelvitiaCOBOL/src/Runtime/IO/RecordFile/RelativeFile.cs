@@ -18,7 +18,7 @@ public sealed class RelativeFile: FMB1cm
     /// fr2rkyln. The key conversions below read and write it in place, so it must be set before any
     /// keyed operation.
     /// </summary>
-    public COBOLData? fr1relkey;
+    public COBOLData fr1relkey;
 
     public const byte FC2RKY = 0B_0100_0000;
 
@@ -454,7 +454,7 @@ public sealed class RelativeFile: FMB1cm
         {
             if (FileCommon.JMP5IOER(zaili, FMB1cm.STERMIN, this) != 0)
             {
-                Abend.JMP1ABND(zaili.ILIRCBA, 505);
+                Abend.JMP1ABND(zaili.ILIRCBA, 505, (string)null);
             }
         }
         //*
@@ -488,7 +488,7 @@ public sealed class RelativeFile: FMB1cm
         // because on this path an error status is always expected to be reported.
         if (FileCommon.JMP5IOER(zaili, FMB1cm.STERMIN, this) == 0)
         {
-            Abend.JMP1ABND(zaili.ILIRCBA, 505);
+            Abend.JMP1ABND(zaili.ILIRCBA, 505, (string)null);
         }
         //*
         if ((fm1sttu2 & FileCommon.FC1STCL) != 0)
@@ -617,7 +617,7 @@ public sealed class RelativeFile: FMB1cm
             {
                 // A non-fatal status that was not handled ends the run with code 506. This mirrors
                 // the open path.
-                Abend.JMP1ABND(zaili.ILIRCBA, 506);
+                Abend.JMP1ABND(zaili.ILIRCBA, 506, (string)null);
             }
         }
         //*
@@ -661,7 +661,7 @@ public sealed class RelativeFile: FMB1cm
         //*
         if (FileCommon.JMP5IOER(zaili, FMB1cm.STERMIN, this) == 0)
         {
-            Abend.JMP1ABND(zaili.ILIRCBA, 506);
+            Abend.JMP1ABND(zaili.ILIRCBA, 506, (string)null);
         }
         //*
         return LCFALSE;
