@@ -95,7 +95,7 @@ namespace Pelvitia.COBOL.Runtime.SQL
 
                     break;
                 default:
-                    RT.ProgramControl.Abend.JMP1ABND(zarcb.RCBWPCBA, 99);
+                    RT.ProgramControl.Abend.JMP1ABND(zarcb.RCBWPCBA, 99, null);
                     break;
             }
             return 0;
@@ -113,7 +113,7 @@ namespace Pelvitia.COBOL.Runtime.SQL
             // before the byte is changed.
             if (zabyte < 48 || 57 < zabyte)
             {
-                RT.ProgramControl.Abend.JMP1ABND(zarcb.RCBWPCBA, 99);
+                RT.ProgramControl.Abend.JMP1ABND(zarcb.RCBWPCBA, 99, null);
             }
 
             if (zarcb.RCBWCILI.ILILIAA.LIADECMAL == 0 || zarcb.RCBWCILI.ILILIAA.LIADECMAL == 1)
@@ -130,7 +130,7 @@ namespace Pelvitia.COBOL.Runtime.SQL
                 }
                 else
                 {
-                    RT.ProgramControl.Abend.JMP1ABND(zarcb.RCBWPCBA, 99);
+                    RT.ProgramControl.Abend.JMP1ABND(zarcb.RCBWPCBA, 99, null);
                 }
             }
             else if (zarcb.RCBWCILI.ILILIAA.LIADECMAL == 2)
@@ -161,12 +161,12 @@ namespace Pelvitia.COBOL.Runtime.SQL
                 }
                 else
                 {
-                    RT.ProgramControl.Abend.JMP1ABND(zarcb.RCBWPCBA, 99);
+                    RT.ProgramControl.Abend.JMP1ABND(zarcb.RCBWPCBA, 99, null);
                 }
             }
             else
             {
-                RT.ProgramControl.Abend.JMP1ABND(zarcb.RCBWPCBA, 99);
+                RT.ProgramControl.Abend.JMP1ABND(zarcb.RCBWPCBA, 99, null);
             }
 
             return;
@@ -274,7 +274,7 @@ namespace Pelvitia.COBOL.Runtime.SQL
                 else
                 {
                     // 指定ファイルから直接取出し
-                    return RT.ProgramControl.COBOLEnvironment.JMP1GPPS(zapcbadr, zasection, zakey, out zavalue, zafilename, zachkflg);
+                    return RT.ProgramControl.COBOLEnvironment.JMP1GPPS(zapcbadr, zasection, zakey, out zavalue, zafilename, (int)zachkflg);
                 }
             }
         }
@@ -437,15 +437,15 @@ namespace Pelvitia.COBOL.Runtime.SQL
             {
                 switch (zaSqlBlock.zsSystem[i].SqlCommonInfoKind)
                 {
-                    case SQL.SqlSystemSqlstate_kind:    // SQLSTATE[4:K](ｼｽﾃﾑ用)
+                    case SqlCommonInfo.ZCSQLSTT:    // SQLSTATE[4:K](ｼｽﾃﾑ用)
                         ByteBlock.Set(zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Block, zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Offset,
                             (byte)'0', zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Length); // SQLSTATEが共通項目見出しに未設定の場合
                         break;
-                    case SQL.SqlSystemSqlerrm_kind:     // SQLERRM[O:P](ｼｽﾃﾑ用)
+                    case SqlCommonInfo.ZCSQLMSG:     // SQLERRM[O:P](ｼｽﾃﾑ用)
                         ByteBlock.Set(zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Block, zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Offset,
                             (byte)' ', zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Length); // SQLERRMが共通項目見出しに未設定の場合
                         break;
-                    case SQL.SqlSystemSqlcode_kind:     // SQLCODE(ｼｽﾃﾑ用)
+                    case SqlCommonInfo.ZCSQLCOD:     // SQLCODE(ｼｽﾃﾑ用)
                         ByteBlock.Set(zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Block, zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Offset,
                             (byte)'\0', zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Length); // SQLCODEが共通項目見出しに未設定の場合
                         break;
@@ -479,12 +479,12 @@ namespace Pelvitia.COBOL.Runtime.SQL
             {
                 switch (zaSqlBlock.zsSystem[i].SqlCommonInfoKind)
                 {
-                    case SQL.SqlSystemSqlstate_kind:    // SQLSTATE[4:K](ｼｽﾃﾑ用)
+                    case SqlCommonInfo.ZCSQLSTT:    // SQLSTATE[4:K](ｼｽﾃﾑ用)
                         oThreadInfo.tsSqlState = System.Text.Encoding.ASCII.GetBytes(oSqlState);
                         ByteBlock.Copy(zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Block, zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Offset,
                             oThreadInfo.tsSqlState, 0, 5);
                         break;
-                    case SQL.SqlSystemSqlerrm_kind:     // SQLERRM[O:P](ｼｽﾃﾑ用)
+                    case SqlCommonInfo.ZCSQLMSG:     // SQLERRM[O:P](ｼｽﾃﾑ用)
                         if (oSqlmsg != null)
                         {
                             oThreadInfo.tsSqlMsg = zarcb.RCBWCILI.ILILIAA.LIAENCODING_X.GetBytes(oSqlmsg);
@@ -507,7 +507,7 @@ namespace Pelvitia.COBOL.Runtime.SQL
                                 oThreadInfo.tsSqlMsg, 0, zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Length);
                         }
                         break;
-                    case SQL.SqlSystemSqlcode_kind:     // SQLCODE(ｼｽﾃﾑ用)
+                    case SqlCommonInfo.ZCSQLCOD:     // SQLCODE(ｼｽﾃﾑ用)
                         oThreadInfo.tsSqlCode = BitConverter.GetBytes(xSqlcode);
                         // A binary-typed host field takes the native little-endian int. Any other
                         // type receives the bytes reversed, which is big-endian order.
@@ -759,13 +759,13 @@ namespace Pelvitia.COBOL.Runtime.SQL
                     // the name and the definition flag.
                     switch (zaSqlBlock.zsSystem[i].SqlCommonInfoKind)
                     {
-                        case SQL.SqlSystemPgm_kind:
+                        case SqlCommonInfo.ZCPROGRM:
                             sPgmName = System.Text.Encoding.UTF8.GetString(zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Block, zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Offset,
                                 zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Length);
 
                             break;
 
-                        case SQL.SqlSystemPgmdefine_kind:
+                        case SqlCommonInfo.ZCCLASS:
                             sPgmName = System.Text.Encoding.UTF8.GetString(zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Block, zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Offset,
                                 zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Length);
                             PgmDefFlg = true;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Pelvitia.COBOL.Runtime.ProgramControl;
 using System.Data.OleDb;
 using System.Data.Odbc;
-using Microsoft.Data.SqlClient;
+using System.Data.SqlClient;
 using System.Text;
 using System.Security.Cryptography;
 
@@ -24,6 +24,12 @@ namespace Pelvitia.COBOL.Runtime.SQL
 		/// </summary>
 		private static readonly OutProcImpl zsOutProcObj = new OutProcImpl();
 		//2004/03/01 Add End
+
+		/// <summary>
+		/// Static lock index that serializes connection changes and the creation of the
+		/// application-wide SQL information.
+		/// </summary>
+		internal const int SYNC_SQL_CONTROL = StaticLock.LKY0060;
 
 		// improvement
 		internal static void ygetobject(ILI zaili, out SQLControl.ImplBase zaBaseObj)
@@ -161,7 +167,7 @@ namespace Pelvitia.COBOL.Runtime.SQL
 				// In out-proc mode yStaticLock locks only when the scope is APPLICATION, because
 				// thread and object scopes keep their connection lists outside the shared
 				// application information.
-				zlSQLControl.yStaticLock(zaili.ILIRCBA, PCB.LOCK, PCB.SYNC_SQL_CONTROL);
+				zlSQLControl.yStaticLock(zaili.ILIRCBA, StaticLock.SLKLOCK, SYNC_SQL_CONTROL);
 				try {
 					if (zlSqlBlock.zsStatementCode == SqlStatement.CNNCT ||
 						(wlInprocFlag == "APPLICATION_DOMAIN" && flfLoadWar != false) ||
@@ -257,7 +263,7 @@ namespace Pelvitia.COBOL.Runtime.SQL
 						}
 					}
 					//2004/03/01 Add End
-					zlSQLControl.yStaticLock(zaili.ILIRCBA, PCB.UNLOCK, PCB.SYNC_SQL_CONTROL);
+					zlSQLControl.yStaticLock(zaili.ILIRCBA, StaticLock.SLKUNLOCK, SYNC_SQL_CONTROL);
 				}
 			}
 
@@ -385,12 +391,14 @@ namespace Pelvitia.COBOL.Runtime.SQL
 								zlSQLControl.ysqldisconn(zlCurrenctCnn);
 								break;
 
-							case SqlStatement.ROLLBACK:
+							// FETCH (NEXT, PRIOR, FIRST, LAST) and the positioned UPDATE and DELETE
+							// are the statements the driver's JMP9CSREXEC serves.
 							case SqlStatement.FETCH:
-							case SqlStatement.SETOPTION_ARRAY:
-							case SqlStatement.INSERT_ARRAY:
-							case SqlStatement.UPDATE_ARRAY:
-							case SqlStatement.DELETE_ARRAY:
+							case SqlConst.ZCFETCHPR:
+							case SqlConst.ZCFETCHFT:
+							case SqlConst.ZCFETCHLT:
+							case SqlConst.ZCUPDATE:
+							case SqlConst.ZCDELETE:
 								zlSqlReturn = zlSQLControl.ysqlconn(zaili.ILIRCBA, zlCurrenctCnn);
 								if (zlSqlReturn != COBOLFileIO.CBLIO_SUCCESS) { //2.1.028 2025/12/09 ADD
 									return zlSqlReturn;
@@ -977,8 +985,8 @@ namespace Pelvitia.COBOL.Runtime.SQL
 				if (zaili.ILILIAA.LIAPCBA.PCBWODBC == null)
 				{
 					StaticLock.JMP1SSYC(zaili.ILILIAA.LIAPCBA
-						, PCB.LOCK
-						, PCB.SYNC_SQL_CONTROL);
+						, StaticLock.SLKLOCK
+						, SYNC_SQL_CONTROL);
 					try
 					{
 						if (zaili.ILILIAA.LIAPCBA.PCBWODBC == null) {
@@ -1032,8 +1040,8 @@ namespace Pelvitia.COBOL.Runtime.SQL
 					}
 					finally
 					{
-						StaticLock.JMP1SSYC(zaili.ILILIAA.LIAPCBA, PCB.UNLOCK
-							, PCB.SYNC_SQL_CONTROL);
+						StaticLock.JMP1SSYC(zaili.ILILIAA.LIAPCBA, StaticLock.SLKUNLOCK
+							, SYNC_SQL_CONTROL);
 					}
 				}
 				// When another thread already built the application information, zaCnnScope stays
@@ -1063,8 +1071,8 @@ namespace Pelvitia.COBOL.Runtime.SQL
 					//When the connection scope is other than APPLICATION, use StaticLock.
 					if (zaCnnScope != SqlCnn.SCOPE_TYPE_APPLICATION)
 					{
-						StaticLock.JMP1SSYC(zaili.ILILIAA.LIAPCBA, PCB.LOCK
-							, PCB.SYNC_SQL_CONTROL);
+						StaticLock.JMP1SSYC(zaili.ILILIAA.LIAPCBA, StaticLock.SLKLOCK
+							, SYNC_SQL_CONTROL);
 					}
 					try
 					{
@@ -1084,8 +1092,8 @@ namespace Pelvitia.COBOL.Runtime.SQL
 					{
 						if (zaCnnScope != SqlCnn.SCOPE_TYPE_APPLICATION)
 						{
-							StaticLock.JMP1SSYC(zaili.ILILIAA.LIAPCBA, PCB.UNLOCK
-								, PCB.SYNC_SQL_CONTROL);
+							StaticLock.JMP1SSYC(zaili.ILILIAA.LIAPCBA, StaticLock.SLKUNLOCK
+								, SYNC_SQL_CONTROL);
 						}
 					}
 				}
@@ -1513,8 +1521,8 @@ namespace Pelvitia.COBOL.Runtime.SQL
 					if (wlSqlAppDomainInfo.asCnnScope != SqlCnn.SCOPE_TYPE_APPLICATION)
 					{
 						StaticLock.JMP1SSYC(zaili.ILILIAA.LIAPCBA
-							, PCB.LOCK
-			, PCB.SYNC_SQL_CONTROL);
+							, StaticLock.SLKLOCK
+			, SYNC_SQL_CONTROL);
 					}
 					try
 					{
@@ -1534,8 +1542,8 @@ namespace Pelvitia.COBOL.Runtime.SQL
 						if (wlSqlAppDomainInfo.asCnnScope != SqlCnn.SCOPE_TYPE_APPLICATION)
 						{
 							StaticLock.JMP1SSYC(zaili.ILILIAA.LIAPCBA
-								, PCB.UNLOCK
-			, PCB.SYNC_SQL_CONTROL);
+								, StaticLock.SLKUNLOCK
+			, SYNC_SQL_CONTROL);
 						}
 					}
 				}
@@ -1801,8 +1809,8 @@ namespace Pelvitia.COBOL.Runtime.SQL
 				{
 					case SqlCnn.SCOPE_TYPE_APPLICATION:
 						StaticLock.JMP1SSYC(zarcb.RCBWPCBA
-							, PCB.LOCK
-							, PCB.SYNC_SQL_CONTROL);
+							, StaticLock.SLKLOCK
+							, SYNC_SQL_CONTROL);
 						try
 						{
 							zaSqlBaseInfo = wlSqlAppDomainInfo;
@@ -1816,8 +1824,8 @@ namespace Pelvitia.COBOL.Runtime.SQL
 						finally
 						{
 							StaticLock.JMP1SSYC(zarcb.RCBWPCBA
-								, PCB.UNLOCK
-								, PCB.SYNC_SQL_CONTROL);
+								, StaticLock.SLKUNLOCK
+								, SYNC_SQL_CONTROL);
 						}
 						break;
 					case SqlCnn.SCOPE_TYPE_THREAD:

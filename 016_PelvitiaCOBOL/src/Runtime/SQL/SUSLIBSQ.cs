@@ -5,7 +5,7 @@ using Microsoft.Win32;
 using System.Data;
 using System.Data.Common;
 using System.Data.OleDb;
-using Microsoft.Data.SqlClient;
+using System.Data.SqlClient;
 using System.Data.Odbc;
 
 using Pelvitia.COBOL.Interfaces;
@@ -65,6 +65,23 @@ public sealed class SqlStatement
 
 	public const byte
 		ZCFORVAR	= unchecked((byte)0xC0);	// 0xc0
+
+	/// <summary>
+	/// Statement codes the dispatcher (SQLControl.JMP9SQLI) tells apart by name; the values are
+	/// the statement codes of SqlConst.
+	/// </summary>
+	public const uint
+		CNNCT		= SqlConst.ZCCONNEC,
+		STCNCT		= SqlConst.ZCSETCON,
+		DSCNCT		= SqlConst.ZCDISCON,
+		PREPR		= SqlConst.ZCPREPAR,
+		EXECT		= SqlConst.ZCEXECUT,
+		CALL		= SqlConst.ZCCALL,
+		OPEN		= SqlConst.ZCOPEN,
+		CLOSE		= SqlConst.ZCCLOSE,
+		FETCH		= SqlConst.ZCFETCH,
+		CLSBNK		= SqlConst.ZCCOMMIT,
+		RLBBNK		= SqlConst.ZCROLLBA;
 
 	public SqlStatement (
 		SqlString	SqlTipbStatementString,
@@ -199,6 +216,18 @@ public sealed class SqlCommonInfo
 		ZCCLASS		= 5,
 		ZCSQLERD	= 6,
 		ZCSQLERA	= 7;
+
+	/// <summary>
+	/// Names the dispatcher uses for the kinds of the connection group (CONNECT TO DEFAULT,
+	/// DISCONNECT ALL) and of the system group (SQLSTATE, message, SQLCODE, SQLERRD).
+	/// </summary>
+	public const int
+		SQL_CONNECTION_DEFAULT		= ZCDEFAUL,
+		SQL_CONNECTION_ALL			= ZCALL,
+		SQL_SYSTEM_EARLIER			= ZCSQLSTT,
+		SQL_SYSTEM_GENERAL_PURPOSE	= ZCSQLMSG,
+		SQL_CURRENT_SERVER			= ZCSQLCOD,
+		SQL_SYSTEM_TRIE				= ZCSQLERD;
 
 	public SqlCommonInfo (
 		uint SqlCommonInfoKind,
@@ -353,6 +382,15 @@ public sealed class SqlCnn : System.IDisposable
 {
 	public string
 		atsAccessMode;
+
+	/// <summary>
+	/// Values for atsAccessMode and for the connection scope of SqlAppDomainInfo.asCnnScope.
+	/// </summary>
+	public const string
+		ACCESS_MODE_ADONET		= SqlConst.ZC_ACCESS_ADONET,
+		ACCESS_MODE_ODBC		= SqlConst.ZC_ACCESS_ODBC,
+		SCOPE_TYPE_APPLICATION	= SqlAppDomainInfo.ZCSCPPRO,
+		SCOPE_TYPE_THREAD		= SqlAppDomainInfo.ZCSCPTRD;
 
 	public System.Runtime.InteropServices.HandleRef
 		atsOdbcHdbc;

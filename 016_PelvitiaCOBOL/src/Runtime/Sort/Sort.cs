@@ -3,7 +3,6 @@ using System.Reflection;
 using Pelvitia.COBOL.Runtime.ProgramControl;
 using Pelvitia.COBOL.Runtime.Sort;
 using System.Runtime.InteropServices;
-using System.Runtime.Loader;
 
 //*1------------------------------------------------------------------*
 //*1   * TITLE      : SORT/MERGE補正           ZGBSRTAD(←ZGBSRTCB) *
@@ -689,7 +688,7 @@ namespace Pelvitia.COBOL.Runtime.Sort
 					                    ref zpswatw.swabsprm,
 					                    ref zpswatw.swabsrec,
 					                    ref zpswatw.swabskey,
-					                    0,
+					                    IntPtr.Zero,
 					                    ref zpswatw.swabsopt,
 					                    sm0cvtad,
 					                    ref zpswatw );

@@ -2,21 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 
-using Pelvitia.COBOL.CBLBinary;
 using Pelvitia.COBOL.Configuration;
 using Pelvitia.COBOL.Interfaces;
 using Pelvitia.COBOL.Runtime;
-using Pelvitia.COBOL.Runtime.Collections;
-using Pelvitia.COBOL.Runtime.DataConvert;
-using Pelvitia.COBOL.Runtime.Environments;
 using Pelvitia.COBOL.Runtime.ProgramControl;
-using Pelvitia.COBOL.Runtime.PseudoOperation;
 using Pelvitia.COBOL.Runtime.SQL;
 using System.Data;
 using System.Data.Common;
 using System.Data.Odbc;
 using System.Data.OleDb;
-using Microsoft.Data.SqlClient;
+using System.Data.SqlClient;
 using System.Diagnostics.CodeAnalysis;
 
 namespace Pelvitia.COBOL.Runtime.SQL.ADONET {
@@ -556,7 +551,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET {
         public static void ysetIsolationTran(Pelvitia.COBOL.Runtime.ProgramControl.RCB zarcb, SqlCnn zaSqlCnn) {
             string optionstr = null;
             try {
-                int ret = SQLComproc.ygetenvvalue(zarcb.RCBWPCBA, zaSqlCnn.atsServerName, "@SQL_ISOLATION", out optionstr);
+                int ret = SQLComproc.ygetenvvalue(zarcb.RCBWPCBA, zaSqlCnn.atsServerName, "@SQL_ISOLATION", out optionstr, null, 3);
                 // A result of zero or below from ygetenvvalue means there is no usable
                 // @SQL_ISOLATION setting. The transaction is then begun with the connection's
                 // default level.
@@ -613,6 +608,32 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET {
     #region SQL Service Provider Infomation Class
 
     #region SqlBaseProvider
+
+    #region SqlProviderFactories Class
+    // ---------------------------------------
+    // The .NET Framework DbProviderFactories has no RegisterFactory: it only knows the providers
+    // of the system.data configuration. Factories registered here are found first by GetFactory,
+    // which falls back to DbProviderFactories for every other invariant name.
+    // ---------------------------------------
+    internal static class SqlProviderFactories {
+        private static readonly Dictionary<string, DbProviderFactory> zsfactories = new Dictionary<string, DbProviderFactory>();
+
+        internal static void RegisterFactory(string zaprovidername, DbProviderFactory zafactory) {
+            lock (zsfactories) {
+                zsfactories[zaprovidername] = zafactory;
+            }
+        }
+
+        internal static DbProviderFactory GetFactory(string zaprovidername) {
+            lock (zsfactories) {
+                if (zsfactories.TryGetValue(zaprovidername, out DbProviderFactory zafactory)) {
+                    return zafactory;
+                }
+            }
+            return DbProviderFactories.GetFactory(zaprovidername);
+        }
+    }
+    #endregion SqlProviderFactories Class
 
     #region SqlBaseProvider Class
     public abstract class SqlBaseProvider : Pelvitia.COBOL.Interfaces.ICobolSqlProviderInfo {
@@ -688,7 +709,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET {
         public override void RegisterFactory(string zaprovidername) {
             // Registers the ODBC factory under the given invariant name so
             // DbProviderFactories.GetFactory can find it by that name.
-            DbProviderFactories.RegisterFactory(zaprovidername, OdbcFactory.Instance);
+            SqlProviderFactories.RegisterFactory(zaprovidername, OdbcFactory.Instance);
         }
         #endregion Register Factory Irregular
 
@@ -762,7 +783,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET {
         // Return : None
         // ---------------------------------------
         public override void RegisterFactory(string zaprovidername) {
-            DbProviderFactories.RegisterFactory(zaprovidername, OleDbFactory.Instance);
+            SqlProviderFactories.RegisterFactory(zaprovidername, OleDbFactory.Instance);
         }
         #endregion Register Factory Irregular
 
@@ -888,7 +909,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET {
         // Return : None
         // ---------------------------------------
         public override void RegisterFactory(string zaprovidername) {
-            DbProviderFactories.RegisterFactory(zaprovidername, SqlClientFactory.Instance);
+            SqlProviderFactories.RegisterFactory(zaprovidername, SqlClientFactory.Instance);
         }
         #endregion Register Factory Irregular
 

@@ -5,12 +5,10 @@ using System.Data;
 using System.Data.Common;
 using System.Data.OleDb;
 using System.Data.Odbc;
-using Microsoft.Data.SqlClient;
+using System.Data.SqlClient;
 using System.Configuration;
 using Pelvitia.COBOL.Runtime.ProgramControl;
 using Pelvitia.COBOL.Interfaces;
-using Pelvitia.COBOL.DataItem;
-using Pelvitia.COBOL.DataGroup;
 #if HP_UX
 #elif LINUX
 #elif AIX
@@ -242,7 +240,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
 					zdSqlAppDomain.RegisteredProviders.Add(zsProviderName);
 				}
 
-				zaSqlCnn.atsProviderFactory = DbProviderFactories.GetFactory(zsProviderName);
+				zaSqlCnn.atsProviderFactory = SqlProviderFactories.GetFactory(zsProviderName);
 			} catch(Exception e) {
 				zsMEssage = COBOLMessage.JMP1MESS(zarcb.RCBWPCBA, 372, 0U, e, e.Message);
 				Abend.JMP1ABND(zarcb.RCBWPCBA, 372, zsMEssage);

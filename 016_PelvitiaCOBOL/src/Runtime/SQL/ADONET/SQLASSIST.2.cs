@@ -31,17 +31,17 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
             {
                 switch (zaSqlBlock.zsSystem[i].SqlCommonInfoKind)
                 {
-                    case SQL_HOSTVAR_COMMON_INFO.zdtsqlKindNUMSTR:
+                    case SqlCommonInfo.ZCSQLSTT:
                         // Digit-string fields are filled with ASCII '0' characters, so a field of
                         // 5 becomes "00000".
                         ByteBlock.Set(zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Block, zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Offset, (byte)0x30, zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Length); /* ZERO set */
                         break;
-                    case SQL_HOSTVAR_COMMON_INFO.zdtsqlKindSTR:
+                    case SqlCommonInfo.ZCSQLMSG:
                         // Text fields are filled with spaces so that a message shorter than the
                         // field ends in blanks.
                         ByteBlock.Set(zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Block, zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Offset, (byte)0x20, zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Length);
                         break;
-                    case SQL_HOSTVAR_COMMON_INFO.zdtsqlKindNUM:
+                    case SqlCommonInfo.ZCSQLCOD:
                         // Binary numeric fields are zeroed byte by byte.
                         ByteBlock.Set(zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Block, zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Offset, 0, zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Length);
                         break;
@@ -238,13 +238,13 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
             {
                 switch (zaSqlBlock.zsSystem[i].SqlCommonInfoKind)
                 {
-                    case SQL_HOSTVAR_COMMON_INFO.zdtsqlKindNUMSTR:
+                    case SqlCommonInfo.ZCSQLSTT:
                         // The state code is kept on the thread as well as in the field, and
                         // exactly five ASCII bytes are copied.
                         zlthread.tsSqlState = Encoding.ASCII.GetBytes(zlsqlerrorcode);
                         ByteBlock.Copy(zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Block, zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Offset, zlthread.tsSqlState, 0, 5);
                         break;
-                    case SQL_HOSTVAR_COMMON_INFO.zdtsqlKindSTR:
+                    case SqlCommonInfo.ZCSQLMSG:
                         // A null message leaves the text field as the spaces set above.
                         if (zlsqlerrormsg != null)
                         {
@@ -263,7 +263,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
                             }
                         }
                         break;
-                    case SQL_HOSTVAR_COMMON_INFO.zdtsqlKindNUM:
+                    case SqlCommonInfo.ZCSQLCOD:
                         // BitConverter gives the bytes in the machine's byte order, which is
                         // little-endian on the usual .NET targets, so -811 comes out as 0xD5 0xFC
                         // 0xFF 0xFF.

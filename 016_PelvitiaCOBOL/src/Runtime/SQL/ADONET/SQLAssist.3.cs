@@ -3,14 +3,13 @@ using System.Text;
 using System.Data;
 using System.Data.Common;
 using Pelvitia.COBOL.Runtime.ProgramControl;
-using Pelvitia.COBOL.Runtime.Util.MetaData;
 
 namespace Pelvitia.COBOL.Runtime.SQL.ADONET
 {
     public static partial class SQLAssist
     {
         /// <summary>ʏoCodȌʏsg̐ݒ</summary>
-        public static int yerrmsg(RCB zarcb, ref SqlBlock zaSqlBlock, Exception zasqlerr, int zaexpcode, bool zacurnameflag, SqlUnit zaSqlUnit)
+        public static int yerrmsg(RCB zarcb, ref SqlBlock zaSqlBlock, Exception zasqlerr, int zaexpcode, bool zacurnameflag = false, SqlUnit zaSqlUnit = null)
         {
             SqlThreadInfo zlsqlthr = (SqlThreadInfo)zarcb.RCBWODBC;
             string sqlState = null;
@@ -33,15 +32,15 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
             {
                 switch (zaSqlBlock.zsSystem[i].SqlCommonInfoKind)
                 {
-                    case (int)SqlCommonInfoKind.U4D_SQLINFO_SQLSTATE:
+                    case SqlCommonInfo.ZCSQLSTT:
                         ByteBlock.Set(zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Block, zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Offset, 0x30, zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Length);
                         break;
 
-                    case (int)SqlCommonInfoKind.U4D_SQLINFO_SQLERRMC:
+                    case SqlCommonInfo.ZCSQLMSG:
                         ByteBlock.Set(zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Block, zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Offset, 0x20, zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Length);
                         break;
 
-                    case (int)SqlCommonInfoKind.U4D_SQLINFO_SQLCODE:
+                    case SqlCommonInfo.ZCSQLCOD:
                         ByteBlock.Set(zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Block, zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Offset, 0x0, zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Length);
                         break;
 
@@ -248,6 +247,11 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
                         sqlCode = -999999100;
                         sqlMessage = COBOLMessage.JMP0LCSG(zarcb.RCBWPCBA, COBOLMessage.LCSGMode.LSSTRGET, COBOLMessage.LCSGCallModule.ODBC, 12);
                         break;
+                    case SqlConst.ZC_ERRC_MULTIROWSQLCD:
+                        sqlState = SqlConst.ZC_ERRS_MULTIROWSQLCD;
+                        sqlCode = SqlConst.ZC_ERRC_MULTIROWSQLCD;
+                        sqlMessage = COBOLMessage.JMP0LCSG(zarcb.RCBWPCBA, COBOLMessage.LCSGMode.LSSTRGET, COBOLMessage.LCSGCallModule.ODBC, SqlConst.ZC_LCSG_MULTIROWSQLCD);
+                        break;
                     default:
                         break;
                 }
@@ -264,14 +268,14 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
             {
                 switch (zaSqlBlock.zsSystem[i].SqlCommonInfoKind)
                 {
-                    case (int)SqlCommonInfoKind.U4D_SQLINFO_SQLSTATE:
+                    case SqlCommonInfo.ZCSQLSTT:
                         // The state is ASCII and exactly five bytes are copied into the field. A
                         // copy is kept on the thread.
                         zlsqlthr.tsSqlState = System.Text.Encoding.ASCII.GetBytes(sqlState);
                         ByteBlock.Copy(zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Block, zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Offset, zlsqlthr.tsSqlState, 0, 5);
                         break;
 
-                    case (int)SqlCommonInfoKind.U4D_SQLINFO_SQLERRMC:
+                    case SqlCommonInfo.ZCSQLMSG:
                         // When the message is null, the field keeps the spaces written during the
                         // reset.
                         if (sqlMessage != null)
@@ -292,7 +296,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
                         }
                         break;
 
-                    case (int)SqlCommonInfoKind.U4D_SQLINFO_SQLCODE:
+                    case SqlCommonInfo.ZCSQLCOD:
                         // BitConverter gives the bytes in machine order, and this order is kept in
                         // the thread copy.
                         zlsqlthr.tsSqlCode = System.BitConverter.GetBytes(sqlCode);

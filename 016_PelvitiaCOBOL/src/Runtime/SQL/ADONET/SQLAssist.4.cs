@@ -2,12 +2,11 @@ using System;
 using System.Data;
 using System.Data.Odbc;
 using System.Data.OleDb;
-using Microsoft.Data.SqlClient;
+using System.Data.SqlClient;
 using System.Data.Common;
 using System.Text.RegularExpressions;
 using Pelvitia.COBOL.Runtime;
 using Pelvitia.COBOL.Runtime.ProgramControl;
-using Pelvitia.COBOL.Runtime.FileHandling;
 
 namespace Pelvitia.COBOL.Runtime.SQL.ADONET
 {

@@ -3,7 +3,6 @@ using System.Text;
 using System.Data;
 using System.Data.Common;
 using Pelvitia.COBOL.Runtime.ProgramControl;
-using Pelvitia.COBOL.Runtime.SQL.Common;
 using Pelvitia.COBOL.Runtime;
 
 namespace Pelvitia.COBOL.Runtime.SQL.ADONET
@@ -12,7 +11,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
     /// Binds the host variables of an embedded SQL statement to ADO.NET parameters, reading each
     /// value straight from the program's storage block.
     /// </summary>
-    public static class SQLAssist
+    public static partial class SQLAssist
     {
         #region Methods
 
@@ -302,7 +301,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
                                                 // alters the copy and never the program's storage.
                                                 bb = new byte[SizeOfData];
                                                 ByteBlock.Copy(bb, 0, zaSqlBlock.zsSUHostVars[(int)hvm].SqlHostVarCOBOL.Block, mAddrOffset, SizeOfData);
-                                                SQLEncoding.ysetpadding(zarcb, 1, SizeOfData, ref bb);
+                                                Pelvitia.COBOL.Runtime.SQL.SQLEncoding.ysetpadding(zarcb, 1, SizeOfData, ref bb);
 
                                                 if (zarcb.RCBWCILI.ILILIAA.LIACODE == (byte)0x02)
                                                     s = Environment.Encoding.Default.GetString(bb, 0, SizeOfData);
@@ -312,7 +311,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
                                             case 2: //UTF16
                                                 bb = new byte[SizeOfData];
                                                 ByteBlock.Copy(bb, 0, zaSqlBlock.zsSUHostVars[(int)hvm].SqlHostVarCOBOL.Block, mAddrOffset, SizeOfData);
-                                                SQLEncoding.ysetpadding(zarcb, 2, SizeOfData, ref bb);
+                                                Pelvitia.COBOL.Runtime.SQL.SQLEncoding.ysetpadding(zarcb, 2, SizeOfData, ref bb);
 
                                                 if (zarcb.RCBWCILI.ILILIAA.LIACODE == (byte)0x02)
                                                     s = Environment.Encoding.Default.GetString(bb, 0, SizeOfData);
@@ -545,7 +544,6 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
                             switch (tMTinfo.tsStatementCode)
                             {
                                 case (uint)COMMON.STATEMENT.SQL_STMT_SELECT:
-                                case (uint)COMMON.STATEMENT.SQL_STMT_SELECT_FOR_UPDATE:
                                     dataadapter.SelectCommand.Parameters.Add(newParam[l]);
                                     break;
                                 case (uint)COMMON.STATEMENT.SQL_STMT_DELETE:

@@ -9,7 +9,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
     using System.Data.Common;
     using System.Data.OleDb;
     using System.Data.Odbc;
-    using Microsoft.Data.SqlClient;
+    using System.Data.SqlClient;
 
     /// <summary>
     /// SQL static 文の実行系共通部品群。
@@ -598,9 +598,9 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
                                                                 // bytes. Other readers re-encode the string with
                                                                 // Encoding.Default, and cached rows use the ANSI
                                                                 // code page of the table's locale.
-                                                                if (datareader as Microsoft.Data.SqlClient.SqlDataReader != null)
+                                                                if (datareader as System.Data.SqlClient.SqlDataReader != null)
                                                                 {
-                                                                    Microsoft.Data.SqlClient.SqlDataReader objSqlReader = (Microsoft.Data.SqlClient.SqlDataReader)datareader;
+                                                                    System.Data.SqlClient.SqlDataReader objSqlReader = (System.Data.SqlClient.SqlDataReader)datareader;
                                                                     obj = objSqlReader.GetSqlString(n).GetNonUnicodeBytes();
                                                                 }
                                                                 else

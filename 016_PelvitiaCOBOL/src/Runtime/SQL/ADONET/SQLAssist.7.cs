@@ -5,7 +5,7 @@ using System;
 using System.Data;
 using System.Text;
 using System.Globalization;
-using Microsoft.Data.SqlClient;
+using System.Data.SqlClient;
 
 namespace Pelvitia.COBOL.Runtime.SQL.ADONET
 {
@@ -932,11 +932,11 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
             {
                 if (yvctrpad == 1)
                 {
-                    SQLEncoding.ysetpadding(zarcb, 1, zachrlen, ref orgWk);
+                    Pelvitia.COBOL.Runtime.SQL.SQLEncoding.ysetpadding(zarcb, 1, zachrlen, ref orgWk);
                 }
                 else if (yvctrpad == 2)
                 {
-                    SQLEncoding.ysetpadding(zarcb, 2, zachrlen, ref orgWk);
+                    Pelvitia.COBOL.Runtime.SQL.SQLEncoding.ysetpadding(zarcb, 2, zachrlen, ref orgWk);
                 }
             }
 

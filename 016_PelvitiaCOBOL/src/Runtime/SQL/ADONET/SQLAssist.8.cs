@@ -1,3 +1,4 @@
+using System;
 using Pelvitia.COBOL.Runtime.ProgramControl;
 
 namespace Pelvitia.COBOL.Runtime.SQL.ADONET

@@ -490,25 +490,25 @@ public static partial class SQLAssist
         //DataReaderがオープンしていたらエラー
         if (zaSqlUnit.atsDataReader is not null)
         {
-            yerrmsg(zarcb, ref zaSqlBlock, errorcode: -999999000, rowback: true, unit: zaSqlUnit);
+            yerrmsg(zarcb, ref zaSqlBlock, null, -999999000, true, zaSqlUnit);
             return (int)SQLCODE.YCOB_EC_SYSERROR;
         }
         //UPDATE OK フラグがオンでない場合は、エラーを返す
         if (!zaSqlUnit.atsUpdateOKFlg)
         {
-            yerrmsg(zarcb, ref zaSqlBlock, errorcode: -999999000, rowback: true, unit: zaSqlUnit);
+            yerrmsg(zarcb, ref zaSqlBlock, null, -999999000, true, zaSqlUnit);
             return (int)SQLCODE.YCOB_EC_SYSERROR;
         }
         //カーソルポジションのカレント行存在チェック
         if (zaSqlUnit.atsDataIndex is 0 || zaSqlUnit.atsDataIndex > zaSqlUnit.atsDataRowLines)
         {
-            yerrmsg(zarcb, ref zaSqlBlock, errorcode: -999999002, rowback: true, unit: zaSqlUnit);
+            yerrmsg(zarcb, ref zaSqlBlock, null, -999999002, true, zaSqlUnit);
             return (int)SQLCODE.YCOB_EC_SYSERROR;
         }
         //アップデートテーブルとDataTableのテーブル名が同じかどうか　アップデートの場合はチェック行う
         if (!ychkupdatetable(zarcb, zaSqlUnit, CLR.tsSqlString))
         {
-            yerrmsg(zarcb, ref zaSqlBlock, errorcode: -999999003, rowback: true, unit: zaSqlUnit);
+            yerrmsg(zarcb, ref zaSqlBlock, null, -999999003, true, zaSqlUnit);
             return (int)SQLCODE.YCOB_EC_SYSERROR;
         }
 
@@ -644,7 +644,7 @@ public static partial class SQLAssist
         // so control falls through.
         if (ln is 0 && lErrorDivertflg is false)
         {
-            yerrmsg(zarcb, ref zaSqlBlock, errorcode: -999999006, rowback: true, unit: zaSqlUnit);
+            yerrmsg(zarcb, ref zaSqlBlock, null, -999999006, true, zaSqlUnit);
             return (int)SQLCODE.YCOB_EC_SYSERROR;
         }
         // The affected-row count is placed into SQLERRD slot 3.
@@ -901,18 +901,11 @@ public static partial class SQLAssist
                 if (zaSqlBlock.zsSUHostVars[(int)lWk].SqlHostVarCOBOL.Length - lHead < lWkLen)
                 {
                     lWkLen = zaSqlBlock.zsSUHostVars[(int)lWk].SqlHostVarCOBOL.Length - lHead;
-                    yerrmsg(zarcb, ref zaSqlBlock, errorcode: -999999004, rowback: false);
+                    yerrmsg(zarcb, ref zaSqlBlock, null, -999999004, false);
                 }
                 CLR.tsSqlString = zarcb.RCBWCILI.ILILIAA.LIAENCODING_X.GetString(zaSqlBlock.zsSUHostVars[(int)lWk].SqlHostVarCOBOL.Block, zaSqlBlock.zsSUHostVars[(int)lWk].SqlHostVarCOBOL.Offset + lHead, lWkLen);
 
             }
-        }
-
-        // Array execution keeps the text as read, with no marker numbering and no statement
-        // classification.
-        if (zaSqlBlock.zsStatementCode == (uint)eStatements.ArrayExec)  //アレイ実行なら抜ける
-        {
-            return (int)SQLCODE.YCOB_EC_SUCCESS;
         }
 
         //パラメータ変換

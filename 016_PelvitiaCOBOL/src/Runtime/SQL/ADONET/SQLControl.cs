@@ -969,7 +969,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
                             // is SqlClient.
                             if (zarcb.RCBWPCBA.PCBBSQLCLR && zarcb.RCBBSQLRSET)
                             {
-                                SqlContextAdapter.SendToSqlPipe((Microsoft.Data.SqlClient.SqlDataReader)(zdDataReader));
+                                SqlContextAdapter.SendToSqlPipe((System.Data.SqlClient.SqlDataReader)(zdDataReader));
                             }
 
                             zdReadErr = (zdDataReader == null);
@@ -1629,7 +1629,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
 
                                 if (zarcb.RCBWPCBA.PCBBSQLCLR && zarcb.RCBBSQLRSET)
                                 {
-                                    SqlContextAdapter.SendToSqlPipe((Microsoft.Data.SqlClient.SqlDataReader)zdDataReader);
+                                    SqlContextAdapter.SendToSqlPipe((System.Data.SqlClient.SqlDataReader)zdDataReader);
                                 }
 
                                 if (zdDataReader == null)

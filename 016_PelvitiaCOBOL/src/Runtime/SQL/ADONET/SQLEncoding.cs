@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 
 using Pelvitia.COBOL.Runtime.ProgramControl;
-using Pelvitia.COBOL.Runtime.Diagnostics;
 
 namespace Pelvitia.COBOL.Runtime.SQL.ADONET
 {

@@ -2,7 +2,6 @@ using System;
 
 using Pelvitia.COBOL.Interfaces;
 using Pelvitia.COBOL.Runtime.ProgramControl;
-using Pelvitia.COBOL.Runtime.Diagnostics;
 
 namespace Pelvitia.COBOL.Runtime.SQL.ADONET
 {

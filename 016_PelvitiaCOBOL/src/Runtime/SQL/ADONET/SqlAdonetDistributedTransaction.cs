@@ -2,7 +2,6 @@ using System;
 using System.Transactions;
 
 using Pelvitia.COBOL.Runtime.ProgramControl;
-using Pelvitia.COBOL.Runtime.Diagnostics;
 
 namespace Pelvitia.COBOL.Runtime.SQL.ADONET
 {
