@@ -27,6 +27,8 @@ namespace Pelvitia.COBOL.Runtime.IO.PrintFile
         private const int ZCPGDI = 8;
         private const int ZCPTXT = 12;
 
+        private const byte Fsp2DVPTXT = 0x80;   // fs1libif: output goes to a text file
+
         private const byte ZCNONERR = 0;
         private const byte ZCCNVERR = 2;
         private const byte ZCUNSPOT = 3;
@@ -711,7 +713,7 @@ namespace Pelvitia.COBOL.Runtime.IO.PrintFile
                 // after it gets the lock.
                 if (zb.PCBWGPRTOBJ == null)
                 {
-                    StaticLock.JMP1SSYC(zb, StaticSyncType.STATIC_SYNC_OBJ_INSTANCE, ThreadLock.OBJ_LOCK_TIMEOUT);
+                    StaticLock.JMP1SSYC(zb, StaticLock.SLKLOCK, StaticLock.LKY0067);
                     try
                     {
                         if (zb.PCBWGPRTOBJ == null)
@@ -726,7 +728,7 @@ namespace Pelvitia.COBOL.Runtime.IO.PrintFile
                     {
                         // The lock is released in finally, so a failed load or cast does not leave
                         // the static lock held.
-                        StaticLock.JMP1SSYC(zb, StaticSyncType.STATIC_SYNC_OBJ_INSTANCE_END, ThreadLock.OBJ_LOCK_TIMEOUT);
+                        StaticLock.JMP1SSYC(zb, StaticLock.SLKUNLOCK, StaticLock.LKY0067);
                     }
                 }
             }

@@ -473,6 +473,29 @@ public sealed class PSCA
 	public const byte PCERRaERRERR = 255;
 
 	/// <summary>
+	/// Names of the pscaercd reasons the presentation file reports (PresentationFile.yioerror).
+	/// </summary>
+	public const byte ERR_NODD = PCERRaDDMISS;
+
+	public const byte ERR_STORTN = PCERRaMEMO;
+
+	public const byte ERR_OPLNG = PCERRaLOAD;
+
+	public const byte ERR_IOLNG = PCERRaLOADIO;
+
+	public const byte ERR_CALL = PCERRaUNSUP;
+
+	public const byte ERR_LOCKER = PCERRaLKABAN;
+
+	public const byte ERR_LOCKTM = PCERRaLKTOUT;
+
+	public const byte ERR_LOCK = PCERRaLKOTHR;
+
+	public const byte ERR_LOCKOWN = PCERRaUNLOCK;
+
+	public const byte LCPFLGE = PCERRaCSET;
+
+	/// <summary>
 	/// Initializes PSCA.
 	/// </summary>
 	/// <param name="zailiref">The ILI.</param>
