@@ -1,3 +1,4 @@
+using System;
 using Pelvitia.COBOL;
 using Pelvitia.COBOL.Runtime.ProgramControl;
 
@@ -170,14 +171,14 @@ public static class ByteStreamFileRoutines
         System.Buffer.BlockCopy(zaFileHandle.Block!, zaFileHandle.Offset, zsByte, 0, System.IntPtr.Size);
         if (System.IntPtr.Size == 4)
         {
-            zsFileHandle = BitConverter.ToInt32(zsByte, 0);
+            zsFileHandle = (System.IntPtr)BitConverter.ToInt32(zsByte, 0);
         }
         else if (System.IntPtr.Size == 8)
         {
             zsFileHandle = (System.IntPtr)BitConverter.ToInt64(zsByte, 0);
         }
         // A zero handle is never registered, so it is rejected before the lock is taken.
-        if (zsFileHandle == 0)
+        if (zsFileHandle == System.IntPtr.Zero)
         {
             return -1;
         }
@@ -245,13 +246,13 @@ public static class ByteStreamFileRoutines
         System.Buffer.BlockCopy(zaFileHandle.Block!, zaFileHandle.Offset, zsByte1, 0, zsByte1.Length);
         if (System.IntPtr.Size == 4)
         {
-            zsFileHandle = BitConverter.ToInt32(zsByte1, 0);
+            zsFileHandle = (System.IntPtr)BitConverter.ToInt32(zsByte1, 0);
         }
         else if (System.IntPtr.Size == 8)
         {
             zsFileHandle = (System.IntPtr)BitConverter.ToInt64(zsByte1, 0);
         }
-        if (zsFileHandle == 0)
+        if (zsFileHandle == System.IntPtr.Zero)
         {
             return -1;
         }
@@ -360,13 +361,13 @@ public static class ByteStreamFileRoutines
         System.Buffer.BlockCopy(zaFileHandle.Block!, zaFileHandle.Offset, zsByte1, 0, System.IntPtr.Size);
         if (System.IntPtr.Size == 4)
         {
-            zsFileHandle = BitConverter.ToInt32(zsByte1, 0);
+            zsFileHandle = (System.IntPtr)BitConverter.ToInt32(zsByte1, 0);
         }
         else if (System.IntPtr.Size == 8)
         {
             zsFileHandle = (System.IntPtr)BitConverter.ToInt64(zsByte1, 0);
         }
-        if (zsFileHandle == 0)
+        if (zsFileHandle == System.IntPtr.Zero)
         {
             return -1;
         }

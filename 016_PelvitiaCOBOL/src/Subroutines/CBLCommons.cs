@@ -1,3 +1,4 @@
+using System;
 namespace Pelvitia.COBOL.Subroutines;
 internal static class CBLCommons
 {

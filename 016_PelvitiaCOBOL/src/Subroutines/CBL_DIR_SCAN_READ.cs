@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using Pelvitia.COBOL;
 using Pelvitia.COBOL.Runtime.ProgramControl;
 

@@ -1,3 +1,4 @@
+using System;
 using Pelvitia.COBOL;
 using Pelvitia.COBOL.Subroutines;
 

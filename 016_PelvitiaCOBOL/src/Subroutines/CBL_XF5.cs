@@ -1,8 +1,6 @@
 using Pelvitia.COBOL.Runtime;
 using Pelvitia.COBOL.Runtime.Environment;
-using Pelvitia.COBOL.Runtime.Math;
 using Pelvitia.COBOL.Runtime.ProgramControl;
-using Pelvitia.COBOL.Runtime.SyncRoutine;
 
 namespace Pelvitia.COBOL.Subroutines
 {
@@ -10,7 +8,7 @@ namespace Pelvitia.COBOL.Subroutines
     /// Exposes a COBOL-callable routine that spreads one byte into eight 0/1 flags, most
     /// significant bit first.
     /// </summary>
-    public sealed class CBL_XF5 : Pelvitia.COBOL.Runtime.ProgramControl.Program
+    public sealed class CBL_XF5 : Pelvitia.COBOL.Program
     {
         private CBL_XF5()
         {
@@ -20,9 +18,9 @@ namespace Pelvitia.COBOL.Subroutines
         /// Returns 0 on success and 1 if any exception escapes. For example, 0xA5 (1010 0101) fills
         /// the array with 1,0,1,0,0,1,0,1.
         /// </summary>
-        [global::Pelvitia.COBOL.Runtime.ProgramControl.CBLRoutine("CBL_XF5", Returning = "STATUS-CODE", TypeName = "BINARY-LONG SIGNED")]
-        [return: global::Pelvitia.COBOL.Runtime.Data.COBOLData("{;3;;4;8:10:0;21}")]
-        public static int Procedure([global::Pelvitia.COBOL.Runtime.ProgramControl.CBLRoutineParam("BYTE", TypeName = "BINARY-CHAR UNSIGNED"), global::Pelvitia.COBOL.Runtime.Data.COBOLData("{;3;;1;0:3:0;19}")] ref byte zaByte, [global::Pelvitia.COBOL.Runtime.ProgramControl.CBLRoutineParam("ARRAY", TypeName = "BINARY-CHAR UNSIGNED OCCURS 8"), global::Pelvitia.COBOL.Runtime.Data.COBOLData("{;c0;;8{;3;;1;0:3:0;19;60;:1:8:0}}")] global::Pelvitia.COBOL.Runtime.Data.COBOLData zaArray)
+        [global::Pelvitia.COBOL.CBLRoutine("CBL_XF5", Returning = "STATUS-CODE", TypeName = "BINARY-LONG SIGNED")]
+        [return: global::Pelvitia.COBOL.COBOLData("{;3;;4;8:10:0;21}")]
+        public static int Procedure([global::Pelvitia.COBOL.CBLRoutineParam("BYTE", TypeName = "BINARY-CHAR UNSIGNED"), global::Pelvitia.COBOL.COBOLData("{;3;;1;0:3:0;19}")] ref byte zaByte, [global::Pelvitia.COBOL.CBLRoutineParam("ARRAY", TypeName = "BINARY-CHAR UNSIGNED OCCURS 8"), global::Pelvitia.COBOL.COBOLData("{;c0;;8{;3;;1;0:3:0;19;60;:1:8:0}}")] global::Pelvitia.COBOL.COBOLData zaArray)
         {
             try
             {

@@ -1,5 +1,3 @@
-using Pelvitia.COBOL.Runtime.Attributes;
-using Pelvitia.COBOL.Runtime.Data;
 using Pelvitia.COBOL.Runtime.ProgramControl;
 
 #pragma warning disable 1591

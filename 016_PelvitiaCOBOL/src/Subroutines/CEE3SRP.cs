@@ -1,5 +1,4 @@
 using System;
-using static CSCBL.CobolApi;
 
 namespace Pelvitia.COBOL.Subroutines;
 
@@ -27,7 +26,7 @@ namespace Pelvitia.COBOL.Subroutines;
 ///     Holds the return code from the CALLed task
 ///
 /// </summary>
-public sealed class CEE3SRP : CSCBL.cobolrt.Program {
+public sealed class CEE3SRP : Program {
     /// <summary>
     /// The CBLRoutine attribute exposes this static method under the name "CEE3SRP" with
     /// CALL-STATUS as its returning item. The two parameters follow the USING order from the

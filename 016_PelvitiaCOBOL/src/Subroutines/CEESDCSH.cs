@@ -1,6 +1,5 @@
 using Pelvitia.COBOL;
 using System;
-using Visual;
 
 namespace Pelvitia.COBOL.Subroutines {
     /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using Pelvitia.COBOL.RunTimeSupport;
 
 // Utility to demonstrate the functionality of calls to
 // some Language Environment routines.

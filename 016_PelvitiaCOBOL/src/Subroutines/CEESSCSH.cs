@@ -1,5 +1,4 @@
 using System;
-using Pelvitia.COBOL.Helpers;
 
 namespace Pelvitia.COBOL.Subroutines
 {

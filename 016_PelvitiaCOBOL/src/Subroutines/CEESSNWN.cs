@@ -1,5 +1,4 @@
 using System;
-using Pelvitia.COBOL.CBLLibrary;
 using Pelvitia.COBOL.Runtime;
 // ReSharper disable InconsistentNaming
 

@@ -1,11 +1,6 @@
 using System;
 using Pelvitia.COBOL;
-using Pelvitia.COBOL.Bif;
-using Attribs = Pelvitia.COBOL.CBLLinkageAttribute;
-using static Pelvitia.COBOL.Subroutines.CLASSIFICATION_CLASS;
-using static Pelvitia.COBOL.Subroutines.SEVERITY_LEVELS;
 using static Pelvitia.COBOL.Subroutines.FEEDBACK_VALUES;
-using static Pelvitia.COBOL.Subroutines.CAUSE_CODE;
 namespace Pelvitia.COBOL.Subroutines
 {
     /// <summary>

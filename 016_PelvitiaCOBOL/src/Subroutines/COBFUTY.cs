@@ -1,11 +1,8 @@
 using System;
 using System.Runtime.InteropServices;
 using Pelvitia.COBOL.Runtime;
-using Pelvitia.COBOL.Runtime.Data;
 using Pelvitia.COBOL.Runtime.Environment;
-using Pelvitia.COBOL.Runtime.Math;
 using Pelvitia.COBOL.Runtime.ProgramControl;
-using Pelvitia.COBOL.Runtime.SyncRoutine;
 
 namespace Pelvitia.COBOL.Subroutines
 {

@@ -1,5 +1,3 @@
-using Commons;
-using Commons.CblType;
 using Pelvitia.COBOL.Runtime;
 using System;
 using System.Diagnostics;

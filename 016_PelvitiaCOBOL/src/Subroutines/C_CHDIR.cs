@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
-using Commons;
-using Commons.CblType;
 using Pelvitia.COBOL.Runtime;
 
 namespace Pelvitia.COBOL.Subroutines
@@ -92,7 +90,7 @@ namespace Pelvitia.COBOL.Subroutines
             else
             {
                 // Only a non-blank name actually changes directory; its result is returned as is.
-                return FileRoutines.CBL_CREATE_DELETE_CHANGE((int)OpCodes.CHANGE_DIRECTORY, zaDirName, !flag);
+                return FileRoutines.CBL_CREATE_DELETE_CHANGE((int)FILE_ROUTINES.CHANGE_DIR, zaDirName, !flag);
             }
 
             return 0;

@@ -1,5 +1,3 @@
-using Commons;
-using Commons.CblType;
 using Pelvitia.COBOL.Runtime;
 
 namespace Pelvitia.COBOL.Subroutines
@@ -65,7 +63,7 @@ namespace Pelvitia.COBOL.Subroutines
             // Whether spaces are allowed is passed negated, as in C$CHDIR.
             bool flag = ACCommons.SpaceAllowedInFilename();
             // Any non-zero result from the copy routine becomes 1.
-            if (FileRoutines.CBL_RENAME_COPY((int)OpCodes.COPY, zaSourceFile, zaDestFile, !flag) == 0)
+            if (FileRoutines.CBL_RENAME_COPY((int)FILE_ROUTINES.COPY_FILE, zaSourceFile, zaDestFile, !flag) == 0)
             {
                 return 0;
             }

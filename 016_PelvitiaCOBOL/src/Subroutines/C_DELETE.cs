@@ -48,7 +48,7 @@ namespace Pelvitia.COBOL.Subroutines
 
             // The third argument is true when spaces are not allowed in file names.
             if (FileRoutines.CBL_CREATE_DELETE_CHANGE(
-                FileRoutineOptions.DeleteFile,
+                (int)FILE_ROUTINES.DELETE_FILE,
                 zaDirPath,
                 !bAllowedSpace) == 0) {
                 return 0;

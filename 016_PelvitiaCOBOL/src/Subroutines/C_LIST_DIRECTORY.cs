@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using Commons;
-using Commons.CblType;
 using Pelvitia.COBOL.Runtime;
 
 namespace Pelvitia.COBOL.Subroutines
@@ -106,7 +104,7 @@ namespace Pelvitia.COBOL.Subroutines
         {
             try
             {
-                ProgramControl.RCB RCB = ObjectManagement.Instance.RCB;
+                Runtime.ProgramControl.RCB RCB = ObjectManagement.Instance.RCB;
                 if (RCB == null)
                 {
                     return -1;

@@ -1,3 +1,4 @@
+using System;
 using Pelvitia.COBOL.Subroutines;
 
 namespace Pelvitia.COBOL.Subroutines;

@@ -323,7 +323,7 @@ namespace Pelvitia.COBOL.Subroutines {
     [return: COBOLDataAttribute("{;1;;2;8:4:0;15}")]
     public static short Procedure([CBLRoutineParam("string", TypeName = "PIC X(n)")][COBOLDataAttribute("{;82;;1;;;400}")] COBOLData zaString,
                                   [CBLRoutineParam("length", TypeName = "PIC 9(4) COMP-5")][ByValue][COBOLDataAttribute("{;1;;2;0:4:0;15}")] short zaStringLength) {
-      return TextRoutines.CBR_UPPER_LOWER((int)CaseConvertType.UPPER, zaString, zaStringLength);
+      return TextRoutines.CBR_UPPER_LOWER((int)TEXT_ROUTINES.UPPER, zaString, zaStringLength);
     }
 
     public static void __Cancel() {
@@ -338,7 +338,7 @@ namespace Pelvitia.COBOL.Subroutines {
     [return: COBOLDataAttribute("{;1;;2;8:4:0;15}")]
     public static short Procedure([CBLRoutineParam("string", TypeName = "PIC X(n)")][COBOLDataAttribute("{;82;;1;;;400}")] COBOLData zaString,
                                   [CBLRoutineParam("length", TypeName = "PIC 9(4) COMP-5")][ByValue][COBOLDataAttribute("{;1;;2;0:4:0;15}")] short zaStringLength) {
-      return TextRoutines.CBR_UPPER_LOWER((int)CaseConvertType.LOWER, zaString, zaStringLength);
+      return TextRoutines.CBR_UPPER_LOWER((int)TEXT_ROUTINES.LOWER, zaString, zaStringLength);
     }
 
     public static void __Cancel() {

@@ -1,8 +1,6 @@
 using System;
 using System.Text;
 using Pelvitia.COBOL.Runtime;
-using Commons;
-using Commons.CblType;
 
 namespace Pelvitia.COBOL.Subroutines
 {

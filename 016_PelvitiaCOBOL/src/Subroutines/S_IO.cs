@@ -14,7 +14,7 @@ namespace Pelvitia.COBOL.Subroutines
         /// Loads the compatibility driver once per PCB and stores it in PCBWACIOOBJ. The first
         /// check runs without the lock so that calls after the first load skip locking entirely.
         /// </summary>
-        internal static void AsmLoad( ProgramControl.RCB zarcba )
+        internal static void AsmLoad( RCB zarcba )
         {
             PCB zapcba = zarcba.RCBWPCBA;
             if( zapcba.PCBWACIOOBJ != null )
@@ -56,7 +56,7 @@ namespace Pelvitia.COBOL.Subroutines
         /// Returns null, without loading anything, when there is no RCB or its RCBWCILI is null.
         /// Otherwise it makes sure the driver is loaded and returns the RCB.
         /// </summary>
-        internal static ProgramControl.RCB GetRCBwithAsm()
+        internal static RCB GetRCBwithAsm()
         {
             var zarcba = Management.JMP1GRCB( 1 );
             if( zarcba == null || zarcba.RCBWCILI == null )
@@ -68,7 +68,7 @@ namespace Pelvitia.COBOL.Subroutines
         /// <summary>
         /// Runs task against the current RCB and returns -1 when there is none.
         /// </summary>
-        internal static int Invoke( Func<ProgramControl.RCB, int> task )
+        internal static int Invoke( Func<RCB, int> task )
         {
             var rcb = ObjectManagement.Instance.RCB;
             if( rcb == null )
