@@ -254,8 +254,8 @@ namespace Pelvitia.COBOL.Runtime.Subroutines
 				{
 					// Only the regex object types record the failure in rexexp_errno; other types
 					// signal it only through the -1 result.
-					if( zaType == Pelvitia.COBOL.Subroutines.ObjectManagement.ObjectType.Regex ||
-						zaType == Pelvitia.COBOL.Subroutines.ObjectManagement.ObjectType.MultiRegex )
+					if( zaType == Pelvitia.COBOL.Subroutines.ObjectManagement.ObjectType.REGEX ||
+						zaType == Pelvitia.COBOL.Subroutines.ObjectManagement.ObjectType.MATCH )
 					{
 						this.SetRegexpErrno( (Int16)1 );
 					}

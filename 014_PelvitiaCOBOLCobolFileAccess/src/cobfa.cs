@@ -761,7 +761,7 @@ namespace Pelvitia.COBOL.CobolFileAccess
         {
             try
             {
-                return CobolFileAccessRoutines.LOCK_cobfa(ref zatimeout, zaerrcode);
+                return CobolFileAccessRoutines.LOCK_cobfa(ref zatimeout, ref zaerrcode);
             }
             catch (Exception ex)
             {
@@ -773,7 +773,7 @@ namespace Pelvitia.COBOL.CobolFileAccess
         {
             try
             {
-                return CobolFileAccessRoutines.UNLOCK_cobfa(zaerrcode);
+                return CobolFileAccessRoutines.UNLOCK_cobfa(ref zaerrcode);
             }
             catch (Exception ex)
             {

@@ -311,11 +311,13 @@ namespace Pelvitia.COBOL.Subroutines {
 					}
 
 					// In shell mode the whole command is passed to the interpreter named by
-					// COMSPEC with /C, which runs it and then exits.
+					// COMSPEC with /C, which runs it and then exits. Where COMSPEC is not set, as
+					// on Unix, the system shell runs it with -c.
 					if ((zaFlag & ZC_SYSTEM_FLAG_SHELL) != 0)
 					{
-						p.StartInfo.FileName = Environment.GetEnvironmentVariable("COMSPEC");
-						p.StartInfo.Arguments = " /C " + ZcommStr;
+						string zaComspec = Environment.GetEnvironmentVariable("COMSPEC");
+						p.StartInfo.FileName = zaComspec ?? "/bin/sh";
+						p.StartInfo.Arguments = zaComspec != null ? " /C " + ZcommStr : "-c \"" + ZcommStr.Replace("\"", "\\\"") + "\"";
 					}
 					else
 					{

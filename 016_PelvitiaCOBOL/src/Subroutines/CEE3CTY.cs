@@ -8,7 +8,7 @@ namespace Pelvitia.COBOL.Subroutines
     /// The class is the entry point the runtime binds the CEE3CTY call to. It holds no fields and
     /// does none of the country-code handling itself. The single static Procedure forwards the call
     /// through the RCB to the object that does the work. Being sealed, it cannot be subclassed to
-    /// change that binding. The only other member is the empty _Cancel.
+    /// change that binding. The only other member is the empty __Cancel.
     /// </summary>
     public sealed class CEE3CTY : Program
     {
@@ -319,7 +319,7 @@ namespace Pelvitia.COBOL.Subroutines
         /// here to reset or release when the routine is cancelled. Any state tied to the country
         /// code lives behind the RCB, not in this class, so it is left untouched by this method.
         /// </summary>
-        public static void _Cancel()
+        public static void __Cancel()
         {
         }
     }

@@ -824,7 +824,7 @@ namespace Pelvitia.COBOL.Subroutines {
         /// Cancel has nothing to release or reset, since the class keeps no state between calls.
         /// The next call behaves exactly like a first call.
         /// </summary>
-        public static void _Cancel() { }
+        public static void __Cancel() { }
 
     }
 }

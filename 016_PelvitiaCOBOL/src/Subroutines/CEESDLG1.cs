@@ -267,6 +267,6 @@ namespace Pelvitia.COBOL.Subroutines
         /// <summary>
         /// The class holds no fields, so a cancel has no state to reset and this stays empty.
         /// </summary>
-        public static void _Cancel() { }
+        public static void __Cancel() { }
     }
 }

@@ -442,7 +442,7 @@ namespace Pelvitia.COBOL.Subroutines
         /// There is nothing to release on cancel: the class keeps no state between calls, so the
         /// next call behaves the same whether or not this has run.
         /// </summary>
-        public static void _Cancel()
+        public static void __Cancel()
         {
         }
     }

@@ -484,7 +484,7 @@ namespace Pelvitia.COBOL.Subroutines
         /// There is nothing to do here: the class declares no static or instance fields, so no
         /// state exists to release or reset.
         /// </summary>
-        public static void _Cancel()
+        public static void __Cancel()
         {
         }
     }

@@ -61,7 +61,7 @@ namespace Pelvitia.COBOL.Subroutines
             }
         }
 
-        new public static void _Cancel()
+        new public static void __Cancel()
         {
         }
     }

@@ -53,7 +53,7 @@ namespace Pelvitia.COBOL.Subroutines
             }
         }
 
-        public static void _Cancel()
+        public static void __Cancel()
         {
         }
     }

@@ -44,7 +44,7 @@ public sealed class CEESSNWN : Program {
 
     //-------------------------------------------------------------------------
 
-    public static void _Cancel()
+    public static void __Cancel()
     {
     }
 }

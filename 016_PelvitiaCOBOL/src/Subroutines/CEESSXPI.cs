@@ -67,7 +67,7 @@ namespace Pelvitia.COBOL.Subroutines
         /// <summary>
         /// Cancel holds no state to release, so it does nothing.
         /// </summary>
-        public static void _Cancel()
+        public static void __Cancel()
         {
             return;
         }

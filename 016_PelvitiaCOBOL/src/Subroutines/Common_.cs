@@ -19,6 +19,25 @@ namespace Pelvitia.COBOL.Subroutines
 		LOWER = 2
 	}
 
+	/// <summary>
+	/// Op-codes and limits of C$LIST-DIRECTORY. They are int constants, not an enum, because the
+	/// file-type length is added to a buffer offset.
+	/// </summary>
+	internal static class ListDir
+	{
+		internal const int ListDirOpenOpCode = 1;
+		internal const int ListDirGetNextOpCode = 2;
+		internal const int ListDirCloseOpCode = 3;
+		/// <summary>
+		/// LISTDIR-OPEN returns -1 when nothing matches, so -1 is never a handle.
+		/// </summary>
+		internal const int ListDirInvalidHandle = -1;
+		/// <summary>
+		/// The file type is one character: "D" or "F".
+		/// </summary>
+		internal const int LISTDIR_FILETYPE_LENGTH = 1;
+	}
+
 	internal enum BYTESTREAM_ROUTINES
 	{
 		CREATE = 1,

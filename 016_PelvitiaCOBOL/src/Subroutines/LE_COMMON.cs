@@ -1068,4 +1068,45 @@ namespace Pelvitia.COBOL.Subroutines
         /// </summary>
         internal static readonly byte[] ZERO = new byte[1];
     }
+
+    /// <summary>
+    /// A VSTRING argument of the language-environment routines: a 2-byte big-endian length
+    /// followed by the text area (CA_VSTRING: 256 characters). Each byte of the text becomes one
+    /// char, so length counts bytes and a caller can turn the chars back into the same bytes.
+    /// </summary>
+    public class _VSTRING
+    {
+        internal int length;
+        internal char[] _string;
+
+        public _VSTRING(int length, char[] _string)
+        {
+            this.length = length;
+            this._string = _string;
+        }
+
+        /// <summary>
+        /// Reads the length and the text. A length below 0 counts as 0, and one above the text
+        /// area is cut to the area, so _string always holds at least length chars.
+        /// </summary>
+        internal static _VSTRING CblToVString(COBOLData zsData)
+        {
+            int zsArea = zsData.Length - 2;
+            int zsLength = LE_COMMON.CblToInt16(zsData);
+            if (zsLength < 0)
+            {
+                zsLength = 0;
+            }
+            if (zsLength > zsArea)
+            {
+                zsLength = zsArea;
+            }
+            char[] zsChars = new char[zsArea];
+            for (int i = 0; i < zsArea; i++)
+            {
+                zsChars[i] = (char)zsData.Block[zsData.Offset + 2 + i];
+            }
+            return new _VSTRING(zsLength, zsChars);
+        }
+    }
 }

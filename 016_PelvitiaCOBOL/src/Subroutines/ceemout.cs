@@ -845,7 +845,7 @@ public sealed class CEEMOUT : Program {
     }
 
     /// <summary>This method is called when the Program is canceled.</summary>
-    public static void _Cancel () {}
+    public static void __Cancel () {}
 
     public static int getDdnameFromMSGFILE ( ref string zsddname) {
         string source = "";

@@ -661,7 +661,7 @@ namespace Pelvitia.COBOL.InteropServices.Win32
 		{
 			COBOLDataCategory category = desc.Category;
 			// A group item has no encoding of its own; only its elementary children are collected.
-			if ((category & COBOLDataCategory.Group) == COBOLDataCategory.Group)
+			if ((category & COBOLDataCategory.GroupMask) == COBOLDataCategory.GroupMask)
 			{
 				AddRangesImpl(collection, desc.ChildDataDescriptions);
 				return;
@@ -671,12 +671,10 @@ namespace Pelvitia.COBOL.InteropServices.Win32
 			switch (category)
 			{
 				case COBOLDataCategory.Alphabetic:
-				case COBOLDataCategory.Alphanumeric:
-				case COBOLDataCategory.HangulAlphanumeric:
+				case COBOLDataCategory.AlphaNumeric:
 					collection.Add(GetRangeImpl(desc, COBOLDataEncodingSet.Usage.Display));
 					break;
-				case COBOLDataCategory.NationalAlphabetic:
-				case COBOLDataCategory.KanjiAlphanumeric:
+				case COBOLDataCategory.National:
 					collection.Add(GetRangeImpl(desc, COBOLDataEncodingSet.Usage.National));
 					break;
 			}

@@ -524,14 +524,14 @@ namespace Pelvitia.COBOL.InteropServices.Win32
       {
         // Numeric fields produce no range, so their bytes are copied unchanged between the
         // surrounding ranges.
-        case COBOLDataCategory.NumericDisplay:
+        case COBOLDataCategory.ZoneDecimal:
         case COBOLDataCategory.NumericEdited:
           {
             return;
           }
-        case COBOLDataCategory.AlphabeticDisplay:
-        case COBOLDataCategory.AlphanumericDisplay:
-        case COBOLDataCategory.AlphanumericEdited:
+        case COBOLDataCategory.Alphabetic:
+        case COBOLDataCategory.AlphaNumeric:
+        case COBOLDataCategory.AlphaNumericEdited:
           {
             collection.Add(GetAlphanumericRangeImpl(desc));
           }
