@@ -1,6 +1,5 @@
 using Pelvitia.COBOL;
 using System;
-using Visual;
 
 namespace Pelvitia.COBOL.Subroutines {
     /// <summary>
@@ -825,7 +824,7 @@ namespace Pelvitia.COBOL.Subroutines {
         /// Cancel has nothing to release or reset, since the class keeps no state between calls.
         /// The next call behaves exactly like a first call.
         /// </summary>
-        public static void _Cancel() { }
+        public static void __Cancel() { }
 
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using Pelvitia.COBOL.RunTimeSupport;
 
 // Utility to demonstrate the functionality of calls to
 // some Language Environment routines.
@@ -62,7 +61,7 @@ namespace Pelvitia.COBOL.Subroutines
             }
         }
 
-        new public static void _Cancel()
+        new public static void __Cancel()
         {
         }
     }

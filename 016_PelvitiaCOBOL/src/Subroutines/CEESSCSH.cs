@@ -1,5 +1,4 @@
 using System;
-using Pelvitia.COBOL.Helpers;
 
 namespace Pelvitia.COBOL.Subroutines
 {
@@ -54,7 +53,7 @@ namespace Pelvitia.COBOL.Subroutines
             }
         }
 
-        public static void _Cancel()
+        public static void __Cancel()
         {
         }
     }

@@ -1,5 +1,4 @@
 using System;
-using Pelvitia.COBOL.CBLLibrary;
 using Pelvitia.COBOL.Runtime;
 // ReSharper disable InconsistentNaming
 
@@ -45,7 +44,7 @@ public sealed class CEESSNWN : Program {
 
     //-------------------------------------------------------------------------
 
-    public static void _Cancel()
+    public static void __Cancel()
     {
     }
 }

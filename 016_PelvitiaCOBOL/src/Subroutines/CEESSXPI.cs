@@ -1,11 +1,6 @@
 using System;
 using Pelvitia.COBOL;
-using Pelvitia.COBOL.Bif;
-using Attribs = Pelvitia.COBOL.CBLLinkageAttribute;
-using static Pelvitia.COBOL.Subroutines.CLASSIFICATION_CLASS;
-using static Pelvitia.COBOL.Subroutines.SEVERITY_LEVELS;
 using static Pelvitia.COBOL.Subroutines.FEEDBACK_VALUES;
-using static Pelvitia.COBOL.Subroutines.CAUSE_CODE;
 namespace Pelvitia.COBOL.Subroutines
 {
     /// <summary>
@@ -72,7 +67,7 @@ namespace Pelvitia.COBOL.Subroutines
         /// <summary>
         /// Cancel holds no state to release, so it does nothing.
         /// </summary>
-        public static void _Cancel()
+        public static void __Cancel()
         {
             return;
         }
