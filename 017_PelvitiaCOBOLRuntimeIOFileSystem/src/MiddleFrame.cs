@@ -1,5 +1,4 @@
 using System;
-using Pelvitia.COBOL.Runtime.Utility;
 using Pelvitia.COBOL.Runtime.IO.FileControl;
 
 namespace Pelvitia.COBOL.Runtime.IO.FileSystem

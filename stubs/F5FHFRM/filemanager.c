@@ -176,6 +176,7 @@ static int fm_open(uint32_t sess, const fmreq* rq, fmresp* rs, const char* runpa
     int exists, created = 0, wr, fd, isnew = 0, fresh = 0, rc, k;
     shfile* f;
     fhandle* h;
+    off_t end;
     char last;
 
     if (rq->org != FMFO_SEQUENTIAL && rq->org != FMFO_RELATIVE && rq->org != FMFO_INDEXED)
@@ -276,8 +277,8 @@ static int fm_open(uint32_t sess, const fmreq* rq, fmresp* rs, const char* runpa
             h->rbuf = malloc(h->rcap);
         }
         /* a line sequential file extended after a last line without its line end */
-        if (h->linesq && (of & FMOF_WRITE_EXTEND) && lseek(f->fd, 0, SEEK_END) > 0 &&
-            pread(f->fd, &last, 1, lseek(f->fd, 0, SEEK_END) - 1) == 1 && last != '\n')
+        if (h->linesq && (of & FMOF_WRITE_EXTEND) && (end = lseek(f->fd, 0, SEEK_END)) > 0 &&
+            pread(f->fd, &last, 1, end - 1) == 1 && last != '\n')
             h->unterminated = 1;
     } else {
         h->maxrl = f->maxrl;

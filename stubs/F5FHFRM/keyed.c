@@ -310,7 +310,7 @@ static int reclen_ok(const shfile* f, const fmreq* rq, uint32_t* len)
 static int loadindexes(shfile* f)
 {
     uint8_t* data = malloc(f->maxrl ? f->maxrl : 1);
-    uint32_t n, len, cnt = 0, seqs[MAXKEY];
+    uint32_t n, len, seqs[MAXKEY];
     int k, rc = 0;
     uint8_t st;
     if (data == NULL)
@@ -320,7 +320,6 @@ static int loadindexes(shfile* f)
         if (rc != 0 || st != 1)
             continue;
         rc = setused(f, n, 1);
-        cnt++;
         if (f->org != FMFO_INDEXED || rc != 0)
             continue;
         rc = sread(f, n, &len, seqs, data);
@@ -354,7 +353,6 @@ static int loadindexes(shfile* f)
             qsort(f->idx[k].e, f->idx[k].n, sizeof(ientry), sortcmp);
     }
     free(data);
-    (void)cnt;
     return rc;
 }
 
@@ -442,7 +440,11 @@ int kf_open(shfile* f, const fmreq* rq, int fresh)
                 return rc;
         }
     }
-    /* the program's keys against the file's */
+    /* the program's record and keys against the file's */
+    if (((rq->oflags & FMOF_VARIABLE_LENGTH_RECORDS) != 0) != (f->varlen != 0))
+        return VCFRECMD;
+    if (f->varlen ? f->maxrl < rq->maxrl : f->maxrl != rq->maxrl)
+        return VCFINVRL;
     if (f->org == FMFO_INDEXED) {
         if (rn != f->nkeys)
             return VCFKEYSEG;
@@ -544,7 +546,7 @@ static int fetch(fhandle* h, const fmreq* rq, fmresp* rs, uint32_t n, uint8_t* r
 int kf_read(fhandle* h, const fmreq* rq, fmresp* rs, uint8_t* rec)
 {
     shfile* f = h->f;
-    int dir = rq->func == FM_READ_PREVIOUS ? -1 : 1, k;
+    int dir = rq->func == FM_READ_PREVIOUS ? -1 : 1, k, rc;
     uint32_t n = 0, i = 0, klen, cl;
     kindex* x;
 
@@ -611,10 +613,10 @@ int kf_read(fhandle* h, const fmreq* rq, fmresp* rs, uint8_t* rec)
     memcpy(h->pkey, x->e[i].key, klen);
     h->pseq = x->e[i].seq;
     n = x->e[i].slot;
-    k = fetch(h, rq, rs, n, rec);
-    if (k == 0 && i + 1 < x->n && memcmp(x->e[i + 1].key, x->e[i].key, klen) == 0)
+    rc = fetch(h, rq, rs, n, rec);
+    if (rc == 0 && i + 1 < x->n && memcmp(x->e[i + 1].key, x->e[i].key, klen) == 0)
         rs->info = VCFDUPKY;
-    return k;
+    return rc;
 }
 
 int kf_start(fhandle* h, const fmreq* rq, fmresp* rs)
@@ -784,7 +786,9 @@ int kf_write(fhandle* h, const fmreq* rq, fmresp* rs, const uint8_t* rec)
     x0 = &f->idx[0];
     k0 = f->key[0].len;
     rc = 0;
-    if (rq->func == FM_WRITE_NEXT && (h->oflags & FMOF_ACCESS_MASK) == FMOF_SEQUENTIAL_ACCESS) {
+    /* a sequential load (sequential access, or OPEN EXTEND) takes ascending primary keys only */
+    if (rq->func == FM_WRITE_NEXT &&
+        ((h->oflags & FMOF_ACCESS_MASK) == FMOF_SEQUENTIAL_ACCESS || (h->oflags & FMOF_WRITE_EXTEND))) {
         if (h->haswkey ? memcmp(keys, h->wkey, k0) <= 0
                        : (h->oflags & FMOF_WRITE_EXTEND) && x0->n > 0 && memcmp(keys, x0->e[x0->n - 1].key, k0) <= 0)
             rc = VCFKYSEQ;

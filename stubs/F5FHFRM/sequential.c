@@ -96,7 +96,7 @@ static int ls_read(fhandle* h, fmresp* rs, uint8_t* rec, uint32_t cap)
         return VCFEOD;
     if (out + dropped > 0) {
         /* the CR of a CR LF line end */
-        if (dropped > 0 && h->f->fd >= 0 && c == '\n') {
+        if (dropped > 0 && c == '\n') {
             uint8_t prev = 0;
             if (pread(h->f->fd, &prev, 1, h->pos - 2) == 1 && prev == '\r')
                 dropped--;

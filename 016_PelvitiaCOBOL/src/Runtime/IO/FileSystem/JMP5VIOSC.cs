@@ -479,7 +479,7 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
                                         // before quotes and blanks are stripped. Text after the
                                         // comma is not part of the file name.
                                         k_pos=yschcnm(zachgchr,(short)zachgchr.Length,1); /* Length check */
-                                        zachgchr = zachgchr.Substring(0, (int)k_pos); /* Length ajust */
+                                        if (k_pos >= 0) zachgchr = zachgchr.Substring(0, (int)k_pos); /* Length ajust */
 
                                         ymkflnm(ref zachgchr);
                                         // The byte length stored in axcflnml comes from the
@@ -495,7 +495,7 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
                                     
                                         zachgchr = zafmb1ref.fm1fwa.fwaflid; /* Assing ACCESS Name */
                                         k_pos=yschcnm(zachgchr,(short)zachgchr.Length,1); /* Length check */
-                                        zachgchr = zachgchr.Substring(0, (int)k_pos); /* Length ajust */
+                                        if (k_pos >= 0) zachgchr = zachgchr.Substring(0, (int)k_pos); /* Length ajust */
 
                                         ymkflnm(ref zachgchr);
                                         zsacbx.a_flnm = Pelvitia.COBOL.Runtime.Environment.Encoding.Default.GetBytes(zachgchr);
@@ -819,7 +819,7 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
                         // The environment value is cut at its first unquoted comma, the same way
                         // as literal names.
                         k_pos = yschcnm(zachgchr,(short)zachgchr.Length,1); /* Length check */
-                        zachgchr=zachgchr.Substring(0,(int)k_pos); /* Length ajust */
+                        if (k_pos >= 0) zachgchr=zachgchr.Substring(0,(int)k_pos); /* Length ajust */
 
                         ymkflnm(ref zachgchr);
                         zaacbxa.a_flnm = Pelvitia.COBOL.Runtime.Environment.Encoding.Default.GetBytes(zachgchr);
@@ -1107,8 +1107,7 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
                     }
                     else {
                         // Returns -1 when there are too few unquoted commas, or when the length is
-                        // zero. Callers pass that value straight to Substring, so the name must
-                        // contain the comma the caller expects.
+                        // zero. The open path then takes a name without that comma whole.
                         return -1;
                     }
                 }
