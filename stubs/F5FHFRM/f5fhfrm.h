@@ -210,8 +210,9 @@ typedef struct fhandle {
     uint8_t* rbuf; uint32_t rcap, rlen, roff;
     /* relative and indexed files */
     uint32_t cur;               /* record number or slot of the current record, 0 if none */
-    int pmode, kref;
-    uint8_t* pkey; uint32_t pslot, pseq;
+    int pmode, kref;            /* position mode (PM_*), indexed: its key of reference */
+    uint32_t pslot;             /* relative: record number of the position */
+    uint8_t* pkey; uint32_t pseq; /* indexed: key value and sequence number of the position */
     uint32_t wnext;             /* relative: next record number of a sequential write */
     uint8_t* wkey; int haswkey; /* indexed: key of the last sequential write */
 } fhandle;
