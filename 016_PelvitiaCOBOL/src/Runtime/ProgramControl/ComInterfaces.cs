@@ -1,3 +1,4 @@
+using System;
 using Pelvitia.COBOL.Runtime.IO.FileControl;
 using Pelvitia.COBOL.Runtime.IO.PrintFile;
 using Pelvitia.COBOL.Runtime.IO.RecordFile;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Diagnostics.CodeAnalysis;
 
-using Pelvitia.COBOL.Runtime.Abend;
 using Pelvitia.COBOL.Runtime.Environment;
 
 namespace Pelvitia.COBOL.Runtime.ProgramControl {
@@ -84,7 +83,7 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl {
 								zlpgclnm2 = "PGM=" + zldatainfo.ProcName;
 							}
 							zlmessage = COBOLMessage.JMP1MESS(zlpcb, 19, 0x80000000, null, new string[] {zlexinfo.DataName, zlpgclnm1, zlpgclnm2});
-							Abend.Abend.JMP1ABND(zlpcb, 19, zlmessage);
+							Abend.JMP1ABND(zlpcb, 19, zlmessage);
 						}
 						// ZCEXTATR環境変数チェック
 						if (zlpcb.PCBWEXCK == null) {
@@ -147,7 +146,7 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl {
 								break;
 							}
 							zlmessage = COBOLMessage.JMP1MESS(zlpcb, 19, 0x80000000, null, new string[] {zlexinfo.DataName, zlpgclnm1, zlpgclnm2, zlcodestr});
-							Abend.Abend.JMP1ABND(zlpcb, 19, zlmessage);
+							Abend.JMP1ABND(zlpcb, 19, zlmessage);
 						}
 						// Returning the stored array, not a copy, is what makes the data shared
 						// between programs.
@@ -173,7 +172,7 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl {
 				}
 			}
 			else {
-				Abend.Abend.JMP1ABND(zlpcb, 9999, null);
+				Abend.JMP1ABND(zlpcb, 9999, null);
 			}
 			return 0;
 		}// " JMP1EXDT (zla_ili, zla_extcode, zla_extinfo, zla_extdataref)".
@@ -230,7 +229,7 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl {
 									zlpgclnm2 = "PGM=" + zldatainfo.ProcName;
 								}
 								zlmessage = COBOLMessage.JMP1MESS(zlpcb, 19, 0x80000000, null, new string[] {zlexinfo.DataName, zlpgclnm1, zlpgclnm2});
-								Abend.Abend.JMP1ABND(zlpcb, 19, zlmessage);
+								Abend.JMP1ABND(zlpcb, 19, zlmessage);
 							}
 							// ZCEXTATR環境変数チェック
 							if (zlpcb.PCBWEXCK == null) {
@@ -293,7 +292,7 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl {
 									break;
 								}
 								zlmessage = COBOLMessage.JMP1MESS(zlpcb, 19, 0x80000000, null, new string[] {zlexinfo.DataName, zlpgclnm1, zlpgclnm2, zlcodestr});
-								Abend.Abend.JMP1ABND(zlpcb, 19, zlmessage);
+								Abend.JMP1ABND(zlpcb, 19, zlmessage);
 							}
 							zldata = zldatainfo.Data;
 						}
@@ -319,7 +318,7 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl {
 				}
 			}
 			else {
-				Abend.Abend.JMP1ABND(zlpcb, 9999, null);
+				Abend.JMP1ABND(zlpcb, 9999, null);
 			}
 			return 0;
 		}// " JMP1EXDT (zla_lia, zla_extcode, zla_extinfo, zla_extdataref)".

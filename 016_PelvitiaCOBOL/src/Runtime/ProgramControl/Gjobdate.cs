@@ -1,9 +1,7 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 
-using Pelvitia.COBOL.Runtime.Abend;
 using Pelvitia.COBOL.Runtime.Environment;
-using Pelvitia.COBOL.Runtime.Result;
 
 namespace Pelvitia.COBOL.Runtime.ProgramControl {
 	/// <summary>
@@ -40,7 +38,7 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl {
 				}
 				else {
 					zlmessage = COBOLMessage.JMP1MESS(zapcb, 253, 0x80000000, null);
-					Abend.Abend.JMP1ABND(zapcb, 253, zlmessage);
+					Abend.JMP1ABND(zapcb, 253, zlmessage);
 				}
 			}
 			else {
@@ -54,7 +52,7 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl {
 				if ('0' <= zljobdate[zlcnt] && zljobdate[zlcnt] <= '9') {
 					if (zlcnt == 4 || zlcnt == 7) {
 						zlmessage = COBOLMessage.JMP1MESS(zapcb, 253, 0x80000000, null);
-						Abend.Abend.JMP1ABND(zapcb, 253, zlmessage);
+						Abend.JMP1ABND(zapcb, 253, zlmessage);
 					}
 				}
 				else if (zljobdate[zlcnt] == '.' && zlcnt == 4) {
@@ -65,7 +63,7 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl {
 				}
 				else {
 					zlmessage = COBOLMessage.JMP1MESS(zapcb, 253, 0x80000000, null);
-					Abend.Abend.JMP1ABND(zapcb, 253, zlmessage);
+					Abend.JMP1ABND(zapcb, 253, zlmessage);
 				}
 			}
 
@@ -77,13 +75,13 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl {
 			//③年のチェック
 			if (zlyear < 1900 || 2099 < zlyear) {
 				zlmessage = COBOLMessage.JMP1MESS(zapcb, 253, 0x80000000, null);
-				Abend.Abend.JMP1ABND(zapcb, 253, zlmessage);
+				Abend.JMP1ABND(zapcb, 253, zlmessage);
 			}
 
 			//④月のチェック
 			if (zlmonth <= 0 || 12 < zlmonth) {
 				zlmessage = COBOLMessage.JMP1MESS(zapcb, 253, 0x80000000, null);
-				Abend.Abend.JMP1ABND(zapcb, 253, zlmessage);
+				Abend.JMP1ABND(zapcb, 253, zlmessage);
 			}
 
 			//⑤日のチェック
@@ -92,32 +90,32 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl {
 				if (zlyear % 400 == 0) {
 					if (zlday <= 0 || 29 < zlday) {
 						zlmessage = COBOLMessage.JMP1MESS(zapcb, 253, 0x80000000, null);
-						Abend.Abend.JMP1ABND(zapcb, 253, zlmessage);
+						Abend.JMP1ABND(zapcb, 253, zlmessage);
 					}
 				}
 				else if (zlyear % 100 != 0 && zlyear % 4 == 0) {
 					if (zlday <= 0 || 29 < zlday) {
 						zlmessage = COBOLMessage.JMP1MESS(zapcb, 253, 0x80000000, null);
-						Abend.Abend.JMP1ABND(zapcb, 253, zlmessage);
+						Abend.JMP1ABND(zapcb, 253, zlmessage);
 					}
 				}
 				else {
 					if (zlday <= 0 || 28 < zlday) {
 						zlmessage = COBOLMessage.JMP1MESS(zapcb, 253, 0x80000000, null);
-						Abend.Abend.JMP1ABND(zapcb, 253, zlmessage);
+						Abend.JMP1ABND(zapcb, 253, zlmessage);
 					}
 				}
 			}
 			else if (zlmonth == 4 || zlmonth == 6 || zlmonth == 9 || zlmonth == 11) {
 				if (zlday <= 0 || 30 < zlday) {
 					zlmessage = COBOLMessage.JMP1MESS(zapcb, 253, 0x80000000, null);
-					Abend.Abend.JMP1ABND(zapcb, 253, zlmessage);
+					Abend.JMP1ABND(zapcb, 253, zlmessage);
 				}
 			}
 			else {
 				if (zlday <= 0 || 31 < zlday) {
 					zlmessage = COBOLMessage.JMP1MESS(zapcb, 253, 0x80000000, null);
-					Abend.Abend.JMP1ABND(zapcb, 253, zlmessage);
+					Abend.JMP1ABND(zapcb, 253, zlmessage);
 				}
 			}
 

@@ -2,7 +2,7 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl;
 
 using Pelvitia.COBOL.Interfaces;
 using Pelvitia.COBOL.Runtime.Nucleus;
-using Pelvitia.COBOL.Subroutines.ObjectManagement;
+using static Pelvitia.COBOL.Subroutines.ObjectManagement;
 
 /// <summary>
 /// File and object services whose calls return int status codes. Overloads differ only in which of

@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 
-using Pelvitia.COBOL.Runtime.Abend;
-using Pelvitia.COBOL.Runtime.Result;
 
 namespace Pelvitia.COBOL.Runtime.ProgramControl {
 
@@ -85,7 +83,7 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl {
 
 			//①メッセージ番号チェック
 			if (zaimesno != ZCMSG001 && zaimesno != ZCMSG002 && zaimesno != ZCMSG003 && zaimesno != ZCMSG004) {
-				Abend.Abend.JMP1ABND(zlpcba, 181, null);
+				Abend.JMP1ABND(zlpcba, 181, null);
 			}
 			// Low byte holds attribute bits (0x40 no-error-code, 0x80 abend); the high 16 bits
 			// give the count of pad strings.
@@ -106,7 +104,7 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl {
 				zlmsgno = 106;
 			}
 			else {
-				Abend.Abend.JMP1ABND(zlrcba, 182, null);
+				Abend.JMP1ABND(zlrcba, 182, null);
 			}
 
 			//置換情報取得
@@ -144,7 +142,7 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl {
 			}
 			//メッセージ属性の判定
 			if ((zlesetflg & 0x80) != 0) {
-				Abend.Abend.JMP1ABND(zlrcba, zlmsgno, zlmessage);
+				Abend.JMP1ABND(zlrcba, zlmsgno, zlmessage);
 			}
 
 			return 0;
@@ -176,10 +174,10 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl {
 			//メッセージ属性の判定
 			if ((zlesetflg & 0x80) != 0) {
 				if (zaexception != null) {
-					Abend.Abend.JMP1ABND(zlpcba, zaomesno, zlmessage, zaexception);
+					Abend.JMP1ABND(zlpcba, zaomesno, zlmessage, zaexception);
 				}
 				else {
-					Abend.Abend.JMP1ABND(zlpcba, zaomesno, zlmessage);
+					Abend.JMP1ABND(zlpcba, zaomesno, zlmessage);
 				}
 			}
 

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 
-using Pelvitia.COBOL.Runtime.Abend;
 using Pelvitia.COBOL.Runtime.Environment;
 
 namespace Pelvitia.COBOL.Runtime.ProgramControl {
@@ -117,7 +116,7 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl {
 				LIAZ88M0[0] = 0x7D;
 			}
 			else {
-				Abend.Abend.JMP1ABND(this.LIAPCBA, 9999, null);
+				Abend.JMP1ABND(this.LIAPCBA, 9999, null);
 			}
 			this.LIACCHRN = (this.liaflag4 & 0x80) != 0;
 			this.LIALVL68 = (this.liaflag5 == 1);
@@ -168,7 +167,7 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl {
 				}
 			}
 			else {
-				Abend.Abend.JMP1ABND(this.LIAPCBA, 9999, null);
+				Abend.JMP1ABND(this.LIAPCBA, 9999, null);
 			}
 
 			this.LIAPPRO = ((this.liaflag9 & 0x80) == 0);

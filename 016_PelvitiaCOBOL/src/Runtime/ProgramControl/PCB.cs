@@ -30,6 +30,10 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl {
 
     internal ArrayList PCBWDSYC ;	/* DynamicLockオブジェクト保管場所 */
     internal object PCBWRCBM;       /* RCBManagerオブジェクト保管場所 */
+    /* StaticLock.JMP1SSYC request codes and the lock index of the SQL connection control */
+    public const int LOCK = StaticLock.SLKLOCK ;
+    public const int UNLOCK = StaticLock.SLKUNLOCK ;
+    public const int SYNC_SQL_CONTROL = StaticLock.LKY0060 ;
     /* ----定数定義終了---- */
 
     /* ----実行環境関連設定情報---- */

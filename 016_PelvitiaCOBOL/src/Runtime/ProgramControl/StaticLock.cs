@@ -17,6 +17,8 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl
         public  const int SLKUNLOCK =    3; // External unlock request code
         public  const int SLKUNLOCKUSER =4; // User Unlock request
         public  const int SLKDESTROY =   5; // Destroy request code - disposal of resources
+        public  const int SYSYNLOK =     SLKLOCK;   // System lock request code, same as SLKLOCK
+        public  const int SYSYNFRE =     SLKUNLOCK; // System unlock request code, same as SLKUNLOCK
         /// <summary>
         /// Returned by the user lock paths instead of an abend; on the monitor path it is also
         /// returned when Monitor.Enter throws.
@@ -425,4 +427,22 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl
             return 0;
         } // End JMP1SSYC_USER_Mutex
     } // End class StaticLock
+
+    /// <summary>
+    /// System lock request codes of JMP1SSYC, by purpose.
+    /// </summary>
+    public enum StaticLockRequestType
+    {
+        Write = StaticLock.SLKLOCK,
+        Release = StaticLock.SLKUNLOCK
+    }
+
+    /// <summary>
+    /// Lock indexes of JMP1SSYC, by what they guard; ExtendedData guards the process-wide EXTERNAL
+    /// data table.
+    /// </summary>
+    public enum StaticLockProcessId
+    {
+        ExtendedData = StaticLock.LKY0045
+    }
 }
