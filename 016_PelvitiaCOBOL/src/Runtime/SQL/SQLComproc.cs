@@ -274,7 +274,7 @@ namespace Pelvitia.COBOL.Runtime.SQL
                 else
                 {
                     // 指定ファイルから直接取出し
-                    return RT.ProgramControl.COBOLEnvironment.JMP1GPPS(zapcbadr, zasection, zakey, out zavalue, zafilename, (int)zachkflg);
+                    return RT.ProgramControl.COBOLEnvironment.JMP1GPPS(zapcbadr, zasection, zakey, out zavalue, zafilename, zachkflg);
                 }
             }
         }

@@ -25,12 +25,6 @@ namespace Pelvitia.COBOL.Runtime.SQL
 		private static readonly OutProcImpl zsOutProcObj = new OutProcImpl();
 		//2004/03/01 Add End
 
-		/// <summary>
-		/// Static lock index that serializes connection changes and the creation of the
-		/// application-wide SQL information.
-		/// </summary>
-		internal const int SYNC_SQL_CONTROL = StaticLock.LKY0060;
-
 		// improvement
 		internal static void ygetobject(ILI zaili, out SQLControl.ImplBase zaBaseObj)
 		{
@@ -167,7 +161,7 @@ namespace Pelvitia.COBOL.Runtime.SQL
 				// In out-proc mode yStaticLock locks only when the scope is APPLICATION, because
 				// thread and object scopes keep their connection lists outside the shared
 				// application information.
-				zlSQLControl.yStaticLock(zaili.ILIRCBA, StaticLock.SLKLOCK, SYNC_SQL_CONTROL);
+				zlSQLControl.yStaticLock(zaili.ILIRCBA, PCB.LOCK, PCB.SYNC_SQL_CONTROL);
 				try {
 					if (zlSqlBlock.zsStatementCode == SqlStatement.CNNCT ||
 						(wlInprocFlag == "APPLICATION_DOMAIN" && flfLoadWar != false) ||
@@ -263,7 +257,7 @@ namespace Pelvitia.COBOL.Runtime.SQL
 						}
 					}
 					//2004/03/01 Add End
-					zlSQLControl.yStaticLock(zaili.ILIRCBA, StaticLock.SLKUNLOCK, SYNC_SQL_CONTROL);
+					zlSQLControl.yStaticLock(zaili.ILIRCBA, PCB.UNLOCK, PCB.SYNC_SQL_CONTROL);
 				}
 			}
 
@@ -985,8 +979,8 @@ namespace Pelvitia.COBOL.Runtime.SQL
 				if (zaili.ILILIAA.LIAPCBA.PCBWODBC == null)
 				{
 					StaticLock.JMP1SSYC(zaili.ILILIAA.LIAPCBA
-						, StaticLock.SLKLOCK
-						, SYNC_SQL_CONTROL);
+						, PCB.LOCK
+						, PCB.SYNC_SQL_CONTROL);
 					try
 					{
 						if (zaili.ILILIAA.LIAPCBA.PCBWODBC == null) {
@@ -1040,8 +1034,8 @@ namespace Pelvitia.COBOL.Runtime.SQL
 					}
 					finally
 					{
-						StaticLock.JMP1SSYC(zaili.ILILIAA.LIAPCBA, StaticLock.SLKUNLOCK
-							, SYNC_SQL_CONTROL);
+						StaticLock.JMP1SSYC(zaili.ILILIAA.LIAPCBA, PCB.UNLOCK
+							, PCB.SYNC_SQL_CONTROL);
 					}
 				}
 				// When another thread already built the application information, zaCnnScope stays
@@ -1071,8 +1065,8 @@ namespace Pelvitia.COBOL.Runtime.SQL
 					//When the connection scope is other than APPLICATION, use StaticLock.
 					if (zaCnnScope != SqlCnn.SCOPE_TYPE_APPLICATION)
 					{
-						StaticLock.JMP1SSYC(zaili.ILILIAA.LIAPCBA, StaticLock.SLKLOCK
-							, SYNC_SQL_CONTROL);
+						StaticLock.JMP1SSYC(zaili.ILILIAA.LIAPCBA, PCB.LOCK
+							, PCB.SYNC_SQL_CONTROL);
 					}
 					try
 					{
@@ -1092,8 +1086,8 @@ namespace Pelvitia.COBOL.Runtime.SQL
 					{
 						if (zaCnnScope != SqlCnn.SCOPE_TYPE_APPLICATION)
 						{
-							StaticLock.JMP1SSYC(zaili.ILILIAA.LIAPCBA, StaticLock.SLKUNLOCK
-								, SYNC_SQL_CONTROL);
+							StaticLock.JMP1SSYC(zaili.ILILIAA.LIAPCBA, PCB.UNLOCK
+								, PCB.SYNC_SQL_CONTROL);
 						}
 					}
 				}
@@ -1521,8 +1515,8 @@ namespace Pelvitia.COBOL.Runtime.SQL
 					if (wlSqlAppDomainInfo.asCnnScope != SqlCnn.SCOPE_TYPE_APPLICATION)
 					{
 						StaticLock.JMP1SSYC(zaili.ILILIAA.LIAPCBA
-							, StaticLock.SLKLOCK
-			, SYNC_SQL_CONTROL);
+							, PCB.LOCK
+			, PCB.SYNC_SQL_CONTROL);
 					}
 					try
 					{
@@ -1542,8 +1536,8 @@ namespace Pelvitia.COBOL.Runtime.SQL
 						if (wlSqlAppDomainInfo.asCnnScope != SqlCnn.SCOPE_TYPE_APPLICATION)
 						{
 							StaticLock.JMP1SSYC(zaili.ILILIAA.LIAPCBA
-								, StaticLock.SLKUNLOCK
-			, SYNC_SQL_CONTROL);
+								, PCB.UNLOCK
+			, PCB.SYNC_SQL_CONTROL);
 						}
 					}
 				}
@@ -1809,8 +1803,8 @@ namespace Pelvitia.COBOL.Runtime.SQL
 				{
 					case SqlCnn.SCOPE_TYPE_APPLICATION:
 						StaticLock.JMP1SSYC(zarcb.RCBWPCBA
-							, StaticLock.SLKLOCK
-							, SYNC_SQL_CONTROL);
+							, PCB.LOCK
+							, PCB.SYNC_SQL_CONTROL);
 						try
 						{
 							zaSqlBaseInfo = wlSqlAppDomainInfo;
@@ -1824,8 +1818,8 @@ namespace Pelvitia.COBOL.Runtime.SQL
 						finally
 						{
 							StaticLock.JMP1SSYC(zarcb.RCBWPCBA
-								, StaticLock.SLKUNLOCK
-								, SYNC_SQL_CONTROL);
+								, PCB.UNLOCK
+								, PCB.SYNC_SQL_CONTROL);
 						}
 						break;
 					case SqlCnn.SCOPE_TYPE_THREAD:

@@ -282,7 +282,7 @@ namespace Pelvitia.COBOL.Runtime.IO.PrintFile {
 			if(zaili.ILIRCBA.RCBWPCBA.PCBGXSPS == null) {
 				int linrt = StaticLock.JMP1SSYC(
 							zaili.ILIRCBA.RCBWPCBA,
-							(int)Pelvitia.COBOL.Runtime.ProgramControl.StaticLock.SLKLOCKUSER,
+							(int)Pelvitia.COBOL.Runtime.ProgramControl.StaticLock.SYSYNLOK,
 							(int)LCLMain.DRIVERSYNID,
 							out System.Exception genexcep);
 				// If the lock cannot be taken, the area is not touched and the open fails.
@@ -319,7 +319,7 @@ namespace Pelvitia.COBOL.Runtime.IO.PrintFile {
 					linrt = 0;
 					linrt = StaticLock.JMP1SSYC(
 								zaili.ILIRCBA.RCBWPCBA,
-								(int)Pelvitia.COBOL.Runtime.ProgramControl.StaticLock.SLKUNLOCKUSER,
+								(int)Pelvitia.COBOL.Runtime.ProgramControl.StaticLock.SYSYNFRE,
 								(int)LCLMain.DRIVERSYNID,
 								out genexcep);
 				}
