@@ -36,7 +36,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.Extension
 
                 // 9.2.3 SQL=「@SQL_DATAPROVIDER_EXTENSION_DLL」を環境変数から名前付きの場合取得する
                 var zlHandleName = ((SqlAppDomainInfo)zarcb.RCBWPCBA.PCBWODBC).asOdbcIFName;
-                SQLComproc.ygetenvvalue(zarcb.RCBWPCBA, zaSqlCnn.atsServerName, "@SQL_DATAPROVIDER_EXTENSION_DLL", out zlSQL_DATAPROVIDER_EXTENSION_DLL, zlHandleName);
+                SQLComproc.ygetenvvalue(zarcb.RCBWPCBA, zaSqlCnn.atsServerName, "@SQL_DATAPROVIDER_EXTENSION_DLL", out zlSQL_DATAPROVIDER_EXTENSION_DLL, zlHandleName, 3u);
 
                 if (!string.IsNullOrWhiteSpace(zlSQL_DATAPROVIDER_EXTENSION_DLL))
                 {

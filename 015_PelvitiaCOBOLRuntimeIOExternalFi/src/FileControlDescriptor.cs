@@ -65,8 +65,8 @@ namespace Pelvitia.COBOL.Runtime.IO.ExternalFileHandler
 
         /// <summary>
         /// Recording mode.
-        /// Fixed
-        /// Variable
+        /// FixedLength
+        /// VariableLength
         /// </summary>
         public RecordingModes RecordingMode
         { get; set; }
@@ -74,9 +74,10 @@ namespace Pelvitia.COBOL.Runtime.IO.ExternalFileHandler
         /// <summary>
         /// Flags as below
         /// OptionalInput
-        /// NotOptionalIoExtend
+        /// NotOptionalIOExtend
         /// ExternalFile
-        /// OptionalIoExtend
+        /// OptionalIOExtend
+        /// SharedAccess
         /// </summary>
         public OtherFlags OtherFlag
         { get; set; }

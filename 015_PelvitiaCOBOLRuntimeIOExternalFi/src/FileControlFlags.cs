@@ -39,7 +39,7 @@ namespace Pelvitia.COBOL.Runtime.IO.ExternalFileHandler
         /// Only effective when the environment variable COBMODE=FJ2002-bit7 is specified.
         /// Do not configure an independent file system for non-existing files.
         /// </summary>
-        NotOptionalIoExtend = 0x20,
+        NotOptionalIOExtend = 0x20,
         /// <summary>
         /// In external file linkage, the file named with an environment variable.
         /// </summary>
@@ -50,7 +50,13 @@ namespace Pelvitia.COBOL.Runtime.IO.ExternalFileHandler
         /// Only effective when the environment variable COBMODE=FJ2002-bit7 is specified.
         /// Configure an independent file system for non-existing files.
         /// </summary>
-        OptionalIoExtend = 0x40,
+        OptionalIOExtend = 0x40,
+        /// <summary>
+        /// The file is shared (bit 0x02 of the file description's first flag byte).
+        /// 0x08 is the bit of the FCD's other-flags byte that is neither a named flag nor part of
+        /// the open mode mask (0x07).
+        /// </summary>
+        SharedAccess = 0x08,
     };
     #endregion  //OtherFlags
 
@@ -63,11 +69,11 @@ namespace Pelvitia.COBOL.Runtime.IO.ExternalFileHandler
         /// <summary>
         /// The record with fixed length
         /// </summary>
-        Fixed = 0,
+        FixedLength = 0,
         /// <summary>
         /// The record with variable length
         /// </summary>
-        Variable,
+        VariableLength,
     };
     #endregion  //RecordingModes
 
@@ -83,8 +89,12 @@ namespace Pelvitia.COBOL.Runtime.IO.ExternalFileHandler
         /// </summary>
         None = 0,
         Exclusive,
-        Automatic,
-        Manual
+        Auto,
+        Manual,
+        /// <summary>
+        /// MANUAL with locks on multiple records (lock mode 3 of the file description).
+        /// </summary>
+        ManualWithLocks
     }
     #endregion  //OpenLockModes
 

@@ -226,13 +226,13 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
                     m_fcd.FileOrganization = (FileOrgs)FileOrgs.Indexed;
                     break;
                 case (0x50):
-                    m_fcd.FileOrganization = (FileOrgs)FileOrgs.OCR;
-                    break;
-                case (0x40):
                     m_fcd.FileOrganization = (FileOrgs)FileOrgs.Relative;
                     break;
-                case (0x0c):
+                case (0x40):
                     m_fcd.FileOrganization = (FileOrgs)FileOrgs.Sequential;
+                    break;
+                case (0x0c):
+                    m_fcd.FileOrganization = (FileOrgs)FileOrgs.LineSequential;
                     break;
                 default:
                     break;
