@@ -86,10 +86,11 @@ namespace Pelvitia.COBOL.Runtime.IO.FileControl
 
         /// <summary>
         /// Statement codes in fm1stprm[0]: 1 OPEN, 2 CLOSE, 3 WRITE, 4 READ, 5 REWRITE, 6 START,
-        /// 7 DELETE, 8 UNLOCK.
+        /// 7 DELETE, 8 UNLOCK. RelativeFile names the READ statement STSTART (the READ that ends a
+        /// sequential pass); IndexedFile tests the same condition with the literal 4.
         /// </summary>
         public const byte STWRITE = 3;
-        public const byte STSTART = 6;
+        public const byte STSTART = 4;
 
         /// <summary>
         /// fm2acmod values.
@@ -215,7 +216,9 @@ namespace Pelvitia.COBOL.Runtime.IO.FileControl
         public byte fm1atflg;
 
         /// <summary>
-        /// Record length of the current WRITE or REWRITE, and of the record just read.
+        /// Record length of the current WRITE or REWRITE, and of the record just read; the
+        /// maximum record length until then, which OPEN checks against the LRECL of a file of
+        /// fixed length records.
         /// </summary>
         public int fm1crecl;
 
@@ -261,6 +264,7 @@ namespace Pelvitia.COBOL.Runtime.IO.FileControl
                 fm1atflg = zlatflg[code];
             }
             fm1conct = 1;
+            fm1crecl = fm2maxrl;
             fm1stprm = new byte[4];
             fm1usenum = -1;
             // The ASSIGN name written in the description: an environment variable name, a literal

@@ -1,0 +1,328 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using Pelvitia.COBOL;
+using Pelvitia.COBOL.Runtime.IO.FileControl;
+using Pelvitia.COBOL.Runtime.IO.RecordFile;
+using Pelvitia.COBOL.Runtime.ProgramControl;
+using Xunit;
+
+namespace Pelvitia.COBOL.Tests
+{
+    /// <summary>
+    /// Relative and indexed files (F3, F4) from the runtime's start: a compiled program builds its
+    /// file blocks with FileInitialize.JMP5FINT from an FMB2 as the compiler writes it and calls
+    /// the JMP5* statements, which reach the native file manager through the default driver.
+    /// </summary>
+    public class KeyedFileTests : IDisposable
+    {
+        private readonly string folder;
+        private readonly List<string> names = new List<string>();
+
+        public KeyedFileTests()
+        {
+            folder = Path.Combine(Path.GetTempPath(), "pelvitia-keyed-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+        }
+
+        public void Dispose()
+        {
+            foreach (string name in names)
+            {
+                System.Environment.SetEnvironmentVariable(name, null);
+            }
+            Directory.Delete(folder, true);
+        }
+
+        /// <summary>A DD name of this test, set in the environment to a file in the temp folder.</summary>
+        private string Assign(string ddname)
+        {
+            string name = ddname + names.Count.ToString() + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant();
+            names.Add(name);
+            System.Environment.SetEnvironmentVariable(name, Path.Combine(folder, ddname.ToLowerInvariant() + ".dat"));
+            return name;
+        }
+
+        #region The compiled program
+
+        /// <summary>Statement codes in fm1stprm[0] and the open modes in fm1omode.</summary>
+        private const byte OPEN = 1, CLOSE = 2, WRITE = 3, READ = 4, REWRITE = 5, START = 6, DELETE = 7;
+        private const byte INPUT = 1, IO = 2, OUTPUT = 3;
+        /// <summary>fm1stprm[1] of READ: a keyed READ of a dynamic access file.</summary>
+        private const byte KEYED = 0x08;
+        /// <summary>fm1stprm[1] of START: the relation in bits 0x70.</summary>
+        private const byte EQ = 0x00, GE = 0x20, GT = 0x40, LT = 0x60, LE = 0x70;
+
+        /// <summary>
+        /// A program with one FD: its file block, record area, RELATIVE KEY and FILE STATUS item.
+        /// The statements of a test run between the program's entry and its exit.
+        /// </summary>
+        private sealed class KeyedProgram
+        {
+            private static readonly LIA lia = CompiledProgram.Describe("KEYEDPGM", typeof(KeyedProgram));
+
+            internal FMB1cm File;
+            internal COBOLData Record;
+            internal COBOLData Status;
+            internal COBOLData RelativeKey;
+
+            internal static void Procedure(byte[] fmb2, int maxrl, Action<KeyedProgram, ILI> statements)
+            {
+                ILI ili = new ILI(0, lia);
+                Management.JMP1PLAN(ili, 0);
+                try
+                {
+                    KeyedProgram program = new KeyedProgram();
+                    FMB1cm[] fmb1 = new FMB1cm[1];
+                    FileInitialize.JMP5FINT(ili, 0, fmb2, new[] { 0 }, 0, 1, fmb1);
+                    program.File = fmb1[0];
+                    program.Record = CompiledProgram.Item(maxrl);
+                    program.Status = CompiledProgram.Item(2);
+                    program.File.fm1record = program.Record;
+                    program.File.fm1fsdata = program.Status;
+                    if (program.File is RelativeFile relative)
+                    {
+                        program.RelativeKey = CompiledProgram.Data("0000");
+                        relative.fr1relkey = program.RelativeKey;
+                    }
+                    statements(program, ili);
+                }
+                finally
+                {
+                    Management.JMP1PLAN(ili, 8);
+                }
+            }
+
+            /// <summary>
+            /// One I/O statement as the compiler emits it: the status item set to 00, the
+            /// statement parameters, then the call. Returns the FILE STATUS.
+            /// </summary>
+            internal string Run(ILI ili, byte statement, byte options = 0, byte length = 0, byte keyno = 0)
+            {
+                Status.Block[Status.Offset] = (byte)'0';
+                Status.Block[Status.Offset + 1] = (byte)'0';
+                File.fm1stprm[0] = statement;
+                File.fm1stprm[1] = options;
+                File.fm1stprm[2] = length;
+                File.fm1stprm[3] = keyno;
+                switch (statement)
+                {
+                    case OPEN: File.JMP5OPEN(ili); break;
+                    case CLOSE: File.JMP5CLOS(ili); break;
+                    case WRITE: File.fm1crecl = Record.Length; File.JMP5WRIT(ili); break;
+                    case READ: File.JMP5READ(ili); break;
+                    case REWRITE: File.fm1crecl = Record.Length; File.JMP5RWRT(ili); break;
+                    case START: File.JMP5STRT(ili); break;
+                    case DELETE: File.JMP5DELT(ili); break;
+                }
+                return CompiledProgram.Text(Status);
+            }
+
+            internal string Open(ILI ili, byte mode)
+            {
+                File.fm1omode = mode;
+                return Run(ili, OPEN);
+            }
+
+            internal void Move(string text)
+            {
+                Encoding.ASCII.GetBytes(text.PadRight(Record.Length)).CopyTo(Record.Block, Record.Offset);
+            }
+
+            internal string Text()
+            {
+                return CompiledProgram.Text(Record).TrimEnd();
+            }
+
+            internal int Key
+            {
+                get { return int.Parse(CompiledProgram.Text(RelativeKey)); }
+                set { Encoding.ASCII.GetBytes(value.ToString("D4")).CopyTo(RelativeKey.Block, RelativeKey.Offset); }
+            }
+        }
+
+        #endregion
+
+        #region FMB2 as the compiler writes it
+
+        /// <summary>
+        /// The file description of one FD (layout at the top of FMB1cm): ASSIGN to an environment
+        /// variable, the organisation extension at fm2fm2xd and, for a relative file, the record of
+        /// the RELATIVE KEY's data name.
+        /// </summary>
+        private static byte[] Description(byte organization, byte access, int maxrl, string ddname,
+            byte flag4, byte[] extension, byte[] second)
+        {
+            byte[] fdname = Encoding.ASCII.GetBytes("KEYED-FILE");
+            byte[] assign = Encoding.ASCII.GetBytes(ddname);
+            int fdofs = 32;
+            int asofs = fdofs + fdname.Length;
+            int xdofs = (asofs + assign.Length + 3) & ~3;
+            int secofs = second == null ? 0 : (xdofs + extension.Length + 3) & ~3;
+            byte[] fmb2 = new byte[(secofs == 0 ? xdofs + extension.Length : secofs + second.Length)];
+            fmb2[0] = organization;
+            fmb2[2] = access;
+            fmb2[3] = flag4;
+            BitConverter.GetBytes((short)secofs).CopyTo(fmb2, 4);
+            BitConverter.GetBytes((short)xdofs).CopyTo(fmb2, 6);
+            BitConverter.GetBytes(maxrl).CopyTo(fmb2, 8);
+            BitConverter.GetBytes(maxrl).CopyTo(fmb2, 12);
+            BitConverter.GetBytes((short)fdofs).CopyTo(fmb2, 16);
+            BitConverter.GetBytes((short)asofs).CopyTo(fmb2, 18);
+            BitConverter.GetBytes(fdname.Length).CopyTo(fmb2, 20);
+            BitConverter.GetBytes(assign.Length).CopyTo(fmb2, 24);
+            fmb2[28] = 0;
+            fmb2[29] = 0;
+            fdname.CopyTo(fmb2, fdofs);
+            assign.CopyTo(fmb2, asofs);
+            extension.CopyTo(fmb2, xdofs);
+            if (second != null)
+            {
+                // Offsets inside the extensions count from the start of the description.
+                for (int i = 0; i < second.Length; i++)
+                {
+                    fmb2[secofs + i] = second[i];
+                }
+                BitConverter.GetBytes(BitConverter.ToInt32(second, 0) + secofs).CopyTo(fmb2, secofs);
+            }
+            return fmb2;
+        }
+
+        /// <summary>
+        /// A relative file with a RELATIVE KEY PIC 9(4) (external decimal, 4 bytes, 4 digits).
+        /// </summary>
+        private static byte[] RelativeDescription(byte access, int maxrl, string ddname)
+        {
+            byte[] keyname = Encoding.ASCII.GetBytes("REL-KEY");
+            byte[] second = new byte[12 + keyname.Length];
+            BitConverter.GetBytes(12).CopyTo(second, 0);
+            BitConverter.GetBytes(keyname.Length).CopyTo(second, 4);
+            second[8] = 2;
+            second[9] = 4;
+            keyname.CopyTo(second, 12);
+            return Description(0x50, access, maxrl, ddname, FMB1cm.NF142C, new byte[] { 2, 4, 4, 0 }, second);
+        }
+
+        /// <summary>
+        /// An indexed file with one-segment keys, each given as (position, length, duplicates);
+        /// the first is the RECORD KEY, the others ALTERNATE RECORD KEYs.
+        /// </summary>
+        private static byte[] IndexedDescription(byte access, int maxrl, string ddname, params (int position, int length, bool duplicates)[] keys)
+        {
+            // Extension: alternate key count, segment count, offset of the key table; then the key
+            // table (16 bytes a key) and the segment lists (8 bytes a segment).
+            int count = keys.Length;
+            byte[] extension = new byte[8 + 16 * count + 8 * count];
+            BitConverter.GetBytes((short)(count - 1)).CopyTo(extension, 0);
+            BitConverter.GetBytes((short)count).CopyTo(extension, 2);
+            for (int i = 0; i < count; i++)
+            {
+                int entry = 8 + 16 * i;
+                int segment = 8 + 16 * count + 8 * i;
+                BitConverter.GetBytes(segment).CopyTo(extension, entry);
+                BitConverter.GetBytes((short)1).CopyTo(extension, entry + 4);
+                BitConverter.GetBytes((short)keys[i].length).CopyTo(extension, entry + 6);
+                BitConverter.GetBytes((short)i).CopyTo(extension, entry + 8);
+                extension[entry + 10] = keys[i].duplicates ? IndexedFile.FC2DPLFG : (byte)0;
+                BitConverter.GetBytes(keys[i].position).CopyTo(extension, entry + 12);
+                BitConverter.GetBytes(keys[i].position).CopyTo(extension, segment);
+                extension[segment + 5] = (byte)keys[i].length;
+            }
+            byte[] fmb2 = Description(0x60, access, maxrl, ddname, 0, extension, null);
+            // The table offsets count from the start of the description too.
+            int xd = BitConverter.ToInt16(fmb2, 6);
+            BitConverter.GetBytes(xd + 8).CopyTo(fmb2, xd + 4);
+            for (int i = 0; i < count; i++)
+            {
+                int entry = xd + 8 + 16 * i;
+                BitConverter.GetBytes(BitConverter.ToInt32(fmb2, entry) + xd).CopyTo(fmb2, entry);
+            }
+            return fmb2;
+        }
+
+        #endregion
+
+        /// <summary>
+        /// F3: random WRITE, keyed READ, REWRITE, DELETE, START and READ NEXT on a relative file
+        /// with dynamic access, and INVALID KEY (23) for a deleted record.
+        /// </summary>
+        [Fact]
+        public void RelativeFileRandomAccess()
+        {
+            byte[] fmb2 = RelativeDescription(FMB1cm.FC2DYN, 12, Assign("RELDD"));
+            var log = new List<string>();
+            KeyedProgram.Procedure(fmb2, 12, (p, ili) =>
+            {
+                log.Add(p.Open(ili, OUTPUT));
+                foreach (int key in new[] { 5, 2, 9 })
+                {
+                    p.Key = key;
+                    p.Move("REC" + key);
+                    log.Add(p.Run(ili, WRITE));
+                }
+                log.Add(p.Run(ili, CLOSE));
+                log.Add(p.Open(ili, IO));
+                p.Key = 2;
+                log.Add(p.Run(ili, READ, KEYED) + " " + p.Text());
+                p.Move("REC2 CHANGED");
+                log.Add(p.Run(ili, REWRITE));
+                p.Key = 5;
+                log.Add(p.Run(ili, DELETE));
+                log.Add(p.Run(ili, READ, KEYED));
+                p.Key = 3;
+                log.Add(p.Run(ili, START, GE));
+                log.Add(p.Run(ili, READ) + " " + p.Key + " " + p.Text());
+                log.Add(p.Run(ili, READ));
+                p.Key = 2;
+                log.Add(p.Run(ili, READ, KEYED) + " " + p.Text());
+                log.Add(p.Run(ili, CLOSE));
+            });
+            Assert.Equal(new[] { "00", "00", "00", "00", "00", "00", "00 REC2", "00", "00", "23",
+                "00", "00 9 REC9", "10", "00 REC2 CHANGED", "00" }, log);
+        }
+
+        /// <summary>
+        /// F4: WRITE in random order, READ by the primary and by the alternate key, START >=,
+        /// READ NEXT in key order, a duplicate primary key (22), REWRITE and DELETE.
+        /// </summary>
+        [Fact]
+        public void IndexedFilePrimaryAndAlternateKeys()
+        {
+            byte[] fmb2 = IndexedDescription(FMB1cm.FC2DYN, 16, Assign("IDXDD"), (0, 4, false), (4, 4, false));
+            var log = new List<string>();
+            KeyedProgram.Procedure(fmb2, 16, (p, ili) =>
+            {
+                log.Add(p.Open(ili, OUTPUT));
+                foreach (string record in new[] { "K003ZC03", "K001ZA01", "K002ZB02" })
+                {
+                    p.Move(record);
+                    log.Add(p.Run(ili, WRITE));
+                }
+                p.Move("K002ZX99");
+                log.Add(p.Run(ili, WRITE));
+                log.Add(p.Run(ili, CLOSE));
+                log.Add(p.Open(ili, IO));
+                p.Move("K003");
+                log.Add(p.Run(ili, READ, KEYED, 0, 0) + " " + p.Text());
+                p.Move("    ZA01");
+                log.Add(p.Run(ili, READ, KEYED, 0, 1) + " " + p.Text());
+                p.Move("K002");
+                log.Add(p.Run(ili, START, GE, 4, 0));
+                log.Add(p.Run(ili, READ) + " " + p.Text());
+                p.Move("K002ZB02 NEW");
+                log.Add(p.Run(ili, REWRITE));
+                log.Add(p.Run(ili, READ) + " " + p.Text());
+                log.Add(p.Run(ili, READ));
+                p.Move("K001");
+                log.Add(p.Run(ili, DELETE));
+                log.Add(p.Run(ili, READ, KEYED, 0, 0));
+                p.Move("K002");
+                log.Add(p.Run(ili, READ, KEYED, 0, 0) + " " + p.Text());
+                log.Add(p.Run(ili, CLOSE));
+            });
+            Assert.Equal(new[] { "00", "00", "00", "00", "22", "00", "00", "00 K003ZC03", "00 K001ZA01",
+                "00", "00 K002ZB02", "00", "00 K003ZC03", "10", "00", "23", "00 K002ZB02 NEW", "00" }, log);
+        }
+    }
+}
