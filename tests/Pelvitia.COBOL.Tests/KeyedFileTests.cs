@@ -40,7 +40,7 @@ namespace Pelvitia.COBOL.Tests
         {
             string name = ddname + names.Count.ToString() + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant();
             names.Add(name);
-            System.Environment.SetEnvironmentVariable(name, Path.Combine(folder, ddname.ToLowerInvariant() + ".dat"));
+            System.Environment.SetEnvironmentVariable(name, Path.Combine(folder, name.ToLowerInvariant() + ".dat"));
             return name;
         }
 
@@ -323,6 +323,224 @@ namespace Pelvitia.COBOL.Tests
             });
             Assert.Equal(new[] { "00", "00", "00", "00", "22", "00", "00", "00 K003ZC03", "00 K001ZA01",
                 "00", "00 K002ZB02", "00", "00 K003ZC03", "10", "00", "23", "00 K002ZB02 NEW", "00" }, log);
+        }
+
+        /// <summary>Writes a relative file with records in the given slots (random access).</summary>
+        private string WriteRelative(params int[] slots)
+        {
+            string ddname = Assign("RELDD");
+            KeyedProgram.Procedure(RelativeDescription(FMB1cm.FC2RND, 8, ddname), 8, (p, ili) =>
+            {
+                Assert.Equal("00", p.Open(ili, OUTPUT));
+                foreach (int slot in slots)
+                {
+                    p.Key = slot;
+                    p.Move("REC" + slot);
+                    Assert.Equal("00", p.Run(ili, WRITE));
+                }
+                Assert.Equal("00", p.Run(ili, CLOSE));
+            });
+            return ddname;
+        }
+
+        /// <summary>
+        /// START on a relative file by each relation, from a slot that holds a record and from an
+        /// empty one; READ NEXT gives the record found and its number in the RELATIVE KEY.
+        /// </summary>
+        [Theory]
+        [InlineData(EQ, 5, "00 5 REC5")]
+        [InlineData(EQ, 6, "23")]
+        [InlineData(GE, 3, "00 5 REC5")]
+        [InlineData(GT, 5, "00 9 REC9")]
+        [InlineData(GT, 9, "23")]
+        [InlineData(LT, 5, "00 2 REC2")]
+        [InlineData(LE, 8, "00 5 REC5")]
+        [InlineData(LT, 2, "23")]
+        public void RelativeStartConditions(byte relation, int key, string expected)
+        {
+            string ddname = WriteRelative(2, 5, 9);
+            string result = null;
+            KeyedProgram.Procedure(RelativeDescription(FMB1cm.FC2DYN, 8, ddname), 8, (p, ili) =>
+            {
+                p.Open(ili, INPUT);
+                p.Key = key;
+                result = p.Run(ili, START, relation);
+                if (result == "00")
+                {
+                    result = p.Run(ili, READ) + " " + p.Key + " " + p.Text();
+                }
+                p.Run(ili, CLOSE);
+            });
+            Assert.Equal(expected, result);
+        }
+
+        /// <summary>
+        /// Sequential READ of a relative file skips the empty slots, a deleted one included, and
+        /// returns each record's number in the RELATIVE KEY.
+        /// </summary>
+        [Fact]
+        public void RelativeReadNextSkipsEmptySlots()
+        {
+            string ddname = WriteRelative(2, 4, 5, 9);
+            var log = new List<string>();
+            KeyedProgram.Procedure(RelativeDescription(FMB1cm.FC2RND, 8, ddname), 8, (p, ili) =>
+            {
+                p.Open(ili, IO);
+                p.Key = 4;
+                log.Add(p.Run(ili, DELETE));
+                p.Run(ili, CLOSE);
+            });
+            KeyedProgram.Procedure(RelativeDescription(FMB1cm.FC2SQN, 8, ddname), 8, (p, ili) =>
+            {
+                p.Open(ili, INPUT);
+                string status;
+                while ((status = p.Run(ili, READ)) == "00")
+                {
+                    log.Add(p.Key + " " + p.Text());
+                }
+                log.Add(status);
+                p.Run(ili, CLOSE);
+            });
+            Assert.Equal(new[] { "00", "2 REC2", "5 REC5", "9 REC9", "10" }, log);
+        }
+
+        /// <summary>
+        /// INVALID KEY on a relative file: a slot that holds no record (never written or
+        /// deleted) for READ, REWRITE and DELETE (23), a slot in use for WRITE (22), and the
+        /// relative key 0, which names no slot (23, for WRITE 24).
+        /// </summary>
+        [Theory]
+        [InlineData(READ, 3, "23")]
+        [InlineData(REWRITE, 3, "23")]
+        [InlineData(DELETE, 3, "23")]
+        [InlineData(READ, 4, "23")]
+        [InlineData(WRITE, 5, "22")]
+        [InlineData(READ, 0, "23")]
+        [InlineData(WRITE, 0, "24")]
+        public void RelativeInvalidKey(byte statement, int key, string expected)
+        {
+            string ddname = WriteRelative(2, 4, 5);
+            string result = null;
+            KeyedProgram.Procedure(RelativeDescription(FMB1cm.FC2RND, 8, ddname), 8, (p, ili) =>
+            {
+                p.Open(ili, IO);
+                p.Key = 4;
+                Assert.Equal("00", p.Run(ili, DELETE));
+                p.Key = key;
+                p.Move("NEW" + key);
+                result = p.Run(ili, statement);
+                p.Run(ili, CLOSE);
+            });
+            Assert.Equal(expected, result);
+        }
+
+        /// <summary>Writes an indexed file with keys at 0 (4 bytes) and alternate keys at 4 and 8.</summary>
+        private string WriteIndexed(params string[] records)
+        {
+            string ddname = Assign("IDXDD");
+            KeyedProgram.Procedure(IndexedKeys(FMB1cm.FC2RND, ddname), 16, (p, ili) =>
+            {
+                Assert.Equal("00", p.Open(ili, OUTPUT));
+                foreach (string record in records)
+                {
+                    p.Move(record);
+                    Assert.Equal("00", p.Run(ili, WRITE));
+                }
+                Assert.Equal("00", p.Run(ili, CLOSE));
+            });
+            return ddname;
+        }
+
+        /// <summary>
+        /// RECORD KEY at 0, ALTERNATE RECORD KEY at 4 WITH DUPLICATES, ALTERNATE RECORD KEY at 8
+        /// without.
+        /// </summary>
+        private static byte[] IndexedKeys(byte access, string ddname)
+        {
+            return IndexedDescription(access, 16, ddname, (0, 4, false), (4, 4, true), (8, 4, false));
+        }
+
+        /// <summary>
+        /// START on an indexed file by each relation, with a key that is there and one that is
+        /// not, with a part of the key (generic START), and on an alternate key; READ NEXT gives
+        /// the record found.
+        /// </summary>
+        [Theory]
+        [InlineData(EQ, "K003", 4, 0, "00 K003B   Z3")]
+        [InlineData(EQ, "K004", 4, 0, "23")]
+        [InlineData(GE, "K004", 4, 0, "00 K005A   Z5")]
+        [InlineData(GT, "K003", 4, 0, "00 K005A   Z5")]
+        [InlineData(GT, "K005", 4, 0, "23")]
+        [InlineData(LT, "K003", 4, 0, "00 K001C   Z1")]
+        [InlineData(LE, "K004", 4, 0, "00 K003B   Z3")]
+        [InlineData(EQ, "K00", 3, 0, "00 K001C   Z1")]
+        [InlineData(GE, "B   ", 4, 1, "00 K003B   Z3")]
+        [InlineData(GT, "Z3  ", 4, 2, "00 K005A   Z5")]
+        public void IndexedStartConditions(byte relation, string key, byte length, byte keyno, string expected)
+        {
+            string ddname = WriteIndexed("K005A   Z5", "K001C   Z1", "K003B   Z3");
+            string result = null;
+            KeyedProgram.Procedure(IndexedKeys(FMB1cm.FC2DYN, ddname), 16, (p, ili) =>
+            {
+                p.Open(ili, INPUT);
+                p.Move(new string(' ', 4 * keyno) + key);
+                result = p.Run(ili, START, relation, length, keyno);
+                if (result == "00")
+                {
+                    result = p.Run(ili, READ) + " " + p.Text();
+                }
+                p.Run(ili, CLOSE);
+            });
+            Assert.Equal(expected, result);
+        }
+
+        /// <summary>
+        /// Duplicates on an alternate key WITH DUPLICATES: WRITE and READ say so with 02, and the
+        /// duplicates come in the order written; a duplicate on an alternate key without
+        /// DUPLICATES is refused (22).
+        /// </summary>
+        [Fact]
+        public void IndexedAlternateKeyDuplicates()
+        {
+            string ddname = WriteIndexed("K001A   Z1", "K002B   Z2");
+            var log = new List<string>();
+            KeyedProgram.Procedure(IndexedKeys(FMB1cm.FC2DYN, ddname), 16, (p, ili) =>
+            {
+                p.Open(ili, IO);
+                p.Move("K009B   Z9");
+                log.Add(p.Run(ili, WRITE));
+                p.Move("K004C   Z2");
+                log.Add(p.Run(ili, WRITE));
+                p.Move("    B   ");
+                log.Add(p.Run(ili, READ, KEYED, 0, 1) + " " + p.Text());
+                log.Add(p.Run(ili, READ) + " " + p.Text());
+                log.Add(p.Run(ili, READ));
+                p.Run(ili, CLOSE);
+            });
+            Assert.Equal(new[] { "02", "22", "02 K002B   Z2", "00 K009B   Z9", "10" }, log);
+        }
+
+        /// <summary>
+        /// INVALID KEY on an indexed file: READ by the primary and by an alternate key, REWRITE
+        /// and DELETE of a key that is not there (23).
+        /// </summary>
+        [Theory]
+        [InlineData(READ, KEYED, 0, "K002")]
+        [InlineData(READ, KEYED, 1, "    X")]
+        [InlineData(REWRITE, 0, 0, "K002")]
+        [InlineData(DELETE, 0, 0, "K002")]
+        public void IndexedKeyNotFound(byte statement, byte options, byte keyno, string record)
+        {
+            string ddname = WriteIndexed("K001A   Z1", "K003B   Z3");
+            string result = null;
+            KeyedProgram.Procedure(IndexedKeys(FMB1cm.FC2RND, ddname), 16, (p, ili) =>
+            {
+                p.Open(ili, IO);
+                p.Move(record);
+                result = p.Run(ili, statement, options, 0, keyno);
+                p.Run(ili, CLOSE);
+            });
+            Assert.Equal("23", result);
         }
     }
 }
