@@ -7,6 +7,8 @@ using Xunit;
 // The runtime keeps one process control block and per-thread run units; the tests share them, so
 // they run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+// The compiler marks the module of a compiled program (C$CALLEDBY looks for the mark).
+[module: COBOLModule(1, 0, 0, 0, 2024, 1, 1, 0, 0, 0)]
 
 namespace Pelvitia.COBOL.Tests
 {

@@ -232,7 +232,8 @@ namespace Pelvitia.COBOL.Subroutines {
 		}
 		/// <summary>
 		/// When the runtime does not allow spaces in file names, the path is cut at the first
-		/// space; a leading space (index 0) leaves it unchanged.
+		/// space; a leading space (index 0) leaves it unchanged. Trailing spaces are dropped, as
+		/// the Windows file system drops them from a name.
 		/// </summary>
 		internal static string FilePathFormatting(String zaFilepath)
 		{
@@ -246,7 +247,7 @@ namespace Pelvitia.COBOL.Subroutines {
 				}
 			}
 
-			return lastParamFile;
+			return lastParamFile.TrimEnd(' ');
 		}
 
 		internal static string FilePathFormatting(COBOLData zaFilepath)

@@ -70,11 +70,11 @@ public sealed class CBL_DIR_SCAN_START : Program
                 return CBLCommons.CBL_DIR_SCAN_UNABLE_START_SEARCH;
             }
 
-            // Everything before the last backslash is the directory. Without one, the current
-            // directory is searched.
-            if (str.Contains(@"\"))
+            // Everything before the last backslash or slash is the directory. Without one, the
+            // current directory is searched.
+            if (str.IndexOfAny(new[] { '\\', '/' }) >= 0)
             {
-                zsIndex = str.LastIndexOf('\\');
+                zsIndex = str.LastIndexOfAny(new[] { '\\', '/' });
 
                 zsDir = str.Substring(0, zsIndex);
                 zsPattern = str.Substring((zsIndex + 1));

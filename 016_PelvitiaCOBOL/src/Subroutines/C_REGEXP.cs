@@ -354,7 +354,7 @@ namespace Pelvitia.COBOL.Subroutines
                 return GETMATCH_ERROR;
             }
 
-            string sPrevious = m.ToString().Substring(0, m.Groups[iGroup].Index);
+            string sPrevious = m.ToString().Substring(0, m.Groups[iGroup].Index - m.Index);
             zaIdxStart = Commons.StrToBytes(sPrevious).Length + 1;
             zaIdxEnd = zaIdxStart + Commons.StrToBytes(m.Groups[iGroup].ToString()).Length;
             ObjectManagement.Instance.SetRegexpErrno(0);

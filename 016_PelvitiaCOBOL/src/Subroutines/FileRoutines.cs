@@ -8,7 +8,8 @@ namespace Pelvitia.COBOL.Subroutines {
 
     /// <summary>
     /// This function trims leading spaces from the given string and cuts it at the first NUL character,
-    /// or also at the first space if the zaIsSpaceMentioned flag is true.
+    /// or also at the first space if the zaIsSpaceMentioned flag is true. Trailing spaces are dropped,
+    /// as the Windows file system drops them from a name.
     /// </summary>
     /// <param name="zaInputString">Input String</param>
     /// <param name="zaIsSpaceMentioned">Flag to specify whether search for Space character is to be done or not</param>
@@ -39,7 +40,7 @@ namespace Pelvitia.COBOL.Subroutines {
         retString = retString.Substring(0, pos);
       }
 
-      return retString;
+      return retString.TrimEnd(' ');
     }
 
     /// <summary>
