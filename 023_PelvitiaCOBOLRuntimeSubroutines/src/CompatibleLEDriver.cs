@@ -947,7 +947,8 @@ namespace Pelvitia.COBOL.Runtime.Subroutines
             /****************************************************************************/
             /*  NAME          getNextSpTokenType                                        */
             /*  FUNCTION      month and weekday name tokens: MMM..M, Mmm..m, WWW..W,      */
-            /*                Www..w, each optionally ended by Z (trailing blanks cut).   */
+            /*                Www..w, each optionally ended by Z, or z after the lower    */
+            /*                case form (trailing blanks cut).                            */
             /*  OUTPUT        length : picture characters of the token (with the Z)      */
             /*                flag   : 1 when the name is written in lower case after     */
             /*                         its first letter                                  */
@@ -971,7 +972,7 @@ namespace Pelvitia.COBOL.Runtime.Subroutines
                     length = 1;
                     return _KEYOWORD_TYPE.TYPE_SPLIT;
                 }
-                bool zflag = i < str_length && str[i] == 'Z';
+                bool zflag = i < str_length && str[i] == (flag == 1 ? 'z' : 'Z');
                 if (zflag)
                 {
                     length++;

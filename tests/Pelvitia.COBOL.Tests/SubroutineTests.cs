@@ -11,7 +11,8 @@ using static Pelvitia.COBOL.Tests.CompiledProgram;
 namespace Pelvitia.COBOL.Tests
 {
     /// <summary>
-    /// R1-R4: the callable subroutines, called by a compiled program statically and by name.
+    /// R1-R4, R8, R10: the callable subroutines, called by a compiled program statically and by
+    /// name (JMP1DYNA).
     /// </summary>
     public class SubroutineTests : IDisposable
     {
@@ -93,82 +94,82 @@ namespace Pelvitia.COBOL.Tests
                 Assert.Equal((short)30, Pelvitia.COBOL.Subroutines.CBL_OPEN_FILE.Procedure(Data(Path.Combine(dir, "missing.dat") + " "), Bin(1, 2), Bin(0, 2), Bin(0, 2), handle));
             });
         }
-    
+
         /// <summary>R2: directories, scans and file operations.</summary>
         [Fact]
         public void DirectoryAndFileRoutines()
         {
             string sub = Path.Combine(dir, "sub");
             string cwd = Directory.GetCurrentDirectory();
-            SUBRTEST.Procedure(ili =>
+            try
             {
-                try
+                SUBRTEST.Procedure(ili =>
                 {
-                Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_CREATE_DIR.Procedure(Data(sub + " ")));
-                Assert.True(Directory.Exists(sub));
-                File.WriteAllText(Path.Combine(sub, "a.txt"), "abc");
-                File.WriteAllText(Path.Combine(sub, "b.dat"), "12345");
+                    Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_CREATE_DIR.Procedure(Data(sub + " ")));
+                    Assert.True(Directory.Exists(sub));
+                    File.WriteAllText(Path.Combine(sub, "a.txt"), "abc");
+                    File.WriteAllText(Path.Combine(sub, "b.dat"), "12345");
 
-                // CBL_DIR_SCAN: pattern item is a 2-byte native length then the text.
-                int handle = 0;
-                byte[] pattern = new byte[2 + 80];
-                string pat = Path.Combine(sub, "*.txt");
-                BitConverter.GetBytes((short)pat.Length).CopyTo(pattern, 0);
-                System.Text.Encoding.ASCII.GetBytes(pat).CopyTo(pattern, 2);
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.CBL_DIR_SCAN_START.Procedure(ref handle, new COBOLData(pattern, 0, pattern.Length), 1, 2));
-                COBOLData entry = Item(24 + 40);
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.CBL_DIR_SCAN_READ.Procedure(ref handle, entry));
-                Assert.Equal("a.txt", Text(new COBOLData(entry.Block, 24, BitConverter.ToInt16(entry.Block, 22))));
-                Assert.Equal(3, BitConverter.ToInt32(entry.Block, 18));
-                Assert.Equal(3, Pelvitia.COBOL.Subroutines.CBL_DIR_SCAN_READ.Procedure(ref handle, entry));
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.CBL_DIR_SCAN_END.Procedure(handle));
-                Assert.Equal(2, Pelvitia.COBOL.Subroutines.CBL_DIR_SCAN_END.Procedure(-1));
+                    // CBL_DIR_SCAN: pattern item is a 2-byte native length then the text.
+                    int handle = 0;
+                    byte[] pattern = new byte[2 + 80];
+                    string pat = Path.Combine(sub, "*.txt");
+                    BitConverter.GetBytes((short)pat.Length).CopyTo(pattern, 0);
+                    System.Text.Encoding.ASCII.GetBytes(pat).CopyTo(pattern, 2);
+                    Assert.Equal(0, Pelvitia.COBOL.Subroutines.CBL_DIR_SCAN_START.Procedure(ref handle, new COBOLData(pattern, 0, pattern.Length), 1, 2));
+                    COBOLData entry = Item(24 + 40);
+                    Assert.Equal(0, Pelvitia.COBOL.Subroutines.CBL_DIR_SCAN_READ.Procedure(ref handle, entry));
+                    Assert.Equal("a.txt", Text(new COBOLData(entry.Block, 24, BitConverter.ToInt16(entry.Block, 22))));
+                    Assert.Equal(3, BitConverter.ToInt32(entry.Block, 18));
+                    Assert.Equal(3, Pelvitia.COBOL.Subroutines.CBL_DIR_SCAN_READ.Procedure(ref handle, entry));
+                    Assert.Equal(0, Pelvitia.COBOL.Subroutines.CBL_DIR_SCAN_END.Procedure(handle));
+                    Assert.Equal(2, Pelvitia.COBOL.Subroutines.CBL_DIR_SCAN_END.Procedure(-1));
 
-                // C$ routines take blank-padded PIC X(n) names.
-                string made = Path.Combine(sub, "made");
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_MAKEDIR.Procedure(Data(made.PadRight(120))));
-                Assert.Equal(1, Pelvitia.COBOL.Subroutines.C_MAKEDIR.Procedure(Data(made.PadRight(120))));
-                Assert.True(Directory.Exists(made));
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_CHDIR.Procedure(Data(sub.PadRight(120))));
-                Assert.Equal(sub, Directory.GetCurrentDirectory());
-                COBOLData current = Item(120);
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_CHDIR.Procedure(current));
-                Assert.Equal(sub, Text(current).TrimEnd());
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_COPY.Procedure(Data("a.txt".PadRight(60)), Data("c.txt".PadRight(60))));
-                Assert.Equal("abc", File.ReadAllText(Path.Combine(sub, "c.txt")));
-                COBOLData info = Item(12);
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_FILEINFO.Procedure(Data("c.txt".PadRight(60)), info));
-                Assert.Equal(3, BitConverter.ToInt32(info.Block, 0));
-                Assert.Equal(int.Parse(File.GetLastWriteTime(Path.Combine(sub, "c.txt")).ToString("yyyyMMdd")), BitConverter.ToInt32(info.Block, 4));
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_DELETE.Procedure(Data("c.txt".PadRight(60))));
-                Assert.False(File.Exists(Path.Combine(sub, "c.txt")));
-                Assert.Equal(1, Pelvitia.COBOL.Subroutines.C_DELETE.Procedure(Data("c.txt".PadRight(60))));
-                Assert.Equal(1, Pelvitia.COBOL.Subroutines.C_FILEINFO.Procedure(Data("c.txt".PadRight(60)), info));
+                    // C$ routines take blank-padded PIC X(n) names.
+                    string made = Path.Combine(sub, "made");
+                    Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_MAKEDIR.Procedure(Data(made.PadRight(120))));
+                    Assert.Equal(1, Pelvitia.COBOL.Subroutines.C_MAKEDIR.Procedure(Data(made.PadRight(120))));
+                    Assert.True(Directory.Exists(made));
+                    Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_CHDIR.Procedure(Data(sub.PadRight(120))));
+                    Assert.Equal(sub, Directory.GetCurrentDirectory());
+                    COBOLData current = Item(120);
+                    Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_CHDIR.Procedure(current));
+                    Assert.Equal(sub, Text(current).TrimEnd());
+                    Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_COPY.Procedure(Data("a.txt".PadRight(60)), Data("c.txt".PadRight(60))));
+                    Assert.Equal("abc", File.ReadAllText(Path.Combine(sub, "c.txt")));
+                    COBOLData info = Item(12);
+                    Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_FILEINFO.Procedure(Data("c.txt".PadRight(60)), info));
+                    Assert.Equal(3, BitConverter.ToInt32(info.Block, 0));
+                    Assert.Equal(int.Parse(File.GetLastWriteTime(Path.Combine(sub, "c.txt")).ToString("yyyyMMdd")), BitConverter.ToInt32(info.Block, 4));
+                    Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_DELETE.Procedure(Data("c.txt".PadRight(60))));
+                    Assert.False(File.Exists(Path.Combine(sub, "c.txt")));
+                    Assert.Equal(1, Pelvitia.COBOL.Subroutines.C_DELETE.Procedure(Data("c.txt".PadRight(60))));
+                    Assert.Equal(1, Pelvitia.COBOL.Subroutines.C_FILEINFO.Procedure(Data("c.txt".PadRight(60)), info));
 
-                // C$LIST-DIRECTORY: open, next until -1, close.
-                int list = Pelvitia.COBOL.Subroutines.C_LIST_DIRECTORY.Procedure(1, Data(sub.PadRight(120)), Data("*".PadRight(20)));
-                Assert.True(list >= 0);
-                var names = new System.Collections.Generic.List<string>();
-                COBOLData name = Item(40);
-                COBOLData listInfo = Item(57);
-                while (Pelvitia.COBOL.Subroutines.C_LIST_DIRECTORY.Procedure(2, list, name, listInfo) == 0)
-                {
-                    names.Add(Text(name).TrimEnd() + ":" + (char)listInfo.Block[0]);
-                }
-                names.Sort();
-                Assert.Equal(new[] { "a.txt:F", "b.dat:F", "made:D" }, names);
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_LIST_DIRECTORY.Procedure(3, list));
-                Assert.Equal(-1, Pelvitia.COBOL.Subroutines.C_LIST_DIRECTORY.Procedure(3, list));
+                    // C$LIST-DIRECTORY: open, next until -1, close.
+                    int list = Pelvitia.COBOL.Subroutines.C_LIST_DIRECTORY.Procedure(1, Data(sub.PadRight(120)), Data("*".PadRight(20)));
+                    Assert.True(list >= 0);
+                    var names = new System.Collections.Generic.List<string>();
+                    COBOLData name = Item(40);
+                    COBOLData listInfo = Item(57);
+                    while (Pelvitia.COBOL.Subroutines.C_LIST_DIRECTORY.Procedure(2, list, name, listInfo) == 0)
+                    {
+                        names.Add(Text(name).TrimEnd() + ":" + (char)listInfo.Block[0]);
+                    }
+                    names.Sort();
+                    Assert.Equal(new[] { "a.txt:F", "b.dat:F", "made:D" }, names);
+                    Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_LIST_DIRECTORY.Procedure(3, list));
+                    Assert.Equal(-1, Pelvitia.COBOL.Subroutines.C_LIST_DIRECTORY.Procedure(3, list));
 
-                Assert.Equal((short)-1, Pelvitia.COBOL.Subroutines.CBL_DELETE_DIR.Procedure(Data(sub + " ")));
-                Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_DELETE_DIR.Procedure(Data(made + " ")));
-                Assert.False(Directory.Exists(made));
-                }
-                finally
-                {
-                    Directory.SetCurrentDirectory(cwd);
-                }
-            });
+                    Assert.Equal((short)-1, Pelvitia.COBOL.Subroutines.CBL_DELETE_DIR.Procedure(Data(sub + " ")));
+                    Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_DELETE_DIR.Procedure(Data(made + " ")));
+                    Assert.False(Directory.Exists(made));
+                });
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(cwd);
+            }
         }
 
         /// <summary>R2: CBL_SPLIT_FILENAME then CBL_JOIN_FILENAME give the name back; C$MYFILE and C$CALLEDBY name the caller.</summary>
@@ -179,8 +180,7 @@ namespace Pelvitia.COBOL.Tests
             {
                 // split-join-params: 13 big-endian halfwords (the flags word in native order);
                 // split field length at 20, join field length at 22.
-                COBOLData parms = Bin(26, 2);
-                parms = new COBOLData(new byte[26], 0, 26);
+                COBOLData parms = new COBOLData(new byte[26], 0, 26);
                 Bin(26, 2).Block.CopyTo(parms.Block, 0);
                 Bin(20, 2).Block.CopyTo(parms.Block, 20);
                 Bin(30, 2).Block.CopyTo(parms.Block, 22);

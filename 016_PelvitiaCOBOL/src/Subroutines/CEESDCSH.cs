@@ -793,10 +793,9 @@ namespace Pelvitia.COBOL.Subroutines {
                     // source array must be at least zaFC.Length bytes long, or the copy throws and
                     // control goes to the catch below.
                     Buffer.BlockCopy(FEEDBACK_VALUES.CEE1V0, 0, zaFC.Block, zaFC.Offset, zaFC.Length);
-                    // The status is still 0 here, so CALL-STATUS cannot tell a rejected argument
-                    // from a good one. Only the feedback code and the zero result carry that. The
-                    // value -1 belongs to the catch path alone.
-                    return 0;
+                    // A rejected argument returns -1, as in CEESSCSH, so CALL-STATUS tells it
+                    // from a good one.
+                    return -1;
                 }
                 // Every argument that reaches this line is finite and strictly inside ±710.475,
                 // except NaN. For those arguments the result is finite and at least 1. Examples:
@@ -806,8 +805,6 @@ namespace Pelvitia.COBOL.Subroutines {
                 // The success feedback is stored only after zaResult holds the new value. The
                 // caller never sees the all-clear code next to a stale result from this path.
                 Buffer.BlockCopy(FEEDBACK_VALUES.CEE000, 0, zaFC.Block, zaFC.Offset, zaFC.Length);
-                // Both normal exits return 0. Callers that need the outcome must read the feedback
-                // code, not the status.
                 return 0;
             } catch (Exception) {
                 // zaResult is left untouched here. It keeps whatever the try block already wrote,
@@ -815,7 +812,7 @@ namespace Pelvitia.COBOL.Subroutines {
                 // caller's original value. The failure feedback replaces any partial feedback
                 // written before the exception.
                 Buffer.BlockCopy(FEEDBACK_VALUES.FJX998, 0, zaFC.Block, zaFC.Offset, zaFC.Length);
-                // -1 is the only non-zero status this routine returns. It always comes with the
+                // -1 is the only non-zero status this routine returns. It always comes with a
                 // failure feedback code, provided the copy above completes.
                 return -1;
             }
