@@ -206,6 +206,26 @@ namespace Pelvitia.COBOL.Tests
             });
         }
 
+        /// <summary>
+        /// CBL_SPLIT_FILENAME on a one-character base name, and the wildcard flag (1 in the low
+        /// byte of flags-2) for a wildcard in it: base start and length, extension start and length.
+        /// </summary>
+        [Theory]
+        [InlineData("a.txt ", 0, 1, 1, 3, 3)]
+        [InlineData("*.cbl ", 1, 1, 1, 3, 3)]
+        public void SplitFindsShortBaseNames(string text, int wildcard, int baseStart, int baseLength, int extStart, int extLength)
+        {
+            SUBRTEST.Procedure(ili =>
+            {
+                COBOLData parms = new COBOLData(new byte[26], 0, 26);
+                Bin(26, 2).Block.CopyTo(parms.Block, 0);
+                Bin(20, 2).Block.CopyTo(parms.Block, 20);
+                Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_SPLIT_FILENAME.Procedure(parms, Data(text)));
+                Assert.Equal(new byte[] { 0, (byte)wildcard, 0, 0, 0, 0, 0, (byte)baseStart, 0, (byte)baseLength, 0, (byte)extStart, 0, (byte)extLength },
+                    new ArraySegment<byte>(parms.Block, 4, 14));
+            });
+        }
+
         /// <summary>A called program that asks for its caller with C$CALLEDBY.</summary>
         private static class CALLED
         {

@@ -465,8 +465,9 @@ namespace Pelvitia.COBOL.Subroutines
                     if (wsBaseExt != "")
                     {
                         // A name ending in ". " is recorded as a one-byte extension, and the
-                        // period before it is dropped.
-                        if (wsTmpSplitBuff[wsVariableLength - 2] == '.' && wsTmpSplitBuff[wsVariableLength - 1] == ' ')
+                        // period before it is dropped. A one-character base name has no room
+                        // for it.
+                        if (wsVariableLength >= 2 && wsTmpSplitBuff[wsVariableLength - 2] == '.' && wsTmpSplitBuff[wsVariableLength - 1] == ' ')
                         {
                             // last string is ". "
                             wsExtLength = 1;
