@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using Pelvitia.COBOL.InteropServices.Win32;
 using Pelvitia.COBOL.Runtime.ProgramControl;
+using Pelvitia.COBOL.Subroutines;
 using Xunit;
 using static Pelvitia.COBOL.Tests.CompiledProgram;
 
@@ -72,26 +73,26 @@ namespace Pelvitia.COBOL.Tests
             SUBRTEST.Procedure(ili =>
             {
                 COBOLData handle = Item(8);
-                Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_CREATE_FILE.Procedure(Data(name + " "), Bin(3, 2), Bin(0, 2), Bin(0, 2), handle));
+                Assert.Equal((short)0, CBL_CREATE_FILE.Procedure(Data(name + " "), Bin(3, 2), Bin(0, 2), Bin(0, 2), handle));
                 Assert.Equal((short)0, (short)Dyna(ili, "CBL_WRITE_FILE").Invoke(null, new object[] { handle, Bin(0, 8), Bin(5, 4), Bin(0, 2), Data("HELLO") }));
-                Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_CLOSE_FILE.Procedure(handle));
+                Assert.Equal((short)0, CBL_CLOSE_FILE.Procedure(handle));
                 Assert.Equal("HELLO", File.ReadAllText(name));
 
-                Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_OPEN_FILE.Procedure(Data(name + " "), Bin(3, 2), Bin(0, 2), Bin(0, 2), handle));
+                Assert.Equal((short)0, CBL_OPEN_FILE.Procedure(Data(name + " "), Bin(3, 2), Bin(0, 2), Bin(0, 2), handle));
                 COBOLData buffer = Item(3);
-                Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_READ_FILE.Procedure(handle, Bin(1, 8), Bin(3, 4), Bin(0, 2), buffer));
+                Assert.Equal((short)0, CBL_READ_FILE.Procedure(handle, Bin(1, 8), Bin(3, 4), Bin(0, 2), buffer));
                 Assert.Equal("ELL", Text(buffer));
-                Assert.Equal((short)10, Pelvitia.COBOL.Subroutines.CBL_READ_FILE.Procedure(handle, Bin(5, 8), Bin(3, 4), Bin(0, 2), buffer));
+                Assert.Equal((short)10, CBL_READ_FILE.Procedure(handle, Bin(5, 8), Bin(3, 4), Bin(0, 2), buffer));
                 COBOLData size = Bin(0, 8);
-                Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_READ_FILE.Procedure(handle, size, Bin(0, 4), Bin(128, 2), buffer));
+                Assert.Equal((short)0, CBL_READ_FILE.Procedure(handle, size, Bin(0, 4), Bin(128, 2), buffer));
                 Assert.Equal(Bin(5, 8).Block, size.Block);
-                Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_WRITE_FILE.Procedure(handle, Bin(5, 8), Bin(1, 4), Bin(0, 2), Data("!")));
-                Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_FLUSH_FILE.Procedure(handle));
-                Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_CLOSE_FILE.Procedure(handle));
+                Assert.Equal((short)0, CBL_WRITE_FILE.Procedure(handle, Bin(5, 8), Bin(1, 4), Bin(0, 2), Data("!")));
+                Assert.Equal((short)0, CBL_FLUSH_FILE.Procedure(handle));
+                Assert.Equal((short)0, CBL_CLOSE_FILE.Procedure(handle));
                 Assert.Equal("HELLO!", File.ReadAllText(name));
 
-                Assert.Equal((short)30, Pelvitia.COBOL.Subroutines.CBL_CLOSE_FILE.Procedure(handle));
-                Assert.Equal((short)30, Pelvitia.COBOL.Subroutines.CBL_OPEN_FILE.Procedure(Data(Path.Combine(dir, "missing.dat") + " "), Bin(1, 2), Bin(0, 2), Bin(0, 2), handle));
+                Assert.Equal((short)30, CBL_CLOSE_FILE.Procedure(handle));
+                Assert.Equal((short)30, CBL_OPEN_FILE.Procedure(Data(Path.Combine(dir, "missing.dat") + " "), Bin(1, 2), Bin(0, 2), Bin(0, 2), handle));
             });
         }
 
@@ -105,7 +106,7 @@ namespace Pelvitia.COBOL.Tests
             {
                 SUBRTEST.Procedure(ili =>
                 {
-                    Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_CREATE_DIR.Procedure(Data(sub + " ")));
+                    Assert.Equal((short)0, CBL_CREATE_DIR.Procedure(Data(sub + " ")));
                     Assert.True(Directory.Exists(sub));
                     File.WriteAllText(Path.Combine(sub, "a.txt"), "abc");
                     File.WriteAllText(Path.Combine(sub, "b.dat"), "12345");
@@ -116,53 +117,53 @@ namespace Pelvitia.COBOL.Tests
                     string pat = Path.Combine(sub, "*.txt");
                     BitConverter.GetBytes((short)pat.Length).CopyTo(pattern, 0);
                     System.Text.Encoding.ASCII.GetBytes(pat).CopyTo(pattern, 2);
-                    Assert.Equal(0, Pelvitia.COBOL.Subroutines.CBL_DIR_SCAN_START.Procedure(ref handle, new COBOLData(pattern, 0, pattern.Length), 1, 2));
+                    Assert.Equal(0, CBL_DIR_SCAN_START.Procedure(ref handle, new COBOLData(pattern, 0, pattern.Length), 1, 2));
                     COBOLData entry = Item(24 + 40);
-                    Assert.Equal(0, Pelvitia.COBOL.Subroutines.CBL_DIR_SCAN_READ.Procedure(ref handle, entry));
+                    Assert.Equal(0, CBL_DIR_SCAN_READ.Procedure(ref handle, entry));
                     Assert.Equal("a.txt", Text(new COBOLData(entry.Block, 24, BitConverter.ToInt16(entry.Block, 22))));
                     Assert.Equal(3, BitConverter.ToInt32(entry.Block, 18));
-                    Assert.Equal(3, Pelvitia.COBOL.Subroutines.CBL_DIR_SCAN_READ.Procedure(ref handle, entry));
-                    Assert.Equal(0, Pelvitia.COBOL.Subroutines.CBL_DIR_SCAN_END.Procedure(handle));
-                    Assert.Equal(2, Pelvitia.COBOL.Subroutines.CBL_DIR_SCAN_END.Procedure(-1));
+                    Assert.Equal(3, CBL_DIR_SCAN_READ.Procedure(ref handle, entry));
+                    Assert.Equal(0, CBL_DIR_SCAN_END.Procedure(handle));
+                    Assert.Equal(2, CBL_DIR_SCAN_END.Procedure(-1));
 
                     // C$ routines take blank-padded PIC X(n) names.
                     string made = Path.Combine(sub, "made");
-                    Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_MAKEDIR.Procedure(Data(made.PadRight(120))));
-                    Assert.Equal(1, Pelvitia.COBOL.Subroutines.C_MAKEDIR.Procedure(Data(made.PadRight(120))));
+                    Assert.Equal(0, C_MAKEDIR.Procedure(Data(made.PadRight(120))));
+                    Assert.Equal(1, C_MAKEDIR.Procedure(Data(made.PadRight(120))));
                     Assert.True(Directory.Exists(made));
-                    Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_CHDIR.Procedure(Data(sub.PadRight(120))));
+                    Assert.Equal(0, C_CHDIR.Procedure(Data(sub.PadRight(120))));
                     Assert.Equal(sub, Directory.GetCurrentDirectory());
                     COBOLData current = Item(120);
-                    Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_CHDIR.Procedure(current));
+                    Assert.Equal(0, C_CHDIR.Procedure(current));
                     Assert.Equal(sub, Text(current).TrimEnd());
-                    Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_COPY.Procedure(Data("a.txt".PadRight(60)), Data("c.txt".PadRight(60))));
+                    Assert.Equal(0, C_COPY.Procedure(Data("a.txt".PadRight(60)), Data("c.txt".PadRight(60))));
                     Assert.Equal("abc", File.ReadAllText(Path.Combine(sub, "c.txt")));
                     COBOLData info = Item(12);
-                    Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_FILEINFO.Procedure(Data("c.txt".PadRight(60)), info));
+                    Assert.Equal(0, C_FILEINFO.Procedure(Data("c.txt".PadRight(60)), info));
                     Assert.Equal(3, BitConverter.ToInt32(info.Block, 0));
                     Assert.Equal(int.Parse(File.GetLastWriteTime(Path.Combine(sub, "c.txt")).ToString("yyyyMMdd")), BitConverter.ToInt32(info.Block, 4));
-                    Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_DELETE.Procedure(Data("c.txt".PadRight(60))));
+                    Assert.Equal(0, C_DELETE.Procedure(Data("c.txt".PadRight(60))));
                     Assert.False(File.Exists(Path.Combine(sub, "c.txt")));
-                    Assert.Equal(1, Pelvitia.COBOL.Subroutines.C_DELETE.Procedure(Data("c.txt".PadRight(60))));
-                    Assert.Equal(1, Pelvitia.COBOL.Subroutines.C_FILEINFO.Procedure(Data("c.txt".PadRight(60)), info));
+                    Assert.Equal(1, C_DELETE.Procedure(Data("c.txt".PadRight(60))));
+                    Assert.Equal(1, C_FILEINFO.Procedure(Data("c.txt".PadRight(60)), info));
 
                     // C$LIST-DIRECTORY: open, next until -1, close.
-                    int list = Pelvitia.COBOL.Subroutines.C_LIST_DIRECTORY.Procedure(1, Data(sub.PadRight(120)), Data("*".PadRight(20)));
+                    int list = C_LIST_DIRECTORY.Procedure(1, Data(sub.PadRight(120)), Data("*".PadRight(20)));
                     Assert.True(list >= 0);
                     var names = new System.Collections.Generic.List<string>();
                     COBOLData name = Item(40);
                     COBOLData listInfo = Item(57);
-                    while (Pelvitia.COBOL.Subroutines.C_LIST_DIRECTORY.Procedure(2, list, name, listInfo) == 0)
+                    while (C_LIST_DIRECTORY.Procedure(2, list, name, listInfo) == 0)
                     {
                         names.Add(Text(name).TrimEnd() + ":" + (char)listInfo.Block[0]);
                     }
                     names.Sort();
                     Assert.Equal(new[] { "a.txt:F", "b.dat:F", "made:D" }, names);
-                    Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_LIST_DIRECTORY.Procedure(3, list));
-                    Assert.Equal(-1, Pelvitia.COBOL.Subroutines.C_LIST_DIRECTORY.Procedure(3, list));
+                    Assert.Equal(0, C_LIST_DIRECTORY.Procedure(3, list));
+                    Assert.Equal(-1, C_LIST_DIRECTORY.Procedure(3, list));
 
-                    Assert.Equal((short)-1, Pelvitia.COBOL.Subroutines.CBL_DELETE_DIR.Procedure(Data(sub + " ")));
-                    Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_DELETE_DIR.Procedure(Data(made + " ")));
+                    Assert.Equal((short)-1, CBL_DELETE_DIR.Procedure(Data(sub + " ")));
+                    Assert.Equal((short)0, CBL_DELETE_DIR.Procedure(Data(made + " ")));
                     Assert.False(Directory.Exists(made));
                 });
             }
@@ -185,7 +186,7 @@ namespace Pelvitia.COBOL.Tests
                 Bin(20, 2).Block.CopyTo(parms.Block, 20);
                 Bin(30, 2).Block.CopyTo(parms.Block, 22);
                 COBOLData name = Data("/usr/lib/prog.cbl ");
-                Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_SPLIT_FILENAME.Procedure(parms, name));
+                Assert.Equal((short)0, CBL_SPLIT_FILENAME.Procedure(parms, name));
                 // path 1:8 "/usr/lib", base 10:4 "prog", extension 15:3 "cbl", total 17.
                 Assert.Equal(new byte[] { 0, 1, 0, 8, 0, 10, 0, 4, 0, 15, 0, 3, 0, 17 }, new ArraySegment<byte>(parms.Block, 6, 14));
 
@@ -195,10 +196,10 @@ namespace Pelvitia.COBOL.Tests
                 Assert.Equal(new byte[] { 0, 17 }, new ArraySegment<byte>(parms.Block, 18, 2));
                 // A join field shorter than the name: status 1.
                 Bin(10, 2).Block.CopyTo(parms.Block, 22);
-                Assert.Equal((short)1, Pelvitia.COBOL.Subroutines.CBL_JOIN_FILENAME.Procedure(parms, joined, name, name, name));
+                Assert.Equal((short)1, CBL_JOIN_FILENAME.Procedure(parms, joined, name, name, name));
 
                 COBOLData module = Item(40);
-                Assert.Equal(1, Pelvitia.COBOL.Subroutines.C_MYFILE.Procedure(module));
+                Assert.Equal(1, C_MYFILE.Procedure(module));
                 Assert.Equal("Pelvitia.COBOL.Tests.dll", Text(module).TrimEnd());
                 COBOLData caller = Item(40);
                 Assert.Equal(1, CALLED.Procedure(caller));
@@ -220,7 +221,7 @@ namespace Pelvitia.COBOL.Tests
                 COBOLData parms = new COBOLData(new byte[26], 0, 26);
                 Bin(26, 2).Block.CopyTo(parms.Block, 0);
                 Bin(20, 2).Block.CopyTo(parms.Block, 20);
-                Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_SPLIT_FILENAME.Procedure(parms, Data(text)));
+                Assert.Equal((short)0, CBL_SPLIT_FILENAME.Procedure(parms, Data(text)));
                 Assert.Equal(new byte[] { 0, (byte)wildcard, 0, 0, 0, 0, 0, (byte)baseStart, 0, (byte)baseLength, 0, (byte)extStart, 0, (byte)extLength },
                     new ArraySegment<byte>(parms.Block, 4, 14));
             });
@@ -237,7 +238,7 @@ namespace Pelvitia.COBOL.Tests
                 int code = Management.JMP1PLAN(ili, 0);
                 try
                 {
-                    return Pelvitia.COBOL.Subroutines.C_CALLEDBY.Procedure(caller);
+                    return C_CALLEDBY.Procedure(caller);
                 }
                 finally
                 {
@@ -253,38 +254,36 @@ namespace Pelvitia.COBOL.Tests
             SUBRTEST.Procedure(ili =>
             {
                 Func<COBOLData> left = () => new COBOLData(new byte[] { 0x0C, 0x0F }, 0, 2);
-                COBOLData right;
-                right = new COBOLData(new byte[] { 0x0A, 0xF0 }, 0, 2);
-                Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_AND.Procedure(left(), right, 2));
-                Assert.Equal(new byte[] { 0x08, 0x00 }, right.Block);
-                right = new COBOLData(new byte[] { 0x0A, 0xF0 }, 0, 2);
+                COBOLData right = new COBOLData(new byte[] { 0x0A, 0xF0 }, 0, 2);
                 Assert.Equal((short)0, (short)Dyna(ili, "CBL_OR").Invoke(null, new object[] { left(), right, 2 }));
                 Assert.Equal(new byte[] { 0x0E, 0xFF }, right.Block);
-                right = new COBOLData(new byte[] { 0x0A, 0xF0 }, 0, 2);
-                Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_XOR.Procedure(left(), right, 2));
-                Assert.Equal(new byte[] { 0x06, 0xFF }, right.Block);
-                right = new COBOLData(new byte[] { 0x0A, 0xF0 }, 0, 2);
-                Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_EQ.Procedure(left(), right, 2));
-                Assert.Equal(new byte[] { 0xF9, 0x00 }, right.Block);
-                right = new COBOLData(new byte[] { 0x0A, 0xF0 }, 0, 2);
-                Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_IMP.Procedure(left(), right, 2));
-                Assert.Equal(new byte[] { 0xFB, 0xF0 }, right.Block);
+                var operations = new (Func<COBOLData, COBOLData, int, short> Call, byte[] Result)[]
+                {
+                    (CBL_AND.Procedure, new byte[] { 0x08, 0x00 }),
+                    (CBL_XOR.Procedure, new byte[] { 0x06, 0xFF }),
+                    (CBL_EQ.Procedure, new byte[] { 0xF9, 0x00 }),
+                    (CBL_IMP.Procedure, new byte[] { 0xFB, 0xF0 }),
+                };
+                foreach (var operation in operations)
+                {
+                    right = new COBOLData(new byte[] { 0x0A, 0xF0 }, 0, 2);
+                    Assert.Equal((short)0, operation.Call(left(), right, 2));
+                    Assert.Equal(operation.Result, right.Block);
+                }
                 COBOLData not = left();
-                Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_NOT.Procedure(not, 2));
+                Assert.Equal((short)0, CBL_NOT.Procedure(not, 2));
                 Assert.Equal(new byte[] { 0xF3, 0xF0 }, not.Block);
                 // A length past the items: -1.
-                Assert.Equal((short)-1, Pelvitia.COBOL.Subroutines.CBL_AND.Procedure(left(), right, 3));
+                Assert.Equal((short)-1, CBL_AND.Procedure(left(), right, 3));
 
                 byte bits = 0;
                 COBOLData array = new COBOLData(new byte[] { 1, 0, 1, 0, 0, 1, 0, 1 }, 0, 8);
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.CBL_XF4.Procedure(ref bits, array));
+                Assert.Equal(0, CBL_XF4.Procedure(ref bits, array));
                 Assert.Equal(0xA5, bits);
                 bits = 0x3C;
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.CBL_XF5.Procedure(ref bits, array));
+                Assert.Equal(0, CBL_XF5.Procedure(ref bits, array));
                 Assert.Equal(new byte[] { 0, 0, 1, 1, 1, 1, 0, 0 }, array.Block);
-                // The beep needs a console; without one the status is 1.
-                int beep = Pelvitia.COBOL.Subroutines.CBL_XE5.Procedure();
-                Assert.True(beep == 0 || beep == 1);
+                Assert.Equal(0, CBL_XE5.Procedure());
             });
         }
 
@@ -295,55 +294,55 @@ namespace Pelvitia.COBOL.Tests
             SUBRTEST.Procedure(ili =>
             {
                 COBOLData text = Data("Mixed Case");
-                Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_TOUPPER.Procedure(text, 5));
+                Assert.Equal((short)0, CBL_TOUPPER.Procedure(text, 5));
                 Assert.Equal("MIXED Case", Text(text));
-                Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_TOLOWER.Procedure(text, 10));
+                Assert.Equal((short)0, CBL_TOLOWER.Procedure(text, 10));
                 Assert.Equal("mixed case", Text(text));
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_TOUPPER.Procedure(text, 10));
+                Assert.Equal(0, C_TOUPPER.Procedure(text, 10));
                 Assert.Equal("MIXED CASE", Text(text));
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_TOLOWER.Procedure(text, 3));
+                Assert.Equal(0, C_TOLOWER.Procedure(text, 3));
                 Assert.Equal("mixED CASE", Text(text));
-                Assert.Equal((short)-1, Pelvitia.COBOL.Subroutines.CBL_TOUPPER.Procedure(text, 11));
+                Assert.Equal((short)-1, CBL_TOUPPER.Procedure(text, 11));
 
                 COBOLData justified = Data("  ab      ");
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_JUSTIFY.Procedure(justified));
+                Assert.Equal(0, C_JUSTIFY.Procedure(justified));
                 Assert.Equal("        ab", Text(justified));
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_JUSTIFY.Procedure(justified, Data("C")));
+                Assert.Equal(0, C_JUSTIFY.Procedure(justified, Data("C")));
                 Assert.Equal("    ab    ", Text(justified));
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_JUSTIFY.Procedure(justified, Data("L")));
+                Assert.Equal(0, C_JUSTIFY.Procedure(justified, Data("L")));
                 Assert.Equal("ab        ", Text(justified));
-                Assert.Equal(-1, Pelvitia.COBOL.Subroutines.C_JUSTIFY.Procedure(justified, Data("X")));
+                Assert.Equal(-1, C_JUSTIFY.Procedure(justified, Data("X")));
 
                 COBOLData hex = Item(8);
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.ASCII2HEX.Procedure(Data("AB"), hex));
+                Assert.Equal(0, ASCII2HEX.Procedure(Data("AB"), hex));
                 Assert.Equal("00004142", Text(hex));
                 COBOLData ascii = Item(4);
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.HEX2ASCII.Procedure(ascii, Data("4142")));
+                Assert.Equal(0, HEX2ASCII.Procedure(ascii, Data("4142")));
                 Assert.Equal("AB  ", Text(ascii));
                 COBOLData octal = Item(8);
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.ASCII2OCTAL.Procedure(Data("A"), octal));
+                Assert.Equal(0, ASCII2OCTAL.Procedure(Data("A"), octal));
                 Assert.Equal("00000101", Text(octal));
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.OCTAL2ASCII.Procedure(ascii, Data("101")));
+                Assert.Equal(0, OCTAL2ASCII.Procedure(ascii, Data("101")));
                 Assert.Equal("A   ", Text(ascii));
 
                 // C$REGEXP: compile (2), match (3), group count (6), get match (7), free (4, 5).
-                int regex = Pelvitia.COBOL.Subroutines.C_REGEXP.Procedure(2, Data("([a-z]+)-([0-9]+)"), 0);
+                int regex = C_REGEXP.Procedure(2, Data("([a-z]+)-([0-9]+)"), 0);
                 Assert.True(regex >= 0);
                 int start = 0, end = 0;
-                int match = Pelvitia.COBOL.Subroutines.C_REGEXP.Procedure(3, regex, Data("key: abc-42 "), 0, ref start, ref end);
+                int match = C_REGEXP.Procedure(3, regex, Data("key: abc-42 "), 0, ref start, ref end);
                 Assert.True(match >= 0);
                 Assert.Equal((6, 12), (start, end));
-                Assert.Equal(2, Pelvitia.COBOL.Subroutines.C_REGEXP.Procedure(6, match));
-                Assert.Equal(1, Pelvitia.COBOL.Subroutines.C_REGEXP.Procedure(7, match, 1, ref start, ref end));
+                Assert.Equal(2, C_REGEXP.Procedure(6, match));
+                Assert.Equal(1, C_REGEXP.Procedure(7, match, 1, ref start, ref end));
                 Assert.Equal((5, 7), (start, end));
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_REGEXP.Procedure(4, match));
-                Assert.Equal(-1, Pelvitia.COBOL.Subroutines.C_REGEXP.Procedure(3, regex, Data("none"), 0, ref start, ref end));
-                Assert.Equal(14, Pelvitia.COBOL.Subroutines.C_REGEXP.Procedure(20));
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_REGEXP.Procedure(5, regex));
-                Assert.Equal(1, Pelvitia.COBOL.Subroutines.C_REGEXP.Procedure(5, regex));
-                Assert.Equal(11, Pelvitia.COBOL.Subroutines.C_REGEXP.Procedure(20));
-                Assert.Equal(-1, Pelvitia.COBOL.Subroutines.C_REGEXP.Procedure(2, Data("(unclosed"), 0));
-                Assert.Equal(5, Pelvitia.COBOL.Subroutines.C_REGEXP.Procedure(20));
+                Assert.Equal(0, C_REGEXP.Procedure(4, match));
+                Assert.Equal(-1, C_REGEXP.Procedure(3, regex, Data("none"), 0, ref start, ref end));
+                Assert.Equal(14, C_REGEXP.Procedure(20));
+                Assert.Equal(0, C_REGEXP.Procedure(5, regex));
+                Assert.Equal(1, C_REGEXP.Procedure(5, regex));
+                Assert.Equal(11, C_REGEXP.Procedure(20));
+                Assert.Equal(-1, C_REGEXP.Procedure(2, Data("(unclosed"), 0));
+                Assert.Equal(5, C_REGEXP.Procedure(20));
             });
         }
 
@@ -354,35 +353,35 @@ namespace Pelvitia.COBOL.Tests
             string made = Path.Combine(dir, "made.txt");
             SUBRTEST.Procedure(ili =>
             {
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_SYSTEM.Procedure(Data("true".PadRight(40))));
-                Assert.Equal(1, Pelvitia.COBOL.Subroutines.C_SYSTEM.Procedure(Data("false".PadRight(40))));
+                Assert.Equal(0, C_SYSTEM.Procedure(Data("true".PadRight(40))));
+                Assert.Equal(1, C_SYSTEM.Procedure(Data("false".PadRight(40))));
                 // Flag 0x40 runs the line through the shell.
-                Assert.Equal(3, Pelvitia.COBOL.Subroutines.C_SYSTEM.Procedure(Data("exit 3".PadRight(40)), 0x40));
-                Assert.Equal(-1, Pelvitia.COBOL.Subroutines.C_SYSTEM.Procedure(Data(new string(' ', 40))));
+                Assert.Equal(3, C_SYSTEM.Procedure(Data("exit 3".PadRight(40)), 0x40));
+                Assert.Equal(-1, C_SYSTEM.Procedure(Data(new string(' ', 40))));
                 // C$RUN does not wait for the command.
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_RUN.Procedure(Data("touch " + made + " ")));
-                Assert.Equal(-1, Pelvitia.COBOL.Subroutines.C_RUN.Procedure(Data(Path.Combine(dir, "no-such-command") + " ")));
+                Assert.Equal(0, C_RUN.Procedure(Data("touch " + made + " ")));
+                Assert.Equal(-1, C_RUN.Procedure(Data(Path.Combine(dir, "no-such-command") + " ")));
                 System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
                 for (int i = 0; i < 50 && !File.Exists(made); i++)
                 {
-                    Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_SLEEP.Procedure(0.1));
+                    Assert.Equal(0, C_SLEEP.Procedure(0.1));
                 }
                 Assert.True(File.Exists(made));
                 watch.Restart();
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_SLEEP.Procedure(Data("0.3")));
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.C_SLEEP.Procedure(0));
+                Assert.Equal(0, C_SLEEP.Procedure(Data("0.3")));
+                Assert.Equal(0, C_SLEEP.Procedure(0));
                 Assert.InRange(watch.ElapsedMilliseconds, 250, 5000);
-                Assert.Equal(-1, Pelvitia.COBOL.Subroutines.C_SLEEP.Procedure(-1));
+                Assert.Equal(-1, C_SLEEP.Procedure(-1));
 
                 COBOLData pointer = new COBOLData(new byte[4], 0, 4);
-                Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_ALLOC_MEM.Procedure(pointer, 100, 0));
+                Assert.Equal((short)0, CBL_ALLOC_MEM.Procedure(pointer, 100, 0));
                 uint handle = BitConverter.ToUInt32(pointer.Block, 0);
                 Assert.NotEqual(0u, handle);
                 COBOLData storage = Pelvitia.COBOL.Runtime.OmeLib.hPointerManager.hPointerToCOBOLData(handle);
                 Assert.True(storage.Length >= 100);
                 storage.Block[storage.Offset + 99] = 7;
-                Assert.Equal((short)0, Pelvitia.COBOL.Subroutines.CBL_FREE_MEM2.Procedure(pointer));
-                Assert.Equal((short)1, Pelvitia.COBOL.Subroutines.CBL_FREE_MEM2.Procedure(pointer));
+                Assert.Equal((short)0, CBL_FREE_MEM2.Procedure(pointer));
+                Assert.Equal((short)1, CBL_FREE_MEM2.Procedure(pointer));
             });
         }
 
@@ -397,10 +396,10 @@ namespace Pelvitia.COBOL.Tests
                 int result = 99;
                 Thread thread = new Thread(() => SUBRTEST.Procedure(ili =>
                 {
-                    result = BitConverter.ToInt32(Pelvitia.COBOL.Subroutines.COB_LOCK_DATA.Procedure(Data(name), seconds, id).Block, 0);
+                    result = BitConverter.ToInt32(COB_LOCK_DATA.Procedure(Data(name), seconds, id).Block, 0);
                     if (result == 0)
                     {
-                        Pelvitia.COBOL.Subroutines.COB_UNLOCK_DATA.Procedure(Data(name), id);
+                        COB_UNLOCK_DATA.Procedure(Data(name), id);
                     }
                 }));
                 thread.Start();
@@ -409,16 +408,16 @@ namespace Pelvitia.COBOL.Tests
             };
             SUBRTEST.Procedure(ili =>
             {
-                Assert.Equal(0, BitConverter.ToInt32(Pelvitia.COBOL.Subroutines.COB_LOCK_DATA.Procedure(Data(name), 0, id).Block, 0));
+                Assert.Equal(0, BitConverter.ToInt32(COB_LOCK_DATA.Procedure(Data(name), 0, id).Block, 0));
                 System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
                 Assert.Equal(-4, other(1));
                 Assert.InRange(watch.ElapsedMilliseconds, 900, 10000);
-                Assert.Equal(0, BitConverter.ToInt32(Pelvitia.COBOL.Subroutines.COB_UNLOCK_DATA.Procedure(Data(name), id).Block, 0));
+                Assert.Equal(0, BitConverter.ToInt32(COB_UNLOCK_DATA.Procedure(Data(name), id).Block, 0));
                 Assert.Equal(0, other(1));
                 // Not held, a bad timeout, an empty name.
-                Assert.Equal(-5, BitConverter.ToInt32(Pelvitia.COBOL.Subroutines.COB_UNLOCK_DATA.Procedure(Data(name), id).Block, 0));
-                Assert.Equal(-2, BitConverter.ToInt32(Pelvitia.COBOL.Subroutines.COB_LOCK_DATA.Procedure(Data(name), -2, id).Block, 0));
-                Assert.Equal(-2, BitConverter.ToInt32(Pelvitia.COBOL.Subroutines.COB_LOCK_DATA.Procedure(Item(30), 0, id).Block, 0));
+                Assert.Equal(-5, BitConverter.ToInt32(COB_UNLOCK_DATA.Procedure(Data(name), id).Block, 0));
+                Assert.Equal(-2, BitConverter.ToInt32(COB_LOCK_DATA.Procedure(Data(name), -2, id).Block, 0));
+                Assert.Equal(-2, BitConverter.ToInt32(COB_LOCK_DATA.Procedure(Item(30), 0, id).Block, 0));
             });
         }
 
@@ -448,7 +447,7 @@ namespace Pelvitia.COBOL.Tests
                 Assert.Equal("zzzdef", Text(six));
 
                 Assert.Equal(0, (int)Dyna(ili, "JMPCINT2").Invoke(null, null));
-                Assert.Equal(0, Pelvitia.COBOL.Subroutines.JMPCINT3.Procedure());
+                Assert.Equal(0, JMPCINT3.Procedure());
             });
         }
     }
