@@ -260,7 +260,9 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
             Array.Copy(zaacbxa.a_flnm, zaflnm, zaacbxa.axcflnml);
             zareq.ynum(MiddleFrame.FM_ORGANIZATION, zaorgcd);
             zareq.ystr(MiddleFrame.FM_USER_FILE_NAME, zaflnm);
-            zareq.ynum(MiddleFrame.FM_MIN_REC_LENGTH, (uint)zaacbxa.axrminln);
+            // The block's axrminln is left 0 for this driver; the minimum a variable-length record
+            // must have is the program's.
+            zareq.ynum(MiddleFrame.FM_MIN_REC_LENGTH, (uint)(zaacbxa.axrminln != 0 ? zaacbxa.axrminln : zaacbxa.axrfmba.fm2minrl));
             zareq.ynum(MiddleFrame.FM_MAX_REC_LENGTH, (uint)zaacbxa.axrlrecl);
             zareq.ynum(MiddleFrame.FM_REC_DELIMITER, zadelim);
             zareq.ynum(MiddleFrame.FM_OPEN_FLAGS, zaoflag);

@@ -215,7 +215,8 @@ namespace Pelvitia.COBOL.Runtime.IO.FileControl
         public byte fm1atflg;
 
         /// <summary>
-        /// Record length of the current WRITE or REWRITE, and of the record just read.
+        /// Record length of the current WRITE or REWRITE, and of the record just read; the
+        /// maximum record length until then, which OPEN checks a fixed-length file against.
         /// </summary>
         public int fm1crecl;
 
@@ -263,6 +264,7 @@ namespace Pelvitia.COBOL.Runtime.IO.FileControl
             fm1conct = 1;
             fm1stprm = new byte[4];
             fm1usenum = -1;
+            fm1crecl = fm2maxrl;
             // The ASSIGN name written in the description: an environment variable name, a literal
             // file name or the default of a dynamic name.
             int zwnmofs = BitConverter.ToInt16(fmb2, fmb2offset + 18);

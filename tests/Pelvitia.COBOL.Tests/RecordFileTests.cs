@@ -1,0 +1,344 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Pelvitia.COBOL.Runtime.IO.FileControl;
+using Pelvitia.COBOL.Runtime.ProgramControl;
+using Xunit;
+
+namespace Pelvitia.COBOL.Tests
+{
+    /// <summary>
+    /// F1, F2, F5: record sequential and line sequential files, the file status and EXTERNAL
+    /// files, as a compiled program drives them: FileInitialize.JMP5FINT builds the file blocks
+    /// from the compiler's FMB2, the program points them at its record area and FILE STATUS item,
+    /// sets the open mode, the statement code and the record length, moves "00" to the status and
+    /// calls the JMP5* statement. The files go through the default driver (IO.CobolFile, loaded by
+    /// name), MiddleFrame and NativeFrame to the native file manager.
+    /// </summary>
+    public class RecordFileTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "pelvitia-rf-" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> names = new List<string>();
+
+        public RecordFileTests()
+        {
+            Directory.CreateDirectory(dir);
+        }
+
+        public void Dispose()
+        {
+            foreach (string name in names) Environment.SetEnvironmentVariable(name, null);
+            Directory.Delete(dir, true);
+        }
+
+        /// <summary>Sets the DD name to a file in the test folder and returns the file's path.</summary>
+        private string Assign(string dd, string file)
+        {
+            string path = Path.Combine(dir, file);
+            names.Add(dd);
+            Environment.SetEnvironmentVariable(dd, path);
+            return path;
+        }
+
+        /// <summary>
+        /// One file of a compiled program: its block, record area and FILE STATUS item, and the
+        /// statements as the program calls them; each returns the FILE STATUS.
+        /// </summary>
+        private sealed class File1
+        {
+            internal readonly ILI Ili;
+            internal readonly FMB1cm Fmb;
+            internal readonly COBOLData Record;
+            internal readonly COBOLData Status = CompiledProgram.Item(2);
+
+            internal File1(ILI ili, byte[] fmb2)
+                : this(ili, Initialize(ili, fmb2), null)
+            {
+            }
+
+            private File1(ILI ili, FMB1cm fmb, byte[] record)
+            {
+                Ili = ili;
+                Fmb = fmb;
+                Record = record == null ? CompiledProgram.Item(Fmb.fm2maxrl) : new COBOLData(record, 0, record.Length);
+                Fmb.fm1record = Record;
+                Fmb.fm1fsdata = Status;
+            }
+
+            private static FMB1cm Initialize(ILI ili, byte[] fmb2)
+            {
+                FMB1cm[] fmb1 = new FMB1cm[1];
+                FileInitialize.JMP5FINT(ili, 0, fmb2, new[] { 0 }, 0, 1, fmb1);
+                return fmb1[0];
+            }
+
+            /// <summary>An EXTERNAL file of the run unit: block and record area are shared.</summary>
+            internal static File1 External(ILI ili, byte[] fmb2)
+            {
+                FMB1cm[] fmb1 = new FMB1cm[1];
+                object[] record = new object[1];
+                FileInitialize.JMP5EXFL(ili, 0, fmb2, new[] { 0 }, 0, 1, fmb1, record);
+                return new File1(ili, fmb1[0], (byte[])record[0]);
+            }
+
+            /// <summary>mode: 1 INPUT, 2 I-O, 3 OUTPUT, 4 EXTEND.</summary>
+            internal string Open(byte mode)
+            {
+                Fmb.fm1omode = mode;
+                Statement(1);
+                Fmb.JMP5OPEN(Ili);
+                return CompiledProgram.Text(Status);
+            }
+
+            internal string Close()
+            {
+                Statement(2);
+                Fmb.JMP5CLOS(Ili);
+                return CompiledProgram.Text(Status);
+            }
+
+            internal string Write(string text)
+            {
+                Statement(3);
+                Put(text);
+                Fmb.JMP5WRIT(Ili);
+                return CompiledProgram.Text(Status);
+            }
+
+            internal string Rewrite(string text)
+            {
+                Statement(5);
+                Put(text);
+                Fmb.JMP5RWRT(Ili);
+                return CompiledProgram.Text(Status);
+            }
+
+            /// <summary>READ: the status, a blank and the record area.</summary>
+            internal string Read()
+            {
+                Statement(4);
+                Fmb.JMP5READ(Ili);
+                return CompiledProgram.Text(Status) + " " + CompiledProgram.Text(Record);
+            }
+
+            private void Statement(byte code)
+            {
+                Array.Clear(Fmb.fm1stprm, 0, Fmb.fm1stprm.Length);
+                Fmb.fm1stprm[0] = code;
+                Status.Block[Status.Offset] = Status.Block[Status.Offset + 1] = (byte)'0';
+            }
+
+            /// <summary>Moves the record to the record area and sets its length.</summary>
+            private void Put(string text)
+            {
+                for (int i = 0; i < Record.Length; i++)
+                {
+                    Record.Block[Record.Offset + i] = (byte)(i < text.Length ? text[i] : ' ');
+                }
+                Fmb.fm1crecl = text.Length;
+            }
+        }
+
+        /// <summary>
+        /// A main program compiled under the 85 standard (option byte 4 is 3, whose file status
+        /// table FileCommon.JMP5IOER uses); on entry and exit it calls JMP1PLAN as the compiler
+        /// emits.
+        /// </summary>
+        private static class Program1
+        {
+            internal static readonly LIA Lia = Describe85("RFPGM1", typeof(Program1));
+
+            internal static LIA Describe85(string name, Type type)
+            {
+                byte[] option = CompiledProgram.Options();
+                option[4] = 3;
+                return Management.JMP1PLAI(option, new object[] { new byte[4] }, new[] { name }, type.FullName, type);
+            }
+
+            internal static string Run(Func<ILI, string> procedure)
+            {
+                return Enter(Lia, procedure);
+            }
+
+            internal static string Enter(LIA lia, Func<ILI, string> procedure)
+            {
+                ILI ili = new ILI(0, lia);
+                int code = Management.JMP1PLAN(ili, 0);
+                try
+                {
+                    return procedure(ili);
+                }
+                finally
+                {
+                    Management.JMP1PLAN(ili, code);
+                }
+            }
+        }
+
+        /// <summary>A subprogram, called by Program1.</summary>
+        private static class Program2
+        {
+            internal static readonly LIA Lia = CompiledProgram.Describe("RFPGM2", typeof(Program2), main: false);
+
+            internal static string Run(Func<ILI, string> procedure)
+            {
+                return Program1.Enter(Lia, procedure);
+            }
+        }
+
+        /// <summary>A main program of the older standard (option byte 4 is 0).</summary>
+        private static class Program74
+        {
+            internal static readonly LIA Lia = CompiledProgram.Describe("RFPGM74", typeof(Program74));
+        }
+
+        private static byte[] Sequential(int max, int min, string fd, string dd, byte flag2 = 0, byte lockMode = 0)
+        {
+            return new FileDescription(FileDescription.Sequential, FMB1cm.FC2SQN, max, min, fd, dd, 0, flag2, lockMode).Bytes;
+        }
+
+        [Fact]
+        public void SequentialWriteReadAtEndExtend()
+        {
+            string path = Assign("RFSEQ1", "seq1.dat");
+            string result = Program1.Run(ili =>
+            {
+                File1 f = new File1(ili, Sequential(8, 8, "SEQ-FILE", "RFSEQ1"));
+                string log = f.Open(3);
+                log += "|" + f.Write("RECORD01") + f.Write("RECORD02") + f.Write("RECORD03") + f.Close();
+                log += "|" + f.Open(1) + "|" + f.Read() + "|" + f.Read() + "|" + f.Read() + "|" + f.Read().Substring(0, 2) + "|" + f.Close();
+                log += "|" + f.Open(4) + f.Write("RECORD04") + f.Close();
+                return log;
+            });
+            Assert.Equal("00|00000000|00|00 RECORD01|00 RECORD02|00 RECORD03|10|00|000000", result);
+            Assert.Equal("RECORD01RECORD02RECORD03RECORD04", File.ReadAllText(path));
+        }
+
+        [Fact]
+        public void LineSequentialFileIsText()
+        {
+            string path = Assign("RFLSQ1", "lines.txt");
+            string written = null;
+            string result = Program1.Run(ili =>
+            {
+                File1 f = new File1(ili, new FileDescription(FileDescription.LineSequential, FMB1cm.FC2SQN, 10, 1, "LSQ-FILE", "RFLSQ1")
+                    .Extension(new byte[4]).Bytes);
+                string log = f.Open(3) + f.Write("FIRST LINE") + f.Write("SECOND") + f.Close();
+                written = File.ReadAllText(path);
+                File.AppendAllText(path, "THIRD\r\n");
+                log += "|" + f.Open(1) + "|" + f.Read() + "|" + f.Read() + "|" + f.Read() + "|" + f.Read().Substring(0, 2) + "|" + f.Close();
+                return log;
+            });
+            Assert.Equal("FIRST LINE\nSECOND\n", written);
+            Assert.Equal("00000000|00|00 FIRST LINE|00 SECOND    |00 THIRD     |10|00", result);
+        }
+
+        [Fact]
+        public void MissingFileGivesStatus35AndUseProcedure()
+        {
+            Assign("RFMIS1", "missing.dat");
+            string result = Program1.Run(ili =>
+            {
+                File1 f = new File1(ili, Sequential(8, 8, "MIS-FILE", "RFMIS1"));
+                f.Fmb.fm1uselist = new[] { 3, -1, -1, -1, -1 };
+                string log = f.Open(1) + f.Fmb.fm1usenum;
+                return log + "|" + f.Read().Substring(0, 2);
+            });
+            Assert.Equal("353|47", result);
+        }
+
+        [Fact]
+        public void ExternalFileSharedByTwoPrograms()
+        {
+            string path = Assign("RFEXT1", "external.dat");
+            FMB1cm inCalled = null;
+            string result = Program1.Run(ili =>
+            {
+                File1 f = File1.External(ili, Sequential(6, 6, "RF-EXT-FILE", "RFEXT1"));
+                string log = f.Open(3) + f.Write("MAIN01");
+                log += "|" + Program2.Run(ili2 =>
+                {
+                    // The called program's own description names the same file.
+                    File1 g = File1.External(ili2, Sequential(6, 6, "RF-EXT-FILE", "RFEXT1"));
+                    inCalled = g.Fmb;
+                    return CompiledProgram.Text(g.Record) + g.Write("CALL02");
+                });
+                return log + "|" + (inCalled == f.Fmb) + f.Close();
+            });
+            Assert.Equal("0000|MAIN0100|True00", result);
+            Assert.Equal("MAIN01CALL02", File.ReadAllText(path));
+        }
+
+        /// <summary>
+        /// An OPTIONAL file missing at OPEN: INPUT opens it as an empty file without creating it,
+        /// EXTEND creates it. The status table is the one of the program's standard.
+        /// </summary>
+        [Theory]
+        [InlineData(true, 1, "05|10|46|00", false)]
+        [InlineData(false, 1, "00|10|90|00", false)]
+        [InlineData(true, 4, "05|00|00", true)]
+        public void OptionalFileMissingAtOpen(bool standard85, byte mode, string expected, bool created)
+        {
+            string path = Assign("RFOPT1", "optional.dat");
+            string result = Program1.Enter(standard85 ? Program1.Lia : Program74.Lia, ili =>
+            {
+                File1 f = new File1(ili, Sequential(4, 4, "OPT-FILE", "RFOPT1", flag2: FMB1cm.NF171C));
+                string log = f.Open(mode);
+                if (mode == 1)
+                {
+                    return log + "|" + f.Read().Substring(0, 2) + "|" + f.Read().Substring(0, 2) + "|" + f.Close();
+                }
+                return log + "|" + f.Write("DATA") + "|" + f.Close();
+            });
+            Assert.Equal(expected, result);
+            Assert.Equal(created, File.Exists(path));
+        }
+
+        /// <summary>
+        /// Variable-length records (fm2flag2 0x08, with the length of a READ returned, 0x04):
+        /// each record is kept with its length; the program's minimum and maximum bound WRITE
+        /// (44), REWRITE keeps the length (44), a record longer than the reading program's
+        /// maximum is cut (04).
+        /// </summary>
+        [Fact]
+        public void VariableLengthRecords()
+        {
+            string path = Assign("RFVAR1", "variable.dat");
+            byte[] bytes = null;
+            string result = Program1.Run(ili =>
+            {
+                File1 f = new File1(ili, Sequential(10, 2, "VAR-FILE", "RFVAR1", flag2: 0x0C));
+                string log = f.Open(3) + f.Write("AB") + f.Write("ABCDEFGHIJ") + "|" + f.Write("A") + "|" + f.Write("ABCDEFGHIJK") + "|" + f.Close();
+                bytes = File.ReadAllBytes(path);
+                log += "|" + f.Open(2) + f.Read().Substring(0, 2) + f.Fmb.fm1crecl + "|" + f.Rewrite("XYZ") + "|" + f.Close();
+                File1 g = new File1(ili, Sequential(5, 2, "VAR-FILE", "RFVAR1", flag2: 0x0C));
+                log += "|" + g.Open(1) + g.Read() + g.Fmb.fm1crecl + "|" + g.Read() + g.Fmb.fm1crecl + "|" + g.Close();
+                return log;
+            });
+            Assert.Equal("000000|44|44|00|00002|44|00|0000 AB   2|04 ABCDE5|00", result);
+            Assert.Equal("02-00-00-00-41-42-0A-00-00-00-41-42-43-44-45-46-47-48-49-4A", BitConverter.ToString(bytes));
+        }
+
+        /// <summary>
+        /// OPEN refused: the file is held exclusively by another file connector (93), the file is
+        /// already open (41), the DD name is not set (91), the name is no file (90).
+        /// </summary>
+        [Fact]
+        public void OpenRefusedReachesStatus()
+        {
+            Assign("RFLCK1", "locked.dat");
+            names.Add("RFLCK2");
+            Environment.SetEnvironmentVariable("RFLCK2", dir);
+            string result = Program1.Run(ili =>
+            {
+                File1 owner = new File1(ili, Sequential(4, 4, "LCK-FILE", "RFLCK1", lockMode: 2));
+                File1 other = new File1(ili, Sequential(4, 4, "LCK-FILE2", "RFLCK1"));
+                File1 unset = new File1(ili, Sequential(4, 4, "NODD-FILE", "RFNODD1"));
+                File1 folder = new File1(ili, Sequential(4, 4, "DIR-FILE", "RFLCK2"));
+                return owner.Open(3) + "|" + other.Open(1) + "|" + owner.Open(3) + "|" + owner.Close()
+                    + "|" + unset.Open(1) + "|" + folder.Open(1);
+            });
+            Assert.Equal("00|93|41|00|91|90", result);
+        }
+    }
+}
