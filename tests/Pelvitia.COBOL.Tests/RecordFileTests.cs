@@ -113,10 +113,14 @@ namespace Pelvitia.COBOL.Tests
                 return CompiledProgram.Text(Status);
             }
 
-            /// <summary>READ: the status, a blank and the record area.</summary>
-            internal string Read()
+            /// <summary>
+            /// READ: the status, a blank and the record area. options is fm1stprm[1]: 0x40 the
+            /// statement has an AT END phrase.
+            /// </summary>
+            internal string Read(byte options = 0)
             {
                 Statement(4);
+                Fmb.fm1stprm[1] = options;
                 Fmb.JMP5READ(Ili);
                 return CompiledProgram.Text(Status) + " " + CompiledProgram.Text(Record);
             }
@@ -206,11 +210,13 @@ namespace Pelvitia.COBOL.Tests
                 File1 f = new File1(ili, Sequential(8, 8, "SEQ-FILE", "RFSEQ1"));
                 string log = f.Open(3);
                 log += "|" + f.Write("RECORD01") + f.Write("RECORD02") + f.Write("RECORD03") + f.Close();
-                log += "|" + f.Open(1) + "|" + f.Read() + "|" + f.Read() + "|" + f.Read() + "|" + f.Read().Substring(0, 2) + "|" + f.Close();
+                log += "|" + f.Open(1) + "|" + f.Read() + "|" + f.Read() + "|" + f.Read();
+                // READ ... AT END: the program takes its AT END phrase when fm1sttu1 has 0x40.
+                log += "|" + f.Read(0x40).Substring(0, 2) + ((f.Fmb.fm1sttu1 & 0x40) != 0 ? " AT END" : "") + "|" + f.Close();
                 log += "|" + f.Open(4) + f.Write("RECORD04") + f.Close();
                 return log;
             });
-            Assert.Equal("00|00000000|00|00 RECORD01|00 RECORD02|00 RECORD03|10|00|000000", result);
+            Assert.Equal("00|00000000|00|00 RECORD01|00 RECORD02|00 RECORD03|10 AT END|00|000000", result);
             Assert.Equal("RECORD01RECORD02RECORD03RECORD04", File.ReadAllText(path));
         }
 
@@ -339,6 +345,46 @@ namespace Pelvitia.COBOL.Tests
                     + "|" + unset.Open(1) + "|" + folder.Open(1);
             });
             Assert.Equal("00|93|41|00|91|90", result);
+        }
+
+        /// <summary>
+        /// A relative file with a RELATIVE KEY, as FMBE keeps it: the key name record (name
+        /// offset, name length, 4 attribute bytes) and the key format extension.
+        /// </summary>
+        private static byte[] Relative(string fd, string keyName, int max)
+        {
+            FileDescription d = new FileDescription(FileDescription.Relative, FMB1cm.FC2DYN, max, max, fd, "RFEXT2");
+            d.Put(3, new byte[] { FMB1cm.NF142C });
+            int name = d.Add(System.Text.Encoding.ASCII.GetBytes(keyName));
+            byte[] record = new byte[12];
+            BitConverter.GetBytes(name).CopyTo(record, 0);
+            BitConverter.GetBytes(keyName.Length).CopyTo(record, 4);
+            record[8] = 1;
+            d.Put(4, BitConverter.GetBytes((short)d.Add(record)));
+            return d.Extension(new byte[] { 1, 4, 8, 0 }).Bytes;
+        }
+
+        /// <summary>
+        /// Every declaration of an EXTERNAL file must match the first one: the common attributes
+        /// (the maximum record length) and, for a relative file, the RELATIVE KEY's name kept in
+        /// the registry entry. A mismatch ends the run unit with message 22 naming the attribute.
+        /// </summary>
+        [Theory]
+        [InlineData("RF-REL-EXT1", "REL-KEY", 9, "MAXRL")]
+        [InlineData("RF-REL-EXT2", "REL-KEX", 8, "REL-NAME")]
+        public void ExternalDeclarationsMustMatch(string fd, string keyName, int max, string attribute)
+        {
+            string result = Program1.Run(ili =>
+            {
+                File1 first = File1.External(ili, Relative(fd, "REL-KEY", 8));
+                return Program2.Run(ili2 =>
+                {
+                    File1 same = File1.External(ili2, Relative(fd, "REL-KEY", 8));
+                    COBOLRuntimeException e = Assert.Throws<COBOLRuntimeException>(() => File1.External(ili2, Relative(fd, keyName, max)));
+                    return (same.Fmb == first.Fmb) + " " + e.Message.Substring(e.Message.IndexOf("EXTERNAL"));
+                });
+            });
+            Assert.Equal("True EXTERNAL file '" + fd + "' of PGM=RFPGM2 does not match its declaration in PGM=RFPGM1. " + attribute, result);
         }
     }
 }

@@ -216,7 +216,8 @@ namespace Pelvitia.COBOL.Runtime.IO.FileControl
 
         /// <summary>
         /// Record length of the current WRITE or REWRITE, and of the record just read; the
-        /// maximum record length until then, which OPEN checks a fixed-length file against.
+        /// maximum record length until then, which OPEN checks against the LRECL of a file of
+        /// fixed length records.
         /// </summary>
         public int fm1crecl;
 
@@ -262,9 +263,9 @@ namespace Pelvitia.COBOL.Runtime.IO.FileControl
                 fm1atflg = zlatflg[code];
             }
             fm1conct = 1;
+            fm1crecl = fm2maxrl;
             fm1stprm = new byte[4];
             fm1usenum = -1;
-            fm1crecl = fm2maxrl;
             // The ASSIGN name written in the description: an environment variable name, a literal
             // file name or the default of a dynamic name.
             int zwnmofs = BitConverter.ToInt16(fmb2, fmb2offset + 18);
