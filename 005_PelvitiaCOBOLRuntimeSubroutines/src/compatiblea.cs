@@ -101,13 +101,11 @@ namespace Pelvitia.COBOL.Runtime.Subroutines
 		{
 			get
 			{
-				// Fetched once and reused on later calls.
-				if( rcbadr == null )
-				{
-					rcbadr =
-						Pelvitia.COBOL.Runtime.ProgramControl.Management
-						.JMP1GRCB( 1 );
-				}
+				// The driver is kept in the PCB and shared by every thread, while each thread
+				// has its own run unit: the RCB is the calling thread's, fetched on every call.
+				rcbadr =
+					Pelvitia.COBOL.Runtime.ProgramControl.Management
+					.JMP1GRCB( 1 );
 				return rcbadr;
 			}
 		}

@@ -33,7 +33,6 @@ namespace Pelvitia.COBOL.Runtime.Subroutines
         public CompatibleLE()
         {
             // Heap 0 is the default user heap and always exists; created heaps get 1, 2, ...
-            rcbadr = null;
             heaps = new Dictionary<int, List<uint>>();
             heaps.Add(0, new List<uint>());
             next_heap_id = 1;
@@ -43,21 +42,16 @@ namespace Pelvitia.COBOL.Runtime.Subroutines
         }
 
         /// <summary>
-        /// The RCB of the run unit that loaded the driver, fetched once and reused.
+        /// The RCB of the calling thread's run unit: the driver is shared by every thread.
         /// </summary>
         public RCB RCB
         {
             get
             {
-                if (rcbadr == null)
-                {
-                    rcbadr = Management.JMP1GRCB(1);
-                }
-                return rcbadr;
+                return Management.JMP1GRCB(1);
             }
         }
 
-        private RCB rcbadr;
         private readonly Dictionary<int, List<uint>> heaps;
         private int next_heap_id;
         private _COUNTRY country;
