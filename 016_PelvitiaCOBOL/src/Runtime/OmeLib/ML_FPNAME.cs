@@ -484,9 +484,10 @@ namespace Pelvitia.COBOL.Runtime.OmeLib
 
             bool result = false;
 
-            // A non-zero byte in bytes 16 to 31 sends the conversion through CVPB4 with all 32
-            // bytes; otherwise CVPB4_V2 reads only the first 16 bytes.
-            for (int cnt = 16; cnt < 32; cnt++) // MEMCMPCにすれば32バイト固定
+            // A non-zero byte in bytes 15 to 31 sends the conversion through CVPB4 with all 32
+            // bytes; otherwise CVPB4_V2 reads only the first 16 bytes. Byte 15 holds the sign bit
+            // of a 16-byte value, so a positive product of 2^127 or more takes all 32 bytes.
+            for (int cnt = 15; cnt < 32; cnt++) // MEMCMPCにすれば32バイト固定
             {
                 if (resbuff0[cnt] != 0)
                 {

@@ -209,7 +209,17 @@ namespace Pelvitia.COBOL.Runtime.OmeLib
 				}
 				tmpI8_21 = OP2_VALL >> 4;
 				tmpI8_22 = OP3_VALL >> 4;
-				ADDP8(ref rsgn, ref OP1_VAL, sgn1, tmpI8_21, sgn2, tmpI8_22);
+				if (OPD2_B > 8 || OPD3_B > 8)
+				{
+					// Digits in the high word of a longer operand decide which magnitude is the
+					// larger, so the sum is formed on all 128 bits and its low word kept.
+					ulong tmpI8_H = 0;
+					ADDP16(ref rsgn, ref tmpI8_H, ref OP1_VAL, sgn1, OP2_VALH >> 4, (OP2_VALH << 60) | tmpI8_21, sgn2, OP3_VALH >> 4, (OP3_VALH << 60) | tmpI8_22);
+				}
+				else
+				{
+					ADDP8(ref rsgn, ref OP1_VAL, sgn1, tmpI8_21, sgn2, tmpI8_22);
+				}
 				OP1_VAL = OP1_VAL << (shift_max) >> (shift);
 				if (OPINF_SNF == false)
 				{

@@ -99,10 +99,10 @@ namespace Pelvitia.COBOL.Runtime.OmeLib
                     addp.ADDP8(ref DUMMY_S, ref DUMMY_L, RESULT_SGN, RESULT, RESULT_SGN, (ulong)OPD4_VAL);
                     DUMMY_L <<= OPD1_BIT_SHIFT;
                     DUMMY_L >>= OPD1_BIT_SHIFT;
-                    // The result's sign is written only when digits are nonzero, so a zero result
-                    // keeps a zero sign nibble.
+                    // The result's sign is written only when digits are nonzero; a zero result
+                    // gets the plus sign 0xC.
                     DUMMY_L &= 0xfffffffffffffff0;
-                    DUMMY_L |= ((DUMMY_L != 0) ? DUMMY_S : 0);
+                    DUMMY_L |= ((DUMMY_L != 0) ? DUMMY_S : 0xc);
                 }
                 else
                 {
@@ -127,8 +127,8 @@ namespace Pelvitia.COBOL.Runtime.OmeLib
                     }
                     M_LOW &= 0xfffffffffffffff0;
                     // Both words are tested, so a value whose only nonzero digits are in the high
-                    // word still gets its sign.
-                    M_LOW |= (((M_LOW | M_HIGH) != 0) ? M_SGN : 0);
+                    // word still gets its sign; a zero result gets 0xC.
+                    M_LOW |= (((M_LOW | M_HIGH) != 0) ? M_SGN : 0xc);
                 }
                 else
                 {
