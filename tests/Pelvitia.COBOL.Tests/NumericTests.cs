@@ -246,6 +246,10 @@ namespace Pelvitia.COBOL.Tests
                 byte[] z = new byte[5];
                 EditConvert.JMP2DEDT(ili, Text("123.45-"), 7, Item(z), 5, Item(DeEditMask));
                 Assert.Equal("3132333455", Hex(z));
+                // ZZZZ9 from S9(5) PACKED-DECIMAL.
+                byte[] edited = Run.Ascii("ZZZZ9");
+                mvedzr.MVEDZR(Pk("00123C"), 0, 3, 5, 0, edited, 0, 5, false, (byte)'Z');
+                Assert.Equal("  123", Encoding.ASCII.GetString(edited));
             });
         }
 
@@ -529,6 +533,40 @@ namespace Pelvitia.COBOL.Tests
             byte[] p = new byte[2];
             cvpz.CVPZ(p, 0, 2, 3, 2, Run.Ascii(zoned), 0, zoned.Length, digits, sign == 0 ? 5 : sign, 3);
             Assert.Equal(expected < 0 ? "125D" : "125C", Hex(p));
+        }
+
+        /// <summary>Zoned to zoned with a scale; sign 1 none, 2/3 leading/trailing separate, 4/5 leading/trailing overpunch.</summary>
+        [Theory]
+        [InlineData("0125", 1, 3, 3, -1, 1, 4, "013+")]        // rounded, a plus sign added
+        [InlineData("12-", 3, 4, 2, 2, 0, 3, "-1200")]         // scaled up, sign moved to the front
+        [InlineData("I61", 4, 4, 4, -2, 1, 3, "@010")]         // the carry reaches the digit that held the sign
+        [InlineData("-99", 2, 1, 1, -1, 1, 0, "0")]            // the carry leaves an unsigned field
+        [InlineData("P5", 4, 2, 2, -1, 0, 3, "+00")]           // truncated to zero: plus
+        public void ZonedMoveScalesAndRounds(string source, int sourceSign, int digits, int sign, int scale, int round, int signMode, string expected)
+        {
+            int sourceDigits = sourceSign == 2 || sourceSign == 3 ? source.Length - 1 : source.Length;
+            byte[] r = new byte[expected.Length];
+            rndz.RNDZ(r, 0, r.Length, digits, sign, Run.Ascii(source), 0, source.Length, sourceDigits, sourceSign, 5, signMode, scale, round);
+            Assert.Equal(expected, Encoding.ASCII.GetString(r));
+        }
+
+        [Theory]
+        [InlineData("00000C", 5, "ZZZZ9", 'Z', "    0")] // a 9 position shows the zero
+        [InlineData("00123C", 5, "****9", '*', "**123")]  // check protection
+        [InlineData("00120C", 4, "ZZZ9", 'Z', " 120")]    // even digit count starts on a low nibble
+        public void ZeroSuppression(string packed, int digits, string mask, char fill, string expected)
+        {
+            byte[] edited = Run.Ascii(mask);
+            mvedzr.MVEDZR(Pk(packed), 0, 3, digits, 0, edited, 0, edited.Length, false, (byte)fill);
+            Assert.Equal(expected, Encoding.ASCII.GetString(edited));
+        }
+
+        [Fact]
+        public void ZeroSuppressionOfZonedSource()
+        {
+            byte[] edited = Run.Ascii("ZZZZ");
+            mvedzr.MVEDZR(Run.Ascii("+0012"), 0, 5, 4, 1, edited, 0, 4, true, (byte)'Z');
+            Assert.Equal("  12", Encoding.ASCII.GetString(edited));
         }
 
         [Theory]

@@ -346,7 +346,8 @@ namespace Pelvitia.COBOL.Runtime.OmeLib
             }
 
             // The increment carries leftwards through the result digits; a '9' becomes 0x3A, which
-            // turns it back to '0' and moves the carry on.
+            // turns it back to '0' and moves the carry on. Only the digit nibble is tested, as the
+            // first digit of a leading zone-signed source still carries its sign zone here.
             if (OMI_LOGIC == 1)
             {
                 DT = (byte)(OPD2[JLMTSTRT] & 0x0f);
@@ -360,7 +361,7 @@ namespace Pelvitia.COBOL.Runtime.OmeLib
                     {
                         DT = OPD1[K];
                         DT++;
-                        if (DT != 0x3a)
+                        if ((DT & 0x0f) != 0x0a)
                         {
                             OPD1[K] = DT;
                             LOGIC_FLG = true;
@@ -372,15 +373,15 @@ namespace Pelvitia.COBOL.Runtime.OmeLib
                             K--;
                         }
                     }
-                    // The carry left every digit as '0', so the sign position is forced to plus.
+                    // The carry left every digit as '0', so the sign position of a signed result
+                    // is forced to plus; an unsigned result has no sign position.
                     if (LOGIC_FLG == false)
                     {
                         if ((OPD1_ESGN == 2) || (OPD1_ESGN == 3))
-                            DT = P16_LOGICPLUS;
+                            OPD1[OPD1_SGNOFS] = P16_LOGICPLUS;
                         else
                         if ((OPD1_ESGN == 4) || (OPD1_ESGN == 5))
-                            DT = P16_ZONEPLUS;
-                        OPD1[OPD1_SGNOFS] = DT;
+                            OPD1[OPD1_SGNOFS] = P16_ZONEPLUS;
                     }
                 }
             }
