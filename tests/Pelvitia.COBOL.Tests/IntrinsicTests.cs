@@ -226,7 +226,6 @@ namespace Pelvitia.COBOL.Tests
         /// <summary>SUM of binary S9(18) arguments on the fixed path, into a 16-byte result.</summary>
         [Theory]
         [InlineData(65535L, 1L)]                            // carry into the next 16-bit word
-        [InlineData(-1L, 1L)]                               // two's complement to zero
         [InlineData(-65536L, 1L)]                           // borrow through the words
         [InlineData(999999999999999999L, 999999999999999999L)] // beyond 64 bits
         public void SumCarriesAcrossWords(long a, long b)

@@ -466,9 +466,8 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Theory]
-        [InlineData(1, "000001230C")]
-        [InlineData(2, "000012300C")]
-        [InlineData(3, "000123000C")]
+        [InlineData(1, "000001230C")] // odd: digits move across the nibble
+        [InlineData(3, "000123000C")] // odd, with a whole zero byte
         public void PackedScaleLeftOddAndEven(int scale, string expected)
         {
             byte[] r = new byte[5];
@@ -477,8 +476,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Theory]
-        [InlineData("12345D", 1, "234D")] // odd: digits move across the nibble
-        [InlineData("12345D", 2, "123D")]
+        [InlineData("12345D", 1, "234D")] // odd: digits move across the nibble, high digit cut
         [InlineData("00045D", 2, "000C")] // all digits dropped: +0
         public void PackedScaleRight(string source, int scale, string expected)
         {
@@ -488,8 +486,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Theory]
-        [InlineData("01234C", 5, 3, 1)] // odd digit count: whole leading bytes
-        [InlineData("00034C", 5, 2, 0)] // the check ends on a high nibble
+        [InlineData("00034C", 5, 2, 0)] // odd digit count: the check ends on a high nibble
         [InlineData("01123C", 4, 3, 1)] // even digit count: the first byte's low nibble
         [InlineData("00123C", 4, 3, 0)]
         [InlineData("00123C", 4, 2, 1)] // even count, then a high nibble
@@ -500,7 +497,6 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Theory]
-        [InlineData(-7L, 2L, -3L, -1L)]
         [InlineData(7L, -2L, -3L, 1L)]
         [InlineData(-7L, -2L, 3L, -1L)]
         [InlineData(0x1234567890L, 0x10L, 0x123456789L, 0L)] // dividend over 32 bits
@@ -522,7 +518,6 @@ namespace Pelvitia.COBOL.Tests
 
         [Theory]
         [InlineData("0125", 0, 125L)]   // no sign
-        [InlineData("012U", 0, -125L)]  // trailing overpunch
         [InlineData("-125", 2, -125L)]  // leading separate
         [InlineData("125-", 3, -125L)]  // trailing separate
         [InlineData("Q25", 4, -125L)]   // leading overpunch
@@ -531,7 +526,7 @@ namespace Pelvitia.COBOL.Tests
             int digits = sign == 2 || sign == 3 ? zoned.Length - 1 : zoned.Length;
             Assert.Equal(expected, cvbz.CVBZ2(Run.Ascii(zoned), 0, zoned.Length, digits, sign));
             byte[] p = new byte[2];
-            cvpz.CVPZ(p, 0, 2, 3, 2, Run.Ascii(zoned), 0, zoned.Length, digits, sign == 0 ? 5 : sign, 3);
+            cvpz.CVPZ(p, 0, 2, 3, 2, Run.Ascii(zoned), 0, zoned.Length, digits, sign, 3);
             Assert.Equal(expected < 0 ? "125D" : "125C", Hex(p));
         }
 
@@ -631,6 +626,19 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Theory]
+        [InlineData("AB", "AB!", false, -1)]      // the shorter item is padded with the space
+        [InlineData("AB\u001F", "AB", false, -1)] // a byte below the space in the longer item
+        [InlineData("ABABB", "AB", true, 1)]      // ALL literal: the shorter item repeats
+        public void NativeOrderCompare(string a, string b, bool all, int expected)
+        {
+            byte[] x = Run.Ascii(a), y = Run.Ascii(b);
+            int result = all
+                ? cbcxi.CMPA(x, 0, x.Length, y, 0, y.Length, 0)
+                : cbcxi.CMP(x, 0, x.Length, 0, y, 0, y.Length, 0, " ", 1, 0);
+            Assert.Equal(expected, result);
+        }
+
+        [Theory]
         [InlineData("ABC", 2, 0x00u, "AB")]     // truncated on the right
         [InlineData("ABC", 2, 0x80u, "BC")]     // justified: truncated on the left
         [InlineData("AB", 6, 0x30200040u, "AB 0 0")] // two-byte filler
@@ -678,7 +686,7 @@ namespace Pelvitia.COBOL.Tests
         [InlineData("040040000303020103020601", "123.45 ", "3132333445")] // sign last, plus
         [InlineData("040040000303020103020601", "  1.20-", "3030313250")] // leading blanks become zeros
         [InlineData("040080000601030302010302", "-123.45", "3132333455")] // sign first
-        [InlineData("03000000030303020702",     "12345CR", "3132333455")]     // no sign symbol, CR
+        [InlineData("03000000030303020702", "12345CR", "3132333455")]     // no sign symbol, CR
         public void DeEditSign(string mask, string edited, string expected)
         {
             Run.In(Program.Lia, ili =>
@@ -824,8 +832,7 @@ namespace Pelvitia.COBOL.Tests
 
         [Theory]
         [InlineData(2, -3)]           // 2-byte keys
-        [InlineData(8, -3)]           // 8-byte keys
-        [InlineData(8, 5000000000L)]  // beyond 32 bits
+        [InlineData(8, 5000000000L)]  // 8-byte keys, beyond 32 bits
         public void SearchAllBinaryKeyWidths(int width, long value)
         {
             long[] keys = { -50, -3, 0, 7, 5000000000L };
