@@ -8,7 +8,7 @@
  *
  * This header holds the declarations shared by the four source files:
  *   message.c     sessions, the request/response message format, the process mutex
- *   filemanager.c FileManager: request decoding, OPEN/CLOSE/UNLOCK/INQUIRE, shared files, locks
+ *   filemanager.c FileManager: request decoding, OPEN/CLOSE/UNLOCK, shared files, locks
  *   sequential.c  record sequential (fixed and variable) and line sequential files
  *   keyed.c       relative and indexed files
  */
@@ -37,21 +37,17 @@
 #define FM_REC_DELIMITER            16
 #define FM_POSITION                 17
 #define FM_KEY_DESCRIPTION          18
-#define FM_CLOSE_FLAGS              21
 #define FM_OPEN_FLAGS               22
 #define FM_POSITION_FLAGS           24
 #define FM_READ_FLAGS               25
-#define FM_WRITE_FLAGS              26
 #define FM_ADV_FLAGS                27
 #define FM_REC_LENGTH               30
 #define FM_REC_NUMBER               31
 #define FM_KEY_VALUE                32
-#define FM_COUNT_OF_RECORDS         33
 #define NUMBER_OF_FM_PARAMETER_TYPES 54
 
 /* function codes */
 #define FM_OPEN                     1
-#define FM_INQUIRE                  2
 #define FM_CLOSE                    3
 #define FM_DELETE_RANDOM            5
 #define FM_DELETE_LAST              6
@@ -72,7 +68,6 @@
 
 /* record delimiters */
 #define FMRD_LINE_SEQUENTIAL        1
-#define FMRD_BINARY_SEQUENTIAL      2
 
 /* key description flags */
 #define FMKEYF_DUPLICATES_ALLOWED   0x10
@@ -82,13 +77,11 @@
 #define FMOF_WRITE_EXTEND           0x00000020
 #define FMOF_LOCK_FILE              0x00000080
 #define FMOF_FILE_MUST_EXIST        0x00000100
-#define FMOF_MUST_NOT_EXIST         0x00000200
 #define FMOF_DELETE_OPERATIONS_ALLOWED  0x00000400
 #define FMOF_READ_OPERATIONS_ALLOWED    0x00000800
 #define FMOF_REWRITE_OPERATIONS_ALLOWED 0x00001000
 #define FMOF_WRITE_OPERATIONS_ALLOWED   0x00002000
 #define FMOF_SEQUENTIAL_ACCESS      0x00004000
-#define FMOF_RANDOM_ACCESS          0x00008000
 #define FMOF_ACCESS_MASK            0x0000c000
 #define FMOF_FORCE_FILE_TO_BE_EMPTY 0x00010000
 #define FMOF_VARIABLE_LENGTH_RECORDS 0x00400000
@@ -101,16 +94,13 @@
 #define FMPF_GREATER_EQUAL          0x30
 #define FMPF_LESS                   0x40
 #define FMPF_LESS_EQUAL             0x60
-#define FMPF_LAST                   0x70
 #define FMPF_CONDITION_MASK         0x70
 
 /* read flags */
-#define FMRF_COMPLETE_IF_RECORD_LOCKED   0x02
 #define FMRF_LOCK_PERMANENT              0x08
 #define FMRF_RECORD_SHOULD_NOT_BE_LOCKED 0x80
 
 /* advancing flags; the line count travels in bits 8-23 of the same value */
-#define FMAF_COUNTED_LINES          1
 #define FMAF_PAGE_SLEW              4
 #define FMAF_SLEW_AFTER_PRINT       128
 
@@ -151,7 +141,6 @@ int ms_init(msgscan* s, const uint8_t* buf, int type, uint32_t len);
 int ms_find(const msgscan* s, int type, const uint8_t** val, uint32_t* len);
 uint64_t ms_value(const uint8_t* val, uint32_t len);
 uint32_t fm_poolsize(uint32_t session);
-int fm_session_exists(uint32_t session);
 
 /* one decoded request */
 typedef struct fmreq {
@@ -166,8 +155,8 @@ typedef struct fmreq {
 /* the response to it */
 typedef struct fmresp {
     int err, info;
-    uint32_t handle, reclen, recnum, maxrl, minrl, oflags, count;
-    int has_handle, has_reclen, has_recnum, has_attr, has_count;
+    uint32_t handle, reclen, recnum, maxrl, minrl, oflags;
+    int has_handle, has_reclen, has_recnum, has_attr;
 } fmresp;
 
 /* files */
@@ -224,6 +213,8 @@ void lk_release(shfile* f, uint32_t me, int all);
 int fm_rdlock(fhandle* h, uint32_t rec, uint32_t flags);
 
 /* sequential.c */
+ssize_t rdfull(int fd, void* buf, size_t n, off_t off);
+int wrfull(int fd, const void* buf, size_t n, off_t off);
 int sq_read(fhandle* h, const fmreq* rq, fmresp* rs, uint8_t* rec);
 int sq_write(fhandle* h, const fmreq* rq, fmresp* rs, const uint8_t* rec);
 int sq_rewrite(fhandle* h, const fmreq* rq, fmresp* rs, const uint8_t* rec);
@@ -233,7 +224,6 @@ int sq_close(fhandle* h);
 int kf_open(shfile* f, const fmreq* rq, int fresh);
 void kf_free(shfile* f);
 void kf_reset(fhandle* h);
-uint32_t kf_count(shfile* f);
 int kf_read(fhandle* h, const fmreq* rq, fmresp* rs, uint8_t* rec);
 int kf_write(fhandle* h, const fmreq* rq, fmresp* rs, const uint8_t* rec);
 int kf_rewrite(fhandle* h, const fmreq* rq, fmresp* rs, const uint8_t* rec);

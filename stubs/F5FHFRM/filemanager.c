@@ -14,7 +14,7 @@
  *                    Answers FM_FILE_HANDLE and the file's FM_MAX_REC_LENGTH, FM_MIN_REC_LENGTH
  *                    and FM_OPEN_FLAGS (FMOF_VARIABLE_LENGTH_RECORDS); info 32516 when the file
  *                    did not exist and was created.
- *   FM_CLOSE, FM_UNLOCK, FM_INQUIRE (attributes and FM_COUNT_OF_RECORDS)   FM_FILE_HANDLE
+ *   FM_CLOSE, FM_UNLOCK   FM_FILE_HANDLE
  *   FM_READ_NEXT, FM_READ_PREVIOUS, FM_READ_RANDOM
  *                    FM_FILE_HANDLE, FM_MAX_REC_LENGTH (size of the record area), FM_READ_FLAGS,
  *                    relative: FM_REC_NUMBER; indexed: FM_POSITION (key of reference, 0 is the
@@ -124,7 +124,7 @@ int fm_rdlock(fhandle* h, uint32_t rec, uint32_t flags)
     if (flags & FMRF_RECORD_SHOULD_NOT_BE_LOCKED)
         return 0;
     if (lk_check(h->f, rec, h->id))
-        return (flags & FMRF_COMPLETE_IF_RECORD_LOCKED) ? 0 : VCFRLOCK;
+        return VCFRLOCK;
     return lk_take(h->f, rec, h->id, (flags & FMRF_LOCK_PERMANENT) != 0);
 }
 
@@ -327,16 +327,6 @@ static int fm_op(fhandle* h, const fmreq* rq, fmresp* rs, uint8_t* rec)
         return 0;
     case FM_UNLOCK:
         lk_release(h->f, h->id, 1);
-        return 0;
-    case FM_INQUIRE:
-        rs->maxrl = h->maxrl;
-        rs->minrl = h->minrl;
-        rs->oflags = h->varlen ? FMOF_VARIABLE_LENGTH_RECORDS : 0;
-        rs->has_attr = 1;
-        if (!seq) {
-            rs->count = kf_count(h->f);
-            rs->has_count = 1;
-        }
         return 0;
     case FM_READ_NEXT:
     case FM_READ_PREVIOUS:
@@ -542,8 +532,6 @@ int FileManager(uint64_t ConnectionEndpointIdentifier, uint8_t* Record, uint8_t*
         ok &= mb_num(&b, FM_MIN_REC_LENGTH, rs.minrl);
         ok &= mb_num(&b, FM_OPEN_FLAGS, rs.oflags);
     }
-    if (rs.has_count)
-        ok &= mb_num(&b, FM_COUNT_OF_RECORDS, rs.count);
     return ok ? 0 : -3;
 }
 

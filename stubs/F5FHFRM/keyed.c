@@ -41,39 +41,13 @@ static uint32_t get32le(const uint8_t* p)
     return p[0] | (uint32_t)p[1] << 8 | (uint32_t)p[2] << 16 | (uint32_t)p[3] << 24;
 }
 
-static int pwall(int fd, const void* b, size_t n, off_t off)
-{
-    size_t put = 0;
-    ssize_t r;
-    while (put < n) {
-        r = pwrite(fd, (const char*)b + put, n - put, off + (off_t)put);
-        if (r < 0) {
-            if (errno == EINTR)
-                continue;
-            return errno == ENOSPC || errno == EFBIG ? VCFNOSPC : -errno;
-        }
-        put += (size_t)r;
-    }
-    return 0;
-}
-
+/* Reads n bytes at off; what lies past the end of the file reads as zeros. */
 static int prall(int fd, void* b, size_t n, off_t off)
 {
-    size_t got = 0;
-    ssize_t r;
-    while (got < n) {
-        r = pread(fd, (char*)b + got, n - got, off + (off_t)got);
-        if (r < 0) {
-            if (errno == EINTR)
-                continue;
-            return -errno;
-        }
-        if (r == 0) {
-            memset((char*)b + got, 0, n - got);
-            break;
-        }
-        got += (size_t)r;
-    }
+    ssize_t got = rdfull(fd, b, n, off);
+    if (got < 0)
+        return -errno;
+    memset((char*)b + got, 0, n - (size_t)got);
     return 0;
 }
 
@@ -275,7 +249,7 @@ static int swrite(shfile* f, uint32_t n, uint32_t len, const uint32_t* seqs, con
     for (k = 0; k < f->nkeys; k++)
         put32le(b + 5 + 4 * k, seqs[k]);
     memcpy(b + sl, data, f->maxrl);
-    rc = pwall(f->fd, b, f->slot, soff(f, n));
+    rc = wrfull(f->fd, b, f->slot, soff(f, n));
     free(b);
     return rc;
 }
@@ -283,7 +257,7 @@ static int swrite(shfile* f, uint32_t n, uint32_t len, const uint32_t* seqs, con
 static int sclear(shfile* f, uint32_t n)
 {
     uint8_t z = 0;
-    return pwall(f->fd, &z, 1, soff(f, n));
+    return wrfull(f->fd, &z, 1, soff(f, n));
 }
 
 /* The record area of a write as a slot's data, completed with zeros. */
@@ -403,7 +377,7 @@ int kf_open(shfile* f, const fmreq* rq, int fresh)
                 put32le(segs + 20, (uint32_t)f->nkeys);
                 put32le(segs + 24, nseg);
                 kd_encode(f->key, f->nkeys, segs + HDR_FIXED);
-                rc = pwall(f->fd, segs, f->hdr, 0);
+                rc = wrfull(f->fd, segs, f->hdr, 0);
                 free(segs);
                 if (rc != 0)
                     return rc;
@@ -487,16 +461,6 @@ void kf_reset(fhandle* h)
     h->cur = 0;
     h->wnext = 0;
     h->haswkey = 0;
-}
-
-uint32_t kf_count(shfile* f)
-{
-    uint32_t n, c = 0;
-    if (f->org == FMFO_INDEXED)
-        return f->nkeys > 0 ? f->idx[0].n : 0;
-    for (n = 1; n <= f->nslots; n++)
-        c += isused(f, n);
-    return c;
 }
 
 /* ---- positioning ---- */
@@ -636,7 +600,6 @@ int kf_start(fhandle* h, const fmreq* rq, fmresp* rs)
         case FMPF_GREATER: n = rel_seek(f, n + 1, 1); break;
         case FMPF_LESS_EQUAL: n = n ? rel_seek(f, n, -1) : 0; break;
         case FMPF_LESS: n = n > 1 ? rel_seek(f, n - 1, -1) : 0; break;
-        case FMPF_LAST: n = rel_seek(f, f->nslots, -1); break;
         default: n = rel_seek(f, 1, 1); break;
         }
         if (n == 0)
@@ -654,7 +617,7 @@ int kf_start(fhandle* h, const fmreq* rq, fmresp* rs)
     x = &f->idx[k];
     klen = f->key[k].len;
     cl = rq->has_key && rq->keylen < klen ? rq->keylen : klen;
-    if (cond != FMPF_FIRST && cond != FMPF_LAST && (!rq->has_key || cl == 0))
+    if (cond != FMPF_FIRST && (!rq->has_key || cl == 0))
         return VCFNOREC;
     switch (cond) {
     case FMPF_EQUAL:
@@ -667,7 +630,6 @@ int kf_start(fhandle* h, const fmreq* rq, fmresp* rs)
     case FMPF_GREATER: j = ix_bound(x, rq->keyval, cl, 0, 0, 1); break;
     case FMPF_LESS_EQUAL: j = (long)ix_bound(x, rq->keyval, cl, 0, 0, 1) - 1; break;
     case FMPF_LESS: j = (long)ix_bound(x, rq->keyval, cl, 0, 0, 0) - 1; break;
-    case FMPF_LAST: j = (long)x->n - 1; break;
     default: j = 0; break;
     }
     if (j < 0 || (uint32_t)j >= x->n)

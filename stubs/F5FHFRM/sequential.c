@@ -18,7 +18,8 @@
 #include <unistd.h>
 #include "f5fhfrm.h"
 
-static ssize_t rdfull(int fd, void* buf, size_t n, off_t off)
+/* Reads up to n bytes at off; returns how many, fewer only at the end of the file. */
+ssize_t rdfull(int fd, void* buf, size_t n, off_t off)
 {
     size_t got = 0;
     ssize_t r;
@@ -36,7 +37,8 @@ static ssize_t rdfull(int fd, void* buf, size_t n, off_t off)
     return (ssize_t)got;
 }
 
-static int wrfull(int fd, const void* buf, size_t n, off_t off)
+/* Writes n bytes at off; returns 0, VCFNOSPC or a negative error number. */
+int wrfull(int fd, const void* buf, size_t n, off_t off)
 {
     size_t put = 0;
     ssize_t r;
