@@ -76,8 +76,8 @@ namespace Pelvitia.COBOL.Runtime.IO.FileControl
         /// <summary>
         /// Function codes of FileCommon.IOcmfwa: allocate (ZCGFWA) and free (ZCFFWA) the work area.
         /// </summary>
-        public const int CMFWARQ = 4;
-        public const int CMFWAFR = 8;
+        public const int CMFWARQ = FileCommon.ZCGFWA;
+        public const int CMFWAFR = FileCommon.ZCFFWA;
 
         /// <summary>
         /// Function code passed to FileCommon.JMP5IOER for statement errors (ZCUSUALY).

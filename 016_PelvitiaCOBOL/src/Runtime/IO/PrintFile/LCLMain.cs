@@ -139,9 +139,9 @@ namespace Pelvitia.COBOL.Runtime.IO.PrintFile {
 	internal static class LCLDB {
 		internal const int LCPCOK = 0;
 		internal const int LCPCERR = -1;
-		internal const int LCPFWAN = 4;
-		internal const int LCPFWAD = 8;
-		internal const int LCPISTA = 0x100;
+		internal const int LCPFWAN = FileCommon.ZCGFWA;
+		internal const int LCPFWAD = FileCommon.ZCFFWA;
+		internal const int LCPISTA = FMB1cm.STERMIN;
 	}
 
 	/// <summary>

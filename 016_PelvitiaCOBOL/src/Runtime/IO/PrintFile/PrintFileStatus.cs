@@ -10,10 +10,10 @@ namespace Pelvitia.COBOL.Runtime.IO.PrintFile
     internal static class FileStatus2
     {
         internal const byte NoAssociatedRetryCondition = 0x00;
-        internal const byte OpenCloseLibrary = 0x04;
+        internal const byte OpenCloseLibrary = FileCommon.FC1SCND;
         internal const byte RecordLockError = 0x08;
-        internal const byte OpenCloseOtherError = 0x20;
-        internal const byte OpenCloseError = 0x40;
+        internal const byte OpenCloseOtherError = FileCommon.FC1STCL;
+        internal const byte OpenCloseError = FileCommon.FC1STPS;
     }
 
     /// <summary>
@@ -30,9 +30,9 @@ namespace Pelvitia.COBOL.Runtime.IO.PrintFile
     /// </summary>
     internal static class FmOpenStatus
     {
-        internal const byte OpenFileBlocked = 0x08;
-        internal const byte OpenLocked = 0x40;
-        internal const byte OpenOCFWAHasBeenAssigned = 0x80;
+        internal const byte OpenFileBlocked = FMB1cm.RCBBLOCK;
+        internal const byte OpenLocked = FMB1cm.RCBLOCK;
+        internal const byte OpenOCFWAHasBeenAssigned = FMB1cm.RCBOPND;
     }
 
     /// <summary>
@@ -49,7 +49,7 @@ namespace Pelvitia.COBOL.Runtime.IO.PrintFile
     /// </summary>
     internal static class FileException
     {
-        internal const int AddressFailure = 0x100;
+        internal const int AddressFailure = FMB1cm.STERMIN;
     }
 
     /// <summary>
@@ -58,8 +58,8 @@ namespace Pelvitia.COBOL.Runtime.IO.PrintFile
     /// </summary>
     internal static class PrintFileControl
     {
-        internal const int ZCCLOD = 4;
-        internal const int ZCCFWA = 8;
+        internal const int ZCCLOD = FileCommon.ZCGFWA;
+        internal const int ZCCFWA = FileCommon.ZCFFWA;
         internal const int ZCITERR = -1;
         internal const int ZCIWTER = -2;
     }
