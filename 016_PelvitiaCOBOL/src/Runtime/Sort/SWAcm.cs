@@ -188,10 +188,6 @@ namespace Pelvitia.COBOL.Runtime.Sort
     public BSRTKEY swabskey;
     public BSRTOPT swabsopt;
 
-    public SWAcm()
-    {
-    }
-
     /// <summary>
     /// Copies swabsrec into obj_bsrec64 before it is marshalled to the library.
     /// </summary>
