@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using Pelvitia.COBOL.Runtime.IO.FileControl;
 
 namespace Pelvitia.COBOL.Tests
 {
@@ -60,6 +61,24 @@ namespace Pelvitia.COBOL.Tests
         internal FileDescription Extension(byte[] bytes)
         {
             return Put(6, BitConverter.GetBytes((short)Add(bytes)));
+        }
+
+        /// <summary>
+        /// A RELATIVE KEY PIC 9(4) (external decimal, 4 bytes, 4 digits): fm2flag4 NF142C, the
+        /// record of the key's data name at +4 (name offset, name length, 4 attribute bytes) and
+        /// the key format extension.
+        /// </summary>
+        internal FileDescription RelativeKey(string keyName)
+        {
+            Put(3, new byte[] { FMB1cm.NF142C });
+            byte[] name = Encoding.ASCII.GetBytes(keyName);
+            byte[] record = new byte[12];
+            BitConverter.GetBytes(Add(name)).CopyTo(record, 0);
+            BitConverter.GetBytes(name.Length).CopyTo(record, 4);
+            record[8] = 2;
+            record[9] = 4;
+            Put(4, BitConverter.GetBytes((short)Add(record)));
+            return Extension(new byte[] { 2, 4, 4, 0 });
         }
 
         internal byte[] Bytes

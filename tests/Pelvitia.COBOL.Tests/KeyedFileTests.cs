@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using Pelvitia.COBOL;
 using Pelvitia.COBOL.Runtime.IO.FileControl;
 using Pelvitia.COBOL.Runtime.IO.RecordFile;
 using Pelvitia.COBOL.Runtime.ProgramControl;
@@ -147,61 +146,11 @@ namespace Pelvitia.COBOL.Tests
         #region FMB2 as the compiler writes it
 
         /// <summary>
-        /// The file description of one FD (layout at the top of FMB1cm): ASSIGN to an environment
-        /// variable, the organisation extension at fm2fm2xd and, for a relative file, the record of
-        /// the RELATIVE KEY's data name.
-        /// </summary>
-        private static byte[] Description(byte organization, byte access, int maxrl, string ddname,
-            byte flag4, byte[] extension, byte[] second)
-        {
-            byte[] fdname = Encoding.ASCII.GetBytes("KEYED-FILE");
-            byte[] assign = Encoding.ASCII.GetBytes(ddname);
-            int fdofs = 32;
-            int asofs = fdofs + fdname.Length;
-            int xdofs = (asofs + assign.Length + 3) & ~3;
-            int secofs = second == null ? 0 : (xdofs + extension.Length + 3) & ~3;
-            byte[] fmb2 = new byte[(secofs == 0 ? xdofs + extension.Length : secofs + second.Length)];
-            fmb2[0] = organization;
-            fmb2[2] = access;
-            fmb2[3] = flag4;
-            BitConverter.GetBytes((short)secofs).CopyTo(fmb2, 4);
-            BitConverter.GetBytes((short)xdofs).CopyTo(fmb2, 6);
-            BitConverter.GetBytes(maxrl).CopyTo(fmb2, 8);
-            BitConverter.GetBytes(maxrl).CopyTo(fmb2, 12);
-            BitConverter.GetBytes((short)fdofs).CopyTo(fmb2, 16);
-            BitConverter.GetBytes((short)asofs).CopyTo(fmb2, 18);
-            BitConverter.GetBytes(fdname.Length).CopyTo(fmb2, 20);
-            BitConverter.GetBytes(assign.Length).CopyTo(fmb2, 24);
-            fmb2[28] = 0;
-            fmb2[29] = 0;
-            fdname.CopyTo(fmb2, fdofs);
-            assign.CopyTo(fmb2, asofs);
-            extension.CopyTo(fmb2, xdofs);
-            if (second != null)
-            {
-                // Offsets inside the extensions count from the start of the description.
-                for (int i = 0; i < second.Length; i++)
-                {
-                    fmb2[secofs + i] = second[i];
-                }
-                BitConverter.GetBytes(BitConverter.ToInt32(second, 0) + secofs).CopyTo(fmb2, secofs);
-            }
-            return fmb2;
-        }
-
-        /// <summary>
-        /// A relative file with a RELATIVE KEY PIC 9(4) (external decimal, 4 bytes, 4 digits).
+        /// A relative file with a RELATIVE KEY PIC 9(4), ASSIGNed to an environment variable.
         /// </summary>
         private static byte[] RelativeDescription(byte access, int maxrl, string ddname)
         {
-            byte[] keyname = Encoding.ASCII.GetBytes("REL-KEY");
-            byte[] second = new byte[12 + keyname.Length];
-            BitConverter.GetBytes(12).CopyTo(second, 0);
-            BitConverter.GetBytes(keyname.Length).CopyTo(second, 4);
-            second[8] = 2;
-            second[9] = 4;
-            keyname.CopyTo(second, 12);
-            return Description(0x50, access, maxrl, ddname, FMB1cm.NF142C, new byte[] { 2, 4, 4, 0 }, second);
+            return new FileDescription(FileDescription.Relative, access, maxrl, maxrl, "KEYED-FILE", ddname).RelativeKey("REL-KEY").Bytes;
         }
 
         /// <summary>
@@ -210,17 +159,21 @@ namespace Pelvitia.COBOL.Tests
         /// </summary>
         private static byte[] IndexedDescription(byte access, int maxrl, string ddname, params (int position, int length, bool duplicates)[] keys)
         {
+            FileDescription d = new FileDescription(FileDescription.Indexed, access, maxrl, maxrl, "KEYED-FILE", ddname);
             // Extension: alternate key count, segment count, offset of the key table; then the key
-            // table (16 bytes a key) and the segment lists (8 bytes a segment).
+            // table (16 bytes a key) and the segment lists (8 bytes a segment). The offsets count
+            // from the start of the description, where the extension starts at xd.
+            int xd = d.Bytes.Length;
             int count = keys.Length;
             byte[] extension = new byte[8 + 16 * count + 8 * count];
             BitConverter.GetBytes((short)(count - 1)).CopyTo(extension, 0);
             BitConverter.GetBytes((short)count).CopyTo(extension, 2);
+            BitConverter.GetBytes(xd + 8).CopyTo(extension, 4);
             for (int i = 0; i < count; i++)
             {
                 int entry = 8 + 16 * i;
                 int segment = 8 + 16 * count + 8 * i;
-                BitConverter.GetBytes(segment).CopyTo(extension, entry);
+                BitConverter.GetBytes(xd + segment).CopyTo(extension, entry);
                 BitConverter.GetBytes((short)1).CopyTo(extension, entry + 4);
                 BitConverter.GetBytes((short)keys[i].length).CopyTo(extension, entry + 6);
                 BitConverter.GetBytes((short)i).CopyTo(extension, entry + 8);
@@ -229,16 +182,7 @@ namespace Pelvitia.COBOL.Tests
                 BitConverter.GetBytes(keys[i].position).CopyTo(extension, segment);
                 extension[segment + 5] = (byte)keys[i].length;
             }
-            byte[] fmb2 = Description(0x60, access, maxrl, ddname, 0, extension, null);
-            // The table offsets count from the start of the description too.
-            int xd = BitConverter.ToInt16(fmb2, 6);
-            BitConverter.GetBytes(xd + 8).CopyTo(fmb2, xd + 4);
-            for (int i = 0; i < count; i++)
-            {
-                int entry = xd + 8 + 16 * i;
-                BitConverter.GetBytes(BitConverter.ToInt32(fmb2, entry) + xd).CopyTo(fmb2, entry);
-            }
-            return fmb2;
+            return d.Extension(extension).Bytes;
         }
 
         #endregion

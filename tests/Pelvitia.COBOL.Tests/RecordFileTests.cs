@@ -347,21 +347,10 @@ namespace Pelvitia.COBOL.Tests
             Assert.Equal("00|93|41|00|91|90", result);
         }
 
-        /// <summary>
-        /// A relative file with a RELATIVE KEY, as FMBE keeps it: the key name record (name
-        /// offset, name length, 4 attribute bytes) and the key format extension.
-        /// </summary>
+        /// <summary>A relative file with a RELATIVE KEY, whose name FMBE keeps.</summary>
         private static byte[] Relative(string fd, string keyName, int max)
         {
-            FileDescription d = new FileDescription(FileDescription.Relative, FMB1cm.FC2DYN, max, max, fd, "RFEXT2");
-            d.Put(3, new byte[] { FMB1cm.NF142C });
-            int name = d.Add(System.Text.Encoding.ASCII.GetBytes(keyName));
-            byte[] record = new byte[12];
-            BitConverter.GetBytes(name).CopyTo(record, 0);
-            BitConverter.GetBytes(keyName.Length).CopyTo(record, 4);
-            record[8] = 1;
-            d.Put(4, BitConverter.GetBytes((short)d.Add(record)));
-            return d.Extension(new byte[] { 1, 4, 8, 0 }).Bytes;
+            return new FileDescription(FileDescription.Relative, FMB1cm.FC2DYN, max, max, fd, "RFEXT2").RelativeKey(keyName).Bytes;
         }
 
         /// <summary>
