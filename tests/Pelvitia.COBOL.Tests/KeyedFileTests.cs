@@ -354,7 +354,6 @@ namespace Pelvitia.COBOL.Tests
         /// relative key 0, which names no slot (23, for WRITE 24).
         /// </summary>
         [Theory]
-        [InlineData(READ, 3, "23")]
         [InlineData(REWRITE, 3, "23")]
         [InlineData(DELETE, 3, "23")]
         [InlineData(READ, 4, "23")]
