@@ -53,11 +53,6 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
         private const int ZCEROCPE = 32546;
 
         /// <summary>
-        /// The C9032001IOaERROR row of FileCommon, reported for an unknown I/O error.
-        /// </summary>
-        private const int ZCFSIOER = 4;
-
-        /// <summary>
         /// The work area of the session: request buffer and session handle.
         /// </summary>
         private readonly VWA zavwa = new VWA();
@@ -470,7 +465,7 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
         public override int override_zcsetfdb(RCB zarcb, FMB1cm zafmb1ref, ACBX zsacbxa)
         {
             zafmb1ref.fm1insch = "FDBK=" + zsacbxa.axcerror.ToString();
-            return (ZCFSIOER);
+            return (FileCommon.C9032001IOaERROR);
         }
 
         /******************************************************************************/
