@@ -324,43 +324,9 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl
         /// </summary>
         private static void yOpenFile(ILI zaili, String zaddname)
         {
-            /*
-            * Get the FileName that corresponds to DD_Name from EnvironmentVariable or LocalStorage.
-            */
-            String zaFileName;
-            Exception zaex;
+            String zaFileName = Accept.yGetFileName(zaili, zaddname);
             FileStream fs = null;
             String zamsg;
-            String zadepend = "NOT ASSIGNED";
-
-            zaFileName = COBOLEnvironment.JMP1GENV(zaili.ILILIAA.LIAPCBA, zaddname, 0, out zaex);
-            if (zaFileName != null)
-            {
-                String zaret;
-                int zarc = COBOLConnectionString.JMP1GTFP(zaili.ILIRCBA.RCBWPCBA, zaFileName, out zaret, out zaex);
-                if (zarc == 0)
-                {
-                    zaFileName = zaret;
-                }
-                else
-                {
-                    zaFileName = null;
-                    if (zarc == -2)
-                    {
-                        zadepend = "LOCALSTORAGE ERROR";
-                    }
-                    else if (zarc == -1)
-                    {
-                        zadepend = "INVALID LOCALSTORAGE ASSIGN";
-                    }
-                }
-            }
-            if (zaFileName == null)
-            {
-                /* FileName read fail */
-                zamsg = COBOLMessage.JMP1MESS(zaili.ILIRCBA, 1, (uint)0, zaex, new String[] { zaddname, zadepend });
-                Abend.JMP1ABND(zaili.ILIRCBA, 1, zamsg, zaex);
-            }
             /*=================================================
              * File output
              */

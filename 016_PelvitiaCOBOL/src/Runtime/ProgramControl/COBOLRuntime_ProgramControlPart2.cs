@@ -487,17 +487,17 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl
         }
 
         /// <summary>
-        /// Maps the DD name to a file path and opens it for shared reading. Any failure abends with
-        /// code 1, naming the DD and the reason.
+        /// The file path of a DD name: the value of the environment variable of that name, resolved
+        /// as an assignment (local storage). Abends with code 1, naming the DD and the reason, when
+        /// there is none. DISPLAY UPON SYSOUT maps its DD name the same way.
         /// </summary>
-        private static void yOpenFile(ILI zaili, String zaddname)
+        internal static String yGetFileName(ILI zaili, String zaddname)
         {
             /*
             * Get the FileName that corresponds to DD_Name from EnvironmentVariable or LocalStorage.
             */
             String zaFileName;
             Exception zaex;
-            FileStream fs = null;
             String zamsg;
             String zadepend = "NOT ASSIGNED";
 
@@ -534,6 +534,18 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl
                 zamsg = COBOLMessage.JMP1MESS(zaili.ILIRCBA, 1, (uint)0, zaex, new String[] { zaddname, zadepend });
                 Abend.JMP1ABND(zaili.ILIRCBA, 1, zamsg, zaex);
             }
+            return zaFileName;
+        }
+
+        /// <summary>
+        /// Maps the DD name to a file path and opens it for shared reading. Any failure abends with
+        /// code 1, naming the DD and the reason.
+        /// </summary>
+        private static void yOpenFile(ILI zaili, String zaddname)
+        {
+            String zaFileName = yGetFileName(zaili, zaddname);
+            FileStream fs = null;
+            String zamsg;
             /*=================================================
              * File input
              */
