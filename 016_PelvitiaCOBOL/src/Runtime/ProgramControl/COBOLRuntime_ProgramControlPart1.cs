@@ -5,8 +5,6 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl
     using System.Reflection;
     using System.Text;
     using System.IO;
-    using Pelvitia.COBOL.Runtime;
-    using Pelvitia.COBOL;
 
     /// <summary>
     /// DISPLAY statement, the counterpart of Accept.JMP2ACCP.

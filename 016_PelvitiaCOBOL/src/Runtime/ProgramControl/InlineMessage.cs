@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 
-
 namespace Pelvitia.COBOL.Runtime.ProgramControl {
 
 	/// <summary>

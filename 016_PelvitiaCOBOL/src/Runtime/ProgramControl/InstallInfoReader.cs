@@ -3,7 +3,6 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl
     using System;
     using System.Configuration;
     using System.Globalization;
-    using System.Reflection;
     using Pelvitia.COBOL.Configuration;
 
     /// <summary>
