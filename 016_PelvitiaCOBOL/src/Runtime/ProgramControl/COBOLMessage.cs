@@ -123,8 +123,6 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl
             yAdd(106, 'I', "The job control text has no lines.");
             yAdd(170, 'U', "{0} cannot be used while the runtime is hosted in the database server.");
             yAdd(171, 'U', "{0} cannot be used in the cloud environment.");
-            yAdd(181, 'U', "The inline message number is invalid.");
-            yAdd(182, 'U', "The number of inline message inserts is invalid.");
             yAdd(200, ZCSEVINS, "The end of the SYSIN input was reached.");
             yAdd(204, 'I', "Job step {0} of {1} starts. {2} {3}");
             yAdd(221, 'I', "{0} {1}");
@@ -171,11 +169,10 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl
             yAdd(370, 'U', "The SQL environment cannot be used. {0}");
             yAdd(371, 'U', "The SQL setting {0} is not defined.");
             yAdd(372, 'U', "The data provider cannot be used. {0}");
-            yAdd(373, 'U', "{0} cannot be executed in this state.");
+            yAdd(373, 'U', "The connection cannot be opened. {0}");
             yAdd(374, 'U', "The SQL statement code is not supported.");
             yAdd(375, 'U', "The connection scope is invalid. {0}");
-            yAdd(376, 'U', "The connection cannot be established. {0}");
-            yAdd(377, 'U', "{0} failed.");
+            yAdd(377, 'U', "{0} cannot be executed in this environment.");
             /* SORT, MERGE */
             yAdd(600, ZCSEVINS, "SORT/MERGE: there is not enough memory.");
             yAdd(601, ZCSEVINS, "SORT/MERGE failed. {0}");
