@@ -25,7 +25,7 @@ namespace Pelvitia.COBOL.Tests
             Assert.Equal(result, CoreDomain.Run(null, null, new[] { "@CBR_JOBDATE", jobdate }, EnterMain));
         }
 
-        private static string EnterMain(string arg)
+        private static string EnterMain()
         {
             return Quiet(() => COREMAIN.Procedure((ili, entry) => entry));
         }
@@ -38,7 +38,7 @@ namespace Pelvitia.COBOL.Tests
             Assert.Equal(result, CoreDomain.Run(option == null ? null : new[] { "@CBR_DECIMAL_OPTION", option }, null, null, EnterDecimal));
         }
 
-        private static string EnterDecimal(string arg)
+        private static string EnterDecimal()
         {
             return Quiet(() => COREMAIN.Procedure((ili, entry) => COREDEC.Procedure((dec, exit) => exit)));
         }
@@ -108,7 +108,7 @@ namespace Pelvitia.COBOL.Tests
                 CoreDomain.Run(new[] { "COREBADF", "/nonexistent/corebadf.txt" }, null, null, Unassigned));
         }
 
-        private static string Unassigned(string arg)
+        private static string Unassigned()
         {
             return COREMAIN.Procedure((ili, entry) =>
             {
@@ -128,7 +128,7 @@ namespace Pelvitia.COBOL.Tests
                 CoreDomain.Run(null, new[] { "COREBAD", "corebad.dll" }, null, CallRules));
         }
 
-        private static string CallRules(string arg)
+        private static string CallRules()
         {
             return COREMAIN.Procedure((ili, entry) => string.Join("|",
                 Call(ili, "CORENEST").Program.Invoke(null, null),

@@ -211,7 +211,7 @@ namespace Pelvitia.COBOL.Tests
             Assert.Equal("8|16|0:config      |0:process only", r);
         }
 
-        private static string RunUnit(string arg)
+        private static string RunUnit()
         {
             return COREMAIN.Procedure((ili, entry) =>
             {
@@ -280,7 +280,7 @@ namespace Pelvitia.COBOL.Tests
             }
         }
 
-        private static string SysoutFile(string arg)
+        private static string SysoutFile()
         {
             return COREMAIN.Procedure((ili, entry) =>
             {
@@ -306,7 +306,7 @@ namespace Pelvitia.COBOL.Tests
             return text.PadRight(length).Substring(0, length);
         }
 
-        private static string AcceptAll(string arg)
+        private static string AcceptAll()
         {
             string r = null;
             Console("NAME\nA LINE LONGER THAN THE ITEM\n", () => r = COREMAIN.Procedure((ili, entry) =>
@@ -336,7 +336,7 @@ namespace Pelvitia.COBOL.Tests
             }
         }
 
-        private static string SysinFile(string arg)
+        private static string SysinFile()
         {
             string r = null;
             var console = Console(null, () => r = COREMAIN.Procedure((ili, entry) =>
@@ -364,7 +364,7 @@ namespace Pelvitia.COBOL.Tests
             }
         }
 
-        private static string CallByName(string arg)
+        private static string CallByName()
         {
             return COREMAIN.Procedure((ili, entry) =>
             {
@@ -481,11 +481,11 @@ namespace Pelvitia.COBOL.Tests
     {
         internal static readonly string Bin = Path.GetDirectoryName(new Uri(typeof(COBOLData).Assembly.CodeBase).LocalPath);
 
-        public string Call(Func<string, string> body, string arg)
+        public string Call(Func<string> body)
         {
             try
             {
-                return body(arg);
+                return body();
             }
             catch (Exception e)
             {
@@ -493,7 +493,7 @@ namespace Pelvitia.COBOL.Tests
             }
         }
 
-        internal static string Run(string[] environment, string[] entries, string[] process, Func<string, string> body, string arg = null)
+        internal static string Run(string[] environment, string[] entries, string[] process, Func<string> body)
         {
             string dir = Path.Combine(Path.GetTempPath(), "coredomain-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
@@ -518,7 +518,7 @@ namespace Pelvitia.COBOL.Tests
             try
             {
                 CoreDomain runner = (CoreDomain)domain.CreateInstanceAndUnwrap(typeof(CoreDomain).Assembly.FullName, typeof(CoreDomain).FullName);
-                return runner.Call(body, arg);
+                return runner.Call(body);
             }
             finally
             {
