@@ -213,31 +213,15 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl
 
         /// <summary>
         /// ACCEPT FROM ARGUMENT-VALUE: command-line argument zaindex (1 is the first argument
-        /// after the program), or null when there is no such argument.
+        /// after the program) of the command line JMP1OPAL kept, or null when there is no such
+        /// argument (with the exception when the command line could not be read).
         /// </summary>
         public static string GetArgumentValue(RCB zarcb, uint zaindex, out Exception zaexcp)
         {
-            zaexcp = null;
             PCB zapcb = zarcb.RCBWPCBA;
             string[] zaargs = zapcb.PCBWCMDL;
-            if (zapcb.PCBWARGEXP != null)
-            {
-                zaexcp = zapcb.PCBWARGEXP;
-                return null;
-            }
-            if (zaargs == null)
-            {
-                try
-                {
-                    zaargs = System.Environment.GetCommandLineArgs();
-                }
-                catch (Exception e)
-                {
-                    zaexcp = e;
-                    return null;
-                }
-            }
-            if (zaindex < 1 || zaindex >= zaargs.Length)
+            zaexcp = zapcb.PCBWARGEXP;
+            if (zaargs == null || zaindex < 1 || zaindex >= zaargs.Length)
             {
                 return null;
             }
