@@ -29,7 +29,7 @@ namespace Pelvitia.COBOL.Runtime.Subroutines
         private const long RANDOM_MODULUS = 2147483647;
         private const long RANDOM_MULTIPLIER = 950706376;
 
-        // コンストラクタ
+        // Constructor
         public CompatibleLE()
         {
             // Heap 0 is the default user heap and always exists; created heaps get 1, 2, ...
@@ -105,13 +105,11 @@ namespace Pelvitia.COBOL.Runtime.Subroutines
                     {
                         return setFC(ref zaFC, FEEDBACK_VALUES.CEE0P8);
                     }
-                    uint handle = hPointerManager.NewCOBOLBytes(size);
-                    if (handle == 0)
+                    if (Subroutine.MemoryAllocator.Alloc(zaAddress, size) != 0)
                     {
                         return setFC(ref zaFC, FEEDBACK_VALUES.CEE0PD);
                     }
-                    heap.Add(handle);
-                    setPointer(zaAddress, handle);
+                    heap.Add(getPointer(zaAddress));
                 }
                 return setFC(ref zaFC, FEEDBACK_VALUES.CEE000);
             }
@@ -171,18 +169,17 @@ namespace Pelvitia.COBOL.Runtime.Subroutines
                     {
                         return setFC(ref zaFC, FEEDBACK_VALUES.CEE0P8);
                     }
-                    uint new_handle = hPointerManager.NewCOBOLBytes(size);
-                    if (new_handle == 0)
+                    if (Subroutine.MemoryAllocator.Alloc(zaAddress, size) != 0)
                     {
                         return setFC(ref zaFC, FEEDBACK_VALUES.CEE0PD);
                     }
+                    uint new_handle = getPointer(zaAddress);
                     COBOLData old_area = hPointerManager.hPointerToCOBOLData(handle);
                     COBOLData new_area = hPointerManager.hPointerToCOBOLData(new_handle);
                     Buffer.BlockCopy(old_area.Block, old_area.Offset, new_area.Block, new_area.Offset, Math.Min(old_area.Length, new_area.Length));
                     heap.Remove(handle);
                     hPointerManager.DeleteCOBOLBytes(handle);
                     heap.Add(new_handle);
-                    setPointer(zaAddress, new_handle);
                 }
                 return setFC(ref zaFC, FEEDBACK_VALUES.CEE000);
             }
@@ -234,15 +231,7 @@ namespace Pelvitia.COBOL.Runtime.Subroutines
             return null;
         }
 
-        // The handle is kept little-endian in the 4-byte POINTER, as MemoryAllocator keeps it.
-        private static void setPointer(COBOLData zaAddress, uint handle)
-        {
-            zaAddress.Block[zaAddress.Offset] = (byte)handle;
-            zaAddress.Block[zaAddress.Offset + 1] = (byte)(handle >> 8);
-            zaAddress.Block[zaAddress.Offset + 2] = (byte)(handle >> 16);
-            zaAddress.Block[zaAddress.Offset + 3] = (byte)(handle >> 24);
-        }
-
+        // The handle is kept little-endian in the 4-byte POINTER, as MemoryAllocator.Alloc writes it.
         private static uint getPointer(COBOLData zaAddress)
         {
             return zaAddress.Block[zaAddress.Offset]
@@ -1187,7 +1176,7 @@ namespace Pelvitia.COBOL.Runtime.Subroutines
                             }
                             if (value == 0)
                             {
-                                return setError(ref FC, FEEDBACK_VALUES.CEE2EH);
+                                return setFC(ref FC, FEEDBACK_VALUES.CEE2EH);
                             }
                             setIntToTimeInInfo(ref time_infos[(int)(isMonth ? _KEYWORD_SAVE_TYPE.S_TYPE_M : _KEYWORD_SAVE_TYPE.S_TYPE_W)], no++, type, value);
                             pos += used;
@@ -1222,7 +1211,7 @@ namespace Pelvitia.COBOL.Runtime.Subroutines
                                 }
                                 if (value == 0)
                                 {
-                                    return setError(ref FC, FEEDBACK_VALUES.CEE2EH);
+                                    return setFC(ref FC, FEEDBACK_VALUES.CEE2EH);
                                 }
                                 setIntToTimeInInfo(ref time_infos[(int)keyword.savetype], no++, keyword.type, value);
                                 pos += used;
@@ -1243,7 +1232,7 @@ namespace Pelvitia.COBOL.Runtime.Subroutines
                                 }
                                 if (value == 0)
                                 {
-                                    return setError(ref FC, FEEDBACK_VALUES.CEE2EH);
+                                    return setFC(ref FC, FEEDBACK_VALUES.CEE2EH);
                                 }
                                 setIntToTimeInInfo(ref time_infos[(int)keyword.savetype], no++, keyword.type, value);
                                 pos += length;
@@ -1265,7 +1254,7 @@ namespace Pelvitia.COBOL.Runtime.Subroutines
                                 }
                                 if (found == null)
                                 {
-                                    return setError(ref FC, FEEDBACK_VALUES.CEE2ED);
+                                    return setFC(ref FC, FEEDBACK_VALUES.CEE2ED);
                                 }
                                 regin_ptr = found;
                                 setIntToTimeInInfo(ref time_infos[(int)keyword.savetype], no++, keyword.type, 0);
@@ -1286,7 +1275,7 @@ namespace Pelvitia.COBOL.Runtime.Subroutines
                                 }
                                 if (digits == 0)
                                 {
-                                    return setError(ref FC, FEEDBACK_VALUES.CEE2EH);
+                                    return setFC(ref FC, FEEDBACK_VALUES.CEE2EH);
                                 }
                                 setStrToTimeInInfo(ref time_infos[(int)keyword.savetype], no++, keyword.type, ref input, pos, digits);
                                 pos += digits;
@@ -1298,7 +1287,7 @@ namespace Pelvitia.COBOL.Runtime.Subroutines
                                 {
                                     if (pos + i >= in_length || !char.IsDigit(input[pos + i]))
                                     {
-                                        return setError(ref FC, FEEDBACK_VALUES.CEE2EH);
+                                        return setFC(ref FC, FEEDBACK_VALUES.CEE2EH);
                                     }
                                 }
                                 setStrToTimeInInfo(ref time_infos[(int)keyword.savetype], no++, keyword.type, ref input, pos, length);
@@ -1312,7 +1301,7 @@ namespace Pelvitia.COBOL.Runtime.Subroutines
                 {
                     if (input[pos] != ' ')
                     {
-                        return setError(ref FC, FEEDBACK_VALUES.CEE2EH);
+                        return setFC(ref FC, FEEDBACK_VALUES.CEE2EH);
                     }
                 }
                 return setTimeFromTimeInfo(time_infos, ref regin_ptr, ref date, FC);
@@ -1343,12 +1332,6 @@ namespace Pelvitia.COBOL.Runtime.Subroutines
                     }
                 }
                 return true;
-            }
-
-            private static int setError(ref COBOLData FC, byte[] code)
-            {
-                Buffer.BlockCopy(code, 0, FC.Block, FC.Offset, FC.Length);
-                return -1;
             }
         }
 
