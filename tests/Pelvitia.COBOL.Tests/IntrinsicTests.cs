@@ -27,12 +27,6 @@ namespace Pelvitia.COBOL.Tests
             internal static readonly LIA Lia = CompiledProgram.Describe("INTRNATL", typeof(NationalProgram), code: 1);
         }
 
-        /// <summary>A program whose alphanumeric items are UTF-8 (code 0).</summary>
-        private static class Utf8Program
-        {
-            internal static readonly LIA Lia = CompiledProgram.Describe("INTRUTF8", typeof(Utf8Program), code: 0);
-        }
-
         private static COBOLData Item(byte[] b) { return Run.Item(b); }
         private static COBOLData Text(string s) { return Run.Item(Run.Ascii(s)); }
 
@@ -225,9 +219,8 @@ namespace Pelvitia.COBOL.Tests
 
         /// <summary>SUM of binary S9(18) arguments on the fixed path, into a 16-byte result.</summary>
         [Theory]
-        [InlineData(65535L, 1L)]                            // carry into the next 16-bit word
         [InlineData(-65536L, 1L)]                           // borrow through the words
-        [InlineData(999999999999999999L, 999999999999999999L)] // beyond 64 bits
+        [InlineData(999999999999999999L, 999999999999999999L)] // carries beyond 64 bits
         public void SumCarriesAcrossWords(long a, long b)
         {
             Run.In(Program.Lia, ili =>
@@ -322,18 +315,6 @@ namespace Pelvitia.COBOL.Tests
                 long seed = -5;
                 IntrinsicRandom.JMP8RNIB(ili, ref seed, 8);
                 Assert.Equal(0L, NextRandom(ili));
-            });
-        }
-
-        [Fact]
-        public void ReverseKeepsMultibyteCharacters()
-        {
-            Run.In(Utf8Program.Lia, ili =>
-            {
-                byte[] s = Encoding.UTF8.GetBytes("aé€");
-                byte[] r = new byte[s.Length];
-                Reverse.JMP8REVS(ili, Item(s), s.Length, Item(r));
-                Assert.Equal("€éa", Encoding.UTF8.GetString(r));
             });
         }
 

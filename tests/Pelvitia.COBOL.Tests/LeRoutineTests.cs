@@ -24,16 +24,7 @@ namespace Pelvitia.COBOL.Tests
 
             internal static void Procedure(Action<ILI> body)
             {
-                ILI ili = new ILI(0, lia);
-                int code = Management.JMP1PLAN(ili, 0);
-                try
-                {
-                    body(ili);
-                }
-                finally
-                {
-                    Management.JMP1PLAN(ili, code);
-                }
+                Run.In(lia, body);
             }
         }
 
