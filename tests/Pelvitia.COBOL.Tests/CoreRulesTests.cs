@@ -31,6 +31,17 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Theory]
+        [InlineData(2, "abend JMP0097I-U A runtime component cannot be used. INVALID-LICENSE")]
+        [InlineData(3, "abend JMP0069I-U The program cannot run with this runtime. SOFTLOOK")]
+        [InlineData(9, "abend JMP0097I-U A runtime component cannot be used. INVALID-CODE-KEY")]
+        public void CodeKeysThatNeedALicenceFailWithoutOne(byte codeKey, string result)
+        {
+            byte[] option = CompiledProgram.Options();
+            option[13] = codeKey;
+            Assert.Equal(result, Quiet(() => Management.JMP1PLAI(option, new object[] { new byte[4] }, new[] { "CORELIC" }, null, typeof(CoreTests))));
+        }
+
+        [Theory]
         [InlineData(null, "abend JMP0075I-U The DECIMAL mode of the program does not match the environment. PGM=COREDEC ENV-DECIMAL(ELREREN) PGM-DECIMAL(MF)")]
         [InlineData("NOCHECK", "16")]
         public void ProgramOfAnotherDecimalModeAbendsUnlessUnchecked(string option, string result)
