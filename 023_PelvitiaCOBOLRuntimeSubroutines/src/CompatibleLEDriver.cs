@@ -406,7 +406,7 @@ namespace Pelvitia.COBOL.Runtime.Subroutines
                 int days = DateTimeCommon.getLilian(date) - base_days;
                 if (days < 1)
                 {
-                    return setFC(ref zaFC, FEEDBACK_VALUES.CEE2EB);
+                    return setFC(ref zaFC, FEEDBACK_VALUES.CEE2EH);
                 }
                 LE_COMMON.Int32toCbl(days, ref zaInteger_date);
                 return setFC(ref zaFC, FEEDBACK_VALUES.CEE000);
@@ -479,7 +479,7 @@ namespace Pelvitia.COBOL.Runtime.Subroutines
                 int lilian = DateTimeCommon.getLilian(time);
                 if (lilian < 1)
                 {
-                    return setFC(ref zaFC, FEEDBACK_VALUES.CEE2EB);
+                    return setFC(ref zaFC, FEEDBACK_VALUES.CEE2EH);
                 }
                 zaSeconds = DateTimeCommon.getSeconds(lilian, time);
                 return setFC(ref zaFC, FEEDBACK_VALUES.CEE000);
@@ -599,7 +599,7 @@ namespace Pelvitia.COBOL.Runtime.Subroutines
                                        LE_COMMON.CblToInt32(zaHours), LE_COMMON.CblToInt32(zaMinutes), LE_COMMON.CblToInt32(zaSeconds), LE_COMMON.CblToInt32(zaMillsecs));
                 if (time.year < 1582 || time.year > 9999)
                 {
-                    return setFC(ref zaFC, FEEDBACK_VALUES.CEE2ES);
+                    return setFC(ref zaFC, FEEDBACK_VALUES.CEE2EI);
                 }
                 if (time.month < 1 || time.month > 12)
                 {
@@ -628,7 +628,7 @@ namespace Pelvitia.COBOL.Runtime.Subroutines
                 int lilian = DateTimeCommon.getLilian(time);
                 if (lilian < 1)
                 {
-                    return setFC(ref zaFC, FEEDBACK_VALUES.CEE2ES);
+                    return setFC(ref zaFC, FEEDBACK_VALUES.CEE2EI);
                 }
                 zaOutput = DateTimeCommon.getSeconds(lilian, time);
                 return setFC(ref zaFC, FEEDBACK_VALUES.CEE000);
@@ -693,7 +693,7 @@ namespace Pelvitia.COBOL.Runtime.Subroutines
                 int window = LE_COMMON.CblToInt32(zaCentury_start);
                 if (window < 0 || window > 100)
                 {
-                    return setFC(ref zaFC, FEEDBACK_VALUES.CEE2E6);
+                    return setFC(ref zaFC, FEEDBACK_VALUES.CEE2F5);
                 }
                 DateTimeCommon.century_window = window;
                 return setFC(ref zaFC, FEEDBACK_VALUES.CEE000);
@@ -839,7 +839,7 @@ namespace Pelvitia.COBOL.Runtime.Subroutines
                 if (seed < 0 || seed >= RANDOM_MODULUS)
                 {
                     zarandom_no = -1;
-                    return setFC(ref zaFC, FEEDBACK_VALUES.CEE2EV);
+                    return setFC(ref zaFC, FEEDBACK_VALUES.CEE2ES);
                 }
                 if (seed == 0)
                 {

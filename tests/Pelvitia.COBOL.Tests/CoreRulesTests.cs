@@ -59,6 +59,7 @@ namespace Pelvitia.COBOL.Tests
         [InlineData("PLAN 12", "abend JMP0099I-U The program ended abnormally. CODE=9999")]
         [InlineData("IMES 3", "0")]
         [InlineData("IMES 3 ABEND", "abend JMP0221I-I COREMAIN ENDS")]
+        [InlineData("IMES 2 ABEND", "abend JMP0350I-I The job composition has no lines.")]
         [InlineData("IMES 5", "abend JMP0099I-U The program ended abnormally. CODE=0181")]
         [InlineData("IMES 3 TWO INSERTS", "abend JMP0099I-U The program ended abnormally. CODE=0182")]
         public void ProgramControlErrorsAndInlineMessagesWriteTheirMessageToStderr(string statement, string result)
@@ -72,6 +73,7 @@ namespace Pelvitia.COBOL.Tests
                     case "PLAN 12": return Management.JMP1PLAN(ili, 12);
                     case "IMES 3": return InlineMessage.JMP1IMES(ili, 3, 0x00010000u, "COREMAIN ENDS");
                     case "IMES 3 ABEND": return InlineMessage.JMP1IMES(ili, 3, 0x00010080u, "COREMAIN ENDS");
+                    case "IMES 2 ABEND": return InlineMessage.JMP1IMES(ili, 2, 0x00000080u);
                     case "IMES 5": return InlineMessage.JMP1IMES(ili, 5, 0x00010000u, "COREMAIN ENDS");
                     default: return InlineMessage.JMP1IMES(ili, 3, 0x00020000u, "COREMAIN", "ENDS");
                 }

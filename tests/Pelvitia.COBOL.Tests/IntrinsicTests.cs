@@ -182,6 +182,12 @@ namespace Pelvitia.COBOL.Tests
                 Unicode.JMP8CACP(ili, Item(Encoding.Unicode.GetBytes("Aé ")), 6, 0xC0, Text("iso-8859-1"), 10,
                     Item(display), 3, out converted);
                 Assert.Equal("41E920", Run.Hex(display));
+                // A result longer than its field stops at the field's end.
+                byte[] followed = Encoding.ASCII.GetBytes("..xy");
+                Unicode.JMP8CACP(ili, Item(Encoding.Unicode.GetBytes("ABCD")), 8, 0xC0, Text("iso-8859-1"), 10,
+                    Item(followed), 2, out converted);
+                Assert.Equal("ABxy", Encoding.ASCII.GetString(followed));
+
 
                 byte[] utf8 = new byte[8];
                 Unicode.JMP8UTF8(ili, Item(Encoding.Unicode.GetBytes("Aé€")), 6, Item(utf8), 8, out converted);

@@ -230,6 +230,30 @@ namespace Pelvitia.COBOL.Tests
             });
         }
 
+        /// <summary>R11: arguments out of range get the feedback code of their own condition.</summary>
+        [Fact]
+        public void DriverRangeErrors()
+        {
+            LETEST.Procedure(ili =>
+            {
+                COBOLData fc = Fc();
+                // A date before 15 October 1582: CEE2EH.
+                LE_HEAP_RCB.Invoke(rcb => rcb.RCBWPCBA.PCBWLEHPOBJ.CEEDAYS(VString("1582-10-14"), VString("YYYY-MM-DD"), Int(0), fc));
+                Assert.Equal("000309d15943454500000000", Token(fc));
+                // Year 1500: CEE2EI.
+                double seconds = 0;
+                LE_HEAP_RCB.Invoke(rcb => rcb.RCBWPCBA.PCBWLEHPOBJ.CEEISEC(Int(1500), Int(1), Int(1), Int(0), Int(0), Int(0), Int(0), ref seconds, fc));
+                Assert.Equal("000309d25943454500000000", Token(fc));
+                // A century window of 101: CEE2F5.
+                LE_HEAP_RCB.Invoke(rcb => rcb.RCBWPCBA.PCBWLEHPOBJ.CEESCEN(Int(101), fc));
+                Assert.Equal("000309e55943454500000000", Token(fc));
+                // A negative seed: CEE2ES.
+                double random = 0;
+                LE_HEAP_RCB.Invoke(rcb => rcb.RCBWPCBA.PCBWLEHPOBJ.CEERAN0(Int(-1), ref random, fc));
+                Assert.Equal("000309dc5943454500000000", Token(fc));
+            });
+        }
+
         /// <summary>R5: CEE3ABD ends the run unit with the abend code as exit code; run as a compiled program of its own.</summary>
         [Fact]
         public void AbendEndsTheRun()

@@ -700,6 +700,8 @@ namespace Pelvitia.COBOL.Tests
         [InlineData("1000", true, "7", false, "-142", "-6")]
         [InlineData("1000", false, "7", true, "-142", "6")]
         [InlineData("100000000", false, "100000000", false, "1", "0")]   // the trial quotient is corrected
+        [InlineData("1000000000000000000000000000005", false, "2000000000000000000000000000000", false, "0", "1000000000000000000000000000005")] // 31 remainder digits
+
         public void LargeDivide(string a, bool negA, string b, bool negB, string quotient, string remainder)
         {
             Run.In(Program.Lia, ili =>
@@ -852,8 +854,30 @@ namespace Pelvitia.COBOL.Tests
             });
         }
 
+        [Fact]
+        public void SearchAllUnsignedBinaryKeyTakesAnUnsignedValue()
+        {
+            // ASCENDING KEY 9(9) COMP-5 with the natural-number order flag: 0, 7, 2^31, 2^32-1.
+            uint[] keys = { 0, 7, 0x80000000u, 0xFFFFFFFFu };
+            byte[] table = new byte[16];
+            for (int i = 0; i < keys.Length; i++)
+            {
+                byte[] k = BitConverter.GetBytes(keys[i]);
+                Array.Reverse(k);
+                Buffer.BlockCopy(k, 0, table, 4 * i, 4);
+            }
+            const uint naturalAscending = 0x82 | (1 << 16) | (1u << 24);
+            Run.In(Program.Lia, ili =>
+            {
+                int offset;
+                Assert.Equal(0, Search(ili, table, 4, 4, naturalAscending, 0, 4, BitConverter.GetBytes(0x80000000u), out offset));
+                Assert.Equal(8, offset);
+            });
+        }
+
         [Theory]
         [InlineData("01U00A12C99I", 0x08, "015D", 0)]   // S999 trailing overpunch: -15, +1, +123, +999
+
         [InlineData("01U00A12C99I", 0x08, "015C", -1)]  // the sign takes part
         [InlineData("001012123999", 0x00, "012C", 3)]   // unsigned 999
         [InlineData("-123+001+012", 0x0E, "012C", 8)]   // S9(3) SIGN LEADING SEPARATE

@@ -133,6 +133,10 @@ namespace Pelvitia.COBOL.Tests
                     Assert.Equal(0, C_FILEINFO.Procedure(Data("c.txt".PadRight(60)), info));
                     Assert.Equal(3, BitConverter.ToInt32(info.Block, 0));
                     Assert.Equal(int.Parse(File.GetLastWriteTime(Path.Combine(sub, "c.txt")).ToString("yyyyMMdd")), BitConverter.ToInt32(info.Block, 4));
+                    // The time is HHMMSShh.
+                    File.SetLastWriteTime(Path.Combine(sub, "c.txt"), new DateTime(2024, 5, 6, 10, 20, 30, 450));
+                    Assert.Equal(0, C_FILEINFO.Procedure(Data("c.txt".PadRight(60)), info));
+                    Assert.Equal(10203045, BitConverter.ToInt32(info.Block, 8));
                     Assert.Equal(0, C_DELETE.Procedure(Data("c.txt".PadRight(60))));
                     Assert.False(File.Exists(Path.Combine(sub, "c.txt")));
                     Assert.Equal(1, C_DELETE.Procedure(Data("c.txt".PadRight(60))));
@@ -325,7 +329,7 @@ namespace Pelvitia.COBOL.Tests
                 Assert.Equal((6, 12), (start, end));
                 Assert.Equal(2, C_REGEXP.Procedure(6, match));
                 Assert.Equal(1, C_REGEXP.Procedure(7, match, 1, ref start, ref end));
-                Assert.Equal((5, 7), (start, end));
+                Assert.Equal((10, 12), (start, end));
                 Assert.Equal(0, C_REGEXP.Procedure(4, match));
                 Assert.Equal(-1, C_REGEXP.Procedure(3, regex, Data("none"), 0, ref start, ref end));
                 Assert.Equal(14, C_REGEXP.Procedure(20));

@@ -439,17 +439,15 @@ namespace Pelvitia.COBOL.Subroutines {
 		}
 
 		/// <summary>
-		/// Packs a time as HHmmss followed by milliseconds, e.g. 13:04:05.250 gives 130405250. The
-		/// milliseconds take two decimal places but range up to 999, so values of 100 or more carry
-		/// into the seconds digits.
+		/// Packs a time as HHmmss followed by hundredths of a second, e.g. 13:04:05.250 gives
+		/// 13040525.
 		/// </summary>
 		internal static int ConvertTimeInt(DateTime zadt) {
-			return ((zadt.Hour * 100 + zadt.Minute) * 100 + zadt.Second) * 100 + zadt.Millisecond;
+			return ((zadt.Hour * 100 + zadt.Minute) * 100 + zadt.Second) * 100 + zadt.Millisecond / 10;
 		}
 
 		internal static String ConvertDateTime(DateTime zadt) {
-			// The time is added to the date shifted by 8 digits, so a millisecond value of three
-			// digits makes the time part 9 digits and spill into the date's last digit.
+			// The time (HHMMSShh) takes the last 8 digits, after the date.
 			return (ConvertDateInt(zadt) * 100000000L + ConvertTimeInt(zadt)).ToString();
 		}
 

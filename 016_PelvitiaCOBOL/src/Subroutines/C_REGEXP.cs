@@ -335,8 +335,7 @@ namespace Pelvitia.COBOL.Subroutines
 
         /// <summary>
         /// Group 0 here is the first sub-pattern, which is why 1 is added to the index. Offsets are
-        /// 1-based bytes measured from the start of the match text, not from the start of the
-        /// searched string.
+        /// 1-based bytes measured from the start of the searched string, as the match's are.
         /// </summary>
         private static int C_REGEXP_7_GETMATCH(int zaMatchHandle, int zaGroup, out int zaIdxStart, out int zaIdxEnd)
         {
@@ -354,7 +353,8 @@ namespace Pelvitia.COBOL.Subroutines
                 return GETMATCH_ERROR;
             }
 
-            string sPrevious = m.ToString().Substring(0, m.Groups[iGroup].Index - m.Index);
+            // "$`" is the searched text before the match.
+            string sPrevious = m.Result("$`") + m.ToString().Substring(0, m.Groups[iGroup].Index - m.Index);
             zaIdxStart = Commons.StrToBytes(sPrevious).Length + 1;
             zaIdxEnd = zaIdxStart + Commons.StrToBytes(m.Groups[iGroup].ToString()).Length;
             ObjectManagement.Instance.SetRegexpErrno(0);

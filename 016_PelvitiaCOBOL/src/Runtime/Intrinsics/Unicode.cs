@@ -670,8 +670,9 @@ namespace Pelvitia.COBOL.Runtime.Intrinsics
                 ProgramControl.Abend.JMP1ABND(zaili.ILIRCBA, 86, cError);
             }
 
-            // The output is copied at its converted length with no check against zaoutlen here.
-            ByteBlock.Copy(obuf, ooff, realoutdat, 0, cvlen);
+            // As in JMP8CDSP, a short target gets the first zaoutlen bytes.
+            ByteBlock.Copy(obuf, ooff, realoutdat, 0, Math.Min(cvlen, zaoutlen));
+
 
             // Nat-category support
             zacnvlna = cvlen;

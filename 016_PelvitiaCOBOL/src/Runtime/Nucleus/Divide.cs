@@ -364,6 +364,8 @@ namespace Pelvitia.COBOL.Runtime.Nucleus
                 WTMP = WTMP / 10;
                 qp = qp - 1;
                 POINT4[qp] = (byte)(WTMP % 10);
+                WTMP = WTMP / 10;
+                POINT4[qp] += (byte)(WTMP % 10 * 0x10);
             }
             return 0;
         }

@@ -171,7 +171,7 @@ namespace Pelvitia.COBOL.Runtime.Nucleus {
         // ---| either side is longer, both are widened to 8 bytes (high and low part).
         // ---| The key is a natural number (zero-extended) when it has no sign and its
         // ---| order flags 0x06 say so, as for the floating comparison; the object is
-        // ---| read as signed.
+        // ---| then read as a natural number too.
         // ---| Returns -1 when the key is less than the object, 1 when greater, else 0.
         // ----------------|
         private static int CompareBinary(ILI zaili,                  // A
@@ -224,29 +224,35 @@ namespace Pelvitia.COBOL.Runtime.Nucleus {
                 else StoredKey_4Bto8B(zaili, zabincmp);
             }
 
-            // ---| Object value
+            // ---| Object value: read unsigned when the key is, since one attribute word
+            // ---| describes both sides
             switch (zalkeyip.zvkclen)
             {
                 case 1:
-                    StoredObject_1BtoU4B(zaili, zabincmp, zalkeyip);
+                    if (unsignedKey) StoredUnsignedObject_1BtoU4B(zaili, zabincmp, zalkeyip);
+                    else StoredObject_1BtoU4B(zaili, zabincmp, zalkeyip);
                     break;
                 case 2:
-                    StoredObject_2BtoU4B(zaili, zabincmp, zalkeyip);
+                    if (unsignedKey) StoredUnsignedObject_2BtoU4B(zaili, zabincmp, zalkeyip);
+                    else StoredObject_2BtoU4B(zaili, zabincmp, zalkeyip);
                     break;
                 case 3:
-                    StoredObject_3BtoU4B(zaili, zabincmp, zalkeyip);
+                    if (unsignedKey) StoredUnsignedObject_3BtoU4B(zaili, zabincmp, zalkeyip);
+                    else StoredObject_3BtoU4B(zaili, zabincmp, zalkeyip);
                     break;
                 case 4:
-                    StoredObject_ToU4B(zaili, zabincmp, zalkeyip);
+                    if (unsignedKey) StoredUnsignedObject_ToU4B(zaili, zabincmp, zalkeyip);
+                    else StoredObject_ToU4B(zaili, zabincmp, zalkeyip);
                     break;
                 case 8:
-                    StoredObject_8BtoU4B(zaili, zabincmp, zalkeyip);
+                    if (unsignedKey) StoredUnsignedObject_8BtoU4B(zaili, zabincmp, zalkeyip);
+                    else StoredObject_8BtoU4B(zaili, zabincmp, zalkeyip);
                     StoredObject_ToL4B(zaili, zabincmp, zalkeyip);
                     break;
                 default:
                     // ---| 5 to 7 bytes
                     StoredBinary_To8B(zalkeyip.zvkcadr.Block, zalkeyip.zvkcadr.Offset, zalkeyip.zvkclen,
-                                      false, false, zabincmp.ztkcbin1, zabincmp.ztkcbin2);
+                                      false, unsignedKey, zabincmp.ztkcbin1, zabincmp.ztkcbin2);
                     zabincmp.zskcbin1 = BitConverter.ToInt32(zabincmp.ztkcbin1, 0);
                     zabincmp.znkcbin1 = (uint)zabincmp.zskcbin1;
                     zabincmp.zskcbin2 = BitConverter.ToUInt32(zabincmp.ztkcbin2, 0);
@@ -254,14 +260,15 @@ namespace Pelvitia.COBOL.Runtime.Nucleus {
             }
             if (eightBytes && zalkeyip.zvkclen <= 4)
             {
-                StoredObject_4Bto8B(zaili, zabincmp, zalkeyip);
+                if (unsignedKey) StoredUnsignedObject_4Bto8B(zaili, zabincmp, zalkeyip);
+                else StoredObject_4Bto8B(zaili, zabincmp, zalkeyip);
             }
 
             if (eightBytes)
             {
-                return unsignedKey ? CompareUKeyAndSObj8B(zabincmp) : CompareSKeyAndSObj8B(zabincmp);
+                return unsignedKey ? CompareUKeyAndUObj8B(zabincmp) : CompareSKeyAndSObj8B(zabincmp);
             }
-            return unsignedKey ? CompareUKeyAndSObj4B(zabincmp) : CompareSKeyAndSObj4B(zabincmp);
+            return unsignedKey ? CompareUKeyAndUObj4B(zabincmp) : CompareSKeyAndSObj4B(zabincmp);
         }
 
         // ----------------|

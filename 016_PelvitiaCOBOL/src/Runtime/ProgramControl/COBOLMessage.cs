@@ -154,7 +154,7 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl
             yAdd(340, 'U', "A permanent error occurred on file {0}. {1}");
             yAdd(341, 'U', "A permanent error occurred on file {0}. {1}");
             yAdd(345, 'U', "File {0} cannot be used.");
-            yAdd(350, 'I', "File {0} was processed.");
+            yAdd(350, 'I', "The job composition has no lines.");
             yAdd(351, 'I', "File {0} was opened.");
             yAdd(352, 'I', "File {0} was closed.");
             yAdd(360, 'U', "The trace of file {0} failed. {1}");
