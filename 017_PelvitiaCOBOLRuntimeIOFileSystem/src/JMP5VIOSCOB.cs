@@ -208,7 +208,8 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
                     break;
             }
 
-            // Open mode: IN is INPUT, OUT with RST is OUTPUT, OUT with EXT is EXTEND, both I-O.
+            // Open mode: IN is INPUT, OUT with RST is OUTPUT (kept, not emptied, with EXT as well:
+            // ,,MOD), OUT with EXT is EXTEND, both I-O.
             // Without CRE the file must exist already.
             if ((zamacrf & ACBX.ZCMACIN) != 0)
             {
@@ -222,7 +223,7 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
             {
                 zaoflag |= MiddleFrame.FMOF_REWRITE_OPERATIONS_ALLOWED | MiddleFrame.FMOF_DELETE_OPERATIONS_ALLOWED;
             }
-            else if ((zamacrf & ACBX.ZCMACOUT) != 0 && (zamacrf & ACBX.ZCMACRST) != 0)
+            else if ((zamacrf & ACBX.ZCMACOUT) != 0 && (zamacrf & ACBX.ZCMACRST) != 0 && (zamacex & ACBX.ZCMACEXT) == 0)
             {
                 zaoflag |= MiddleFrame.FMOF_FORCE_FILE_TO_BE_EMPTY;
             }

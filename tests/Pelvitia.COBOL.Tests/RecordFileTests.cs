@@ -221,6 +221,36 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
+        public void ModInTheAssignmentKeepsTheRecords()
+        {
+            string path = Assign("RFMOD1", "kept.dat");
+            File.WriteAllText(path, "OLDREC01");
+            Environment.SetEnvironmentVariable("RFMOD1", path + ",,MOD");
+            string result = Program1.Run(ili =>
+            {
+                File1 f = new File1(ili, Sequential(8, 8, "MOD-FILE", "RFMOD1"));
+                return f.Open(3) + f.Write("NEWREC01") + f.Close();
+            });
+            Assert.Equal("000000", result);
+            Assert.Equal("OLDREC01NEWREC01", File.ReadAllText(path));
+        }
+
+        [Fact]
+        public void ConcatReadsTheMembersOneAfterAnother()
+        {
+            string a = Assign("RFCAT1", "a.dat"), b = Path.Combine(dir, "b.dat");
+            File.WriteAllText(a, "AREC0001AREC0002");
+            File.WriteAllText(b, "BREC0001");
+            Environment.SetEnvironmentVariable("RFCAT1", "x,,CONCAT(" + a + " " + b + ")");
+            string result = Program1.Run(ili =>
+            {
+                File1 f = new File1(ili, Sequential(8, 8, "CAT-FILE", "RFCAT1"));
+                return f.Open(1) + "|" + f.Read() + "|" + f.Read() + "|" + f.Read() + "|" + f.Read().Substring(0, 2) + "|" + f.Close();
+            });
+            Assert.Equal("00|00 AREC0001|00 AREC0002|00 BREC0001|10|00", result);
+        }
+
+        [Fact]
         public void LineSequentialFileIsText()
         {
             string path = Assign("RFLSQ1", "lines.txt");

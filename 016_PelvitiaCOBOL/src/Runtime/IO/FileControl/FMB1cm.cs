@@ -238,8 +238,9 @@ namespace Pelvitia.COBOL.Runtime.IO.FileControl
         public COBOLData fm1fileid;
 
         /// <summary>
-        /// USE procedure numbers (-1 none) for INPUT, OUTPUT, EXTEND, I-O and for the file itself;
-        /// null when the program has none. JMP5IOER leaves the chosen one in fm1usenum.
+        /// USE procedure numbers (-1 none) for INPUT, I-O, OUTPUT, EXTEND (slot fm1omode - 1) and
+        /// for the file itself; null when the program has none. JMP5IOER leaves the chosen one in
+        /// fm1usenum.
         /// </summary>
         public int[] fm1uselist;
         public int fm1usenum;

@@ -450,9 +450,9 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
 		
 		                /* -- event_OPEN -- */
                         case ZCOPEN :
-                            // OPEN takes its block from the first entry of the file's fwaacbx
-                            // table and ignores zaparma.
-                            zsacbx = zafmb1ref.fm1fwa.fwaacbx[0];
+                            // OPEN takes the block it is given: each member of a CONCAT list has
+                            // its own.
+                            zsacbx = (ACBX)zaparma;
                             // The status byte is reset so bits from an earlier open or close do
                             // not carry over.
                             zsacbx.axcacbxs = 0;
@@ -465,6 +465,9 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
 
                                 switch ((int) (zsacbx.axrfiinf & 15)) {
                                     case 0:  /* env_setup */
+                                        // The members of a CONCAT list got their names from
+                                        // FileCommon.JMP5FINF.
+                                        if ((zafmb1ref.fm1flflg & 0x40) == 0)
                                         retcd = ysetacnm(zarcba, zsacbx);
                                         if(retcd == 1) {
                                             // A return of 1 from ysetacnm records ZCSETFDB in the
