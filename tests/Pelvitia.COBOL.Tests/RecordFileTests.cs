@@ -44,7 +44,7 @@ namespace Pelvitia.COBOL.Tests
         /// One file of a compiled program: its block, record area and FILE STATUS item, and the
         /// statements as the program calls them; each returns the FILE STATUS.
         /// </summary>
-        private sealed class File1
+        internal sealed class File1
         {
             internal readonly ILI Ili;
             internal readonly FMB1cm Fmb;

@@ -826,8 +826,8 @@ namespace Pelvitia.COBOL.Runtime.Sort
 			{
 				sm0flag1        = (byte)(sm0flag1 & ~SM0F_MNT);
 
-				// Status 17 sends the engine the record from the SORT or MERGE GIVING step. Status
-				// 16 is used in RELEASE.
+				// Status 17 tells the engine that the input has ended: all of it for a SORT, the
+				// input file named in sm0mgfno for a MERGE. Status 16 is used in RELEASE.
 				zpswatw.swabsrec.rec_status     = 17       ;
 
 				zpwzgbsrt = (IComSortDriver)zpliap.ILIRCBA.RCBWPCBA.PCBGBSRT;
