@@ -66,15 +66,15 @@ namespace Pelvitia.COBOL.Tests
         /// One SORT or MERGE statement with its blocks as the compiler writes them: SMB1 (flags,
         /// maximum and minimum record length), SMB2 (flags, number of USING files, number of keys,
         /// offset of the key table; 12 bytes a key: position from 1, length, sequence, attribute,
-        /// sign), the 24-byte output area (status at +20) and the record area. Each key is
-        /// { position, length, sequence, attribute, sign }.
+        /// sign), the 24-byte output area (status at +20), the record area and the program's
+        /// collating table (none: null). Each key is { position, length, sequence, attribute, sign }.
         /// </summary>
         private sealed class Statement
         {
             private readonly ILI ili;
             internal readonly Sort Sort;
 
-            internal Statement(ILI ili, bool sort, byte smb1flag, int length, byte smb2flag, short files, params int[][] keys)
+            internal Statement(ILI ili, bool sort, byte smb1flag, int length, byte smb2flag, short files, byte[] table, params int[][] keys)
             {
                 this.ili = ili;
                 byte[] smb1 = new byte[52];
@@ -98,6 +98,7 @@ namespace Pelvitia.COBOL.Tests
                 Sort.sm0smb2p = new COBOLData(smb2, 0, smb2.Length);
                 Sort.sm0stopa = new COBOLData(new byte[24], 0, 24);
                 Sort.sm0sraad = CompiledProgram.Item(length);
+                if (table != null) Sort.sm0cvtad = new COBOLData(table, 0, table.Length);
                 Sort.sm0flag1 = (byte)((sort ? SRT : 0) | SWAC_INIT);
                 Sort.JMP6SOMG(ili);
             }
@@ -187,7 +188,7 @@ namespace Pelvitia.COBOL.Tests
             List<string> sorted = new List<string>();
             string result = Run(ili =>
             {
-                Statement s = new Statement(ili, true, FIX | STA, 10, IRC | ORC | EQL, (short)(usingGiving ? 1 : 0),
+                Statement s = new Statement(ili, true, FIX | STA, 10, IRC | ORC | EQL, (short)(usingGiving ? 1 : 0), null,
                     new[] { 1, 2, DSC, CH1, 0 }, new[] { 3, 3, ASC, PDL, SGN });
                 if (usingGiving)
                 {
@@ -236,7 +237,7 @@ namespace Pelvitia.COBOL.Tests
             File.WriteAllText(Assign("SRTMRG2", "in2.dat"), "00WF2A 00CF2B 01EF2C ");
             string result = Run(ili =>
             {
-                Statement m = new Statement(ili, false, FIX, 7, ORC, 2, new[] { 1, 3, ASC, ZDL, SGN });
+                Statement m = new Statement(ili, false, FIX, 7, ORC, 2, null, new[] { 1, 3, ASC, ZDL, SGN });
                 File1[] inputs =
                 {
                     new File1(ili, new FileDescription(FileDescription.Sequential, FMB1cm.FC2SQN, 7, 7, "IN-1", "SRTMRG1").Bytes),
@@ -264,6 +265,31 @@ namespace Pelvitia.COBOL.Tests
                 return string.Join(" ", merged);
             });
             Assert.Equal("F1A F2A F1B F1C F2B F2C F1D", result);
+        }
+
+        /// <summary>
+        /// SORT ... COLLATING SEQUENCE: the character key is ranked by the program's table (here
+        /// a, A, b, B), which the driver hands the engine with the key.
+        /// </summary>
+        [Fact]
+        public void SortByCollatingSequence()
+        {
+            byte[] table = new byte[256];
+            for (int i = 0; i < table.Length; i++) table[i] = (byte)i;
+            table['a'] = 0x41;
+            table['A'] = 0x42;
+            table['b'] = 0x43;
+            table['B'] = 0x44;
+            string result = Run(ili =>
+            {
+                Statement s = new Statement(ili, true, FIX, 2, IRC | ORC, 0, table, new[] { 1, 1, ASC, CH1, 0 });
+                foreach (string r in new[] { "B1", "a2", "b3", "A4" }) s.Release(CompiledProgram.Data(r));
+                s.End();
+                string sorted = s.Return() + s.Return() + s.Return() + s.Return();
+                s.Close();
+                return sorted;
+            });
+            Assert.Equal("a2A4b3B1", result);
         }
     }
 }
