@@ -30,6 +30,11 @@
  * last; mgrec_string names the input wanted next. Once every input that has not ended holds a
  * record, the lowest one (the first input on equal keys) goes out through mgrec_addr/mgrec_len;
  * otherwise mgrec_addr is 0.
+ *
+ * Key types are those Sort.cs maps the SMB2 key attributes to (KT_*): 162 comes from ZDL and ATO,
+ * 163/164/165 from ALS, ATS and ALO; the binary attribute SB5 (COMP-5) gives 199/173, FB1 and FB2
+ * give 194/198. Type 255 (an attribute with no code) and order 255 (the national sequences) are
+ * refused at open (ERR_KEY).
  */
 #define _GNU_SOURCE
 #include <stdint.h>
