@@ -1,0 +1,174 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Pelvitia.COBOL.Runtime.IO.FileControl;
+using Pelvitia.COBOL.Runtime.IO.RecordFile;
+using Pelvitia.COBOL.Runtime.ProgramControl;
+using Xunit;
+
+namespace Pelvitia.COBOL.Tests
+{
+    /// <summary>
+    /// P1, P2, P3: print files as a compiled program drives them. FileInitialize.JMP5FINT builds
+    /// the print file from the compiler's FMB2 (X'08' without FORMAT, X'7C' with FORMAT, X'74'
+    /// presentation file); the program sets the statement code and its ADVANCING phrase in
+    /// fm1stprm, the record length, and calls the JMP5* statement.
+    /// </summary>
+    public class PrintFileTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "pelvitia-pf-" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> names = new List<string>();
+
+        public PrintFileTests()
+        {
+            Directory.CreateDirectory(dir);
+        }
+
+        public void Dispose()
+        {
+            foreach (string name in names) Environment.SetEnvironmentVariable(name, null);
+            Directory.Delete(dir, true);
+        }
+
+        private void Set(string name, string value)
+        {
+            names.Add(name);
+            Environment.SetEnvironmentVariable(name, value);
+        }
+
+        /// <summary>fm1stprm[1] of WRITE: the line count form, PAGE (channel 1), BEFORE.</summary>
+        private const byte LINES = 0x00, PAGE = 0x05;
+
+        /// <summary>A main program of the 85 standard; JMP1PLAN on entry and exit.</summary>
+        private static class Program1
+        {
+            private static readonly LIA lia = Describe();
+
+            private static LIA Describe()
+            {
+                byte[] option = CompiledProgram.Options();
+                option[4] = 3;
+                return Management.JMP1PLAI(option, new object[] { new byte[4] }, new[] { "PFPGM1" }, typeof(Program1).FullName, typeof(Program1));
+            }
+
+            internal static string Run(Func<ILI, string> procedure)
+            {
+                ILI ili = new ILI(0, lia);
+                int code = Management.JMP1PLAN(ili, 0);
+                try
+                {
+                    return procedure(ili);
+                }
+                finally
+                {
+                    Management.JMP1PLAN(ili, code);
+                }
+            }
+        }
+
+        /// <summary>
+        /// A print file of the program with its record area and FILE STATUS item. With LINAGE the
+        /// program keeps LINAGE-COUNTER in fs1lngct: OPEN sets the page with JMP5LNG2, a WRITE that
+        /// does not fit the page body skips the lines JMP5LNG1 says are left and the top margin.
+        /// </summary>
+        private sealed class PrintFile1
+        {
+            internal readonly ILI Ili;
+            internal readonly FMB1cm Fmb;
+            internal readonly COBOLData Record;
+            internal readonly COBOLData Status = CompiledProgram.Item(2);
+            private int[] linage;
+
+            internal PrintFile1(ILI ili, byte[] fmb2)
+            {
+                Ili = ili;
+                FMB1cm[] fmb1 = new FMB1cm[1];
+                FileInitialize.JMP5FINT(ili, 0, fmb2, new[] { 0 }, 0, 1, fmb1);
+                Fmb = fmb1[0];
+                Record = CompiledProgram.Item(Fmb.fm2maxrl);
+                Fmb.fm1record = Record;
+                Fmb.fm1fsdata = Status;
+            }
+
+            /// <summary>OPEN OUTPUT, then the LINAGE values (body, footing, top, bottom) if any.</summary>
+            internal string Open(params int[] page)
+            {
+                Fmb.fm1omode = 3;
+                Statement(1, 0, 0);
+                Fmb.JMP5OPEN(Ili);
+                if (page.Length == 4)
+                {
+                    linage = page;
+                    Fmb.JMP5LNG2(Ili.ILILIAA, page[0], page[1], page[2], page[3]);
+                }
+                return CompiledProgram.Text(Status);
+            }
+
+            internal string Close()
+            {
+                Statement(2, 0, 0);
+                Fmb.JMP5CLOS(Ili);
+                return CompiledProgram.Text(Status);
+            }
+
+            /// <summary>WRITE ... AFTER ADVANCING count LINES, or PAGE.</summary>
+            internal string Write(string text, byte advancing, int count = 0)
+            {
+                LineSequentialFile file = Fmb as LineSequentialFile;
+                ulong counter = (ulong)count + (linage == null ? 0 : file.fs1lngct);
+                if (linage != null && (advancing == PAGE || counter > (ulong)linage[0]))
+                {
+                    count = advancing == PAGE ? 0 : Fmb.JMP5LNG1(Ili) + linage[2];
+                    counter = 1;
+                }
+                Statement(3, advancing, count);
+                for (int i = 0; i < Record.Length; i++)
+                {
+                    Record.Block[Record.Offset + i] = (byte)(i < text.Length ? text[i] : ' ');
+                }
+                Fmb.fm1crecl = text.Length;
+                Fmb.JMP5WRIT(Ili);
+                if (linage != null) file.fs1lngct = counter;
+                return CompiledProgram.Text(Status);
+            }
+
+            private void Statement(byte code, byte advancing, int count)
+            {
+                Array.Clear(Fmb.fm1stprm, 0, Fmb.fm1stprm.Length);
+                Fmb.fm1stprm[0] = code;
+                Fmb.fm1stprm[1] = advancing;
+                BitConverter.GetBytes((ushort)count).CopyTo(Fmb.fm1stprm, 2);
+                Status.Block[Status.Offset] = Status.Block[Status.Offset + 1] = (byte)'0';
+            }
+        }
+
+        /// <summary>A print file without FORMAT, ADVANCING and LINAGE given, its name in a DD name.</summary>
+        private static byte[] Report(string dd)
+        {
+            return new FileDescription(0x08, FMB1cm.FC2SQN, 20, 1, "REPORT-FILE", dd).Put(3, new byte[] { 0x03 }).Extension(new byte[4]).Bytes;
+        }
+
+        /// <summary>
+        /// P1: a report written to the text file the DD name names, with AFTER ADVANCING 1, 2 and
+        /// PAGE, and LINAGE 5 LINES, TOP 1, BOTTOM 2: a line that does not fit the body moves to
+        /// the next page past the bottom and top margins.
+        /// </summary>
+        [Fact]
+        public void ReportToTextFile()
+        {
+            string path = Path.Combine(dir, "report.txt");
+            Set("PFTXT1", path);
+            string result = Program1.Run(ili =>
+            {
+                PrintFile1 f = new PrintFile1(ili, Report("PFTXT1"));
+                string log = f.Open(5, 4, 1, 2);
+                log += f.Write("TITLE", PAGE) + f.Write("LINE 1", LINES, 2) + f.Write("LINE 2", LINES, 1) + f.Write("LINE 3", LINES, 1);
+                log += f.Write("LINE 4", LINES, 2) + f.Write("LINE 5", LINES, 1) + f.Write("LINE 6", LINES, 1);
+                log += f.Write("TOTAL", PAGE) + f.Write("END", LINES, 1);
+                return log + f.Close();
+            });
+            Assert.Equal("0000000000000000000000", result);
+            Assert.Equal("TITLE\n\nLINE 1\nLINE 2\nLINE 3\n\n\n\nLINE 4\nLINE 5\nLINE 6\n\fTOTAL\nEND\n", File.ReadAllText(path));
+        }
+    }
+}
