@@ -192,6 +192,216 @@ namespace Pelvitia.COBOL.Runtime.IO.GDIPrint
         }
 
         /// <summary>
+        /// OPEN: makes the work area and opens the printer. The printer is the one PRTNAME:name
+        /// names in the DD value (or in PRTOUT of the print information file); a port (LPTn:,
+        /// COMn:) or no name takes the default printer of the profile. It takes the driver's
+        /// DEVMODE, sets the paper of the print information, creates the device context and
+        /// finds the faces the printer has: the built-in ones, else Courier New. The page position
+        /// and the default FCB are set by the first WRITE. It returns 0 or the code of the check
+        /// that failed; a failing system call is named in fwsgdiap with its error in fwsgdier.
+        /// </summary>
+        public int yobswind(ILI zaili, FMB1cm zafm1cma)
+        {
+            // A check before the driver failed (the file may even be open): nothing is opened.
+            if ((zafm1cma.fm1sttu2 & 0x04) != 0)
+            {
+                return 0;
+            }
+            Pelvitia.COBOL.Runtime.IO.FileControl.FWApsw zafwa = (Pelvitia.COBOL.Runtime.IO.FileControl.FWApsw)zafm1cma.fm1fwa;
+            FWApswGDI zawastrp = new FWApswGDI();
+            zafwa.fwsfwapsw = zawastrp;
+            zafwa.fwsrecad = new byte[zafm1cma.fm2maxrl + 1];
+            zawastrp.fwspicha = new int[zafm1cma.fm2maxrl + 1];
+            PCB zapcb = zaili.ILIRCBA.RCBWPCBA;
+            if (zapcb.PCBGPGDI == null)
+            {
+                StaticLock.JMP1SSYC(zapcb, StaticLock.SLKLOCKUSER, 34, out Exception _);
+                try
+                {
+                    if (zapcb.PCBGPGDI == null)
+                    {
+                        zapcb.PCBGPGDI = new PGDI();
+                    }
+                }
+                finally
+                {
+                    StaticLock.JMP1SSYC(zapcb, StaticLock.SLKUNLOCKUSER, 34, out Exception _);
+                }
+            }
+
+            /* Printer and port */
+            String zaportnm = null;
+            if (zafm1cma.fm2fiinf != 2)
+            {
+                zaportnm = zaili.ILILIAA.LIAENCODING_X.GetString(zafm1cma.fm1fileid.Block, zafm1cma.fm1fileid.Offset, zafm1cma.fm1fileid.Length);
+                if (zafm1cma.fm2fiinf == 0)
+                {
+                    zaportnm = COBOLEnvironment.JMP1GENV(zapcb, zaportnm, 0);
+                }
+            }
+            int zapotnml = (zaportnm == null) ? 0 : zaportnm.Length;
+            int zartn = ygetprti(zaili, zafm1cma, ref zaportnm, ref zapotnml);
+            if (zartn != 0)
+            {
+                return zartn;
+            }
+            String zadest = (zaportnm == null) ? "" : zaportnm.Split(',')[0];
+            if (zadest.Length >= 8 && String.Compare(zadest, 0, "PRTNAME:", 0, 8, StringComparison.OrdinalIgnoreCase) == 0)
+            {
+                zawastrp.fwsprtyp = zadest.Substring(8);
+                String[] zadevice = yprofile("devices", zawastrp.fwsprtyp);
+                zawastrp.fwsprpot = (zadevice.Length > 1) ? zadevice[1] : null;
+            }
+            else
+            {
+                // The profile's device is "printer,driver,port".
+                String[] zadevice = yprofile("windows", "device");
+                if (zadevice[0].Length == 0)
+                {
+                    return ZCDDMISS;
+                }
+                zawastrp.fwsprtyp = zadevice[0];
+                zawastrp.fwsprpot = (zadest.Length > 0) ? zadest : (zadevice.Length > 2) ? zadevice[2] : null;
+            }
+            if (!OpenPrinter(zawastrp.fwsprtyp, out zawastrp.fwsphndl, null))
+            {
+                return ysyserr(zafwa, "OpenPrinter");
+            }
+
+            /* DEVMODE of the driver, the paper, the device context */
+            zawastrp.fwsdvdma = new DEVMODE();
+            zawastrp.fwsindma = new DEVMODE();
+            zawastrp.fwsmydma = new DEVMODE();
+            if (DocumentProperties(IntPtr.Zero, zawastrp.fwsphndl, zawastrp.fwsprtyp, zawastrp.fwsdvdma, null, DM_OUT_BUFFER) < 0
+                || DocumentProperties(IntPtr.Zero, zawastrp.fwsphndl, zawastrp.fwsprtyp, zawastrp.fwsindma, null, DM_OUT_BUFFER) < 0)
+            {
+                return ysyserr(zafwa, "DocumentProperties");
+            }
+            zartn = ygetppsz(zaili, zafm1cma);
+            if (zartn != 0)
+            {
+                return zartn;
+            }
+            if (DocumentProperties(IntPtr.Zero, zawastrp.fwsphndl, zawastrp.fwsprtyp, zawastrp.fwsmydma, zawastrp.fwsindma, DM_IN_BUFFER | DM_OUT_BUFFER) < 0)
+            {
+                return ysyserr(zafwa, "DocumentProperties");
+            }
+            zawastrp.fwshdc = CreateDC("WINSPOOL", zawastrp.fwsprtyp, IntPtr.Zero, zawastrp.fwsmydma);
+            if (zawastrp.fwshdc == IntPtr.Zero)
+            {
+                return ysyserr(zafwa, "CreateDC");
+            }
+            zawastrp.fwsprdpi = GetDeviceCaps(zawastrp.fwshdc, LOGPIXELSY);
+            zawastrp.fwspxdpi = GetDeviceCaps(zawastrp.fwshdc, LOGPIXELSX);
+            SetBkMode(zawastrp.fwshdc, TRANSPARENT);
+            SetTextAlign(zawastrp.fwshdc, ((zawastrp.fwsprtfa.zgpibit1 & 0x80) != 0) ? (uint)TA_TOP : (uint)TA_BOTTOM);
+
+            /* Faces: the built-in ones, else Courier New; then the fonts of each face */
+            Enumpsw zaenum = new Enumpsw();
+            CallBack zaproc = NonFormat5PGCH.JMP5ENUM;
+            EnumFonts(zawastrp.fwshdc, null, zaproc, ref zaenum);
+            if (zaenum.fwsfntfg == 0 && zaenum.fwsfntf2 == 0)
+            {
+                zaenum.fwsflag3 |= 0x80;
+                EnumFonts(zawastrp.fwshdc, null, zaproc, ref zaenum);
+            }
+            String[] zaface = {
+                ((zaenum.fwsfntfg & 0x80) != 0) ? zsmincho : ((zaenum.fwsfntf2 & 0x80) != 0) ? zsmsminc : ((zaenum.fwsfntf2 & 0x08) != 0) ? zsminc31 : ((zaenum.fwsflag2 & 0x40) != 0) ? zscourie : null,
+                ((zaenum.fwsfntfg & 0x40) != 0) ? zstminch : ((zaenum.fwsfntf2 & 0x40) != 0) ? zstmsmin : ((zaenum.fwsfntf2 & 0x04) != 0) ? zstmin31 : null,
+                ((zaenum.fwsfntfg & 0x20) != 0) ? zsgothic : ((zaenum.fwsfntf2 & 0x20) != 0) ? zsmsgoth : null,
+                ((zaenum.fwsfntfg & 0x10) != 0) ? zstgothi : ((zaenum.fwsfntf2 & 0x10) != 0) ? zstmsgot : null };
+            if (zaface[0] == null && zaface[2] == null)
+            {
+                zafwa.fwsfontn = zscourie;
+                return ZCDUPLFT;
+            }
+            for (int zaface1 = 0; zaface1 < 4; zaface1++)
+            {
+                if (zaface[zaface1] != null)
+                {
+                    zaenum.fwsfnccd = 4 * (zaface1 + 1);
+                    EnumFonts(zawastrp.fwshdc, zaface[zaface1], zaproc, ref zaenum);
+                }
+            }
+            yenum(zafwa, zaenum);
+            // A face that does not scale gets a font of each size now (yslct*), one that scales
+            // gets its fonts as they are used.
+            uint zadpi = zawastrp.fwsprdpi;
+            if (zaface[0] != null)
+            {
+                zawastrp.fwsfntf3 |= 0x08;
+                if ((zawastrp.fwsfntyp & 0x80) == 0)
+                    (zawastrp.fwshm035, zawastrp.fwshm045, zawastrp.fwshm053, zawastrp.fwshm060, zawastrp.fwshm070, zawastrp.fwshm090, zawastrp.fwshm105, zawastrp.fwshm120, zawastrp.fwshm140, zawastrp.fwshm180, zawastrp.fwshm210, zawastrp.fwshm240) = ycrtsize(zawastrp.fwsmlgft, zadpi);
+            }
+            if (zaface[1] != null)
+            {
+                zawastrp.fwsfntf3 |= 0x04;
+                if ((zawastrp.fwsfntyp & 0x40) == 0)
+                    (zawastrp.fwstm035, zawastrp.fwstm045, zawastrp.fwstm053, zawastrp.fwstm060, zawastrp.fwstm070, zawastrp.fwstm090, zawastrp.fwstm105, zawastrp.fwstm120, zawastrp.fwstm140, zawastrp.fwstm180, zawastrp.fwstm210, zawastrp.fwstm240) = ycrtsize(zawastrp.fwstmlgf, zadpi);
+            }
+            if (zaface[2] != null)
+            {
+                zawastrp.fwsfntf3 |= 0x02;
+                if ((zawastrp.fwsfntyp & 0x20) == 0)
+                    (zawastrp.fwshg035, zawastrp.fwshg045, zawastrp.fwshg053, zawastrp.fwshg060, zawastrp.fwshg070, zawastrp.fwshg090, zawastrp.fwshg105, zawastrp.fwshg120, zawastrp.fwshg140, zawastrp.fwshg180, zawastrp.fwshg210, zawastrp.fwshg240) = ycrtsize(zawastrp.fwsglgft, zadpi);
+            }
+            if (zaface[3] != null)
+            {
+                zawastrp.fwsfntf3 |= 0x01;
+                if ((zawastrp.fwsfntyp & 0x10) == 0)
+                    (zawastrp.fwstg035, zawastrp.fwstg045, zawastrp.fwstg053, zawastrp.fwstg060, zawastrp.fwstg070, zawastrp.fwstg090, zawastrp.fwstg105, zawastrp.fwstg120, zawastrp.fwstg140, zawastrp.fwstg180, zawastrp.fwstg210, zawastrp.fwstg240) = ycrtsize(zawastrp.fwstglgf, zadpi);
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// The fonts of a face that does not scale in the twelve sizes (points x 10): for each,
+        /// the largest of the face's sizes that is not larger, else its smallest.
+        /// </summary>
+        private static (IntPtr, IntPtr, IntPtr, IntPtr, IntPtr, IntPtr, IntPtr, IntPtr, IntPtr, IntPtr, IntPtr, IntPtr) ycrtsize(LOGFONT[] zalogfnt, uint zadpi)
+        {
+            int[] zasize = { 35, 45, 53, 60, 70, 90, 105, 120, 140, 180, 210, 240 };
+            IntPtr[] zahfont = new IntPtr[12];
+            for (int zasize1 = 0; zasize1 < 12; zasize1++)
+            {
+                int zaheight = MulDiv(zasize[zasize1], (int)zadpi, 720);
+                int zafont1 = 0;
+                while (zafont1 < 11 && zalogfnt[zafont1 + 1] != null && zalogfnt[zafont1 + 1].lfHeight != 0 && zalogfnt[zafont1 + 1].lfHeight <= zaheight)
+                {
+                    zafont1++;
+                }
+                LOGFONT zalf = zalogfnt[zafont1];
+                zahfont[zasize1] = CreateFont(zalf.lfHeight, zalf.lfWidth, zalf.lfEscapement, zalf.lfOrientation, zalf.lfWeight, zalf.lfItalic, zalf.lfUnderline,
+                    zalf.lfStrikeOut, zalf.lfCharSet, zalf.lfOutPrecision, zalf.lfClipPrecision, zalf.lfQuality, zalf.lfPitchAndFamily, zalf.lfFaceName);
+            }
+            return (zahfont[0], zahfont[1], zahfont[2], zahfont[3], zahfont[4], zahfont[5], zahfont[6], zahfont[7], zahfont[8], zahfont[9], zahfont[10], zahfont[11]);
+        }
+
+        /// <summary>
+        /// A value of the profile (win.ini) split at its commas; an empty one when there is none.
+        /// </summary>
+        private static unsafe String[] yprofile(String zasection, String zakey)
+        {
+            byte[] zabuffer = new byte[1024];
+            int zalength;
+            fixed (byte* zabufp = &zabuffer[0])
+            {
+                zalength = GetProfileString(zasection, zakey, "", zabufp, zabuffer.Length);
+            }
+            return Encoding.Default.GetString(zabuffer, 0, zalength).Split(',');
+        }
+
+        /// <summary>
+        /// A system call failed: its error and name go to the work area for the message.
+        /// </summary>
+        private static int ysyserr(Pelvitia.COBOL.Runtime.IO.FileControl.FWApsw zafwa, String zaname)
+        {
+            zafwa.fwsgdier = Marshal.GetLastWin32Error();
+            zafwa.fwsgdiap = zaname;
+            return ZCSYSTEM;
+        }
+
+        /// <summary>
         /// This is the cleanup path for an abnormal end. It first reports the I/O error, and if
         /// reporting fails the run is abended with code 551. It then releases every GDI and spooler
         /// resource still held, and it always returns -1.

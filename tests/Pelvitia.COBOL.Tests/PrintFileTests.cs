@@ -36,8 +36,11 @@ namespace Pelvitia.COBOL.Tests
             Environment.SetEnvironmentVariable(name, value);
         }
 
-        /// <summary>fm1stprm[1] of WRITE: the line count form, PAGE (channel 1), BEFORE.</summary>
-        private const byte LINES = 0x00, PAGE = 0x05;
+        /// <summary>
+        /// fm1stprm[1] of WRITE ... AFTER ADVANCING: the line count form (the count in
+        /// fm1stprm[2..3]) and the channel form, whose channel 1 in fm1stprm[3] is PAGE.
+        /// </summary>
+        private const byte LINES = 0x00, PAGE = 0x01;
 
         /// <summary>A main program of the 85 standard; JMP1PLAN on entry and exit.</summary>
         private static class Program1
@@ -138,6 +141,7 @@ namespace Pelvitia.COBOL.Tests
                 Fmb.fm1stprm[0] = code;
                 Fmb.fm1stprm[1] = advancing;
                 BitConverter.GetBytes((ushort)count).CopyTo(Fmb.fm1stprm, 2);
+                if (advancing == PAGE) Fmb.fm1stprm[3] = 1;
                 Status.Block[Status.Offset] = Status.Block[Status.Offset + 1] = (byte)'0';
             }
         }
@@ -158,17 +162,39 @@ namespace Pelvitia.COBOL.Tests
         {
             string path = Path.Combine(dir, "report.txt");
             Set("PFTXT1", path);
-            string result = Program1.Run(ili =>
-            {
-                PrintFile1 f = new PrintFile1(ili, Report("PFTXT1"));
-                string log = f.Open(5, 4, 1, 2);
-                log += f.Write("TITLE", PAGE) + f.Write("LINE 1", LINES, 2) + f.Write("LINE 2", LINES, 1) + f.Write("LINE 3", LINES, 1);
-                log += f.Write("LINE 4", LINES, 2) + f.Write("LINE 5", LINES, 1) + f.Write("LINE 6", LINES, 1);
-                log += f.Write("TOTAL", PAGE) + f.Write("END", LINES, 1);
-                return log + f.Close();
-            });
+            string result = Program1.Run(ili => WriteReport(ili, "PFTXT1"));
             Assert.Equal("0000000000000000000000", result);
             Assert.Equal("TITLE\n\nLINE 1\nLINE 2\nLINE 3\n\n\n\nLINE 4\nLINE 5\nLINE 6\n\fTOTAL\nEND\n", File.ReadAllText(path));
+        }
+
+        /// <summary>The report of P1, written to the DD name's print file.</summary>
+        private static string WriteReport(ILI ili, string dd)
+        {
+            PrintFile1 f = new PrintFile1(ili, Report(dd));
+            string log = f.Open(5, 4, 1, 2);
+            log += f.Write("TITLE", PAGE) + f.Write("LINE 1", LINES, 2) + f.Write("LINE 2", LINES, 1) + f.Write("LINE 3", LINES, 1);
+            log += f.Write("LINE 4", LINES, 2) + f.Write("LINE 5", LINES, 1) + f.Write("LINE 6", LINES, 1);
+            log += f.Write("TOTAL", PAGE) + f.Write("END", LINES, 1);
+            return log + f.Close();
+        }
+
+        /// <summary>
+        /// P2: the report to PRTNAME:, a printer of the printer stand-in (IO.GDIPrint loaded by
+        /// name); each page holds its lines at the positions the driver drew them: 600 dots per
+        /// inch, 6 lines per inch, channel 1 on line 4. A printer the spooler does not know fails
+        /// the OPEN with the status of a system error.
+        /// </summary>
+        [Fact]
+        public void ReportToPrinter()
+        {
+            Set("PELVITIA_PRINTERS", "TESTPRT");
+            Set("PELVITIA_PRINTOUT", dir);
+            Set("PFPRT1", "PRTNAME:TESTPRT");
+            Set("PFPRT2", "PRTNAME:NOSUCHPRT");
+            string result = Program1.Run(ili => WriteReport(ili, "PFPRT1") + "|" + new PrintFile1(ili, Report("PFPRT2")).Open());
+            Assert.Equal("0000000000000000000000|30", result);
+            Assert.Equal("document PFPGM1\npage 1\n0 400 TITLE\n0 600 LINE 1\n0 700 LINE 2\n0 800 LINE 3\n0 1200 LINE 4\n0 1300 LINE 5\n0 1400 LINE 6\n"
+                + "page 2\n0 400 TOTAL\n0 500 END\n", File.ReadAllText(Path.Combine(dir, "TESTPRT.txt")));
         }
     }
 }

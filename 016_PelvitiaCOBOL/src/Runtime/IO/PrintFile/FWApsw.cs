@@ -19,6 +19,14 @@ namespace Pelvitia.COBOL.Runtime.IO.FileControl
         public string fwsgdiap;
         public string fwsfontn;
 
+        /// <summary>
+        /// Work area of the printer driver (IO.GDIPrint), made by its OPEN; the record as bytes
+        /// and, for a program whose data is not in the ANSI code page, as text.
+        /// </summary>
+        public object fwsfwapsw;
+        public byte[] fwsrecad;
+        public string fwsrecau;
+
         internal FWApsw(ILI zailiref, FMB1cm zafmb1ref)
             : base(zailiref, zafmb1ref)
         {
