@@ -5,14 +5,19 @@ using System.Security;
 using Pelvitia.COBOL;
 using Pelvitia.COBOL.Runtime;
 using Pelvitia.COBOL.Runtime.Environment;
+using Pelvitia.COBOL.Runtime.IO.PrintFile;
+using Pelvitia.COBOL.Runtime.ProgramControl;
 
 namespace Pelvitia.COBOL.Runtime.IO.MeFtPrint
 {
 	/// <summary>
-	/// This is a static-only wrapper; the private constructor blocks instantiation. Each public
-	/// method pins managed memory only for the length of a single native call.
+	/// The form print driver that LCLMain loads (IComMeFtPrintDriver): each request of a
+	/// presentation file or print file with FORMAT goes to the form print engine (F4BJMP00),
+	/// the file's handle staying in pscamea1. The engine's two-character return code becomes the
+	/// return code and information code of the print group. Each static call pins managed memory
+	/// only for the length of a single native call.
 	/// </summary>
-	public sealed class MiddleMeFt
+	public sealed class MiddleMeFt : IComMeFtPrintDriver
 	{
 		private const string ZCMEFCHKNM = "F4BJMICK.dll";
 		private const string ZCMEFP00NM = "F4BJMP00.dll";
@@ -47,8 +52,87 @@ namespace Pelvitia.COBOL.Runtime.IO.MeFtPrint
 		[DllImport("F4BJMP00.dll", EntryPoint="MefpLWrite")]
 		[SuppressUnmanagedCodeSecurity]
 		private static extern int MefpLWrite_unmanaged(IntPtr mefhandle, [In][Out][MarshalAs(UnmanagedType.LPStruct)] MEFTBLP.MEFPDCOM dcom, IntPtr record);
-		private MiddleMeFt()
+		public MiddleMeFt()
 		{
+		}
+
+		/// <summary>
+		/// OPEN with the print information file named like the file (pscacflnm).
+		/// </summary>
+		public int qfdlmopr(PSCA psca)
+		{
+			MEFTBLP.MEFPMECB mecb = new MEFTBLP.MEFPMECB();
+			MEFTBLP.MEFPDCOM dcom = new MEFTBLP.MEFPDCOM();
+			mecb.mecb_envinf = MEFTBLP.MEFMP_FMT | MEFTBLP.MEFMP_COBOL;
+			mecb.mecb_recleng = (uint)psca.pscarmax;
+			psca.pscamea1 = MiddleMeFt.MefpOpen(mecb, dcom, psca.pscacflnm ?? "", 0);
+			return MiddleMeFt.yrtncode(psca, dcom);
+		}
+
+		public int qfdlmcpr(PSCA psca)
+		{
+			MEFTBLP.MEFPDCOM dcom = new MEFTBLP.MEFPDCOM();
+			MiddleMeFt.MefpClose((IntPtr)psca.pscamea1, dcom);
+			return MiddleMeFt.yrtncode(psca, dcom);
+		}
+
+		public int qfdlmrpr(PSCA psca)
+		{
+			MEFTBLP.MEFPDCOM dcom = MiddleMeFt.yformat(psca, null);
+			MiddleMeFt.MefpRead((IntPtr)psca.pscamea1, dcom, psca.pscareca);
+			psca.pscarlen = (int)dcom.dcom_recleng;
+			return MiddleMeFt.yrtncode(psca, dcom);
+		}
+
+		/// <summary>
+		/// WRITE of the record with its format (up to 8 characters) and group.
+		/// </summary>
+		public int qfdlmwpr(PSCA psca)
+		{
+			MEFTBLP.MEFPDCOM dcom = MiddleMeFt.yformat(psca, null);
+			MiddleMeFt.MefpWrite((IntPtr)psca.pscamea1, dcom, psca.pscareca);
+			return MiddleMeFt.yrtncode(psca, dcom);
+		}
+
+		/// <summary>
+		/// WRITE of a record whose format name is longer than 8 characters (xecifida).
+		/// </summary>
+		public int qfdlmwsp(PSCA psca)
+		{
+			MEFTBLP.MEFPDCOM dcom = MiddleMeFt.yformat(psca, psca.pscaedta.xecifida);
+			MiddleMeFt.MefpLWrite((IntPtr)psca.pscamea1, dcom, psca.pscareca);
+			return MiddleMeFt.yrtncode(psca, dcom);
+		}
+
+		/// <summary>
+		/// The communication block of a record: format name (blank padded, or the long name),
+		/// group name and record length.
+		/// </summary>
+		private static MEFTBLP.MEFPDCOM yformat(PSCA psca, string longname)
+		{
+			MEFTBLP.MEFPDCOM dcom = new MEFTBLP.MEFPDCOM();
+			COBOLData fmt = psca.pscaedta.xecifid;
+			COBOLData grp = psca.pscaedta.xecigpid;
+			for (int i = 0; i < 8; i++)
+			{
+				dcom.dcom_mednam[i] = (fmt.Block != null && i < fmt.Length) ? fmt.Block[fmt.Offset + i] : (byte)' ';
+				dcom.dcom_gnams[i] = (grp.Block != null && i < grp.Length) ? grp.Block[grp.Offset + i] : (byte)' ';
+			}
+			dcom.dcom_mednml = longname;
+			dcom.dcom_recleng = (uint)psca.pscarlen;
+			return dcom;
+		}
+
+		/// <summary>
+		/// The engine's return code ("00" when it succeeded) as the return code and the
+		/// information code of the request; the request itself was made, so 0.
+		/// </summary>
+		private static int yrtncode(PSCA psca, MEFTBLP.MEFPDCOM dcom)
+		{
+			char c0 = (char)dcom.dcom_rtncode[0], c1 = (char)dcom.dcom_rtncode[1];
+			psca.pscacba1.pcbartcd = new char[] { c0, c1, '0', '0' };
+			psca.pscacba1.pcbainfs = new char[] { c0, c1 };
+			return 0;
 		}
 		internal static int ps_get_capability()
 		{

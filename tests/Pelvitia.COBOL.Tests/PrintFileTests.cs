@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Pelvitia.COBOL.Runtime.IO.FileControl;
+using Pelvitia.COBOL.Runtime.IO.PrintFile;
 using Pelvitia.COBOL.Runtime.IO.RecordFile;
 using Pelvitia.COBOL.Runtime.ProgramControl;
 using Xunit;
@@ -195,6 +196,53 @@ namespace Pelvitia.COBOL.Tests
             Assert.Equal("0000000000000000000000|30", result);
             Assert.Equal("document PFPGM1\npage 1\n0 400 TITLE\n0 600 LINE 1\n0 700 LINE 2\n0 800 LINE 3\n0 1200 LINE 4\n0 1300 LINE 5\n0 1400 LINE 6\n"
                 + "page 2\n0 400 TOTAL\n0 500 END\n", File.ReadAllText(Path.Combine(dir, "TESTPRT.txt")));
+        }
+
+        /// <summary>
+        /// A print file with FORMAT (X'7C') or a presentation file (X'74') of the DD name: its
+        /// FMB2 extension holds the length of the format name (8) at +4.
+        /// </summary>
+        private static byte[] Form(byte organization, string dd)
+        {
+            byte[] extension = new byte[32];
+            BitConverter.GetBytes(8).CopyTo(extension, 4);
+            return new FileDescription(organization, FMB1cm.FC2SQN, 10, 1, "FORM-FILE", dd).Extension(extension).Bytes;
+        }
+
+        /// <summary>WRITE of a form record: FORMAT IS the data item holding the format name.</summary>
+        private static string WriteForm(PrintFile1 f, string format, string text)
+        {
+            ((PresentationFile)f.Fmb).fp1fmt = CompiledProgram.Data(format.PadRight(8));
+            return f.Write(text, LINES);
+        }
+
+        /// <summary>
+        /// P3: a print file with FORMAT and a presentation file (symbolic destination PRT) each
+        /// opened, three form records written and closed through the form print driver (IO.MeFtPrint
+        /// loaded by name) and the form engine stand-in, which gets them in order; a format the
+        /// engine does not know reaches FILE STATUS.
+        /// </summary>
+        [Fact]
+        public void FormRecordsToFormEngine()
+        {
+            Set("PELVITIA_FORMS", "HEAD;ITEM");
+            Set("PELVITIA_FORMOUT", dir);
+            string result = Program1.Run(ili =>
+            {
+                string log = "";
+                foreach (byte organization in new byte[] { 0x7C, 0x74 })
+                {
+                    PrintFile1 f = new PrintFile1(ili, Form(organization, "PFFRM1"));
+                    ((PresentationFile)f.Fmb).fp1symd = CompiledProgram.Data("PRT");
+                    log += f.Open() + WriteForm(f, "HEAD", "REPORT") + WriteForm(f, "ITEM", "APPLES") + WriteForm(f, "ITEM", "PEARS") + f.Close() + "|";
+                }
+                PrintFile1 g = new PrintFile1(ili, Form(0x7C, "PFFRM1"));
+                ((PresentationFile)g.Fmb).fp1symd = CompiledProgram.Data("PRT");
+                return log + g.Open() + WriteForm(g, "NOFORM", "LOST") + g.Close();
+            });
+            Assert.Equal("0000000000|0000000000|009000", result);
+            Assert.Equal("open\nHEAD REPORT\nITEM APPLES\nITEM PEARS\nclose\nopen\nHEAD REPORT\nITEM APPLES\nITEM PEARS\nclose\nopen\nclose\n",
+                File.ReadAllText(Path.Combine(dir, "forms.txt")));
         }
     }
 }

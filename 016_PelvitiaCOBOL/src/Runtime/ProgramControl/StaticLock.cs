@@ -17,8 +17,8 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl
         public  const int SLKUNLOCK =    3; // External unlock request code
         public  const int SLKUNLOCKUSER =4; // User Unlock request
         public  const int SLKDESTROY =   5; // Destroy request code - disposal of resources
-        public  const int SYSYNLOK =     SLKLOCK;   // System lock request code, same as SLKLOCK
-        public  const int SYSYNFRE =     SLKUNLOCK; // System unlock request code, same as SLKUNLOCK
+        public  const int SYSYNLOK =     SLKLOCKUSER;   // Lock request code of the form taking the exception, same as SLKLOCKUSER
+        public  const int SYSYNFRE =     SLKUNLOCKUSER; // Unlock request code of that form, same as SLKUNLOCKUSER
         /// <summary>
         /// Returned by the user lock paths instead of an abend; on the monitor path it is also
         /// returned when Monitor.Enter throws.

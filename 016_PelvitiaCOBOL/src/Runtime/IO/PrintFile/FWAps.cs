@@ -4,10 +4,11 @@ using Pelvitia.COBOL.Runtime.ProgramControl;
 namespace Pelvitia.COBOL.Runtime.IO.FileControl
 {
     /// <summary>
-    /// Work area of a presentation file. It holds the print group handed to the form and
-    /// presentation print driver, built from the file block when the area is created at OPEN.
+    /// Work area of a presentation file (and, as FWAfmt, of a print file with FORMAT). It holds
+    /// the print group handed to the form and presentation print driver, built from the file
+    /// block when the area is created at OPEN.
     /// </summary>
-    public sealed class FWAps : FWAcom
+    public class FWAps : FWAcom
     {
         public char fwxcmdnm;
 

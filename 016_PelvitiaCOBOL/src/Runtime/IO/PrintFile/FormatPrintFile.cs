@@ -3,9 +3,11 @@ using Pelvitia.COBOL.Runtime.IO.FileControl;
 namespace Pelvitia.COBOL.Runtime.IO.PrintFile
 {
     /// <summary>
-    /// Print file with FORMAT (organization X'7C'), created by FileInitialize.JMP5FINT.
+    /// Print file with FORMAT (organization X'7C'), created by FileInitialize.JMP5FINT. Its
+    /// OPEN, WRITE and CLOSE are the presentation file's: the records go with their format
+    /// name to the form print driver.
     /// </summary>
-    public sealed class FormatPrintFile : FMB1cm
+    public sealed class FormatPrintFile : PresentationFile
     {
         public FormatPrintFile(byte[] fmb2, int fmb2offset, int code)
             : base(fmb2, fmb2offset, code)
@@ -13,12 +15,11 @@ namespace Pelvitia.COBOL.Runtime.IO.PrintFile
         }
 
         /// <summary>
-        /// Length of the format name, a 32-bit length at offset 4 of the FMB2 extension, where the
-        /// presentation file keeps its own (PresentationFile.fp2fmtl).
+        /// Length of the format name, as the presentation file keeps it (fp2fmtl).
         /// </summary>
         internal int ff2fmtl
         {
-            get { return System.BitConverter.ToInt32(fm1fmb2ref, fm1fmb2ofs + fm2fm2xd + 4); }
+            get { return fp2fmtl; }
         }
     }
 }

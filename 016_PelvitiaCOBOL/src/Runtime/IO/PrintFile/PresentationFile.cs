@@ -2,7 +2,7 @@ using Pelvitia.COBOL.Runtime.ProgramControl;
 using Pelvitia.COBOL.Runtime.IO.FileControl;
 
 namespace Pelvitia.COBOL.Runtime.IO.PrintFile {
-	sealed public class PresentationFile : FMB1cm {
+	public class PresentationFile : FMB1cm {
 		//PSFILE
 
 		public COBOLData fp1fmt;			//PBA
