@@ -183,7 +183,8 @@ namespace Pelvitia.COBOL.Tests
         /// P2: the report to PRTNAME:, a printer of the printer stand-in (IO.GDIPrint loaded by
         /// name); each page holds its lines at the positions the driver drew them: 600 dots per
         /// inch, 6 lines per inch, channel 1 on line 4. A printer the spooler does not know fails
-        /// the OPEN with the status of a system error.
+        /// the OPEN with the status of a system error; OPEN INPUT of a printer is refused before
+        /// the driver opens anything.
         /// </summary>
         [Fact]
         public void ReportToPrinter()
@@ -192,8 +193,14 @@ namespace Pelvitia.COBOL.Tests
             Set("PELVITIA_PRINTOUT", dir);
             Set("PFPRT1", "PRTNAME:TESTPRT");
             Set("PFPRT2", "PRTNAME:NOSUCHPRT");
-            string result = Program1.Run(ili => WriteReport(ili, "PFPRT1") + "|" + new PrintFile1(ili, Report("PFPRT2")).Open());
-            Assert.Equal("0000000000000000000000|30", result);
+            string result = Program1.Run(ili =>
+            {
+                PrintFile1 input = new PrintFile1(ili, Report("PFPRT1"));
+                input.Fmb.fm1omode = 1;
+                input.Fmb.JMP5OPEN(ili);
+                return WriteReport(ili, "PFPRT1") + "|" + new PrintFile1(ili, Report("PFPRT2")).Open() + "|" + CompiledProgram.Text(input.Status);
+            });
+            Assert.Equal("0000000000000000000000|30|90", result);
             Assert.Equal("document PFPGM1\npage 1\n0 400 TITLE\n0 600 LINE 1\n0 700 LINE 2\n0 800 LINE 3\n0 1200 LINE 4\n0 1300 LINE 5\n0 1400 LINE 6\n"
                 + "page 2\n0 400 TOTAL\n0 500 END\n", File.ReadAllText(Path.Combine(dir, "TESTPRT.txt")));
         }
