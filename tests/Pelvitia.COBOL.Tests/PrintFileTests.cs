@@ -1,0 +1,255 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Pelvitia.COBOL.Runtime.IO.FileControl;
+using Pelvitia.COBOL.Runtime.IO.PrintFile;
+using Pelvitia.COBOL.Runtime.IO.RecordFile;
+using Pelvitia.COBOL.Runtime.ProgramControl;
+using Xunit;
+
+namespace Pelvitia.COBOL.Tests
+{
+    /// <summary>
+    /// P1, P2, P3: print files as a compiled program drives them. FileInitialize.JMP5FINT builds
+    /// the print file from the compiler's FMB2 (X'08' without FORMAT, X'7C' with FORMAT, X'74'
+    /// presentation file); the program sets the statement code and its ADVANCING phrase in
+    /// fm1stprm, the record length, and calls the JMP5* statement.
+    /// </summary>
+    public class PrintFileTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "pelvitia-pf-" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> names = new List<string>();
+
+        public PrintFileTests()
+        {
+            Directory.CreateDirectory(dir);
+        }
+
+        public void Dispose()
+        {
+            foreach (string name in names) Environment.SetEnvironmentVariable(name, null);
+            Directory.Delete(dir, true);
+        }
+
+        private void Set(string name, string value)
+        {
+            names.Add(name);
+            Environment.SetEnvironmentVariable(name, value);
+        }
+
+        /// <summary>
+        /// fm1stprm[1] of WRITE ... AFTER ADVANCING: the line count form (the count in
+        /// fm1stprm[2..3]) and the channel form, whose channel 1 in fm1stprm[3] is PAGE.
+        /// </summary>
+        private const byte LINES = 0x00, PAGE = 0x01;
+
+        /// <summary>A main program of the 85 standard; JMP1PLAN on entry and exit.</summary>
+        private static class Program1
+        {
+            private static readonly LIA lia = Describe();
+
+            private static LIA Describe()
+            {
+                byte[] option = CompiledProgram.Options();
+                option[4] = 3;
+                return Management.JMP1PLAI(option, new object[] { new byte[4] }, new[] { "PFPGM1" }, typeof(Program1).FullName, typeof(Program1));
+            }
+
+            internal static string Run(Func<ILI, string> procedure)
+            {
+                ILI ili = new ILI(0, lia);
+                int code = Management.JMP1PLAN(ili, 0);
+                try
+                {
+                    return procedure(ili);
+                }
+                finally
+                {
+                    Management.JMP1PLAN(ili, code);
+                }
+            }
+        }
+
+        /// <summary>
+        /// A print file of the program with its record area and FILE STATUS item. With LINAGE the
+        /// program keeps LINAGE-COUNTER in fs1lngct: OPEN sets the page with JMP5LNG2, a WRITE that
+        /// does not fit the page body skips the lines JMP5LNG1 says are left and the top margin.
+        /// </summary>
+        private sealed class PrintFile1
+        {
+            internal readonly ILI Ili;
+            internal readonly FMB1cm Fmb;
+            internal readonly COBOLData Record;
+            internal readonly COBOLData Status = CompiledProgram.Item(2);
+            private int[] linage;
+
+            internal PrintFile1(ILI ili, byte[] fmb2)
+            {
+                Ili = ili;
+                FMB1cm[] fmb1 = new FMB1cm[1];
+                FileInitialize.JMP5FINT(ili, 0, fmb2, new[] { 0 }, 0, 1, fmb1);
+                Fmb = fmb1[0];
+                Record = CompiledProgram.Item(Fmb.fm2maxrl);
+                Fmb.fm1record = Record;
+                Fmb.fm1fsdata = Status;
+            }
+
+            /// <summary>OPEN OUTPUT, then the LINAGE values (body, footing, top, bottom) if any.</summary>
+            internal string Open(params int[] page)
+            {
+                Fmb.fm1omode = 3;
+                Statement(1, 0, 0);
+                Fmb.JMP5OPEN(Ili);
+                if (page.Length == 4)
+                {
+                    linage = page;
+                    Fmb.JMP5LNG2(Ili.ILILIAA, page[0], page[1], page[2], page[3]);
+                }
+                return CompiledProgram.Text(Status);
+            }
+
+            internal string Close()
+            {
+                Statement(2, 0, 0);
+                Fmb.JMP5CLOS(Ili);
+                return CompiledProgram.Text(Status);
+            }
+
+            /// <summary>WRITE ... AFTER ADVANCING count LINES, or PAGE.</summary>
+            internal string Write(string text, byte advancing, int count = 0)
+            {
+                LineSequentialFile file = Fmb as LineSequentialFile;
+                ulong counter = (ulong)count + (linage == null ? 0 : file.fs1lngct);
+                if (linage != null && (advancing == PAGE || counter > (ulong)linage[0]))
+                {
+                    count = advancing == PAGE ? 0 : Fmb.JMP5LNG1(Ili) + linage[2];
+                    counter = 1;
+                }
+                Statement(3, advancing, count);
+                for (int i = 0; i < Record.Length; i++)
+                {
+                    Record.Block[Record.Offset + i] = (byte)(i < text.Length ? text[i] : ' ');
+                }
+                Fmb.fm1crecl = text.Length;
+                Fmb.JMP5WRIT(Ili);
+                if (linage != null) file.fs1lngct = counter;
+                return CompiledProgram.Text(Status);
+            }
+
+            private void Statement(byte code, byte advancing, int count)
+            {
+                Array.Clear(Fmb.fm1stprm, 0, Fmb.fm1stprm.Length);
+                Fmb.fm1stprm[0] = code;
+                Fmb.fm1stprm[1] = advancing;
+                BitConverter.GetBytes((ushort)count).CopyTo(Fmb.fm1stprm, 2);
+                if (advancing == PAGE) Fmb.fm1stprm[3] = 1;
+                Status.Block[Status.Offset] = Status.Block[Status.Offset + 1] = (byte)'0';
+            }
+        }
+
+        /// <summary>A print file without FORMAT, ADVANCING and LINAGE given, its name in a DD name.</summary>
+        private static byte[] Report(string dd)
+        {
+            return new FileDescription(0x08, FMB1cm.FC2SQN, 20, 1, "REPORT-FILE", dd).Put(3, new byte[] { 0x03 }).Extension(new byte[4]).Bytes;
+        }
+
+        /// <summary>
+        /// P1: a report written to the text file the DD name names, with AFTER ADVANCING 1, 2 and
+        /// PAGE, and LINAGE 5 LINES, TOP 1, BOTTOM 2: a line that does not fit the body moves to
+        /// the next page past the bottom and top margins.
+        /// </summary>
+        [Fact]
+        public void ReportToTextFile()
+        {
+            string path = Path.Combine(dir, "report.txt");
+            Set("PFTXT1", path);
+            string result = Program1.Run(ili => WriteReport(ili, "PFTXT1"));
+            Assert.Equal("0000000000000000000000", result);
+            Assert.Equal("TITLE\n\nLINE 1\nLINE 2\nLINE 3\n\n\n\nLINE 4\nLINE 5\nLINE 6\n\fTOTAL\nEND\n", File.ReadAllText(path));
+        }
+
+        /// <summary>The report of P1, written to the DD name's print file.</summary>
+        private static string WriteReport(ILI ili, string dd)
+        {
+            PrintFile1 f = new PrintFile1(ili, Report(dd));
+            string log = f.Open(5, 4, 1, 2);
+            log += f.Write("TITLE", PAGE) + f.Write("LINE 1", LINES, 2) + f.Write("LINE 2", LINES, 1) + f.Write("LINE 3", LINES, 1);
+            log += f.Write("LINE 4", LINES, 2) + f.Write("LINE 5", LINES, 1) + f.Write("LINE 6", LINES, 1);
+            log += f.Write("TOTAL", PAGE) + f.Write("END", LINES, 1);
+            return log + f.Close();
+        }
+
+        /// <summary>
+        /// P2: the report to PRTNAME:, a printer of the printer stand-in (IO.GDIPrint loaded by
+        /// name); each page holds its lines at the positions the driver drew them: 600 dots per
+        /// inch, 6 lines per inch, channel 1 on line 4. A printer the spooler does not know fails
+        /// the OPEN with the status of a system error; OPEN INPUT of a printer is refused before
+        /// the driver opens anything.
+        /// </summary>
+        [Fact]
+        public void ReportToPrinter()
+        {
+            Set("PELVITIA_PRINTERS", "TESTPRT");
+            Set("PELVITIA_PRINTOUT", dir);
+            Set("PFPRT1", "PRTNAME:TESTPRT");
+            Set("PFPRT2", "PRTNAME:NOSUCHPRT");
+            string result = Program1.Run(ili =>
+            {
+                PrintFile1 input = new PrintFile1(ili, Report("PFPRT1"));
+                input.Fmb.fm1omode = 1;
+                input.Fmb.JMP5OPEN(ili);
+                return WriteReport(ili, "PFPRT1") + "|" + new PrintFile1(ili, Report("PFPRT2")).Open() + "|" + CompiledProgram.Text(input.Status);
+            });
+            Assert.Equal("0000000000000000000000|30|90", result);
+            Assert.Equal("document PFPGM1\npage 1\n0 400 TITLE\n0 600 LINE 1\n0 700 LINE 2\n0 800 LINE 3\n0 1200 LINE 4\n0 1300 LINE 5\n0 1400 LINE 6\n"
+                + "page 2\n0 400 TOTAL\n0 500 END\n", File.ReadAllText(Path.Combine(dir, "TESTPRT.txt")));
+        }
+
+        /// <summary>
+        /// A print file with FORMAT (X'7C') or a presentation file (X'74') of the DD name: its
+        /// FMB2 extension holds the length of the format name (8) at +4.
+        /// </summary>
+        private static byte[] Form(byte organization, string dd)
+        {
+            byte[] extension = new byte[32];
+            BitConverter.GetBytes(8).CopyTo(extension, 4);
+            return new FileDescription(organization, FMB1cm.FC2SQN, 10, 1, "FORM-FILE", dd).Extension(extension).Bytes;
+        }
+
+        /// <summary>WRITE of a form record: FORMAT IS the data item holding the format name.</summary>
+        private static string WriteForm(PrintFile1 f, string format, string text)
+        {
+            ((PresentationFile)f.Fmb).fp1fmt = CompiledProgram.Data(format.PadRight(8));
+            return f.Write(text, LINES);
+        }
+
+        /// <summary>
+        /// P3: a print file with FORMAT and a presentation file (symbolic destination PRT) each
+        /// opened, three form records written and closed through the form print driver (IO.MeFtPrint
+        /// loaded by name) and the form engine stand-in, which gets them in order; a format the
+        /// engine does not know reaches FILE STATUS.
+        /// </summary>
+        [Fact]
+        public void FormRecordsToFormEngine()
+        {
+            Set("PELVITIA_FORMS", "HEAD;ITEM");
+            Set("PELVITIA_FORMOUT", dir);
+            string result = Program1.Run(ili =>
+            {
+                string log = "";
+                foreach (byte organization in new byte[] { 0x7C, 0x74 })
+                {
+                    PrintFile1 f = new PrintFile1(ili, Form(organization, "PFFRM1"));
+                    ((PresentationFile)f.Fmb).fp1symd = CompiledProgram.Data("PRT");
+                    log += f.Open() + WriteForm(f, "HEAD", "REPORT") + WriteForm(f, "ITEM", "APPLES") + WriteForm(f, "ITEM", "PEARS") + f.Close() + "|";
+                }
+                PrintFile1 g = new PrintFile1(ili, Form(0x7C, "PFFRM1"));
+                ((PresentationFile)g.Fmb).fp1symd = CompiledProgram.Data("PRT");
+                return log + g.Open() + WriteForm(g, "NOFORM", "LOST") + g.Close();
+            });
+            Assert.Equal("0000000000|0000000000|009000", result);
+            Assert.Equal("open\nHEAD REPORT\nITEM APPLES\nITEM PEARS\nclose\nopen\nHEAD REPORT\nITEM APPLES\nITEM PEARS\nclose\nopen\nclose\n",
+                File.ReadAllText(Path.Combine(dir, "forms.txt")));
+        }
+    }
+}
