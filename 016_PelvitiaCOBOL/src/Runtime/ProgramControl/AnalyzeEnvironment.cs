@@ -81,9 +81,9 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl
                             /*
                              * LocalStorage acquisition success
                              */
-                            if ('\\' != lsfullpath[lsfullpath.Length - 1])
+                            if (System.IO.Path.DirectorySeparatorChar != lsfullpath[lsfullpath.Length - 1])
                             {
-                                lsfullpath = lsfullpath + "\\";
+                                lsfullpath = lsfullpath + System.IO.Path.DirectorySeparatorChar;
                             }
                             zapcb.PCBWLSSTAS = 1;
                             zapcb.PCBWLSSTRG = lsfullpath;
