@@ -180,6 +180,7 @@ typedef struct shfile {
     uint8_t* used; uint32_t usedcap;
     int nkeys; keydef key[MAXKEY]; kindex idx[MAXKEY];
     rlock* locks;
+    uint32_t gen;               /* relative and indexed: the header's update count last seen */
 } shfile;
 
 /* position modes of a handle */
@@ -206,7 +207,13 @@ typedef struct fhandle {
     uint8_t* wkey; int haswkey; /* indexed: key of the last sequential write */
 } fhandle;
 
+/* Advisory locks of the open file description (F_OFD_SETLK), taken by every run on the data
+ * file far past its end: byte LK_BASE for one request on a relative or indexed file, byte
+ * LK_BASE + n for the lock of record n. */
+#define LK_BASE                     ((off_t)1 << 62)
+
 /* filemanager.c */
+int fm_bytelock(int fd, off_t at, short type, int wait);
 int lk_check(shfile* f, uint32_t rec, uint32_t me);
 int lk_take(shfile* f, uint32_t rec, uint32_t me, int perm);
 void lk_release(shfile* f, uint32_t me, int all);
@@ -223,6 +230,8 @@ int sq_close(fhandle* h);
 /* keyed.c */
 int kf_open(shfile* f, const fmreq* rq, int fresh);
 void kf_free(shfile* f);
+int kf_sync(shfile* f, int wr);
+void kf_done(shfile* f, int changed);
 void kf_reset(fhandle* h);
 int kf_read(fhandle* h, const fmreq* rq, fmresp* rs, uint8_t* rec);
 int kf_write(fhandle* h, const fmreq* rq, fmresp* rs, const uint8_t* rec);

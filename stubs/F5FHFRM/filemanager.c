@@ -32,10 +32,19 @@
  * unknown or the messages do not fit.
  *
  * Every file open in the process is kept once (shfile) and shared by all handles opened on it,
- * so the handles see each other's writes. Record locks are kept per file within the process:
- * a read asking for a lock fails with 32532 on a record locked by another handle, as do
- * rewrite and delete; FMOF_LOCK_FILE opens the file exclusively (32537 for the others).
+ * so the handles see each other's writes. Record locks are kept per file: a read asking for a
+ * lock fails with 32532 on a record locked by another handle, as do rewrite and delete.
+ * FMOF_LOCK_FILE and FMOF_FORCE_FILE_TO_BE_EMPTY (OPEN OUTPUT) open the file exclusively: such
+ * an open answers 32537 while another handle or run has the file open, and so does every other
+ * open while the file is open exclusively.
+ *
+ * Other runs (processes) share the file the same way. Each process holds a flock on its
+ * descriptor of the file, exclusive for an exclusive open, shared otherwise, and a record lock
+ * as an advisory lock of that descriptor (LK_BASE + record number, f5fhfrm.h). A request on a
+ * relative or indexed file runs under the request lock and first reloads what other runs
+ * changed (kf_sync, keyed.c).
  */
+#define _GNU_SOURCE
 #include <stdlib.h>
 #include <string.h>
 #include <stdio.h>
@@ -43,6 +52,7 @@
 #include <fcntl.h>
 #include <unistd.h>
 #include <sys/stat.h>
+#include <sys/file.h>
 #include "f5fhfrm.h"
 
 typedef struct session { struct session* next; uint32_t id, pool; } session;
@@ -73,18 +83,42 @@ static fhandle* findhandle(uint32_t id)
 
 /* ---- record locks ---- */
 
+/* Takes (F_RDLCK, F_WRLCK) or releases (F_UNLCK) the lock of byte at for the open file
+ * description of fd, waiting for it or not; 32532 when another run holds it. */
+int fm_bytelock(int fd, off_t at, short type, int wait)
+{
+    struct flock fl;
+    memset(&fl, 0, sizeof fl);
+    fl.l_type = type;
+    fl.l_whence = SEEK_SET;
+    fl.l_start = at;
+    fl.l_len = 1;
+    while (fcntl(fd, wait ? F_OFD_SETLKW : F_OFD_SETLK, &fl) != 0)
+        if (errno != EINTR)
+            return errno == EAGAIN || errno == EACCES ? VCFRLOCK : -errno;
+    return 0;
+}
+
 int lk_check(shfile* f, uint32_t rec, uint32_t me)
 {
+    struct flock fl;
     rlock* l;
     for (l = f->locks; l != NULL; l = l->next)
         if (l->rec == rec && l->owner != me)
             return 1;
-    return 0;
+    /* locked by another run */
+    memset(&fl, 0, sizeof fl);
+    fl.l_type = F_WRLCK;
+    fl.l_whence = SEEK_SET;
+    fl.l_start = LK_BASE + rec;
+    fl.l_len = 1;
+    return fcntl(f->fd, F_OFD_GETLK, &fl) == 0 && fl.l_type != F_UNLCK;
 }
 
 int lk_take(shfile* f, uint32_t rec, uint32_t me, int perm)
 {
     rlock* l;
+    int rc;
     for (l = f->locks; l != NULL; l = l->next)
         if (l->rec == rec && l->owner == me) {
             l->perm |= perm;
@@ -93,6 +127,11 @@ int lk_take(shfile* f, uint32_t rec, uint32_t me, int perm)
     l = calloc(1, sizeof *l);
     if (l == NULL)
         return -ENOMEM;
+    rc = fm_bytelock(f->fd, LK_BASE + rec, F_WRLCK, 0);
+    if (rc != 0) {
+        free(l);
+        return rc;
+    }
     l->rec = rec;
     l->owner = me;
     l->perm = perm;
@@ -109,6 +148,7 @@ void lk_release(shfile* f, uint32_t me, int all)
     while ((l = *pl) != NULL) {
         if (l->owner == me && (all || !l->perm)) {
             *pl = l->next;
+            fm_bytelock(f->fd, LK_BASE + l->rec, F_UNLCK, 0);
             free(l);
         } else {
             pl = &l->next;
@@ -173,7 +213,7 @@ static int fm_open(uint32_t sess, const fmreq* rq, fmresp* rs, const char* runpa
     char path[2 * MAX_PATH_NAME_LENGTH + 2];
     struct stat st;
     uint32_t of = rq->oflags, kmax = 0;
-    int exists, created = 0, wr, fd, isnew = 0, fresh = 0, rc, k;
+    int exists, created = 0, wr, fd, isnew = 0, fresh = 0, rc, k, excl;
     shfile* f;
     fhandle* h;
     off_t end;
@@ -189,6 +229,7 @@ static int fm_open(uint32_t sess, const fmreq* rq, fmresp* rs, const char* runpa
         snprintf(path, sizeof path, "%s", rq->name);
     wr = (of & (FMOF_WRITE_OPERATIONS_ALLOWED | FMOF_REWRITE_OPERATIONS_ALLOWED |
                 FMOF_DELETE_OPERATIONS_ALLOWED | FMOF_FORCE_FILE_TO_BE_EMPTY)) != 0;
+    excl = (of & (FMOF_LOCK_FILE | FMOF_FORCE_FILE_TO_BE_EMPTY)) != 0;
     exists = stat(path, &st) == 0;
     if (exists && S_ISDIR(st.st_mode))
         return -EISDIR;
@@ -209,7 +250,7 @@ static int fm_open(uint32_t sess, const fmreq* rq, fmresp* rs, const char* runpa
         if (f->dev == st.st_dev && f->ino == st.st_ino)
             break;
     if (f != NULL) {
-        if (f->excl != 0 || ((of & FMOF_LOCK_FILE) && f->refs > 0)) {
+        if (f->excl != 0 || (excl && f->refs > 0)) {
             close(fd);
             return VCFFLLOK;
         }
@@ -218,6 +259,10 @@ static int fm_open(uint32_t sess, const fmreq* rq, fmresp* rs, const char* runpa
             return VCFKYSEQ;
         }
         if ((wr || created) && !f->rw) {
+            if (flock(fd, LOCK_SH | LOCK_NB) != 0) {
+                close(fd);
+                return VCFFLLOK;
+            }
             close(f->fd);
             f->fd = fd;
             f->rw = 1;
@@ -225,6 +270,12 @@ static int fm_open(uint32_t sess, const fmreq* rq, fmresp* rs, const char* runpa
             close(fd);
         }
     } else {
+        /* other runs: the shared or exclusive lock of the file */
+        if (flock(fd, (excl ? LOCK_EX : LOCK_SH) | LOCK_NB) != 0) {
+            rc = errno == EWOULDBLOCK ? VCFFLLOK : -errno;
+            close(fd);
+            return rc;
+        }
         f = calloc(1, sizeof *f);
         if (f == NULL) {
             close(fd);
@@ -248,7 +299,11 @@ static int fm_open(uint32_t sess, const fmreq* rq, fmresp* rs, const char* runpa
         }
     }
     if (f->org != FMFO_SEQUENTIAL) {
-        rc = kf_open(f, rq, fresh);
+        rc = kf_sync(f, f->rw);
+        if (rc == 0) {
+            rc = kf_open(f, rq, fresh);
+            kf_done(f, 0);
+        }
         if (rc != 0)
             goto fail;
     }
@@ -293,7 +348,7 @@ static int fm_open(uint32_t sess, const fmreq* rq, fmresp* rs, const char* runpa
     }
     h->next = handles;
     handles = h;
-    if (of & FMOF_LOCK_FILE)
+    if (excl)
         f->excl = h->id;
     rs->handle = h->id;
     rs->has_handle = 1;
@@ -316,7 +371,7 @@ fail:
 
 /* ---- one request on an open file ---- */
 
-static int fm_op(fhandle* h, const fmreq* rq, fmresp* rs, uint8_t* rec)
+static int fm_do(fhandle* h, const fmreq* rq, fmresp* rs, uint8_t* rec)
 {
     uint32_t of = h->oflags;
     int seq = h->f->org == FMFO_SEQUENTIAL;
@@ -362,6 +417,25 @@ static int fm_op(fhandle* h, const fmreq* rq, fmresp* rs, uint8_t* rec)
     default:
         return VCFUNSUP;
     }
+}
+
+/* A request on a relative or indexed file runs under the request lock of the file, on the
+ * indexes as other runs left them. */
+static int fm_op(fhandle* h, const fmreq* rq, fmresp* rs, uint8_t* rec)
+{
+    shfile* f = h->f;
+    int upd = rq->func == FM_WRITE_NEXT || rq->func == FM_WRITE_RANDOM || rq->func == FM_REWRITE_LAST ||
+              rq->func == FM_REWRITE_RANDOM || rq->func == FM_DELETE_LAST || rq->func == FM_DELETE_RANDOM;
+    int rc;
+
+    if (f->org == FMFO_SEQUENTIAL || rq->func == FM_CLOSE || rq->func == FM_UNLOCK)
+        return fm_do(h, rq, rs, rec);
+    rc = kf_sync(f, upd && f->rw);
+    if (rc != 0)
+        return rc;
+    rc = fm_do(h, rq, rs, rec);
+    kf_done(f, upd && rc == 0);
+    return rc;
 }
 
 static int decode(const uint8_t* msg, uint32_t len, fmreq* rq)

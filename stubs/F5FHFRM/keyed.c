@@ -9,7 +9,8 @@
  *           16  4 bytes  flags: bit 0 variable-length records
  *           20  4 bytes  number of keys (indexed), primary key first
  *           24  4 bytes  number of key segments
- *           28  4 bytes  zero
+ *           28  4 bytes  update count: zero when the file is made, one more after each WRITE,
+ *                        REWRITE and DELETE
  *           32  the key segments, four bytes each as in FM_KEY_DESCRIPTION: length, flags
  *               (0x10 duplicates allowed, 0x20 not the last segment of its key), offset low
  *               byte, offset high byte
@@ -22,11 +23,14 @@
  * opened. Records with equal key values are kept in the order of their sequence numbers, which
  * a write gives to every key of the record and a rewrite to each key whose value it changes, so
  * duplicates come back in the order they were written.
+ * Runs (processes) that share the file take the request lock for each request (kf_sync) and,
+ * when the update count moved since their last request, reload the slots and the indexes.
  */
 #include <stdlib.h>
 #include <string.h>
 #include <errno.h>
 #include <unistd.h>
+#include <fcntl.h>
 #include "f5fhfrm.h"
 
 #define HDR_FIXED 32
@@ -366,6 +370,7 @@ int kf_open(shfile* f, const fmreq* rq, int fresh)
             f->slot = 5 + 4 * (uint32_t)f->nkeys + f->maxrl;
             f->nslots = 0;
             f->seq = 1;
+            f->gen = 0;
             if (f->rw) {
                 segs = calloc(1, f->hdr);
                 if (segs == NULL)
@@ -408,6 +413,7 @@ int kf_open(shfile* f, const fmreq* rq, int fresh)
             }
             f->slot = 5 + 4 * (uint32_t)f->nkeys + f->maxrl;
             f->seq = 1;
+            f->gen = get32le(hd + 28);
             f->nslots = size > (off_t)f->hdr ? (uint32_t)((size - f->hdr) / f->slot) : 0;
             rc = loadindexes(f);
             if (rc != 0)
@@ -452,6 +458,44 @@ void kf_free(shfile* f)
     free(f->used);
     f->used = NULL;
     f->usedcap = f->nslots = 0;
+}
+
+/* Takes the request lock of the file, shared (wr == 0) or exclusive, and reloads the slots and
+ * the indexes when other runs updated the file since the last request. */
+int kf_sync(shfile* f, int wr)
+{
+    uint8_t b[4];
+    off_t size;
+    int rc = fm_bytelock(f->fd, LK_BASE, wr ? F_WRLCK : F_RDLCK, 1);
+    if (rc != 0 || f->hdr == 0)
+        return rc;
+    rc = prall(f->fd, b, 4, 28);
+    if (rc == 0 && get32le(b) != f->gen) {
+        size = lseek(f->fd, 0, SEEK_END);
+        if (size < 0) {
+            rc = -errno;
+        } else {
+            kf_free(f);
+            f->seq = 1;
+            f->gen = get32le(b);
+            f->nslots = size > (off_t)f->hdr ? (uint32_t)((size - f->hdr) / f->slot) : 0;
+            rc = loadindexes(f);
+        }
+    }
+    if (rc != 0)
+        fm_bytelock(f->fd, LK_BASE, F_UNLCK, 0);
+    return rc;
+}
+
+/* Counts an update of the file in its header and releases the request lock. */
+void kf_done(shfile* f, int changed)
+{
+    uint8_t b[4];
+    if (changed) {
+        put32le(b, ++f->gen);
+        wrfull(f->fd, b, 4, 28);
+    }
+    fm_bytelock(f->fd, LK_BASE, F_UNLCK, 0);
 }
 
 void kf_reset(fhandle* h)

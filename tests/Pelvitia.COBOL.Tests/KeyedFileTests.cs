@@ -14,7 +14,7 @@ namespace Pelvitia.COBOL.Tests
     /// file blocks with FileInitialize.JMP5FINT from an FMB2 as the compiler writes it and calls
     /// the JMP5* statements, which reach the native file manager through the default driver.
     /// </summary>
-    public class KeyedFileTests : IDisposable
+    public partial class KeyedFileTests : IDisposable
     {
         private readonly string folder;
         private readonly List<string> names = new List<string>();
