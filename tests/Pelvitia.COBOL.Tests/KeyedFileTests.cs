@@ -5,6 +5,7 @@ using System.Text;
 using Pelvitia.COBOL.Runtime.IO.FileControl;
 using Pelvitia.COBOL.Runtime.IO.RecordFile;
 using Pelvitia.COBOL.Runtime.ProgramControl;
+using Pelvitia.COBOL.Subroutines;
 using Xunit;
 
 namespace Pelvitia.COBOL.Tests
@@ -484,6 +485,38 @@ namespace Pelvitia.COBOL.Tests
                 p.Run(ili, CLOSE);
             });
             Assert.Equal("23", result);
+        }
+
+        /// <summary>
+        /// F8: the file access functions (I$IO, called by the program) read by key an indexed
+        /// file the program wrote, and the program reads by key the record they wrote.
+        /// </summary>
+        [Fact]
+        public void FileAccessSharesIndexedFiles()
+        {
+            string ddname = WriteIndexed("K005A   Z5", "K001C   Z1", "K003B   Z3");
+            COBOLData name = CompiledProgram.Data(System.Environment.GetEnvironmentVariable(ddname).PadRight(200));
+            var log = new List<string>();
+            KeyedProgram.Procedure(IndexedKeys(FMB1cm.FC2DYN, ddname), 16, (p, ili) =>
+            {
+                int fh = I_IO.Procedure(1, name, 2);
+                COBOLData rec = CompiledProgram.Data("K003".PadRight(16));
+                log.Add(I_IO.Procedure(5, fh, rec, (short)0) + " " + CompiledProgram.Text(rec).TrimEnd());
+                rec = CompiledProgram.Data("    A".PadRight(16));
+                log.Add(I_IO.Procedure(5, fh, rec, (short)1) + " " + CompiledProgram.Text(rec).TrimEnd());
+                rec = CompiledProgram.Data("K004D   Z4".PadRight(16));
+                log.Add(I_IO.Procedure(9, fh, rec, (short)0).ToString());
+                log.Add(I_IO.Procedure(2, fh).ToString());
+
+                log.Add(p.Open(ili, INPUT));
+                p.Move("K004");
+                log.Add(p.Run(ili, READ, KEYED, 0, 0) + " " + p.Text());
+                p.Move("    D");
+                log.Add(p.Run(ili, READ, KEYED, 0, 1) + " " + p.Text());
+                p.Run(ili, CLOSE);
+            });
+            Assert.Equal(new[] { "16 K003B   Z3", "16 K005A   Z5", "0", "0", "00",
+                "00 K004D   Z4", "00 K004D   Z4" }, log);
         }
     }
 }
