@@ -38,79 +38,13 @@
 #include <fcntl.h>
 #include <unistd.h>
 #include "f5fhfrm.h"
-
-/* open flags (cobfa.cs) */
-#define FA_INPUT        1
-#define FA_OUTPUT       2
-#define FA_INOUT        3
-#define FA_EXTEND       4
-#define FA_MODEMASK     7
-#define FA_RELFILE      0x20
-#define FA_SEQFILE      0x30
-#define FA_LSEQFILE     0x40
-#define FA_IDXFILE      0x50
-#define FA_ORGMASK      0x70
-#define FA_DYNACC       0x100
-#define FA_RNDACC       0x200
-#define FA_SEQACC       0x300
-#define FA_ACCMASK      0x300
-#define FA_AUTOLOCK     0x1000
-#define FA_MANULOCK     0x2000
-#define FA_EXCLLOCK     0x3000
-#define FA_LOCKMASK     0x3000
-#define FA_FIXLEN       0x10000
-#define FA_VARLEN       0x20000
-#define FA_OPTIONAL     0x200000
-/* read flags */
-#define FA_LOCK         0x100
-#define FA_NOLOCK       0x200
-#define FA_NEXT         1
-#define FA_PREV         2
-#define FA_FIRST        3
-#define FA_EQUAL        5
-#define FA_GREAT        6
-#define FA_GTEQ         7
-#define FA_LESS         8
-#define FA_LTEQ         9
-#define FA_CODEMASK     15
-#define FA_NODUPS       1
-#define FA_DUPS         2
-/* limits */
-#define FA_NRECSIZE     32760
-#define FA_NKEYS        126
-#define FA_NPARTS       254
-/* errors */
-#define FA_ENOERR       0
-#define FA_ENOSPC       28
-#define FA_EDUPL        100
-#define FA_ENOTOPEN     101
-#define FA_EBADARG      102
-#define FA_EBADKEY      103
-#define FA_ETOOMANY     104
-#define FA_EBADFILE     105
-#define FA_ELOCKED      107
-#define FA_EENDFILE     110
-#define FA_ENOREC       111
-#define FA_ENOCURR      112
-#define FA_EFLOCKED     113
-#define FA_EFNAME       114
-#define FA_EBADMEM      116
-#define FA_EKEYSEQ      117
-#define FA_EBADACC      118
-#define FA_EBADFLAG     120
-#define FA_EBADLENG     121
-#define FA_EOTHER       999
+#include "cobfa.h"
 
 #define FMOF_RANDOM_ACCESS  0x00008000
 #define FMOF_DYNAMIC_ACCESS 0x0000c000
 
 #define NFILES          256
 #define MSGCAP          (2 * MAX_PATH_NAME_LENGTH + 4 * MAXKEY * MAXSEG + 256)
-
-typedef struct fa_keypart { int16_t kp_start, kp_leng; int32_t kp_flags; } fa_keypart;
-typedef struct fa_keydesc { int32_t k_flags, k_nparts; fa_keypart k_part[FA_NPARTS]; } fa_keydesc;
-typedef struct fa_keylist { int32_t kl_nkeys; fa_keydesc* kl_key_ptr[FA_NKEYS]; } fa_keylist;
-typedef struct fa_dictinfo { int32_t di_nkeys, di_recsize, di_idxsize, di_flags; } fa_dictinfo;
 
 /* the exports of filemanager.c and message.c this file calls */
 uint32_t InitFileManager(void);

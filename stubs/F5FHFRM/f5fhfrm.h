@@ -6,11 +6,12 @@
  * message constants, and the default driver JMP5VIOSCOB builds the requests. Built with gcc into
  * libF5FHFRM.so, which Mono loads for "F5FHFRM.dll" from the application folder.
  *
- * This header holds the declarations shared by the four source files:
+ * This header holds the declarations shared by the source files:
  *   message.c     sessions, the request/response message format, the process mutex
  *   filemanager.c FileManager: request decoding, OPEN/CLOSE/UNLOCK, shared files, locks
  *   sequential.c  record sequential (fixed and variable) and line sequential files
  *   keyed.c       relative and indexed files
+ *   cobfa.c       the COBOL file access functions (cobfa.h), a client of FileManager
  */
 #ifndef F5FHFRM_H
 #define F5FHFRM_H

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 using Pelvitia.COBOL.Runtime.ProgramControl;
 using Pelvitia.COBOL.Subroutines;
 using Xunit;
@@ -9,7 +10,8 @@ namespace Pelvitia.COBOL.Tests
 {
     /// <summary>
     /// R6: record files by handle (I$IO, R$IO, S$IO), called by a compiled program; CompatibleA
-    /// reaches the file access functions of the native file manager.
+    /// reaches the file access functions of the native file manager. R7: the file utility
+    /// (COB_FILE_*), through the FileUtility driver, on the same files.
     /// </summary>
     public class FileAccessTests : IDisposable
     {
@@ -184,6 +186,114 @@ namespace Pelvitia.COBOL.Tests
                 Assert.Equal(-1, S_IO.Procedure(1, Name("none.txt"), 0, 8, -3));
                 Assert.Equal(15, C_F_ERRNO.Procedure());
             });
+        }
+
+        /// <summary>
+        /// The COBFINF block of the file utility as a program fills it: the input and the output
+        /// file, each a name (PIC X(520)), organisation and record format (e.g. "SF", "I ") and
+        /// record length.
+        /// </summary>
+        private COBOLData Cobfinf(string src, string srcAttr, int srcLen, string dst, string dstAttr, int dstLen)
+        {
+            byte[] b = new byte[7734];
+            Encoding.ASCII.GetBytes((src == null ? "" : Path.Combine(dir, src)).PadRight(520)).CopyTo(b, 0);
+            Encoding.ASCII.GetBytes(srcAttr).CopyTo(b, 520);
+            BitConverter.GetBytes(srcLen).CopyTo(b, 524);
+            Encoding.ASCII.GetBytes((dst == null ? "" : Path.Combine(dir, dst)).PadRight(520)).CopyTo(b, 528);
+            Encoding.ASCII.GetBytes(dstAttr).CopyTo(b, 1048);
+            BitConverter.GetBytes(dstLen).CopyTo(b, 1056);
+            return new COBOLData(b, 0, b.Length);
+        }
+
+        /// <summary>Sort key n of the block: attribute, offset, length, 'A' or 'D'.</summary>
+        private static void SortKey(COBOLData block, int n, short attribute, int offset, int length, char sequence)
+        {
+            BitConverter.GetBytes((short)(n + 1)).CopyTo(block.Block, 3108);
+            BitConverter.GetBytes(attribute).CopyTo(block.Block, 3112 + 16 * n);
+            BitConverter.GetBytes(offset).CopyTo(block.Block, 3116 + 16 * n);
+            BitConverter.GetBytes(length).CopyTo(block.Block, 3120 + 16 * n);
+            block.Block[3124 + 16 * n] = (byte)sequence;
+        }
+
+        private static string Message(COBOLData block)
+        {
+            return Encoding.ASCII.GetString(block.Block, 6200, 1024).TrimEnd('\0');
+        }
+
+        /// <summary>
+        /// R7: COPY, SORT, UNLOAD then LOAD of a sequential and of an indexed file, DELETE, and a
+        /// missing input file.
+        /// </summary>
+        [Fact]
+        public void FileUtilityCommands()
+        {
+            string seq = Path.Combine(dir, "seq.dat");
+            File.WriteAllText(seq, "0003C0001A0002B");
+            FAPROG.Procedure(ili =>
+            {
+                Assert.Equal(0, COB_FILE_COPY.Procedure(Cobfinf("seq.dat", "SF", 5, "copy.dat", "SF", 5)));
+                Assert.Equal("0003C0001A0002B", File.ReadAllText(Path.Combine(dir, "copy.dat")));
+                COBOLData sort = Cobfinf("copy.dat", "SF", 5, null, "  ", 0);
+                SortKey(sort, 0, 1, 4, 1, 'D');
+                Assert.Equal(0, COB_FILE_SORT.Procedure(sort));
+                Assert.Equal("0003C0002B0001A", File.ReadAllText(Path.Combine(dir, "copy.dat")));
+
+                Assert.Equal(0, COB_FILE_UNLOAD.Procedure(Cobfinf("seq.dat", "SF", 5, "seq.txt", "L ", 0)));
+                Assert.Equal("0003C\n0001A\n0002B\n", File.ReadAllText(Path.Combine(dir, "seq.txt")));
+                Assert.Equal(0, COB_FILE_LOAD.Procedure(Cobfinf("seq.txt", "L ", 0, "seq2.dat", "SF", 5)));
+                Assert.Equal("0003C0001A0002B", File.ReadAllText(Path.Combine(dir, "seq2.dat")));
+
+                // an indexed file written through I$IO, unloaded in key order and loaded into a
+                // new indexed file with the record key given in the block
+                COBOLData name = Name("idx.dat");
+                Assert.Equal(0, I_IO.Procedure(3, name, Item(1), Item(1), Data("8,8,1"), Data("1,0,4,0")));
+                int fh = I_IO.Procedure(1, name, 2);
+                foreach (string r in new[] { "K003\u0001C03", "K001ZA01", "K002ZB02" })
+                {
+                    Assert.Equal(0, I_IO.Procedure(9, fh, Data(r), (short)0));
+                }
+                Assert.Equal(0, I_IO.Procedure(2, fh));
+                Assert.Equal(0, COB_FILE_UNLOAD.Procedure(Cobfinf("idx.dat", "  ", 0, "idx.txt", "L ", 0)));
+                Assert.Equal("K001ZA01\nK002ZB02\nK003\\x01C03\n", File.ReadAllText(Path.Combine(dir, "idx.txt")));
+                COBOLData load = Cobfinf("idx.txt", "L ", 0, "idx2.dat", "IF", 8);
+                BitConverter.GetBytes((short)1).CopyTo(load.Block, 1060);
+                BitConverter.GetBytes((short)4).CopyTo(load.Block, 1068);
+                Assert.Equal(0, COB_FILE_LOAD.Procedure(load));
+                fh = I_IO.Procedure(1, Name("idx2.dat"), 0);
+                COBOLData rec = Data("K003    ");
+                Assert.Equal(8, I_IO.Procedure(5, fh, rec, (short)0));
+                Assert.Equal("K003\u0001C03", Text(rec));
+                Assert.Equal(0, I_IO.Procedure(2, fh));
+
+                Assert.Equal(0, COB_FILE_DELETE.Procedure(Cobfinf("idx2.dat", "I ", 0, null, "  ", 0)));
+                Assert.False(File.Exists(Path.Combine(dir, "idx2.dat")));
+                Assert.Equal(8, COB_FILE_DELETE.Procedure(Cobfinf("idx2.dat", "I ", 0, null, "  ", 0)));
+                COBOLData missing = Cobfinf("none.dat", "SF", 5, "copy.dat", "SF", 5);
+                Assert.Equal(4, COB_FILE_COPY.Procedure(missing));
+                Assert.StartsWith("COB_FILE_COPY: cannot open the input file", Message(missing));
+            });
+        }
+
+        /// <summary>
+        /// COB_FILE_SORT by numeric keys: signed binary (big-endian), native binary and packed
+        /// decimal keys order negative values before positive ones; equal keys keep their order.
+        /// </summary>
+        [Theory]
+        [InlineData(2, "FFFE", "0001", "FFFF", "0000")]
+        [InlineData(3, "FEFF", "0100", "FFFF", "0000")]
+        [InlineData(4, "002D", "001C", "001D", "000C")]
+        public void SortByNumericKeys(int attribute, string minus2, string plus1, string minus1, string zero)
+        {
+            byte[] records = Run.Pk(minus1 + "41" + minus2 + "42" + plus1 + "43" + minus1 + "44" + zero + "45");
+            File.WriteAllBytes(Path.Combine(dir, "num.dat"), records);
+            FAPROG.Procedure(ili =>
+            {
+                COBOLData sort = Cobfinf("num.dat", "SF", 3, "sorted.dat", "SF", 3);
+                SortKey(sort, 0, (short)attribute, 0, 2, 'A');
+                Assert.Equal(0, COB_FILE_SORT.Procedure(sort));
+            });
+            byte[] sorted = File.ReadAllBytes(Path.Combine(dir, "sorted.dat"));
+            Assert.Equal("BADEC", Encoding.ASCII.GetString(new[] { sorted[2], sorted[5], sorted[8], sorted[11], sorted[14] }));
         }
     }
 }
