@@ -513,15 +513,16 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
         }
 
         /// <summary>
-        /// Rearranges the bytes of a 32-bit value. Callers use it both to store values into the FCD
-        /// and to read them back out through the properties.
+        /// Reverses the four bytes of a 32-bit value, so 0x12345678 becomes 0x78563412. Callers
+        /// use it both to store values into the FCD and to read them back out through the
+        /// properties.
         /// </summary>
         internal static void INT_BINARY(UInt32 l_binary, ref UInt32 comp5)
         {
             comp5 = (UInt32)(((l_binary >> 24) & 0xFF) | 
-                    (((l_binary >> 8) & 0xFFFF) << 8 )|
-                    (((l_binary << 8) & 0xFFFFFF) << 8)|
-                    ((l_binary << 24) & 0xFFFFFFFF));
+                    ((l_binary >> 8) & 0xFF00) |
+                    ((l_binary << 8) & 0xFF0000) |
+                    ((l_binary << 24) & 0xFF000000));
         }
 
         /// <summary>

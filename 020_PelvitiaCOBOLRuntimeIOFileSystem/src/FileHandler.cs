@@ -440,64 +440,62 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
         {
             KeyComponent component = new KeyComponent();
             component.Ordering = (KeyComponentOrdering)0;
-            // The Descending ordering is taken from bit 0x80 of the key's own flag byte, fk1flag.
-            // That same bit also sets Duplicates in yCreateKeyDefinition, so a key marked with it
-            // gets both.
+            // Bit 0x80 of the key's own flag byte, fk1flag, marks a key WITH DUPLICATES (it also
+            // sets Duplicates in yCreateKeyDefinition); its components keep the duplicates in
+            // the order they were stored, as the native handler's FCD says with CMPDUP.
             if ((zafjkey.fk1flag & 128) == 128)
             {
-                component.Ordering |= KeyComponentOrdering.Descending;
+                component.Ordering |= KeyComponentOrdering.DuplicatesInOrder;
             }
 
+            // The type bits are the ones the native handler gets in the FCD's component type
+            // (ExternalFileHandler B5CMPITM) for the same attribute code and flags.
             component.Type = (KeyComponentType)0;
             if ((zafjitm.fk1skflg & 128) == 128)
             {
-                component.Type |= KeyComponentType.LocaleSensitive;
+                component.Type |= KeyComponentType.Signed;
             }
             // Attribute codes 0x84, and any code not listed, add no type bits. Such a component
-            // keeps only the LocaleSensitive bit, if that was set.
+            // keeps only the Signed bit, if that was set.
             switch (zafjitm.fk1skatb)
             {
                 case (2):
-                    component.Type |= (KeyComponentType.TruncateAndIgnoreUpper);
+                    component.Type |= (KeyComponentType.Numeric | KeyComponentType.NonDisplay | KeyComponentType.Binary);
                     break;
                 case (1):
-                    component.Type |= (KeyComponentType.TruncateAndIgnore);
+                    component.Type |= (KeyComponentType.Numeric | KeyComponentType.NonDisplay | KeyComponentType.Comp5);
                     break;
                 case (8):
-                    component.Type |= (KeyComponentType.FoldToUppercase);
+                    component.Type |= (KeyComponentType.Numeric | KeyComponentType.NonDisplay | KeyComponentType.PackedDecimal);
                     break;
                 case (12):
-                    component.Type |= (KeyComponentType.BinaryData);
-                    // The arithmetic variants are only chosen when bit 0x80 of fk1skflg already
-                    // set LocaleSensitive. Bits 0x20 and 0x40 then pick one of four: both give
-                    // ARBITRARY, 0x20 alone gives ARBU, 0x40 alone gives ARBB, and neither gives
-                    // Default.
-                    if ((component.Type & KeyComponentType.LocaleSensitive)
-                        == KeyComponentType.LocaleSensitive)
+                    component.Type |= (KeyComponentType.Numeric);
+                    // The sign position is only chosen when bit 0x80 of fk1skflg already set
+                    // Signed. Bit 0x20 is SEPARATE and bit 0x40 LEADING: both give
+                    // LeadingSeparate, 0x20 alone TrailingSeparate, 0x40 alone Leading, and
+                    // neither Trailing.
+                    if ((component.Type & KeyComponentType.Signed)
+                        == KeyComponentType.Signed)
                     {
                         if ((zafjitm.fk1skflg & 0x20) == 0x20)
                         {
                             if ((zafjitm.fk1skflg & 0x40) == 0x40)
                             {
-                                component.Type |= (KeyComponentType.ArithmeticARBITRARY);
+                                component.Type |= (KeyComponentType.LeadingSeparate);
                             }
                             else
                             {
-                                component.Type |= (KeyComponentType.ArithmeticARBU);
+                                component.Type |= (KeyComponentType.TrailingSeparate);
                             }
                         }
                         else if ((zafjitm.fk1skflg & 0x40) == 0x40)
                         {
-                            component.Type |= (KeyComponentType.ArithmeticARBB);
+                            component.Type |= (KeyComponentType.Leading);
                         }
                         else
                         {
-                            component.Type |= (KeyComponentType.ArithmeticDefault);
+                            component.Type |= (KeyComponentType.Trailing);
                         }
-                    }
-                    else
-                    {
-                        component.Type |= (KeyComponentType.BinaryData);
                     }
                     break;
                 case (0x84):
