@@ -33,7 +33,7 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
         /// compared bit by bit when matching key layouts.
         /// </summary>
         private const ushort ZCDUPKEY = 0x0001 ;     /*  0: no duplicate (default) 1: allow duplicate  */
-        private const ushort ZCEXPKEY = 0x0100 ;     /*  0: ascending  1: descending   */
+        private const ushort ZCEXPKEY = 0x0100 ;     /*  1: extended key type (the segment's type byte applies)   */
         /// <summary>
         /// Set on every segment except the last one of a key. GetPosSeg and GetKeySegumentNumber
         /// rely on this to tell where one key ends and the next begins.
@@ -332,8 +332,8 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
                             t.zg_bixsp.zgbkybuf[t.zgbkycnt].zgbkyflg = ZCDUPKEY;
                         }
 
-                        // The descending bit is set on every segment, whatever the key's source
-                        // definition says.
+                        // Every segment is an extended-type segment, so the type set below
+                        // applies; the keys stay ascending.
                         t.zg_bixsp.zgbkybuf[t.zgbkycnt].zgbkyflg |= ZCEXPKEY;
                         if ((e != zaacbxa.axrkyinf.fk1sknum))
                         {
