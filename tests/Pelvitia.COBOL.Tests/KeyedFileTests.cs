@@ -46,18 +46,18 @@ namespace Pelvitia.COBOL.Tests
         #region The compiled program
 
         /// <summary>Statement codes in fm1stprm[0] and the open modes in fm1omode.</summary>
-        private const byte OPEN = 1, CLOSE = 2, WRITE = 3, READ = 4, REWRITE = 5, START = 6, DELETE = 7;
-        private const byte INPUT = 1, IO = 2, OUTPUT = 3;
+        internal const byte OPEN = 1, CLOSE = 2, WRITE = 3, READ = 4, REWRITE = 5, START = 6, DELETE = 7;
+        internal const byte INPUT = 1, IO = 2, OUTPUT = 3;
         /// <summary>fm1stprm[1] of READ: a keyed READ of a dynamic access file.</summary>
-        private const byte KEYED = 0x08;
+        internal const byte KEYED = 0x08;
         /// <summary>fm1stprm[1] of START: the relation in bits 0x70.</summary>
-        private const byte EQ = 0x00, GE = 0x20, GT = 0x40, LT = 0x60, LE = 0x70;
+        internal const byte EQ = 0x00, GE = 0x20, GT = 0x40, LT = 0x60, LE = 0x70;
 
         /// <summary>
         /// A program with one FD: its file block, record area, RELATIVE KEY and FILE STATUS item.
         /// The statements of a test run between the program's entry and its exit.
         /// </summary>
-        private sealed class KeyedProgram
+        internal sealed class KeyedProgram
         {
             private static readonly LIA lia = CompiledProgram.Describe("KEYEDPGM", typeof(KeyedProgram));
 
@@ -157,7 +157,7 @@ namespace Pelvitia.COBOL.Tests
         /// An indexed file with one-segment keys, each given as (position, length, duplicates);
         /// the first is the RECORD KEY, the others ALTERNATE RECORD KEYs.
         /// </summary>
-        private static byte[] IndexedDescription(byte access, int maxrl, string ddname, params (int position, int length, bool duplicates)[] keys)
+        internal static byte[] IndexedDescription(byte access, int maxrl, string ddname, params (int position, int length, bool duplicates)[] keys)
         {
             FileDescription d = new FileDescription(FileDescription.Indexed, access, maxrl, maxrl, "KEYED-FILE", ddname);
             // Extension: alternate key count, segment count, offset of the key table; then the key
