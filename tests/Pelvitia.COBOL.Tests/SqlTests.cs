@@ -1,0 +1,285 @@
+using System;
+using System.ComponentModel.Composition;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Pelvitia.COBOL.Interfaces;
+using Pelvitia.COBOL.Runtime.ProgramControl;
+using Pelvitia.COBOL.Runtime.SQL;
+using Xunit;
+
+namespace Pelvitia.COBOL.Tests
+{
+    /// <summary>
+    /// Q1-Q4: embedded SQL as a compiled program runs it, every statement a call of
+    /// SQLControl.JMP9SQLI, against the tests' own PostgreSQL. Each test runs in an application
+    /// domain of its own whose .config holds the server list and the connection strings.
+    /// </summary>
+    public class SqlTests : IClassFixture<PostgresServer>
+    {
+        private readonly PostgresServer server;
+
+        public SqlTests(PostgresServer server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>
+        /// The program's .config: servers SRV1 (the default server) and SRV2 reach the cluster
+        /// through the ADO.NET ODBC provider; extra servers, plug-ins and connection strings are
+        /// added by the test.
+        /// </summary>
+        private string Run(Func<string> body, string servers = "", string plugins = "", string connections = "")
+        {
+            string config = Path.Combine(server.Dir, "program-" + Guid.NewGuid().ToString("N") + ".config");
+            File.WriteAllText(config,
+                "<configuration>" +
+                "<connectionStrings>" +
+                "<add name=\"PG\" providerName=\"System.Data.Odbc\" connectionString=\"" + server.ConnectionString + "\" />" +
+                connections +
+                "</connectionStrings>" +
+                "<pelvitia.cobol><runtime><sqlSettings>" +
+                "<serverList>" +
+                "<server name=\"SRV1\" type=\"adonet\"><add key=\"@SQL_DATASRC\" value=\"PG\" /></server>" +
+                "<server name=\"SRV2\" type=\"adonet\"><add key=\"@SQL_DATASRC\" value=\"PG\" /></server>" +
+                servers +
+                "</serverList>" +
+                "<sqlDefaultInf><add key=\"@SQL_SERVER\" value=\"SRV1\" /></sqlDefaultInf>" +
+                "<connectionScope><add key=\"@SQL_CONNECTION_SCOPE\" value=\"APPLICATION_DOMAIN\" /></connectionScope>" +
+                "</sqlSettings></runtime>" +
+                "<extensions><adonetProviderInfoPlugins>" +
+                "<plugin name=\"System.Data.Odbc\" type=\"Pelvitia.COBOL.Runtime.SQL.ADONET.OdbcProvider, Pelvitia.COBOL\" />" +
+                plugins +
+                "</adonetProviderInfoPlugins></extensions>" +
+                "</pelvitia.cobol></configuration>");
+            AppDomain domain = AppDomain.CreateDomain("program", null, new AppDomainSetup { ApplicationBase = CoreDomain.Bin, ConfigurationFile = config });
+            try
+            {
+                CoreDomain runner = (CoreDomain)domain.CreateInstanceAndUnwrap(typeof(CoreDomain).Assembly.FullName, typeof(CoreDomain).FullName);
+                return runner.Call(body);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        /// <summary>
+        /// Q1: CONNECT to a listed server by name and to the default server, SET CONNECTION between
+        /// them, COMMIT and ROLLBACK seen by a SELECT on the other connection or after the ROLLBACK,
+        /// DISCONNECT CURRENT and ALL; a statement on a connection that is gone, or DISCONNECT
+        /// without connections, reports the connection error.
+        /// </summary>
+        [Fact]
+        public void ConnectSetConnectionDisconnectCommitRollback()
+        {
+            server.Execute("DELETE FROM emp");
+            Assert.Equal("0 00000|0 00000|0 00000|0 00000|0:0|0 00000|0:1|0 00000|0 00000|0:1|0 00000|" +
+                "-999999800 9999B|0 00000|-999999800 9999B",
+                Run(() => SqlProgram.Run(p => string.Join("|",
+                    p.Exec(SqlConst.ZCCONNEC, connection: p.Connection((1, "SRV2"), (2, "CON2"))),
+                    p.Exec(SqlConst.ZCCONNEC, connection: p.Connection((4, null))),
+                    p.Exec(SqlConst.ZCSETCON, connection: p.Connection((2, "CON2"))),
+                    p.Exec(SqlConst.ZCINSERT, "INSERT INTO emp (id) VALUES (1)"),
+                    p.Count(4),
+                    p.On("CON2", SqlConst.ZCCOMMIT),
+                    p.Count(4),
+                    p.On("CON2", SqlConst.ZCDELETE, "DELETE FROM emp"),
+                    p.On("CON2", SqlConst.ZCROLLBA),
+                    p.Count(2, "CON2"),
+                    p.Exec(SqlConst.ZCDISCON, connection: p.Connection((6, null))),
+                    p.Exec(SqlConst.ZCSETCON, connection: p.Connection((2, "CON2"))),
+                    p.Exec(SqlConst.ZCDISCON, connection: p.Connection((5, null))),
+                    p.Exec(SqlConst.ZCDISCON, connection: p.Connection((5, null)))))));
+        }
+
+        /// <summary>
+        /// Q2: INSERT with a binary, a character and a packed host variable; SELECT INTO found and
+        /// not found (SQLCODE 100); a cursor OPEN, FETCH to its end, CLOSE; PREPARE from a host
+        /// variable and EXECUTE with host variables, and no EXECUTE once JMP9SQLC released the
+        /// units; a missing table's SQLSTATE and SQLCODE (the driver's native error).
+        /// </summary>
+        [Fact]
+        public void StaticDynamicAndCursorStatements()
+        {
+            server.Execute("DELETE FROM emp");
+            Assert.Equal("0 00000|0 00000|0 00000|0 00000 BOB       00-00-72-5D|100 02000|0 00000|" +
+                "0 00000 1 ALICE     |0 00000 2 BOB       |100 02000|0 00000|0 00000|0 00000|0 00000 BOB       00-00-62-5D|" +
+                "-999999600 999SB|1 42P01",
+                Run(() => SqlProgram.Run(p =>
+                {
+                    var id = (SqlConst.ZCINTEGR, 100, 4, false);
+                    var name = (SqlConst.ZCCHAR, 104, 10, false);
+                    var sal = (SqlProgram.Packed(7, 2), 114, 4, false);
+                    var into = new[] { (SqlConst.ZCCHAR, 118, 10, true), (SqlProgram.Packed(7, 2), 128, 4, true), id };
+                    SqlUnitInfo cursor = new SqlUnitInfo(), prepared = new SqlUnitInfo();
+                    string r = p.Exec(SqlConst.ZCCONNEC, connection: p.Connection((1, "SRV1")));
+                    p.Set(100, 1, 0, 0, 0, 'A', 'L', 'I', 'C', 'E', ' ', ' ', ' ', ' ', ' ', 0x01, 0x23, 0x45, 0x0C);
+                    r += "|" + p.Exec(SqlConst.ZCINSERT, "INSERT INTO emp VALUES (?, ?, ?)", new[] { id, name, sal });
+                    p.Set(100, 2, 0, 0, 0, 'B', 'O', 'B', ' ', ' ', ' ', ' ', ' ', ' ', ' ', 0x00, 0x00, 0x72, 0x5D);
+                    r += "|" + p.Exec(SqlConst.ZCINSERT, "INSERT INTO emp VALUES (?, ?, ?)", new[] { id, name, sal });
+                    r += "|" + p.Exec(SqlConst.ZCSELECT, "SELECT name, sal FROM emp WHERE id = ?", into) + " " + p.Text(118, 10) + BitConverter.ToString(p.Storage, 128, 4);
+                    p.Set(100, 99, 0, 0, 0);
+                    r += "|" + p.Exec(SqlConst.ZCSELECT, "SELECT name, sal FROM emp WHERE id = ?", into);
+                    r += "|" + p.Exec(SqlConst.ZCOPEN, "SELECT id, name FROM emp ORDER BY id", cursor: "C1", unit: cursor);
+                    for (int row = 0; row < 3; row++)
+                    {
+                        r += "|" + p.Exec(SqlConst.ZCFETCH, "FETCH C1 INTO ?, ?", new[] { (SqlConst.ZCINTEGR, 100, 4, true), (SqlConst.ZCCHAR, 104, 10, true) }, cursor: "C1", unit: cursor);
+                        r += p.Status.StartsWith("0 ") ? " " + BitConverter.ToInt32(p.Storage, 100) + " " + p.Text(104, 10) : "";
+                    }
+                    r += "|" + p.Exec(SqlConst.ZCCLOSE, cursor: "C1", unit: cursor);
+                    Encoding.ASCII.GetBytes("UPDATE emp SET sal = sal + ? WHERE id = ?".PadRight(60)).CopyTo(p.Storage, 132);
+                    r += "|" + p.Exec(SqlConst.ZCPREPAR, vars: new[] { (SqlConst.ZCCHAR, 132, 60, false) }, unit: prepared, id: "S1");
+                    p.Set(100, 2, 0, 0, 0);
+                    p.Set(114, 0x00, 0x00, 0x10, 0x0C);
+                    r += "|" + p.Exec(SqlConst.ZCEXECUT, vars: new[] { sal, id }, unit: prepared, id: "S1");
+                    r += "|" + p.Exec(SqlConst.ZCSELECT, "SELECT name, sal FROM emp WHERE id = ?", into) + " " + p.Text(118, 10) + BitConverter.ToString(p.Storage, 128, 4);
+                    SQLControl.JMP9SQLC(p.Ili, new[] { cursor, prepared });
+                    r += "|" + p.Exec(SqlConst.ZCEXECUT, vars: new[] { sal, id }, unit: prepared, id: "S1");
+                    r += "|" + p.Exec(SqlConst.ZCSELECT, "SELECT name FROM nosuch", new[] { (SqlConst.ZCCHAR, 118, 10, true) });
+                    p.Exec(SqlConst.ZCCOMMIT);
+                    return r;
+                })));
+        }
+
+        /// <summary>
+        /// Q4: a provider plug-in named in the configuration and one the SQL.Extension part finds
+        /// in the program's assembly through its MEF catalogue, each chosen by the provider name of
+        /// its server's connection string and reporting the error of a statement.
+        /// </summary>
+        [Fact]
+        public void ProviderPlugInsByConfigurationAndByCatalogue()
+        {
+            Assert.Equal("0 00000|-101 42P01|0 00000|-102 42P01",
+                Run(() => SqlProgram.Run(p => string.Join("|",
+                    p.Exec(SqlConst.ZCCONNEC, connection: p.Connection((1, "SRV3"))),
+                    p.Exec(SqlConst.ZCINSERT, "INSERT INTO nosuch VALUES (1)"),
+                    p.Exec(SqlConst.ZCCONNEC, connection: p.Connection((1, "SRV4"))),
+                    p.Exec(SqlConst.ZCINSERT, "INSERT INTO nosuch VALUES (1)"))),
+                    servers: "<server name=\"SRV3\" type=\"adonet\"><add key=\"@SQL_DATASRC\" value=\"PGCONF\" /></server>" +
+                        "<server name=\"SRV4\" type=\"adonet\"><add key=\"@SQL_DATASRC\" value=\"PGMEF\" /></server>",
+                    plugins: "<plugin name=\"Pelvitia.Tests.Configured\" type=\"" + typeof(ConfiguredProvider).AssemblyQualifiedName + "\" />",
+                    connections: "<add name=\"PGCONF\" providerName=\"Pelvitia.Tests.Configured\" connectionString=\"" + server.ConnectionString + "\" />" +
+                        "<add name=\"PGMEF\" providerName=\"Pelvitia.Tests.Catalogued\" connectionString=\"" + server.ConnectionString + "\" />"));
+        }
+
+        /// <summary>A host's provider plug-in named in the configuration: ODBC, with SQLCODE -101 for every error.</summary>
+        public sealed class ConfiguredProvider : Runtime.SQL.ADONET.OdbcProvider
+        {
+            public override void SetErrorInformation(Exception e, ref string state, ref int code, ref string message, ref bool embed)
+            {
+                base.SetErrorInformation(e, ref state, ref code, ref message, ref embed);
+                code = -101;
+            }
+        }
+
+        /// <summary>A host's provider plug-in exported for the MEF catalogue: ODBC, with SQLCODE -102 for every error.</summary>
+        [Export(typeof(ICobolSqlProviderInfo))]
+        [ExportMetadata("ProviderName", "Pelvitia.Tests.Catalogued")]
+        public sealed class CataloguedProvider : Runtime.SQL.ADONET.OdbcProvider
+        {
+            public override void SetErrorInformation(Exception e, ref string state, ref int code, ref string message, ref bool embed)
+            {
+                base.SetErrorInformation(e, ref state, ref code, ref message, ref embed);
+                code = -102;
+            }
+        }
+    }
+
+    /// <summary>
+    /// A main program with embedded SQL as the compiler writes it: its working storage holds
+    /// SQLSTATE, SQLCODE (binary, native order), the message area and the host variables; the
+    /// system entries name them and the program; every statement calls JMP9SQLI with the blocks of
+    /// that statement.
+    /// </summary>
+    internal sealed class SqlProgram
+    {
+        private static readonly LIA Lia = CompiledProgram.Describe("SQLMAIN", typeof(SqlProgram));
+
+        /* Working storage: SQLSTATE at 0, SQLCODE at 8, SQLMSG at 12, the program name at 92,
+           host variables from 100. */
+        internal readonly byte[] Storage = new byte[200];
+        internal readonly ILI Ili;
+        private readonly SqlCommonInfo[] system;
+
+        private SqlProgram(ILI ili)
+        {
+            Ili = ili;
+            Encoding.ASCII.GetBytes("SQLMAIN ").CopyTo(Storage, 92);
+            system = new[]
+            {
+                new SqlCommonInfo(SqlCommonInfo.ZCSQLSTT, SqlConst.ZCCHAR, new COBOLData(Storage, 0, 5)),
+                new SqlCommonInfo(SqlCommonInfo.ZCSQLCOD, SqlConst.ZCINTEGR, new COBOLData(Storage, 8, 4)),
+                new SqlCommonInfo(SqlCommonInfo.ZCSQLMSG, SqlConst.ZCCHAR, new COBOLData(Storage, 12, 80)),
+                new SqlCommonInfo(SqlCommonInfo.ZCPROGRM, SqlConst.ZCCHAR, new COBOLData(Storage, 92, 8)),
+            };
+        }
+
+        /// <summary>Program entry, the statements, program exit.</summary>
+        internal static string Run(Func<SqlProgram, string> statements)
+        {
+            ILI ili = new ILI(0, Lia);
+            int exit = Management.JMP1PLAN(ili, 0);
+            try
+            {
+                return statements(new SqlProgram(ili));
+            }
+            finally
+            {
+                Management.JMP1PLAN(ili, exit);
+            }
+        }
+
+        /// <summary>SQLCODE and SQLSTATE as the program sees them after a statement.</summary>
+        internal string Status => BitConverter.ToInt32(Storage, 8) + " " + Encoding.ASCII.GetString(Storage, 0, 5);
+
+        /// <summary>The type word of a packed item: scale, digits, length and type code DECIMAL.</summary>
+        internal static uint Packed(int digits, int scale) => (uint)(scale << 24 | digits << 16 | (digits / 2 + 1) << 8) | SqlConst.ZCDCIMAL;
+
+        /// <summary>Stores bytes (characters as their codes) at the offset.</summary>
+        internal void Set(int offset, params int[] bytes)
+        {
+            for (int i = 0; i < bytes.Length; i++) Storage[offset + i] = (byte)bytes[i];
+        }
+
+        /// <summary>The text of an alphanumeric item.</summary>
+        internal string Text(int offset, int length) => Encoding.ASCII.GetString(Storage, offset, length);
+
+        /// <summary>The connection entries of CONNECT, SET CONNECTION or DISCONNECT: kind and literal.</summary>
+        internal SqlCommonInfo[] Connection(params (int Kind, string Text)[] entries)
+        {
+            return entries.Select(e => new SqlCommonInfo((uint)e.Kind, SqlConst.ZCCHAR, e.Text == null ? default : CompiledProgram.Data(e.Text))).ToArray();
+        }
+
+        /// <summary>
+        /// Runs one statement: code, text with ? markers, host variables (each a type, offset,
+        /// length and whether it is an output), cursor name and units, connection entries.
+        /// </summary>
+        internal string Exec(uint code, string text = null, (uint Tipb, int Offset, int Length, bool Out)[] vars = null,
+            string cursor = null, SqlUnitInfo unit = null, string id = null, SqlCommonInfo[] connection = null)
+        {
+            SqlSUHostVar[] su = vars?.Select(v => new SqlSUHostVar(v.Tipb, new COBOLData(Storage, v.Offset, v.Length))).ToArray();
+            SqlHostVar[] hv = vars?.Select((v, i) => new SqlHostVar(v.Out ? SqlHostVar.ZCOUTVRF : SqlHostVar.ZCINVRF, (uint)i + 1, 0, 0)).ToArray();
+            SqlStatement statement = text == null ? null : new SqlStatement(new SqlString(SqlConst.ZCCHAR, text), SqlStatement.ZCFORNOT, 1, 0, default);
+            SQLControl.JMP9SQLI(Ili, (int)code, code, id == null ? null : new SqlString(SqlConst.ZCCHAR, id), statement,
+                cursor == null ? null : new SqlString(SqlConst.ZCCHAR, cursor), hv, su,
+                cursor == null ? null : unit, cursor == null ? unit : null, null, connection, system, null, null);
+            return Status;
+        }
+
+        /// <summary>SELECT COUNT(*) INTO a binary item on the given connection (the default one when null).</summary>
+        internal string Count(int kind, string name = null)
+        {
+            Exec(SqlConst.ZCSETCON, connection: Connection((kind, name)));
+            string status = Exec(SqlConst.ZCSELECT, "SELECT COUNT(*) FROM emp", new[] { (SqlConst.ZCINTEGR, 100, 4, true) });
+            return status.Split(' ')[0] + ":" + BitConverter.ToInt32(Storage, 100);
+        }
+
+        /// <summary>A statement without host variables (COMMIT, ROLLBACK ...) on the named connection.</summary>
+        internal string On(string name, uint code, string text = null)
+        {
+            Exec(SqlConst.ZCSETCON, connection: Connection((2, name)));
+            return Exec(code, text);
+        }
+    }
+}
