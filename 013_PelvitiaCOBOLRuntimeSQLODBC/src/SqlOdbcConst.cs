@@ -14,6 +14,13 @@ namespace Pelvitia.COBOL.Runtime.SQL.ODBC
         public const short ZC_SQL_RESULT_COL = 3;
         public const short ZC_SQL_PARAM_OUTPUT = 4;
         public const short ZC_SQL_RETURN_VALUE = 5;
+        /// <summary>
+        /// COLUMN_TYPE of a SQLProcedureColumns row: the parameter types above.
+        /// </summary>
+        public const short ZC_SQL_DESC_PARAMETER_INPUTPARAMETER = ZC_SQL_PARAM_INPUT;
+        public const short ZC_SQL_DESC_PARAMETER_INPUT_OUTPUTPARAMETER = ZC_SQL_PARAM_INPUT_OUTPUT;
+        public const short ZC_SQL_DESC_PARAMETER_OUTPUTPARAMETER = ZC_SQL_PARAM_OUTPUT;
+        public const short ZC_SQL_DESC_PARAMETER_RETURNPARAMETER = ZC_SQL_RETURN_VALUE;
 
         // SQL DATA TYPE -- Generic ( from odbcsdk.h )
         public const short ZC_SQL_UNKNOWN_TYPE = 0;
@@ -119,6 +126,10 @@ namespace Pelvitia.COBOL.Runtime.SQL.ODBC
         public const int ZC_SQL_ROLLBACK = 1;
         public const ushort ZC_SQL_CLOSE = 0;
         public const ushort ZC_SQL_DROP = 1;
+        public const ushort ZC_SQL_UNBIND = 2;
+        public const ushort ZC_SQL_RESET_PARAMS = 3;
+        public const ushort ZC_SQL_AUTOCOMMIT = 102;
+        public const ushort ZC_SQL_TXN_ISOLATION = 108;
         public const ushort ZC_SQL_DRIVER_NOPROMPT = 0;
         public const int ZC_SQL_MAX_COLUMNNAME_LENGTH = 1024;
         /// <summary>

@@ -11,6 +11,13 @@ namespace Pelvitia.COBOL.Runtime.SQL.ODBC
     [SuppressUnmanagedCodeSecurity()]
     internal class Win32
     {
+        /// <summary>
+        /// The C types, return code and connection attribute the driver's callers name here.
+        /// </summary>
+        public const short SQL_C_CHAR = SqlOdbcConst.ZC_SQL_C_CHAR;
+        public const short SQL_C_WCHAR = SqlOdbcConst.ZC_SQL_C_WCHAR;
+        public const short SQL_SUCCESS = SqlConst.ZC_SQL_SUCCESS;
+        public const int SQL_ATTR_ENLIST_IN_DTC = 1207;
 
         [DllImport("odbc32.dll", CharSet = CharSet.Auto)]
         public static extern short SQLAllocEnv([Out] out IntPtr OutHenvPtr);

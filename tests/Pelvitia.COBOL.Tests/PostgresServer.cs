@@ -12,7 +12,7 @@ namespace Pelvitia.COBOL.Tests
     /// A PostgreSQL cluster of the tests' own (Debian's postgresql packages), made with initdb in a
     /// temp folder and started with pg_ctl on a free loopback port; stopped and removed at the end.
     /// It is reached through unixODBC with Debian's psqlODBC driver, named in an odbcinst.ini of
-    /// that folder (ODBCSYSINI).
+    /// that folder (ODBCSYSINI), beside an odbc.ini with a data source of the database.
     /// </summary>
     public sealed class PostgresServer : IDisposable
     {
@@ -20,6 +20,9 @@ namespace Pelvitia.COBOL.Tests
         internal readonly int Port;
         private readonly string bin = Directory.GetDirectories("/usr/lib/postgresql").OrderBy(d => d).Last() + "/bin";
         private readonly string odbcSysIni = Environment.GetEnvironmentVariable("ODBCSYSINI");
+
+        /// <summary>The ODBC data source of the cluster's database (odbc.ini).</summary>
+        internal const string Dsn = "PGDSN";
 
         /// <summary>The ODBC connection string of the cluster's database.</summary>
         internal string ConnectionString => "Driver={PostgreSQL Unicode};Server=127.0.0.1;Port=" + Port + ";Database=postgres;Uid=postgres;";
@@ -42,6 +45,8 @@ namespace Pelvitia.COBOL.Tests
                 " -k '" + Dir + "' -c listen_addresses=127.0.0.1\" start");
 
             File.WriteAllText(Path.Combine(Dir, "odbcinst.ini"), "[PostgreSQL Unicode]\nDriver=psqlodbcw.so\n");
+            File.WriteAllText(Path.Combine(Dir, "odbc.ini"), "[" + Dsn + "]\nDriver=PostgreSQL Unicode\nServername=127.0.0.1\nPort=" + Port +
+                "\nDatabase=postgres\n");
             Environment.SetEnvironmentVariable("ODBCSYSINI", Dir);
             Execute("CREATE TABLE emp (id INTEGER PRIMARY KEY, name CHAR(10), sal NUMERIC(7,2))");
         }

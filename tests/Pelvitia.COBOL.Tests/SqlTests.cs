@@ -94,8 +94,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         /// <summary>
-        /// Q2: INSERT with a binary, a character and a packed host variable; SELECT INTO found and
-        /// not found (SQLCODE 100); a cursor OPEN, FETCH to its end, CLOSE; PREPARE from a host
+        /// Q2: the rows of SqlProgram.Rows (INSERT, SELECT INTO, a cursor); PREPARE from a host
         /// variable and EXECUTE with host variables, and no EXECUTE once JMP9SQLC released the
         /// units; a missing table's SQLSTATE and SQLCODE (the driver's native error).
         /// </summary>
@@ -103,43 +102,47 @@ namespace Pelvitia.COBOL.Tests
         public void StaticDynamicAndCursorStatements()
         {
             server.Execute("DELETE FROM emp");
-            Assert.Equal("0 00000|0 00000|0 00000|0 00000 BOB       00-00-72-5D|100 02000|0 00000|" +
-                "0 00000 1 ALICE     |0 00000 2 BOB       |100 02000|0 00000|0 00000|0 00000|0 00000 BOB       00-00-62-5D|" +
-                "-999999600 999SB|1 42P01",
+            Assert.Equal("0 00000|" + SqlProgram.RowsDone + "|0 00000|0 00000|0 00000 BOB       00-00-62-5D|-999999600 999SB|1 42P01",
                 Run(() => SqlProgram.Run(p =>
                 {
-                    var id = (SqlConst.ZCINTEGR, 100, 4, false);
-                    var name = (SqlConst.ZCCHAR, 104, 10, false);
-                    var sal = (SqlProgram.Packed(7, 2), 114, 4, false);
-                    var into = new[] { (SqlConst.ZCCHAR, 118, 10, true), (SqlProgram.Packed(7, 2), 128, 4, true), id };
-                    SqlUnitInfo cursor = new SqlUnitInfo(), prepared = new SqlUnitInfo();
-                    string r = p.Exec(SqlConst.ZCCONNEC, connection: p.Connection((1, "SRV1")));
-                    p.Set(100, 1, 0, 0, 0, 'A', 'L', 'I', 'C', 'E', ' ', ' ', ' ', ' ', ' ', 0x01, 0x23, 0x45, 0x0C);
-                    r += "|" + p.Exec(SqlConst.ZCINSERT, "INSERT INTO emp VALUES (?, ?, ?)", new[] { id, name, sal });
-                    p.Set(100, 2, 0, 0, 0, 'B', 'O', 'B', ' ', ' ', ' ', ' ', ' ', ' ', ' ', 0x00, 0x00, 0x72, 0x5D);
-                    r += "|" + p.Exec(SqlConst.ZCINSERT, "INSERT INTO emp VALUES (?, ?, ?)", new[] { id, name, sal });
-                    r += "|" + p.Exec(SqlConst.ZCSELECT, "SELECT name, sal FROM emp WHERE id = ?", into) + " " + p.Text(118, 10) + BitConverter.ToString(p.Storage, 128, 4);
-                    p.Set(100, 99, 0, 0, 0);
-                    r += "|" + p.Exec(SqlConst.ZCSELECT, "SELECT name, sal FROM emp WHERE id = ?", into);
-                    r += "|" + p.Exec(SqlConst.ZCOPEN, "SELECT id, name FROM emp ORDER BY id", cursor: "C1", unit: cursor);
-                    for (int row = 0; row < 3; row++)
-                    {
-                        r += "|" + p.Exec(SqlConst.ZCFETCH, "FETCH C1 INTO ?, ?", new[] { (SqlConst.ZCINTEGR, 100, 4, true), (SqlConst.ZCCHAR, 104, 10, true) }, cursor: "C1", unit: cursor);
-                        r += p.Status.StartsWith("0 ") ? " " + BitConverter.ToInt32(p.Storage, 100) + " " + p.Text(104, 10) : "";
-                    }
-                    r += "|" + p.Exec(SqlConst.ZCCLOSE, cursor: "C1", unit: cursor);
+                    SqlUnitInfo prepared = new SqlUnitInfo();
+                    string r = p.Exec(SqlConst.ZCCONNEC, connection: p.Connection((1, "SRV1"))) + "|" + p.Rows();
                     Encoding.ASCII.GetBytes("UPDATE emp SET sal = sal + ? WHERE id = ?".PadRight(60)).CopyTo(p.Storage, 132);
                     r += "|" + p.Exec(SqlConst.ZCPREPAR, vars: new[] { (SqlConst.ZCCHAR, 132, 60, false) }, unit: prepared, id: "S1");
                     p.Set(100, 2, 0, 0, 0);
                     p.Set(114, 0x00, 0x00, 0x10, 0x0C);
-                    r += "|" + p.Exec(SqlConst.ZCEXECUT, vars: new[] { sal, id }, unit: prepared, id: "S1");
-                    r += "|" + p.Exec(SqlConst.ZCSELECT, "SELECT name, sal FROM emp WHERE id = ?", into) + " " + p.Text(118, 10) + BitConverter.ToString(p.Storage, 128, 4);
-                    SQLControl.JMP9SQLC(p.Ili, new[] { cursor, prepared });
-                    r += "|" + p.Exec(SqlConst.ZCEXECUT, vars: new[] { sal, id }, unit: prepared, id: "S1");
+                    r += "|" + p.Exec(SqlConst.ZCEXECUT, vars: new[] { SqlProgram.Sal, SqlProgram.Id }, unit: prepared, id: "S1");
+                    r += "|" + p.Exec(SqlConst.ZCSELECT, "SELECT name, sal FROM emp WHERE id = ?", SqlProgram.Into) + " " + p.Text(118, 10) + BitConverter.ToString(p.Storage, 128, 4);
+                    SQLControl.JMP9SQLC(p.Ili, new[] { prepared });
+                    r += "|" + p.Exec(SqlConst.ZCEXECUT, vars: new[] { SqlProgram.Sal, SqlProgram.Id }, unit: prepared, id: "S1");
                     r += "|" + p.Exec(SqlConst.ZCSELECT, "SELECT name FROM nosuch", new[] { (SqlConst.ZCCHAR, 118, 10, true) });
                     p.Exec(SqlConst.ZCCOMMIT);
                     return r;
                 })));
+        }
+
+        /// <summary>
+        /// Q3: through the ODBC driver (part 013), for a server whose access mode is ODBC: CONNECT,
+        /// the rows of SqlProgram.Rows, COMMIT, ROLLBACK seen by a SELECT, a missing table's
+        /// SQLSTATE, DISCONNECT.
+        /// </summary>
+        [Fact]
+        public void StatementsThroughTheOdbcDriver()
+        {
+            server.Execute("DELETE FROM emp");
+            Assert.Equal("0 00000|" + SqlProgram.RowsDone + "|0 00000|0 00000|0 00000|0:2|1 42P01|0 00000|0 00000",
+                Run(() => SqlProgram.Run(p => string.Join("|",
+                    p.Exec(SqlConst.ZCCONNEC, connection: p.Connection((1, "ODBC1"))),
+                    p.Rows(),
+                    p.Exec(SqlConst.ZCCOMMIT),
+                    p.Exec(SqlConst.ZCDELETE, "DELETE FROM emp"),
+                    p.Exec(SqlConst.ZCROLLBA),
+                    p.Count(2, "ODBC1"),
+                    p.Exec(SqlConst.ZCINSERT, "INSERT INTO nosuch VALUES (1)"),
+                    p.Exec(SqlConst.ZCROLLBA),
+                    p.Exec(SqlConst.ZCDISCON, connection: p.Connection((5, null))))),
+                servers: "<server name=\"ODBC1\" type=\"odbc\"><add key=\"@SQL_DATASRC\" value=\"" + PostgresServer.Dsn + "\" />" +
+                    "<add key=\"@SQL_USERID\" value=\"postgres\" /></server>"));
         }
 
         /// <summary>
@@ -267,7 +270,41 @@ namespace Pelvitia.COBOL.Tests
             return Status;
         }
 
-        /// <summary>SELECT COUNT(*) INTO a binary item on the given connection (the default one when null).</summary>
+        /* Host variables: ID PIC S9(9) COMP-5, NAME PIC X(10), SAL PIC S9(5)V99 COMP-3, and the
+           NAME and SAL a SELECT INTO sets. */
+        internal static readonly (uint, int, int, bool) Id = (SqlConst.ZCINTEGR, 100, 4, false);
+        internal static readonly (uint, int, int, bool) Sal = (Packed(7, 2), 114, 4, false);
+        internal static readonly (uint, int, int, bool)[] Into = { (SqlConst.ZCCHAR, 118, 10, true), (Packed(7, 2), 128, 4, true), Id };
+
+        /// <summary>What Rows gives when every statement does its work.</summary>
+        internal const string RowsDone = "0 00000|0 00000|0 00000 BOB       00-00-72-5D|100 02000|0 00000|" +
+            "0 00000 1 ALICE     |0 00000 2 BOB       |100 02000|0 00000";
+
+        /// <summary>
+        /// INSERT of two rows from a binary, a character and a packed host variable; SELECT INTO
+        /// found and not found (SQLCODE 100); a cursor OPEN, FETCH to its end, CLOSE.
+        /// </summary>
+        internal string Rows()
+        {
+            var insert = new[] { Id, (SqlConst.ZCCHAR, 104, 10, false), Sal };
+            SqlUnitInfo cursor = new SqlUnitInfo();
+            Set(100, 1, 0, 0, 0, 'A', 'L', 'I', 'C', 'E', ' ', ' ', ' ', ' ', ' ', 0x01, 0x23, 0x45, 0x0C);
+            string r = Exec(SqlConst.ZCINSERT, "INSERT INTO emp VALUES (?, ?, ?)", insert);
+            Set(100, 2, 0, 0, 0, 'B', 'O', 'B', ' ', ' ', ' ', ' ', ' ', ' ', ' ', 0x00, 0x00, 0x72, 0x5D);
+            r += "|" + Exec(SqlConst.ZCINSERT, "INSERT INTO emp VALUES (?, ?, ?)", insert);
+            r += "|" + Exec(SqlConst.ZCSELECT, "SELECT name, sal FROM emp WHERE id = ?", Into) + " " + Text(118, 10) + BitConverter.ToString(Storage, 128, 4);
+            Set(100, 99, 0, 0, 0);
+            r += "|" + Exec(SqlConst.ZCSELECT, "SELECT name, sal FROM emp WHERE id = ?", Into);
+            r += "|" + Exec(SqlConst.ZCOPEN, "SELECT id, name FROM emp ORDER BY id", cursor: "C1", unit: cursor);
+            for (int row = 0; row < 3; row++)
+            {
+                r += "|" + Exec(SqlConst.ZCFETCH, "FETCH C1 INTO ?, ?", new[] { (SqlConst.ZCINTEGR, 100, 4, true), (SqlConst.ZCCHAR, 104, 10, true) }, cursor: "C1", unit: cursor);
+                r += Status.StartsWith("0 ") ? " " + BitConverter.ToInt32(Storage, 100) + " " + Text(104, 10) : "";
+            }
+            return r + "|" + Exec(SqlConst.ZCCLOSE, cursor: "C1", unit: cursor);
+        }
+
+        /// <summary>SELECT COUNT(*) INTO a binary item on the connection SET CONNECTION chooses (kind 4 the default one, 2 the named one).</summary>
         internal string Count(int kind, string name = null)
         {
             Exec(SqlConst.ZCSETCON, connection: Connection((kind, name)));

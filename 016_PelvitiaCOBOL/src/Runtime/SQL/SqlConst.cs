@@ -170,6 +170,11 @@ namespace Pelvitia.COBOL.Runtime.SQL
         public const short ZC_SQL_STILL_EXECUTING = 2;
         public const short ZC_SQL_NEED_DATA = 99;
         public const short ZC_SQL_NULL_DATA = -1;
+        /// <summary>
+        /// Names the ODBC driver (part 013) compares its return codes with.
+        /// </summary>
+        public const short ZC_SQL_RET_RC_SUCCESS = ZC_SQL_SUCCESS;
+        public const short ZC_SQL_NO_DATA_FOUND = ZC_SQL_NO_DATA;
 
         /// <summary>
         /// Option identifiers. Numbers 7, 8 and 20 are declared out of order further down, so check
@@ -397,6 +402,24 @@ namespace Pelvitia.COBOL.Runtime.SQL
 
         public const int ZC_SQLERRD_1 = 1;
         public const int ZC_SQLERRD_3 = 3;
+        public const int ZC_SQL_CODE_ERRINFO_1 = ZC_SQLERRD_1;
+        public const int ZC_SQL_CODE_ERRINFO_3 = ZC_SQLERRD_3;
+
+        /// <summary>
+        /// Names the ODBC driver (part 013) uses: counts and sizes, the connection scope that
+        /// shares connections between threads, the state of a released statement, the codes of
+        /// DynamicLock.JMP1DSYC and the yerrmsg kind of a failed enlistment.
+        /// </summary>
+        public const int ZC_INT0 = 0;
+        public const int ZC_INT1 = 1;
+        public const int ZC_SIZE_SHORT = sizeof(short);
+        public const string ZC_APPDOMENSCP = ZCSCPPRO;
+        public const uint ZC_CURSOR_PREPARE_STATE_CLOSE = SqlUnit.ZCCURSORPREPARECLOSED;
+        public const int ZC_SQL_DYNAMIC_CREATELOCK = ProgramControl.DynamicLock.DLKCREATE;
+        public const int ZC_SQL_DYNAMIC_DESTROYLOCK = ProgramControl.DynamicLock.DLKDESTROY;
+        public const int ZC_SQL_DYNAMIC_ALLLOCK = ProgramControl.DynamicLock.DLKLOCK;
+        public const int ZC_SQL_DYNAMIC_FREELOCK = ProgramControl.DynamicLock.DLKUNLOCK;
+        public const int ZC_SQL_EXCEPTION_GETDTCTRANSACTIONS = ZC_SQL_TRAN_EXCEPTION;
         public const string ZC_PARAMETER_DIRECTION_IN = "IN";
         public const string ZC_PARAMETER_DIRECTION_OUT = "OUT";
         public const string ZC_PARAMETER_DIRECTION_INOUT = "INOUT";
