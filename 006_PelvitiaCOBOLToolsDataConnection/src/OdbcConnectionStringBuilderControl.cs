@@ -299,7 +299,7 @@ namespace Pelvitia.COBOL.Tools.DataConnection
                         case ODBC32Native.SQLRETURN.SQL_SUCCESS:
                         case ODBC32Native.SQLRETURN.SQL_SUCCESS_WITH_INFO:
                             builtConnectionString = new string(buffer.Block, 0, cch);
-                            builtConnectionString.TrimEnd(new char[] { '\0' });
+                            builtConnectionString = builtConnectionString.TrimEnd(new char[] { '\0' });
                             break;
                         case ODBC32Native.SQLRETURN.SQL_NO_DATA:
                             break;
@@ -336,7 +336,7 @@ namespace Pelvitia.COBOL.Tools.DataConnection
                         sqlReturn = ODBC32Native.SQLGetDiagRec(ODBC32Native.SQLHANDLE_TYPE.SQL_HANDLE_DBC, hdbc, ++iRecNumber, buffSqlState.Block, out pfNativeError, buffMessageBuff.Block, (short)buffMessageBuff.Length, out cbTextLength))
                     {
                         string message = new string(buffMessageBuff.Block, 0, cbTextLength);
-                        message.TrimEnd(new char[] { '\0' });
+                        message = message.TrimEnd(new char[] { '\0' });
 
                         if (!messages.Contains(message))
                         {
