@@ -25,9 +25,9 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
         private void AboutBox_Load(object sender, EventArgs e)
         {
             this.Text = String.Format(Resources.aboutTitle, Resources.applicationTitle);
-            this.labelProduct.Text = @"Pelvitia COBOL";
-            this.labelCopyright.Text = @"Copyright 2001-2018 PELVITIA LIMITED";
-            this.labelVersion.Text = @"V8.0.0";
+            this.labelProduct.Text = InternalSettings.ProductNameDisplayText;
+            this.labelCopyright.Text = InternalSettings.CopyrightDisplayText;
+            this.labelVersion.Text = InternalSettings.VersionDisplayText;
         }
 
         protected override void Dispose(bool disposing)

@@ -30,6 +30,9 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
     public DataGridViewEnvironmentEditorCell()
       : base()
     {
+      // Mono's DataGridViewCell.Paint, called first by Paint below, reads the cell's own style,
+      // which a cell has only once Style is read: reading it here gives every cell one.
+      _ = this.Style;
     }
 
     /// <inheritdoc />

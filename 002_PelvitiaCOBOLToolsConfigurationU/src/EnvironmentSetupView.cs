@@ -8,6 +8,33 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
     internal class EnvironmentSetupView : DataGridView
     {
         /// <summary>
+        /// Set while SelectionChanged is raised. Mono raises it again whenever the current cell
+        /// is set, even to the cell already current, which the program's handler does: one raised
+        /// while one is handled is dropped, as .NET raises none then.
+        /// </summary>
+        private bool selectionChanging;
+
+        /// <summary>
+        /// Raises SelectionChanged, unless it is being raised already.
+        /// </summary>
+        protected override void OnSelectionChanged(System.EventArgs e)
+        {
+            if (this.selectionChanging)
+            {
+                return;
+            }
+            this.selectionChanging = true;
+            try
+            {
+                base.OnSelectionChanged(e);
+            }
+            finally
+            {
+                this.selectionChanging = false;
+            }
+        }
+
+        /// <summary>
         /// テーブルデータまたはコントロールデータがキー入力のプレビューを前処理するためにツリーを処理する時に、メッセージの処理を行います。
         /// 子をツリー上でたどる処理の手順を指定するための変数msgを何度も受け取ります。
         /// </summary>

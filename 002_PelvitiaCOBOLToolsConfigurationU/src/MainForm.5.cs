@@ -16,42 +16,6 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 {
     partial class MainForm : Form, IHtmlHelpOwner
     {
-        #region フォーム項目の定義
-
-        TreeNode connectionStringsNode;
-        TreeNode environmentSettingsNode;
-        TreeNode entrySettingsNode;
-        TreeNode sqlSettingsNode;
-        TreeNode sqlServerListNode;
-        TreeNode sqlOptionInfNode;
-        /// <summary>
-        /// Shared empty element that is used only as the schema source when the SQL option table is
-        /// first built from a value list.
-        /// </summary>
-        static readonly SqlOptionElement OptionElement = new SqlOptionElement();
-        private System.Windows.Forms.TreeView treeView1;
-        private EnvironmentSetupView dataGridView1;
-        private System.Windows.Forms.ContextMenuStrip dataGridViewCcontextMenuStrip;
-        private System.Windows.Forms.ToolStripMenuItem addRowContextMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem deleteRowContextMenuItem;
-        /// <summary>
-        /// Opens the machine configuration once, on first use, and caches the section group in the
-        /// backing field. If the cast fails the field stays null, so the next access opens the
-        /// configuration again.
-        /// </summary>
-        private PelvitiaCobolSectionGroup PelvitiaCobol => field ?? (field = configurationManager.OpenMachineConfiguration().GetSectionGroup("pelvitia.COBOL") as PelvitiaCobolSectionGroup);
-        #endregion フォーム項目の定義
-        #region 選択された行は行ヘッダー以外によって選択されたセルか？
-        /// <summary>
-        /// 選択された行は行ヘッダー以外によって選択されたセルか．
-        /// 行全体選択モードかつ行ヘッダーが選択されている場合，
-        /// 上記関数は選択されていないセルを判定する．
-        /// このプロパティは間接的に関数の呼び出しを行うため，
-        /// CurrentCellが正常でない状態（行がDataGridView.NewRowIndex）
-        /// の場合，呼び出すことができない．
-        /// </summary>
-        bool IsSelectedRow => dataGridView1.CurrentRow != null && dataGridView1.CurrentRow.Index != dataGridView1.NewRowIndex && dataGridView1.SelectedCells[0] == dataGridView1.CurrentCell;
-        #endregion 選択された行は行ヘッダー以外によって選択されたセルか？
         #region セルの値の検証
         /// <summary>
         /// CellValidatingイベントのハンドラ
@@ -811,8 +775,8 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
                 }
             }
 
-            // IsSelectedRow reads SelectedCells[0]. Delete is enabled only when a real, non-new
-            // row is current.
+            // Delete is enabled only when a real, non-new row is current (the grid has just taken
+            // the focus IsSelectedRow asks for).
             if (this.IsSelectedRow)
             {
                 deleteRowContextMenuItem.Enabled = true;

@@ -234,6 +234,18 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 
 
         /// <summary>
+        /// Constructor with the arguments to read instead of the process command line, shaped as
+        /// it is (index 0 is the program)
+        /// </summary>
+        /// <param name="callFormArgs"></param>
+        public MainForm(string[] callFormArgs)
+            : this()
+        {
+            this.callFormArgs = callFormArgs;
+        }
+
+
+        /// <summary>
         /// OnDispose Handler
         /// </summary>
         /// <param name="disposing"></param>

@@ -50,6 +50,15 @@ namespace Pelvitia.COBOL.Configuration
         /// A <see cref="RuntimeSectionGroup"/> that represents the 
         /// cobConfig/runtime section of the configuration file.
         /// </value>
+        /// <summary>
+        /// Gets the name of the group. Mono leaves the name of a group read from a file unset:
+        /// it is then the last part of the group's path.
+        /// </summary>
+        public new string Name
+        {
+            get { return base.Name ?? SectionGroupName.Substring(SectionGroupName.LastIndexOf('/') + 1); }
+        }
+
         [ConfigurationProperty("runtime")]
         public RuntimeSectionGroup Runtime
         {

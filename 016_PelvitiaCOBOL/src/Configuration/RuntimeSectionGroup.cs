@@ -12,6 +12,15 @@ namespace Pelvitia.COBOL.Configuration
     public sealed class RuntimeSectionGroup : ConfigurationSectionGroup
     {
         /// <summary>
+        /// Gets the name of the group. Mono leaves the name of a group read from a file unset:
+        /// it is then the last part of the group's path.
+        /// </summary>
+        public new string Name
+        {
+            get { return base.Name ?? SectionGroupName.Substring(SectionGroupName.LastIndexOf('/') + 1); }
+        }
+
+        /// <summary>
         /// Gets the environmental settings associated with the current section.
         /// </summary>
         /// <value>

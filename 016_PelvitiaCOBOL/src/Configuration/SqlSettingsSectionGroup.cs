@@ -10,6 +10,15 @@ using System.Security.Permissions;
 public sealed class SqlSettingsSectionGroup : ConfigurationSectionGroup
 {
     /// <summary>
+    /// Gets the name of the group. Mono leaves the name of a group read from a file unset:
+    /// it is then the last part of the group's path.
+    /// </summary>
+    public new string Name
+    {
+        get { return base.Name ?? SectionGroupName.Substring(SectionGroupName.LastIndexOf('/') + 1); }
+    }
+
+    /// <summary>
     /// serverList セクションを取得します。
     /// </summary>
     [ConfigurationProperty("serverList")]
