@@ -85,6 +85,9 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
       EnvironmentEditor editor = this.DataGridView.EditingControl as EnvironmentEditor;
       if (editor != null)
       {
+        // The editor's value changes below notify its grid. .NET hands the editing control its
+        // grid before this method, Mono only after it.
+        ((IDataGridViewEditingControl)editor).EditingControlDataGridView = this.DataGridView;
         // Items cannot be cleared while a DataSource is bound, so a bound list is left as it is.
         if (editor.DropDownBox.DataSource == null)
         {

@@ -15,6 +15,31 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
         private bool selectionChanging;
 
         /// <summary>
+        /// Mono's grid starts adding a row (AddNew on the bound list) when the current cell enters
+        /// the row for new records, asks again while that row is still being added (which fails),
+        /// and raises no DefaultValuesNeeded, which .NET raises on entering that row. On Mono a row
+        /// is started once and gets its default values here.
+        /// </summary>
+        protected override void OnUserAddedRow(DataGridViewRowEventArgs e)
+        {
+            if (System.Type.GetType("Mono.Runtime") == null)
+            {
+                base.OnUserAddedRow(e);
+                return;
+            }
+            System.Data.DataRowView adding = this.BindingContext[this.DataSource, this.DataMember ?? string.Empty].Current as System.Data.DataRowView;
+            if (adding != null && adding.IsNew)
+            {
+                return;
+            }
+            base.OnUserAddedRow(e);
+            if (this.CurrentRow != null)
+            {
+                this.OnDefaultValuesNeeded(new DataGridViewRowEventArgs(this.CurrentRow));
+            }
+        }
+
+        /// <summary>
         /// Raises SelectionChanged, unless it is being raised already.
         /// </summary>
         protected override void OnSelectionChanged(System.EventArgs e)

@@ -313,6 +313,8 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 		{
 			CommitDataSet();
 
+			// Every section is written whole: Mono's modified-only save drops what a section read
+			// from the file holds unless the program changed it.
 			// A null name or the current path means an in-place save. The old file is first copied
 			// to ".bak", overwriting an older backup. A failed copy is ignored so the save still
 			// goes ahead.
@@ -325,7 +327,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 				catch
 				{
 				}
-				config.Save();
+				config.Save(ConfigurationSaveMode.Full);
 				DeleteTempConfigFile();
 				this.configLastUpdateTime = DateTime.UtcNow;
 			}
@@ -333,7 +335,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 			{
 				// Save As writes to a new file and then reopens it with reopen=true. This rebinds
 				// the config to the new path but keeps the grid and tree as they are.
-				config.SaveAs(fileName);
+				config.SaveAs(fileName, ConfigurationSaveMode.Full);
 				DeleteTempConfigFile();
 				OpenConfigFile(fileName, false, true);
 			}
