@@ -15,6 +15,25 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
         private bool selectionChanging;
 
         /// <summary>
+        /// Mono raises no RowsAdded for the rows of a bound list, which .NET raises for each: on
+        /// Mono it is raised once binding has completed and the rows are all in.
+        /// </summary>
+        protected override void OnDataBindingComplete(DataGridViewBindingCompleteEventArgs e)
+        {
+            base.OnDataBindingComplete(e);
+            if (System.Type.GetType("Mono.Runtime") != null && this.IsHandleCreated)
+            {
+                this.BeginInvoke(new MethodInvoker(delegate
+                {
+                    if (this.RowCount > 0)
+                    {
+                        this.OnRowsAdded(new DataGridViewRowsAddedEventArgs(0, this.RowCount));
+                    }
+                }));
+            }
+        }
+
+        /// <summary>
         /// Mono's grid starts adding a row (AddNew on the bound list) when the current cell enters
         /// the row for new records, asks again while that row is still being added (which fails),
         /// and raises no DefaultValuesNeeded, which .NET raises on entering that row. On Mono a row
