@@ -34,6 +34,16 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
         }
 
         /// <summary>
+        /// On Mono, the row being added until an edit begins in it.
+        /// </summary>
+        private System.Data.DataRowView untouchedNewRow;
+
+        /// <summary>
+        /// Set while an untouched row being added is dropped on Mono.
+        /// </summary>
+        private bool droppingNewRow;
+
+        /// <summary>
         /// Mono's grid starts adding a row (AddNew on the bound list) when the current cell enters
         /// the row for new records, asks again while that row is still being added (which fails),
         /// and raises no DefaultValuesNeeded, which .NET raises on entering that row. On Mono a row
@@ -47,7 +57,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
                 return;
             }
             System.Data.DataRowView adding = this.BindingContext[this.DataSource, this.DataMember ?? string.Empty].Current as System.Data.DataRowView;
-            if (adding != null && adding.IsNew)
+            if (this.droppingNewRow || (adding != null && adding.IsNew))
             {
                 return;
             }
@@ -55,7 +65,43 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
             if (this.CurrentRow != null)
             {
                 this.OnDefaultValuesNeeded(new DataGridViewRowEventArgs(this.CurrentRow));
+                this.untouchedNewRow = this.BindingContext[this.DataSource, this.DataMember ?? string.Empty].Current as System.Data.DataRowView;
             }
+        }
+
+        /// <summary>
+        /// An edit begun in the row being added keeps it.
+        /// </summary>
+        protected override void OnCellBeginEdit(DataGridViewCellCancelEventArgs e)
+        {
+            this.untouchedNewRow = null;
+            base.OnCellBeginEdit(e);
+        }
+
+        /// <summary>
+        /// On Mono, leaving a row being added in which no edit began drops it, as .NET does.
+        /// </summary>
+        protected override bool SetCurrentCellAddressCore(int columnIndex, int rowIndex, bool setAnchorCellAddress, bool validateCurrentCell, bool throughMouseClick)
+        {
+            System.Data.DataRowView added = this.untouchedNewRow;
+            if (added != null && (this.CurrentRow == null || rowIndex != this.CurrentRow.Index))
+            {
+                this.untouchedNewRow = null;
+                if (added.IsNew)
+                {
+                    // Dropping it moves the current cell, which must not start another row.
+                    this.droppingNewRow = true;
+                    try
+                    {
+                        added.CancelEdit();
+                    }
+                    finally
+                    {
+                        this.droppingNewRow = false;
+                    }
+                }
+            }
+            return base.SetCurrentCellAddressCore(columnIndex, rowIndex, setAnchorCellAddress, validateCurrentCell, throughMouseClick);
         }
 
         /// <summary>
