@@ -1,0 +1,170 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml;
+using Pelvitia.COBOL.Tools.Configuration.UI;
+using Pelvitia.COBOL.Tools.DataConnection;
+using Xunit;
+
+namespace Pelvitia.COBOL.Tests
+{
+    /// <summary>
+    /// T2, T3: the configuration program's main form driven through its own methods on files made
+    /// in a temp folder, and the connection string dialog it opens (shown under Xvfb).
+    /// </summary>
+    public class ConfigurationProgramTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "configui-" + Guid.NewGuid().ToString("N"));
+        private readonly MainForm form;
+
+        private const string Config =
+            "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<configuration>\n" +
+            "<appSettings><add key=\"k1\" value=\"v1\" /></appSettings>\n" +
+            "<connectionStrings><add name=\"pg\" connectionString=\"Dsn=pgdsn\" providerName=\"System.Data.Odbc\" /></connectionStrings>\n" +
+            "<pelvitia.cobol><runtime>\n" +
+            "<environmentSettings><add key=\"@CBR_CSV_TYPE\" value=\"MODE-2\" /><add key=\"SYSOUT\" value=\"out.txt\" /></environmentSettings>\n" +
+            "<entrySettings><add key=\"PROG1\" value=\"prog1.dll\" /></entrySettings>\n" +
+            "<sqlSettings><serverList><server name=\"SRV1\" type=\"odbc\" description=\"SRV1\"><add key=\"@SQL_DATASRC\" value=\"pgdsn\" /></server></serverList>\n" +
+            "<sqlDefaultInf><add key=\"@SQL_SERVER\" value=\"SRV1\" /></sqlDefaultInf></sqlSettings>\n" +
+            "</runtime></pelvitia.cobol>\n</configuration>\n";
+
+        public ConfigurationProgramTests()
+        {
+            Directory.CreateDirectory(dir);
+            // No file named: the form starts on a new configuration, as the program does.
+            form = new MainForm(new[] { "program" });
+            form.Show();
+            Pump();
+        }
+
+        public void Dispose()
+        {
+            form.Dispose();
+            Directory.Delete(dir, true);
+        }
+
+        private static void Pump()
+        {
+            for (int i = 0; i < 5; i++)
+            {
+                Application.DoEvents();
+            }
+        }
+
+        /// <summary>Calls one of the form's own (private) methods.</summary>
+        private object Call(string name, params object[] args)
+        {
+            MethodInfo method = typeof(MainForm).GetMethods(BindingFlags.Instance | BindingFlags.NonPublic)
+                .First(m => m.Name == name && m.GetParameters().Length == args.Length);
+            object result = method.Invoke(form, args);
+            Pump();
+            return result;
+        }
+
+        private DataTable Table(string nodeField)
+        {
+            TreeNode node = (TreeNode)typeof(MainForm).GetField(nodeField, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+            return (DataTable)Call("GetTable", node.FullPath);
+        }
+
+        private XmlNode Saved(string file, string xpath)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(file);
+            return doc.SelectSingleNode(xpath);
+        }
+
+        [Fact]
+        public void OpensEditsAndSavesAConfigurationFile()
+        {
+            string file = Path.Combine(dir, "app.config");
+            File.WriteAllText(file, Config);
+            Call("OpenConfigFile", file, false);
+
+            Table("environmentSettingsNode").Rows.Find("SYSOUT")["Value"] = "changed.txt";
+            Table("environmentSettingsNode").Rows.Add("NEWVAR", "new");
+            Table("environmentSettingsNode").Rows.Find("@CBR_CSV_TYPE").Delete();
+            // A server added and removed again leaves the server list as it was.
+            Call("AddNewSqlInfo", "SRV2", true);
+            Assert.NotNull(Table("sqlServerListNode").Rows.Find("SRV2"));
+            Call("RemoveSqlInfo", "SRV2");
+            Call("Save");
+
+            const string runtime = "/configuration/pelvitia.cobol/runtime/";
+            Assert.Equal("changed.txt", Saved(file, runtime + "environmentSettings/add[@key='SYSOUT']/@value").Value);
+            Assert.Equal("new", Saved(file, runtime + "environmentSettings/add[@key='NEWVAR']/@value").Value);
+            Assert.Null(Saved(file, runtime + "environmentSettings/add[@key='@CBR_CSV_TYPE']"));
+            // What the program read and did not change is written back too.
+            Assert.Equal("v1", Saved(file, "/configuration/appSettings/add[@key='k1']/@value").Value);
+            Assert.Equal("Dsn=pgdsn", Saved(file, "/configuration/connectionStrings/add[@name='pg']/@connectionString").Value);
+            Assert.Equal("prog1.dll", Saved(file, runtime + "entrySettings/add[@key='PROG1']/@value").Value);
+            Assert.Equal("pgdsn", Saved(file, runtime + "sqlSettings/serverList/server[@name='SRV1']/add[@key='@SQL_DATASRC']/@value").Value);
+            Assert.Null(Saved(file, runtime + "sqlSettings/serverList/server[@name='SRV2']"));
+            Assert.True(File.Exists(file + ".bak"));
+        }
+
+        [Fact]
+        public void ImportsAnInitializationFileAndAnOdbcInformationFile()
+        {
+            // A CBR file of one section opens straight into the environment settings.
+            string cbr = Path.Combine(dir, "one.cbr");
+            File.WriteAllText(cbr, "ENV1=value one\n@CBR_CSV_TYPE=MODE-3\n");
+            Call("Open", cbr);
+            Assert.Equal("value one", Table("environmentSettingsNode").Rows.Find("ENV1")["Value"]);
+            Assert.Equal("MODE-3", Table("environmentSettingsNode").Rows.Find("@CBR_CSV_TYPE")["Value"]);
+
+            // The ODBC information file becomes the SQL settings; PROCESS scope is read as the
+            // application domain.
+            string inf = Path.Combine(dir, "odbc.inf");
+            File.WriteAllText(inf, "[SERVER LIST]\nSRVA=\n[SRVA]\n@SQL_DATASRC=pgdsn\n[CONNECTION_SCOPE]\n@SQL_CONNECTION_SCOPE=PROCESS\n");
+            Assert.True((bool)Call("AddNewSqlInfoFromOdbcInfFile", inf));
+            Assert.Equal("odbc", Table("sqlServerListNode").Rows.Find("SRVA")["Type"]);
+            Assert.Equal("APPLICATION_DOMAIN", Table("sqlConnectionScopeNode").Rows.Find("@SQL_CONNECTION_SCOPE")["Value"]);
+
+            string saved = Path.Combine(dir, "saved.config");
+            Call("UpdateConfig");
+            Call("SaveConfigFile", saved);
+            Assert.Equal("pgdsn", Saved(saved, "//sqlSettings/serverList/server[@name='SRVA']/add[@key='@SQL_DATASRC']/@value").Value);
+            Assert.Equal("value one", Saved(saved, "//environmentSettings/add[@key='ENV1']/@value").Value);
+        }
+
+        [Fact]
+        public void ConnectionStringDialogsBuildAndTestStrings()
+        {
+            // A provider with no builder control of its own gets the property grid.
+            string db = Path.Combine(dir, "test.db");
+            using (ConnectionStringBuilderDialog dialog = new ConnectionStringBuilderDialog("Mono.Data.Sqlite"))
+            {
+                Assert.False(dialog.IsDisposed);
+                dialog.ConnectionString = "Data Source=" + db;
+                ICobolConnectionStringBuilderUI builder = (ICobolConnectionStringBuilderUI)typeof(ConnectionStringBuilderDialog)
+                    .GetField("currentBuilderControl", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+                Assert.Equal("CommonConnectionStringBuilderControl", builder.GetType().Name);
+                builder.TestConnection();
+                Assert.True(File.Exists(db));
+            }
+
+            // The ODBC builder lists the data sources of unixODBC's odbc.ini.
+            string ini = Path.Combine(dir, "odbc.ini");
+            File.WriteAllText(ini, "[testdsn]\nDriver=PostgreSQL Unicode\nServername=localhost\n");
+            string previous = Environment.GetEnvironmentVariable("ODBCINI");
+            Environment.SetEnvironmentVariable("ODBCINI", ini);
+            try
+            {
+                Assert.True(OdbcUtility.EnumerateDataSourceNames().ContainsKey("testdsn"));
+                using (ConnectionStringBuilderDialog dialog = new ConnectionStringBuilderDialog("System.Data.Odbc"))
+                {
+                    dialog.ConnectionString = "Dsn=testdsn;UID=u1";
+                    Assert.Equal("Dsn=testdsn;uid=u1", dialog.ConnectionString);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ODBCINI", previous);
+            }
+        }
+    }
+}
