@@ -105,6 +105,35 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
         }
 
         /// <summary>
+        /// Mono's row collection, asked to remove a row of a bound list, removes another shown
+        /// row and leaves the list as it was: on Mono the row's item is deleted from the list,
+        /// which removes the row, as .NET does.
+        /// </summary>
+        protected override DataGridViewRowCollection CreateRowsInstance()
+        {
+            return new BoundRowCollection(this);
+        }
+
+        private sealed class BoundRowCollection : DataGridViewRowCollection
+        {
+            public BoundRowCollection(DataGridView owner)
+                : base(owner)
+            {
+            }
+
+            public override void Remove(DataGridViewRow dataGridViewRow)
+            {
+                System.Data.DataRowView item = dataGridViewRow.DataBoundItem as System.Data.DataRowView;
+                if (System.Type.GetType("Mono.Runtime") != null && item != null)
+                {
+                    item.Delete();
+                    return;
+                }
+                base.Remove(dataGridViewRow);
+            }
+        }
+
+        /// <summary>
         /// Raises SelectionChanged, unless it is being raised already.
         /// </summary>
         protected override void OnSelectionChanged(System.EventArgs e)
