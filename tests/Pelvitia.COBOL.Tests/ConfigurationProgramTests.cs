@@ -86,7 +86,10 @@ namespace Pelvitia.COBOL.Tests
 
             Table("environmentSettingsNode").Rows.Find("SYSOUT")["Value"] = "changed.txt";
             Table("environmentSettingsNode").Rows.Add("NEWVAR", "new");
-            Table("environmentSettingsNode").Rows.Find("@CBR_CSV_TYPE").Delete();
+            // The grid shows the environment settings: its current row is deleted as the menu does.
+            DataGridView grid = (DataGridView)typeof(MainForm).GetField("dataGridView1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+            grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells[0].Value == "@CBR_CSV_TYPE").Cells[0];
+            Call("deleteRowContextMenuItem_Click", null, EventArgs.Empty);
             // A server added and removed again leaves the server list as it was.
             Call("AddNewSqlInfo", "SRV2", true);
             Assert.NotNull(Table("sqlServerListNode").Rows.Find("SRV2"));
