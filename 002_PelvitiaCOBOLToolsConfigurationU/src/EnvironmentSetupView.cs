@@ -8,6 +8,152 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
     internal class EnvironmentSetupView : DataGridView
     {
         /// <summary>
+        /// Set while SelectionChanged is raised. Mono raises it again whenever the current cell
+        /// is set, even to the cell already current, which the program's handler does: one raised
+        /// while one is handled is dropped, as .NET raises none then.
+        /// </summary>
+        private bool selectionChanging;
+
+        /// <summary>
+        /// Mono raises no RowsAdded for the rows of a bound list, which .NET raises for each: on
+        /// Mono it is raised once binding has completed and the rows are all in.
+        /// </summary>
+        protected override void OnDataBindingComplete(DataGridViewBindingCompleteEventArgs e)
+        {
+            base.OnDataBindingComplete(e);
+            if (System.Type.GetType("Mono.Runtime") != null && this.IsHandleCreated)
+            {
+                this.BeginInvoke(new MethodInvoker(delegate
+                {
+                    if (this.RowCount > 0)
+                    {
+                        this.OnRowsAdded(new DataGridViewRowsAddedEventArgs(0, this.RowCount));
+                    }
+                }));
+            }
+        }
+
+        /// <summary>
+        /// On Mono, the row being added until an edit begins in it.
+        /// </summary>
+        private System.Data.DataRowView untouchedNewRow;
+
+        /// <summary>
+        /// Set while an untouched row being added is dropped on Mono.
+        /// </summary>
+        private bool droppingNewRow;
+
+        /// <summary>
+        /// Mono's grid starts adding a row (AddNew on the bound list) when the current cell enters
+        /// the row for new records, asks again while that row is still being added (which fails),
+        /// and raises no DefaultValuesNeeded, which .NET raises on entering that row. On Mono a row
+        /// is started once and gets its default values here.
+        /// </summary>
+        protected override void OnUserAddedRow(DataGridViewRowEventArgs e)
+        {
+            if (System.Type.GetType("Mono.Runtime") == null)
+            {
+                base.OnUserAddedRow(e);
+                return;
+            }
+            System.Data.DataRowView adding = this.BindingContext[this.DataSource, this.DataMember ?? string.Empty].Current as System.Data.DataRowView;
+            if (this.droppingNewRow || (adding != null && adding.IsNew))
+            {
+                return;
+            }
+            base.OnUserAddedRow(e);
+            if (this.CurrentRow != null)
+            {
+                this.OnDefaultValuesNeeded(new DataGridViewRowEventArgs(this.CurrentRow));
+                this.untouchedNewRow = this.BindingContext[this.DataSource, this.DataMember ?? string.Empty].Current as System.Data.DataRowView;
+            }
+        }
+
+        /// <summary>
+        /// An edit begun in the row being added keeps it.
+        /// </summary>
+        protected override void OnCellBeginEdit(DataGridViewCellCancelEventArgs e)
+        {
+            this.untouchedNewRow = null;
+            base.OnCellBeginEdit(e);
+        }
+
+        /// <summary>
+        /// On Mono, leaving a row being added in which no edit began drops it, as .NET does.
+        /// </summary>
+        protected override bool SetCurrentCellAddressCore(int columnIndex, int rowIndex, bool setAnchorCellAddress, bool validateCurrentCell, bool throughMouseClick)
+        {
+            System.Data.DataRowView added = this.untouchedNewRow;
+            if (added != null && (this.CurrentRow == null || rowIndex != this.CurrentRow.Index))
+            {
+                this.untouchedNewRow = null;
+                if (added.IsNew)
+                {
+                    // Dropping it moves the current cell, which must not start another row.
+                    this.droppingNewRow = true;
+                    try
+                    {
+                        added.CancelEdit();
+                    }
+                    finally
+                    {
+                        this.droppingNewRow = false;
+                    }
+                }
+            }
+            return base.SetCurrentCellAddressCore(columnIndex, rowIndex, setAnchorCellAddress, validateCurrentCell, throughMouseClick);
+        }
+
+        /// <summary>
+        /// Mono's row collection, asked to remove a row of a bound list, removes another shown
+        /// row and leaves the list as it was: on Mono the row's item is deleted from the list,
+        /// which removes the row, as .NET does.
+        /// </summary>
+        protected override DataGridViewRowCollection CreateRowsInstance()
+        {
+            return new BoundRowCollection(this);
+        }
+
+        private sealed class BoundRowCollection : DataGridViewRowCollection
+        {
+            public BoundRowCollection(DataGridView owner)
+                : base(owner)
+            {
+            }
+
+            public override void Remove(DataGridViewRow dataGridViewRow)
+            {
+                System.Data.DataRowView item = dataGridViewRow.DataBoundItem as System.Data.DataRowView;
+                if (System.Type.GetType("Mono.Runtime") != null && item != null)
+                {
+                    item.Delete();
+                    return;
+                }
+                base.Remove(dataGridViewRow);
+            }
+        }
+
+        /// <summary>
+        /// Raises SelectionChanged, unless it is being raised already.
+        /// </summary>
+        protected override void OnSelectionChanged(System.EventArgs e)
+        {
+            if (this.selectionChanging)
+            {
+                return;
+            }
+            this.selectionChanging = true;
+            try
+            {
+                base.OnSelectionChanged(e);
+            }
+            finally
+            {
+                this.selectionChanging = false;
+            }
+        }
+
+        /// <summary>
         /// テーブルデータまたはコントロールデータがキー入力のプレビューを前処理するためにツリーを処理する時に、メッセージの処理を行います。
         /// 子をツリー上でたどる処理の手順を指定するための変数msgを何度も受け取ります。
         /// </summary>
