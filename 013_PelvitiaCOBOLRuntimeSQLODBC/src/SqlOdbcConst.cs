@@ -127,7 +127,6 @@ namespace Pelvitia.COBOL.Runtime.SQL.ODBC
         public const ushort ZC_SQL_CLOSE = 0;
         public const ushort ZC_SQL_DROP = 1;
         public const ushort ZC_SQL_UNBIND = 2;
-        public const ushort ZC_SQL_RESET_PARAMS = 3;
         public const ushort ZC_SQL_AUTOCOMMIT = 102;
         public const ushort ZC_SQL_TXN_ISOLATION = 108;
         public const ushort ZC_SQL_DRIVER_NOPROMPT = 0;
