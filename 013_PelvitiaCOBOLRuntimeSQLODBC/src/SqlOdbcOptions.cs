@@ -86,7 +86,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ODBC
                 SQLAssist.yerrmsg(zarcb, ref zaSqlBlock, zlrc, SqlConst.ZC_INT0, false, zaSqlCnn.atsOdbcHdbc, SQLControl.ZC_NULL_HANDLE);
             }
 
-            zaSqlCnn.atsTransactCursorBehavior[!(zlOpeOptions.TryGetValue(SqlConst.ZC_SQL_AUTO_CURSOR_CLOSE, out uint zlclose) && zlclose == 0)] = new CursorBehaviorInfo();
+            zaSqlCnn.atsTransactCursorBehavior[!(zlOpeOptions.TryGetValue(SqlConst.ZC_SQL_AUTO_CURSOR_CLOSE, out uint zlclose) && zlclose == SqlConst.ZC_SQL_AUTO_CURSOR_CLOSE_OFF)] = new CursorBehaviorInfo();
             return zlrc;
         }
 
