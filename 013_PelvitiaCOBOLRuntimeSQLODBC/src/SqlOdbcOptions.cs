@@ -187,11 +187,10 @@ namespace Pelvitia.COBOL.Runtime.SQL.ODBC
         /// <summary>The rowset size of a cursor kind: of its option set, or else of the connection; 1 by default.</summary>
         internal static int yGetArraySize(int zaCursorType, SqlCnn zaSqlCnn)
         {
-            IDictionary<int, uint> zloptions = zaSqlCnn.atsStmOptionsList.TryGetValue(zaCursorType, out OdbcOptionMapping zlmapping) ? (IDictionary<int, uint>)zlmapping : null;
             uint zlsize;
-            if (zloptions != null)
+            if (zaSqlCnn.atsStmOptionsList.TryGetValue(zaCursorType, out OdbcOptionMapping zlmapping))
             {
-                return zloptions.TryGetValue(SqlOdbcConst.ZC_SQL_ROWSET_SIZE, out zlsize) ? (int)zlsize : 1;
+                return zlmapping.TryGetValue(SqlOdbcConst.ZC_SQL_ROWSET_SIZE, out zlsize) ? (int)zlsize : 1;
             }
             return zaSqlCnn.atsSqlStmtOptions.TryGetValue(SqlOdbcConst.ZC_SQL_ROWSET_SIZE, out zlsize) ? (int)zlsize : 1;
         }
