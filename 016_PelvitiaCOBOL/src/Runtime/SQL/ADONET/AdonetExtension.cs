@@ -708,7 +708,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET {
         // ---------------------------------------
         public override void RegisterFactory(string zaprovidername) {
             // Registers the ODBC factory under the given invariant name so
-            // DbProviderFactories.GetFactory can find it by that name.
+            // SqlProviderFactories.GetFactory can find it by that name.
             SqlProviderFactories.RegisterFactory(zaprovidername, OdbcFactory.Instance);
         }
         #endregion Register Factory Irregular
