@@ -52,8 +52,9 @@ namespace Pelvitia.COBOL.Runtime.SQL.ODBC
                 zlfetch.csHostBinaryList.AddRange(zltable.Rows);
             }
 
-            DataTable zlrow = ((DataRow)zlfetch.csHostBinaryList[zlfetch.csCurrentNum++]).Table.Clone();
-            zlrow.ImportRow((DataRow)zlfetch.csHostBinaryList[zlfetch.csCurrentNum - 1]);
+            DataRow zlnext = (DataRow)zlfetch.csHostBinaryList[zlfetch.csCurrentNum++];
+            DataTable zlrow = zlnext.Table.Clone();
+            zlrow.ImportRow(zlnext);
             return SQLAssist.ymove(zarcb, ref zaSqlBlock, zlrow, zaSqlOpeOptions);
         }
 
