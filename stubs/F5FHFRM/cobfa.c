@@ -87,11 +87,6 @@ static int fail(int err, int stat)
     return -1;
 }
 
-static uint32_t get32le(const uint8_t* p)
-{
-    return p[0] | (uint32_t)p[1] << 8 | (uint32_t)p[2] << 16 | (uint32_t)p[3] << 24;
-}
-
 /* ---- requests ---- */
 
 static void rq_start(request* r, uint32_t func, const cfile* f)
@@ -190,33 +185,6 @@ static cfile* getfile(int fd, int op)
 
 /* ---- keys ---- */
 
-/* Decodes a key description as FM_KEY_DESCRIPTION holds it; returns the number of keys, -1 if
- * it is malformed. */
-static int kdecode(const uint8_t* d, uint32_t len, keydef* k)
-{
-    keydef* cur = NULL;
-    uint32_t i;
-    int n = 0;
-    for (i = 0; i + 4 <= len; i += 4) {
-        if (cur == NULL) {
-            if (n >= MAXKEY)
-                return -1;
-            cur = &k[n++];
-            memset(cur, 0, sizeof *cur);
-        }
-        if (cur->nseg >= MAXSEG)
-            return -1;
-        cur->seg[cur->nseg].len = d[i];
-        cur->seg[cur->nseg].off = d[i + 2] | (uint32_t)d[i + 3] << 8;
-        cur->len += d[i];
-        cur->nseg++;
-        cur->dup |= (d[i + 1] & FMKEYF_DUPLICATES_ALLOWED) != 0;
-        if (!(d[i + 1] & FMKEYF_NOT_LAST_SEGMENT))
-            cur = NULL;
-    }
-    return cur == NULL && i == len ? n : -1;
-}
-
 /* Encodes a key list as FM_KEY_DESCRIPTION; returns its length, 0 if a key is not valid. */
 static uint32_t kencode(const fa_keylist* kl, uint32_t reclen, uint8_t* out)
 {
@@ -273,13 +241,8 @@ static int keyindex(const cfile* f, const fa_keydesc* kd, int keynum)
 /* The value of key k in the record area, its parts one after another. */
 static uint32_t keyvalue(const cfile* f, int k, const uint8_t* rec, uint8_t* out)
 {
-    uint32_t n = 0;
-    int s;
-    for (s = 0; s < f->key[k].nseg; s++) {
-        memcpy(out + n, rec + f->key[k].seg[s].off, f->key[k].seg[s].len);
-        n += f->key[k].seg[s].len;
-    }
-    return n;
+    kx(&f->key[k], rec, UINT32_MAX, out);
+    return f->key[k].len;
 }
 
 /* The header of a relative or indexed file (keyed.c): 1 with its record format and key
@@ -368,8 +331,7 @@ int cobfa_open(const char* fname, int openflg, const fa_keylist* keylist, int re
     }
     if (org == FA_IDXFILE) {
         keys = malloc(MAXKEY * sizeof *keys);
-        nk = keys == NULL ? -1 : kdecode(kd, kdlen, keys);
-        if (nk < 1) {
+        if (keys == NULL || kd_parse(kd, kdlen, keys, &nk) != 0 || nk < 1) {
             free(keys);
             pthread_mutex_unlock(&cflock);
             return keys == NULL ? fail(FA_EBADMEM, 30) : fail(FA_EBADFILE, 39);

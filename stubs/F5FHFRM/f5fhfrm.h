@@ -223,12 +223,17 @@ int fm_rdlock(fhandle* h, uint32_t rec, uint32_t flags);
 /* sequential.c */
 ssize_t rdfull(int fd, void* buf, size_t n, off_t off);
 int wrfull(int fd, const void* buf, size_t n, off_t off);
+uint8_t* fixedrec(const fmreq* rq, const uint8_t* rec, uint32_t maxrl);
 int sq_read(fhandle* h, const fmreq* rq, fmresp* rs, uint8_t* rec);
 int sq_write(fhandle* h, const fmreq* rq, fmresp* rs, const uint8_t* rec);
 int sq_rewrite(fhandle* h, const fmreq* rq, fmresp* rs, const uint8_t* rec);
 int sq_close(fhandle* h);
 
 /* keyed.c */
+void put32le(uint8_t* p, uint32_t v);
+uint32_t get32le(const uint8_t* p);
+int kd_parse(const uint8_t* d, uint32_t len, keydef* k, int* nk);
+void kx(const keydef* k, const uint8_t* rec, uint32_t reclen, uint8_t* out);
 int kf_open(shfile* f, const fmreq* rq, int fresh);
 void kf_free(shfile* f);
 int kf_sync(shfile* f, int wr);

@@ -35,12 +35,12 @@
 
 #define HDR_FIXED 32
 
-static void put32le(uint8_t* p, uint32_t v)
+void put32le(uint8_t* p, uint32_t v)
 {
     p[0] = (uint8_t)v; p[1] = (uint8_t)(v >> 8); p[2] = (uint8_t)(v >> 16); p[3] = (uint8_t)(v >> 24);
 }
 
-static uint32_t get32le(const uint8_t* p)
+uint32_t get32le(const uint8_t* p)
 {
     return p[0] | (uint32_t)p[1] << 8 | (uint32_t)p[2] << 16 | (uint32_t)p[3] << 24;
 }
@@ -57,7 +57,7 @@ static int prall(int fd, void* b, size_t n, off_t off)
 
 /* ---- key descriptions ---- */
 
-static int kd_parse(const uint8_t* d, uint32_t len, keydef* k, int* nk)
+int kd_parse(const uint8_t* d, uint32_t len, keydef* k, int* nk)
 {
     keydef* cur = NULL;
     uint32_t i;
@@ -105,7 +105,7 @@ static uint32_t kd_encode(const keydef* k, int nk, uint8_t* out)
 }
 
 /* Key k of a record; bytes past the record length count as zeros. */
-static void kx(const keydef* k, const uint8_t* rec, uint32_t reclen, uint8_t* out)
+void kx(const keydef* k, const uint8_t* rec, uint32_t reclen, uint8_t* out)
 {
     uint32_t p = 0, j;
     int s;
@@ -262,16 +262,6 @@ static int sclear(shfile* f, uint32_t n)
 {
     uint8_t z = 0;
     return wrfull(f->fd, &z, 1, soff(f, n));
-}
-
-/* The record area of a write as a slot's data, completed with zeros. */
-static uint8_t* recdata(const shfile* f, const fmreq* rq, const uint8_t* rec)
-{
-    uint32_t cap = rq->has_bufcap ? rq->bufcap : f->maxrl;
-    uint8_t* d = calloc(1, f->maxrl ? f->maxrl : 1);
-    if (d != NULL)
-        memcpy(d, rec, cap < f->maxrl ? cap : f->maxrl);
-    return d;
 }
 
 static int reclen_ok(const shfile* f, const fmreq* rq, uint32_t* len)
@@ -758,7 +748,7 @@ int kf_write(fhandle* h, const fmreq* rq, fmresp* rs, const uint8_t* rec)
 
     if (!reclen_ok(f, rq, &len))
         return VCFINVRL;
-    data = recdata(f, rq, rec);
+    data = fixedrec(rq, rec, f->maxrl);
     if (data == NULL)
         return -ENOMEM;
     if (f->org == FMFO_RELATIVE) {
@@ -834,7 +824,7 @@ int kf_rewrite(fhandle* h, const fmreq* rq, fmresp* rs, const uint8_t* rec)
 
     if (!reclen_ok(f, rq, &len))
         return VCFINVRL;
-    data = recdata(f, rq, rec);
+    data = fixedrec(rq, rec, f->maxrl);
     if (data == NULL)
         return -ENOMEM;
     n = target(h, rq, data, len);

@@ -147,7 +147,7 @@ int sq_read(fhandle* h, const fmreq* rq, fmresp* rs, uint8_t* rec)
             return -errno;
         if (n < 4)
             return VCFEOD;
-        len = hd[0] | (uint32_t)hd[1] << 8 | (uint32_t)hd[2] << 16 | (uint32_t)hd[3] << 24;
+        len = get32le(hd);
         n = rdfull(h->f->fd, rec, len < cap ? len : cap, h->pos + 4);
         if (n < 0)
             return -errno;
@@ -165,14 +165,14 @@ int sq_read(fhandle* h, const fmreq* rq, fmresp* rs, uint8_t* rec)
     return 0;
 }
 
-/* Builds the record of a fixed-length file: the record area, completed with zeros when the
- * area is shorter than the record. */
-static uint8_t* fixedrec(fhandle* h, const fmreq* rq, const uint8_t* rec)
+/* Builds a record of maxrl bytes (a fixed-length record, a slot's data): the record area,
+ * completed with zeros when the area is shorter than the record. */
+uint8_t* fixedrec(const fmreq* rq, const uint8_t* rec, uint32_t maxrl)
 {
-    uint32_t cap = rq->has_bufcap ? rq->bufcap : h->maxrl;
-    uint8_t* b = calloc(1, h->maxrl ? h->maxrl : 1);
+    uint32_t cap = rq->has_bufcap ? rq->bufcap : maxrl;
+    uint8_t* b = calloc(1, maxrl ? maxrl : 1);
     if (b != NULL)
-        memcpy(b, rec, cap < h->maxrl ? cap : h->maxrl);
+        memcpy(b, rec, cap < maxrl ? cap : maxrl);
     return b;
 }
 
@@ -247,7 +247,7 @@ int sq_write(fhandle* h, const fmreq* rq, fmresp* rs, const uint8_t* rec)
     if (h->linesq)
         return ls_write(h, rq, rec);
     if (!h->varlen) {
-        b = fixedrec(h, rq, rec);
+        b = fixedrec(rq, rec, h->maxrl);
         if (b == NULL)
             return -ENOMEM;
         rc = appendfile(h->f->fd, b, h->maxrl);
@@ -257,7 +257,7 @@ int sq_write(fhandle* h, const fmreq* rq, fmresp* rs, const uint8_t* rec)
         b = malloc((size_t)len + 4);
         if (b == NULL)
             return -ENOMEM;
-        b[0] = (uint8_t)len; b[1] = (uint8_t)(len >> 8); b[2] = (uint8_t)(len >> 16); b[3] = (uint8_t)(len >> 24);
+        put32le(b, len);
         memcpy(b + 4, rec, len);
         rc = appendfile(h->f->fd, b, (size_t)len + 4);
     }
@@ -278,7 +278,7 @@ int sq_rewrite(fhandle* h, const fmreq* rq, fmresp* rs, const uint8_t* rec)
     if (!h->haslast)
         return VCFNPOST;
     if (!h->varlen) {
-        b = fixedrec(h, rq, rec);
+        b = fixedrec(rq, rec, h->maxrl);
         if (b == NULL)
             return -ENOMEM;
         rc = wrfull(h->f->fd, b, h->maxrl, h->lastpos);
