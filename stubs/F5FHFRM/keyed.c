@@ -140,10 +140,9 @@ static uint32_t ix_bound(const kindex* x, const uint8_t* key, uint32_t cmplen, u
     return lo;
 }
 
-static int ix_insert(kindex* x, uint32_t klen, const uint8_t* key, uint32_t slot, uint32_t seq)
+/* Makes room for one more entry. */
+static int ix_grow(kindex* x)
 {
-    uint32_t i;
-    uint8_t* k;
     ientry* ne;
     if (x->n == x->cap) {
         ne = realloc(x->e, (x->cap ? x->cap * 2 : 64) * sizeof *ne);
@@ -152,6 +151,15 @@ static int ix_insert(kindex* x, uint32_t klen, const uint8_t* key, uint32_t slot
         x->e = ne;
         x->cap = x->cap ? x->cap * 2 : 64;
     }
+    return 0;
+}
+
+static int ix_insert(kindex* x, uint32_t klen, const uint8_t* key, uint32_t slot, uint32_t seq)
+{
+    uint32_t i;
+    uint8_t* k;
+    if (ix_grow(x) != 0)
+        return -ENOMEM;
     k = malloc(klen ? klen : 1);
     if (k == NULL)
         return -ENOMEM;
@@ -293,15 +301,9 @@ static int loadindexes(shfile* f)
         rc = sread(f, n, &len, seqs, data);
         for (k = 0; k < f->nkeys && rc == 0; k++) {
             kindex* x = &f->idx[k];
-            if (x->n == x->cap) {
-                ientry* ne = realloc(x->e, (x->cap ? x->cap * 2 : 64) * sizeof *ne);
-                if (ne == NULL) {
-                    rc = -ENOMEM;
-                    break;
-                }
-                x->e = ne;
-                x->cap = x->cap ? x->cap * 2 : 64;
-            }
+            rc = ix_grow(x);
+            if (rc != 0)
+                break;
             x->e[x->n].key = malloc(f->key[k].len);
             if (x->e[x->n].key == NULL) {
                 rc = -ENOMEM;
