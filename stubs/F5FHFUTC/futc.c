@@ -171,6 +171,18 @@ static void getspec(const uint8_t* b, int name, int atrb, int recfm, int maxlen,
     f->maxlen = get32(b + maxlen);
 }
 
+/* Starts a command on the block: its message emptied, its input and output files read. */
+static void startjob(job* j, uint8_t* b, int cmd)
+{
+    memset(j, 0, sizeof *j);
+    j->cmd = cmd;
+    j->b = b;
+    j->msg = (char*)b + O_MESSAGE;
+    memset(j->msg, 0, MSGLEN);
+    getspec(b, 0, O_SRCATRB, O_SRCRECFM, O_SRCMAXLEN, &j->src);
+    getspec(b, O_DST, O_DSTATRB, O_DSTRECFM, O_DSTMAXLEN, &j->dst);
+}
+
 /* The organisation of a file of blank attribute: 'R' or 'I' from its header, else 'S'. */
 static char detect(const char* name)
 {
@@ -546,16 +558,10 @@ static int records(uint8_t* b, int cmd)
     job j;
     recs v;
     int rc;
-    memset(&j, 0, sizeof j);
-    memset(&v, 0, sizeof v);
     if (b == NULL)
         return rcs[cmd][C_SYS];
-    j.cmd = cmd;
-    j.b = b;
-    j.msg = (char*)b + O_MESSAGE;
-    memset(j.msg, 0, MSGLEN);
-    getspec(b, 0, O_SRCATRB, O_SRCRECFM, O_SRCMAXLEN, &j.src);
-    getspec(b, O_DST, O_DSTATRB, O_DSTRECFM, O_DSTMAXLEN, &j.dst);
+    startjob(&j, b, cmd);
+    memset(&v, 0, sizeof v);
     if (j.dst.name[0] == '\0' && (cmd == SORT || cmd == REORG))
         strcpy(j.dst.name, j.src.name);
     if (j.src.name[0] == '\0' || j.dst.name[0] == '\0')
@@ -611,15 +617,9 @@ static int files(uint8_t* b, int cmd)
 {
     job j;
     int rc = C_OK;
-    memset(&j, 0, sizeof j);
     if (b == NULL)
         return rcs[cmd][C_SYS];
-    j.cmd = cmd;
-    j.b = b;
-    j.msg = (char*)b + O_MESSAGE;
-    memset(j.msg, 0, MSGLEN);
-    getspec(b, 0, O_SRCATRB, O_SRCRECFM, O_SRCMAXLEN, &j.src);
-    getspec(b, O_DST, O_DSTATRB, O_DSTRECFM, O_DSTMAXLEN, &j.dst);
+    startjob(&j, b, cmd);
     if (j.src.name[0] == '\0' || (cmd != DELETE && j.dst.name[0] == '\0'))
         return say(&j, C_SYS, "a file name is missing");
     switch (cmd) {
