@@ -935,7 +935,6 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
         private unsafe int ysend(FMREQ zareq, IntPtr zarecad, bool zaopncl)
         {
             int zaerrcd;
-            int zaretcd = 0;
 
             if (MiddleFrame.LockMuObject(ZCMUWAIT, out zaerrcd) == 0)
             {
@@ -1002,7 +1001,7 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
             {
                 MiddleFrame.UnlockMuObject(out zaerrcd);
             }
-            return (zaretcd);
+            return (0);
         }
 
         /// <summary>
