@@ -124,11 +124,12 @@ namespace Pelvitia.COBOL.Runtime.IO.FileControl
 
         /// <summary>
         /// fwxsttus bits of the work areas: the next record position is defined, the last I/O
-        /// request left a valid position, the OPTIONAL file was not created at OPEN.
+        /// request left a valid position, the OPTIONAL file was not created at OPEN (the work
+        /// areas' own CX* bits).
         /// </summary>
-        public const ushort FW_NEXTREC = 0x8000;
-        public const ushort FW_CALLIO = 0x4000;
-        public const ushort FW_UNOPEN = 0x0800;
+        public const ushort FW_NEXTREC = FWAvr.CXCBCRP;
+        public const ushort FW_CALLIO = FWAvr.CXVSCRP;
+        public const ushort FW_UNOPEN = FWAvr.CXUNCIN;
 
         /// <summary>
         /// Command letters kept in fwacmdnm: the last statement that completed ('E' while one is in
