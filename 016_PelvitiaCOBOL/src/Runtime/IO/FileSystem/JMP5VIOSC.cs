@@ -468,7 +468,7 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
                                         // The members of a CONCAT list got their names from
                                         // FileCommon.JMP5FINF.
                                         if ((zafmb1ref.fm1flflg & 0x40) == 0)
-                                        retcd = ysetacnm(zarcba, zsacbx);
+                                            retcd = ysetacnm(zarcba, zsacbx);
                                         if(retcd == 1) {
                                             // A return of 1 from ysetacnm records ZCSETFDB in the
                                             // status byte. That value goes on to the open and
