@@ -5,8 +5,8 @@ using Pelvitia.COBOL.Runtime.ProgramControl;
 
 namespace Pelvitia.COBOL.Runtime.IO.PrintFile {
 	/// <summary>
-	/// Front end of the form and presentation print driver. The driver, the class of IO.MeFtPrint
-	/// that implements IComMeFtPrintDriver, is loaded once per process at the first OPEN; every
+	/// Front end of the form and presentation print driver. The driver, MiddleMeFt of IO.MeFtPrint
+	/// (an IComMeFtPrintDriver), is loaded once per process at the first OPEN; every
 	/// request hands it the print group of the file. A request the driver refuses returns LCPGERR
 	/// with the reason in pscaercd; otherwise the outcome is in the return code of pscacba1.
 	/// </summary>
@@ -21,6 +21,7 @@ namespace Pelvitia.COBOL.Runtime.IO.PrintFile {
 		internal const byte LCPCONVE = PSCA.PCERRaCNV;			// code conversion failed
 
 		private const string ZCDRVASM = "IO.MeFtPrint";
+		private const string ZCDRVCLS = "Pelvitia.COBOL.Runtime.IO.MeFtPrint.MiddleMeFt";
 		private const string ZCPKGMEFT = "MEFT";
 
 		/// <summary>
@@ -106,23 +107,13 @@ namespace Pelvitia.COBOL.Runtime.IO.PrintFile {
 						zapsca.pscaercd = PSCA.ERR_OPLNG;
 						return LCPGERR;
 					}
-					foreach(Type drvtype in drvasm.GetExportedTypes()) {
-						if(drvtype.IsClass && !drvtype.IsAbstract &&
-						typeof(IComMeFtPrintDriver).IsAssignableFrom(drvtype)) {
-							if(GetAssembly.JMP1CREATEOBJR(zarcb, drvasm, drvtype.FullName, out object drvobj, out excep) != 0) {
-								zapsca.pscaexcp = excep;
-								zapsca.pscaercd = PSCA.ERR_OPLNG;
-								return LCPGERR;
-							}
-							zb.PCBWMPRTAHD = drvasm;
-							zb.PCBWMPRTOBJ = (IComMeFtPrintDriver)drvobj;
-							break;
-						}
-					}
-					if(zb.PCBWMPRTOBJ == null) {
+					if(GetAssembly.JMP1CREATEOBJR(zarcb, drvasm, ZCDRVCLS, out object drvobj, out excep) != 0) {
+						zapsca.pscaexcp = excep;
 						zapsca.pscaercd = PSCA.ERR_OPLNG;
 						return LCPGERR;
 					}
+					zb.PCBWMPRTAHD = drvasm;
+					zb.PCBWMPRTOBJ = (IComMeFtPrintDriver)drvobj;
 				}
 			} finally {
 				StaticLock.JMP1SSYC(zb, StaticLock.SLKUNLOCKUSER, DRIVERSYNID, out _);
