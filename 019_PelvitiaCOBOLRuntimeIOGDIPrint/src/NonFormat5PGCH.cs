@@ -2082,7 +2082,7 @@ namespace Pelvitia.COBOL.Runtime.IO.GDIPrint
         /// Builds a font from a stored logical font list using the band size, zoom and
         /// magnification. A null list returns 28. The caller owns the new handle.
         /// </summary>
-        private static Int32 ycrtfont(FMB1cm zafm1cma, LOGFONT[] zalogfnt, ushort zachrsiz, byte zachratr, byte zazoom, byte zamagfn, out IntPtr zahfont)
+        internal static Int32 ycrtfont(FMB1cm zafm1cma, LOGFONT[] zalogfnt, ushort zachrsiz, byte zachratr, byte zazoom, byte zamagfn, out IntPtr zahfont)
         {
             Int32 dw_height, width;
             Int16 i, ssts;

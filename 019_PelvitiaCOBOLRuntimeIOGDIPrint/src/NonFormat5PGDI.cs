@@ -326,53 +326,44 @@ namespace Pelvitia.COBOL.Runtime.IO.GDIPrint
             yenum(zafwa, zaenum);
             // A face that does not scale gets a font of each size now (yslct*), one that scales
             // gets its fonts as they are used.
-            uint zadpi = zawastrp.fwsprdpi;
             if (zaface[0] != null)
             {
                 zawastrp.fwsfntf3 |= 0x08;
                 if ((zawastrp.fwsfntyp & 0x80) == 0)
-                    (zawastrp.fwshm035, zawastrp.fwshm045, zawastrp.fwshm053, zawastrp.fwshm060, zawastrp.fwshm070, zawastrp.fwshm090, zawastrp.fwshm105, zawastrp.fwshm120, zawastrp.fwshm140, zawastrp.fwshm180, zawastrp.fwshm210, zawastrp.fwshm240) = ycrtsize(zawastrp.fwsmlgft, zadpi);
+                    (zawastrp.fwshm035, zawastrp.fwshm045, zawastrp.fwshm053, zawastrp.fwshm060, zawastrp.fwshm070, zawastrp.fwshm090, zawastrp.fwshm105, zawastrp.fwshm120, zawastrp.fwshm140, zawastrp.fwshm180, zawastrp.fwshm210, zawastrp.fwshm240) = ycrtsize(zafm1cma, zawastrp.fwsmlgft);
             }
             if (zaface[1] != null)
             {
                 zawastrp.fwsfntf3 |= 0x04;
                 if ((zawastrp.fwsfntyp & 0x40) == 0)
-                    (zawastrp.fwstm035, zawastrp.fwstm045, zawastrp.fwstm053, zawastrp.fwstm060, zawastrp.fwstm070, zawastrp.fwstm090, zawastrp.fwstm105, zawastrp.fwstm120, zawastrp.fwstm140, zawastrp.fwstm180, zawastrp.fwstm210, zawastrp.fwstm240) = ycrtsize(zawastrp.fwstmlgf, zadpi);
+                    (zawastrp.fwstm035, zawastrp.fwstm045, zawastrp.fwstm053, zawastrp.fwstm060, zawastrp.fwstm070, zawastrp.fwstm090, zawastrp.fwstm105, zawastrp.fwstm120, zawastrp.fwstm140, zawastrp.fwstm180, zawastrp.fwstm210, zawastrp.fwstm240) = ycrtsize(zafm1cma, zawastrp.fwstmlgf);
             }
             if (zaface[2] != null)
             {
                 zawastrp.fwsfntf3 |= 0x02;
                 if ((zawastrp.fwsfntyp & 0x20) == 0)
-                    (zawastrp.fwshg035, zawastrp.fwshg045, zawastrp.fwshg053, zawastrp.fwshg060, zawastrp.fwshg070, zawastrp.fwshg090, zawastrp.fwshg105, zawastrp.fwshg120, zawastrp.fwshg140, zawastrp.fwshg180, zawastrp.fwshg210, zawastrp.fwshg240) = ycrtsize(zawastrp.fwsglgft, zadpi);
+                    (zawastrp.fwshg035, zawastrp.fwshg045, zawastrp.fwshg053, zawastrp.fwshg060, zawastrp.fwshg070, zawastrp.fwshg090, zawastrp.fwshg105, zawastrp.fwshg120, zawastrp.fwshg140, zawastrp.fwshg180, zawastrp.fwshg210, zawastrp.fwshg240) = ycrtsize(zafm1cma, zawastrp.fwsglgft);
             }
             if (zaface[3] != null)
             {
                 zawastrp.fwsfntf3 |= 0x01;
                 if ((zawastrp.fwsfntyp & 0x10) == 0)
-                    (zawastrp.fwstg035, zawastrp.fwstg045, zawastrp.fwstg053, zawastrp.fwstg060, zawastrp.fwstg070, zawastrp.fwstg090, zawastrp.fwstg105, zawastrp.fwstg120, zawastrp.fwstg140, zawastrp.fwstg180, zawastrp.fwstg210, zawastrp.fwstg240) = ycrtsize(zawastrp.fwstglgf, zadpi);
+                    (zawastrp.fwstg035, zawastrp.fwstg045, zawastrp.fwstg053, zawastrp.fwstg060, zawastrp.fwstg070, zawastrp.fwstg090, zawastrp.fwstg105, zawastrp.fwstg120, zawastrp.fwstg140, zawastrp.fwstg180, zawastrp.fwstg210, zawastrp.fwstg240) = ycrtsize(zafm1cma, zawastrp.fwstglgf);
             }
             return 0;
         }
 
         /// <summary>
-        /// The fonts of a face that does not scale in the twelve sizes (points x 10): for each,
-        /// the largest of the face's sizes that is not larger, else its smallest.
+        /// The fonts of a face that does not scale in the twelve sizes (points x 10), made as a
+        /// WRITE makes one of a size (NonFormat5PGCH.ycrtfont).
         /// </summary>
-        private static (IntPtr, IntPtr, IntPtr, IntPtr, IntPtr, IntPtr, IntPtr, IntPtr, IntPtr, IntPtr, IntPtr, IntPtr) ycrtsize(LOGFONT[] zalogfnt, uint zadpi)
+        private static (IntPtr, IntPtr, IntPtr, IntPtr, IntPtr, IntPtr, IntPtr, IntPtr, IntPtr, IntPtr, IntPtr, IntPtr) ycrtsize(FMB1cm zafm1cma, LOGFONT[] zalogfnt)
         {
-            int[] zasize = { 35, 45, 53, 60, 70, 90, 105, 120, 140, 180, 210, 240 };
+            ushort[] zasize = { 35, 45, 53, 60, 70, 90, 105, 120, 140, 180, 210, 240 };
             IntPtr[] zahfont = new IntPtr[12];
             for (int zasize1 = 0; zasize1 < 12; zasize1++)
             {
-                int zaheight = MulDiv(zasize[zasize1], (int)zadpi, 720);
-                int zafont1 = 0;
-                while (zafont1 < 11 && zalogfnt[zafont1 + 1] != null && zalogfnt[zafont1 + 1].lfHeight != 0 && zalogfnt[zafont1 + 1].lfHeight <= zaheight)
-                {
-                    zafont1++;
-                }
-                LOGFONT zalf = zalogfnt[zafont1];
-                zahfont[zasize1] = CreateFont(zalf.lfHeight, zalf.lfWidth, zalf.lfEscapement, zalf.lfOrientation, zalf.lfWeight, zalf.lfItalic, zalf.lfUnderline,
-                    zalf.lfStrikeOut, zalf.lfCharSet, zalf.lfOutPrecision, zalf.lfClipPrecision, zalf.lfQuality, zalf.lfPitchAndFamily, zalf.lfFaceName);
+                NonFormat5PGCH.ycrtfont(zafm1cma, zalogfnt, zasize[zasize1], 0, 0, 0, out zahfont[zasize1]);
             }
             return (zahfont[0], zahfont[1], zahfont[2], zahfont[3], zahfont[4], zahfont[5], zahfont[6], zahfont[7], zahfont[8], zahfont[9], zahfont[10], zahfont[11]);
         }
