@@ -673,7 +673,6 @@ namespace Pelvitia.COBOL.Runtime.Intrinsics
             // As in JMP8CDSP, a short target gets the first zaoutlen bytes.
             ByteBlock.Copy(obuf, ooff, realoutdat, 0, Math.Min(cvlen, zaoutlen));
 
-
             // Nat-category support
             zacnvlna = cvlen;
             // With the blanks flag set, the widened trailing spaces are left out of the reported
