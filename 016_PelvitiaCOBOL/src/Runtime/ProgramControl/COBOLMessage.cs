@@ -6,6 +6,7 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl
     using System.Reflection;
     using System.Text;
     using System.Threading;
+    using Pelvitia.COBOL.Runtime.SQL;
 
     /// <summary>
     /// Severity letters of the runtime messages: I information, W warning, E error, U unrecoverable.
@@ -43,29 +44,29 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl
             ODBC = 0
         }
 
-        /* Numbers of the SQL runtime error texts (SqlConst.ZC_LCSG_x use the same numbers). */
-        public const int LSMESNO_CALLSQLERROR1 = 1;
-        public const int LSMESNO_CALLSQLERROR2 = 2;
-        public const int LSMESNO_CALLSQLERROR3 = 3;
-        public const int LSMESNO_CALLSQLERROR4 = 4;
-        public const int LSMESNO_CALLSQLERROR5 = 5;
-        public const int LSMESNO_CALLSQLERROR6 = 6;
-        public const int LSMESNO_CALLSQLERROR7 = 7;
-        public const int LSMESNO_CALLSQLERROR8 = 8;
-        public const int LSMESNO_CALLSQLERROR9 = 9;
-        public const int LSMESNO_CALLSQLERROR10 = 10;
-        public const int LSMESNO_CALLSQLERROR11 = 11;
-        public const int LSMESNO_CALLSQLERROR12 = 12;
-        public const int LSMESNO_CALLSQLERROR13 = 13;
-        public const int LSMESNO_CALLSQLERROR14 = 14;
-        public const int LSMESNO_CALLSQLERROR15 = 15;
-        public const int LSMESNO_CALLSQLERROR16 = 16;
-        public const int LSMESNO_CALLSQLERROR17 = 17;
-        public const int LSMESNO_CALLSQLERROR18 = 18;
-        public const int LSMESNO_CALLSQLERROR21 = 21;
-        public const int LSMESNO_CALLSQLERROR23 = 23;
-        public const int LSMESNO_CALLSQLERROR24 = 24;
-        public const int LSMESNO_CALLSQLERROR25 = 25;
+        /* Numbers of the SQL runtime error texts: the SqlConst.ZC_LCSG_x message numbers. */
+        public const int LSMESNO_CALLSQLERROR1 = SqlConst.ZC_LCSG_INVHANDLE;
+        public const int LSMESNO_CALLSQLERROR2 = SqlConst.ZC_LCSG_NODATA;
+        public const int LSMESNO_CALLSQLERROR3 = SqlConst.ZC_LCSG_SAMECNN;
+        public const int LSMESNO_CALLSQLERROR4 = SqlConst.ZC_LCSG_MAXCNN;
+        public const int LSMESNO_CALLSQLERROR5 = SqlConst.ZC_LCSG_NOTCNN;
+        public const int LSMESNO_CALLSQLERROR6 = SqlConst.ZC_LCSG_NOTCUROPEN;
+        public const int LSMESNO_CALLSQLERROR7 = SqlConst.ZC_LCSG_NOTPREPARE;
+        public const int LSMESNO_CALLSQLERROR8 = SqlConst.ZC_LCSG_CUROPENED;
+        public const int LSMESNO_CALLSQLERROR9 = SqlConst.ZC_LCSG_CLSDYNSQL;
+        public const int LSMESNO_CALLSQLERROR10 = SqlConst.ZC_LCSG_CNNUSING;
+        public const int LSMESNO_CALLSQLERROR11 = SqlConst.ZC_LCSG_FORMAXVAL;
+        public const int LSMESNO_CALLSQLERROR12 = SqlConst.ZC_LCSG_FORMINVAL;
+        public const int LSMESNO_CALLSQLERROR13 = SqlConst.ZC_LCSG_ADOINVCUR;
+        public const int LSMESNO_CALLSQLERROR14 = SqlConst.ZC_LCSG_ADOSQLSTATEMENTERR;
+        public const int LSMESNO_CALLSQLERROR15 = SqlConst.ZC_LCSG_ADONOFETCHUPDATE;
+        public const int LSMESNO_CALLSQLERROR16 = SqlConst.ZC_LCSG_ADONOTABLE;
+        public const int LSMESNO_CALLSQLERROR17 = SqlConst.ZC_LCSG_WARNINGVARIABLELENGTH;
+        public const int LSMESNO_CALLSQLERROR18 = SqlConst.ZC_LCSG_ADOOVERSIZEDATA;
+        public const int LSMESNO_CALLSQLERROR21 = SqlConst.ZC_LCSG_ADOCONCURRENCYERR;
+        public const int LSMESNO_CALLSQLERROR23 = SqlConst.ZC_LCSG_ADODATEFMTERR;
+        public const int LSMESNO_CALLSQLERROR24 = SqlConst.ZC_LCSG_ADOFETHLINERR;
+        public const int LSMESNO_CALLSQLERROR25 = SqlConst.ZC_LCSG_MULTIROWSQLCD;
 
         /// <summary>
         /// Flag bit that adds the process and thread ids after the message code.
