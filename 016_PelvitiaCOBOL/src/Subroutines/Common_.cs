@@ -20,14 +20,14 @@ namespace Pelvitia.COBOL.Subroutines
 	}
 
 	/// <summary>
-	/// Op-codes and limits of C$LIST-DIRECTORY. They are int constants, not an enum, because the
-	/// file-type length is added to a buffer offset.
+	/// Op-codes (those of ACCommons) and limits of C$LIST-DIRECTORY. They are int constants, not
+	/// an enum, because the file-type length is added to a buffer offset.
 	/// </summary>
 	internal static class ListDir
 	{
-		internal const int ListDirOpenOpCode = 1;
-		internal const int ListDirGetNextOpCode = 2;
-		internal const int ListDirCloseOpCode = 3;
+		internal const int ListDirOpenOpCode = ACCommons.LISTDIR_OPEN;
+		internal const int ListDirGetNextOpCode = ACCommons.LISTDIR_NEXT;
+		internal const int ListDirCloseOpCode = ACCommons.LISTDIR_CLOSE;
 		/// <summary>
 		/// LISTDIR-OPEN returns -1 when nothing matches, so -1 is never a handle.
 		/// </summary>
