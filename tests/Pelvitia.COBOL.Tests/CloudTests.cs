@@ -27,11 +27,10 @@ namespace Pelvitia.COBOL.Tests
         [Fact]
         public void C10_InACloudRoleALocalStorageFileComesFromItsBlobAndDisplayGoesToTheTrace()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "cloud-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(dir, "azurite"));
+            Directory.CreateDirectory(Path.Combine(Dir, "azurite"));
             int port = FreePort();
             Process azurite = Process.Start(new ProcessStartInfo("azurite-blob",
-                "--blobHost 127.0.0.1 --blobPort " + port + " --location \"" + Path.Combine(dir, "azurite") + "\" --silent")
+                "--blobHost 127.0.0.1 --blobPort " + port + " --location \"" + Path.Combine(Dir, "azurite") + "\" --silent")
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
@@ -60,7 +59,7 @@ namespace Pelvitia.COBOL.Tests
                 container.GetBlockBlobReference("cloudin.txt").UploadText("FROM THE BLOB\n");
 
                 string[] settings = { "@CBR_DEFAULT_LOCALSTORAGE", "DATA", "CLOUDIN", "LocalStorage=;FileName=cloudin.txt" };
-                string[] role = { "RoleSetting_STORAGE", storage, "RoleLocalResource_DATA", Path.Combine(dir, "data") };
+                string[] role = { "RoleSetting_STORAGE", storage, "RoleLocalResource_DATA", Path.Combine(Dir, "data") };
                 // Outside a role the local storage assignment is refused, as before, and DISPLAY
                 // goes to the console.
                 Assert.Equal("False|abend JMP0001I-U The file assigned to 'CLOUDIN ' cannot be used. INVALID LOCALSTORAGE ASSIGN|HELLO\n|",
@@ -68,18 +67,18 @@ namespace Pelvitia.COBOL.Tests
                 // In the role the blob is downloaded into the local resource and read; a missing blob
                 // gives false and no file.
                 Assert.Equal("True|True|False False|0:FROM THE BLOB||HELLO\n",
-                    CoreDomain.Run(settings, null, role.Concat(new[] { "RoleRoot", dir }).ToArray(), InARole).Replace("\r\n", "\n"));
-                Assert.Equal("FROM THE BLOB\n", File.ReadAllText(Path.Combine(dir, "data", "cloudin.txt")));
+                    CoreDomain.Run(settings, null, role.Concat(new[] { "RoleRoot", Dir }).ToArray(), InARole).Replace("\r\n", "\n"));
+                Assert.Equal("FROM THE BLOB\n", File.ReadAllText(Path.Combine(Dir, "data", "cloudin.txt")));
             }
             finally
             {
                 azurite.Kill();
                 azurite.WaitForExit();
-                Directory.Delete(dir, true);
             }
         }
 
-        private static int FreePort()
+        /// <summary>A free loopback port.</summary>
+        internal static int FreePort()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

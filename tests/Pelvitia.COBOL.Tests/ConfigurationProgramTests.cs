@@ -15,9 +15,8 @@ namespace Pelvitia.COBOL.Tests
     /// T2, T3: the configuration program's main form driven through its own methods on files made
     /// in a temp folder, and the connection string dialog it opens (shown under Xvfb).
     /// </summary>
-    public class ConfigurationProgramTests : IDisposable
+    public class ConfigurationProgramTests : TestFolder
     {
-        private readonly string dir = Path.Combine(Path.GetTempPath(), "configui-" + Guid.NewGuid().ToString("N"));
         private readonly MainForm form;
 
         private const string Config =
@@ -33,17 +32,16 @@ namespace Pelvitia.COBOL.Tests
 
         public ConfigurationProgramTests()
         {
-            Directory.CreateDirectory(dir);
             // No file named: the form starts on a new configuration, as the program does.
             form = new MainForm(new[] { "program" });
             form.Show();
             Pump();
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             form.Dispose();
-            Directory.Delete(dir, true);
+            base.Dispose();
         }
 
         private static void Pump()
@@ -80,7 +78,7 @@ namespace Pelvitia.COBOL.Tests
         [Fact]
         public void OpensEditsAndSavesAConfigurationFile()
         {
-            string file = Path.Combine(dir, "app.config");
+            string file = Path.Combine(Dir, "app.config");
             File.WriteAllText(file, Config);
             Call("OpenConfigFile", file, false);
 
@@ -113,7 +111,7 @@ namespace Pelvitia.COBOL.Tests
         public void ImportsAnInitializationFileAndAnOdbcInformationFile()
         {
             // A CBR file of one section opens straight into the environment settings.
-            string cbr = Path.Combine(dir, "one.cbr");
+            string cbr = Path.Combine(Dir, "one.cbr");
             File.WriteAllText(cbr, "ENV1=value one\n@CBR_CSV_TYPE=MODE-3\n");
             Call("Open", cbr);
             Assert.Equal("value one", Table("environmentSettingsNode").Rows.Find("ENV1")["Value"]);
@@ -121,13 +119,13 @@ namespace Pelvitia.COBOL.Tests
 
             // The ODBC information file becomes the SQL settings; PROCESS scope is read as the
             // application domain.
-            string inf = Path.Combine(dir, "odbc.inf");
+            string inf = Path.Combine(Dir, "odbc.inf");
             File.WriteAllText(inf, "[SERVER LIST]\nSRVA=\n[SRVA]\n@SQL_DATASRC=pgdsn\n[CONNECTION_SCOPE]\n@SQL_CONNECTION_SCOPE=PROCESS\n");
             Assert.True((bool)Call("AddNewSqlInfoFromOdbcInfFile", inf));
             Assert.Equal("odbc", Table("sqlServerListNode").Rows.Find("SRVA")["Type"]);
             Assert.Equal("APPLICATION_DOMAIN", Table("sqlConnectionScopeNode").Rows.Find("@SQL_CONNECTION_SCOPE")["Value"]);
 
-            string saved = Path.Combine(dir, "saved.config");
+            string saved = Path.Combine(Dir, "saved.config");
             Call("UpdateConfig");
             Call("SaveConfigFile", saved);
             Assert.Equal("pgdsn", Saved(saved, "//sqlSettings/serverList/server[@name='SRVA']/add[@key='@SQL_DATASRC']/@value").Value);
@@ -138,7 +136,7 @@ namespace Pelvitia.COBOL.Tests
         public void ConnectionStringDialogsBuildAndTestStrings()
         {
             // A provider with no builder control of its own gets the property grid.
-            string db = Path.Combine(dir, "test.db");
+            string db = Path.Combine(Dir, "test.db");
             using (ConnectionStringBuilderDialog dialog = new ConnectionStringBuilderDialog("Mono.Data.Sqlite"))
             {
                 Assert.False(dialog.IsDisposed);
@@ -151,22 +149,14 @@ namespace Pelvitia.COBOL.Tests
             }
 
             // The ODBC builder lists the data sources of unixODBC's odbc.ini.
-            string ini = Path.Combine(dir, "odbc.ini");
+            string ini = Path.Combine(Dir, "odbc.ini");
             File.WriteAllText(ini, "[testdsn]\nDriver=PostgreSQL Unicode\nServername=localhost\n");
-            string previous = Environment.GetEnvironmentVariable("ODBCINI");
-            Environment.SetEnvironmentVariable("ODBCINI", ini);
-            try
+            Set("ODBCINI", ini);
+            Assert.True(OdbcUtility.EnumerateDataSourceNames().ContainsKey("testdsn"));
+            using (ConnectionStringBuilderDialog dialog = new ConnectionStringBuilderDialog("System.Data.Odbc"))
             {
-                Assert.True(OdbcUtility.EnumerateDataSourceNames().ContainsKey("testdsn"));
-                using (ConnectionStringBuilderDialog dialog = new ConnectionStringBuilderDialog("System.Data.Odbc"))
-                {
-                    dialog.ConnectionString = "Dsn=testdsn;UID=u1";
-                    Assert.Equal("Dsn=testdsn;uid=u1", dialog.ConnectionString);
-                }
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("ODBCINI", previous);
+                dialog.ConnectionString = "Dsn=testdsn;UID=u1";
+                Assert.Equal("Dsn=testdsn;uid=u1", dialog.ConnectionString);
             }
         }
     }

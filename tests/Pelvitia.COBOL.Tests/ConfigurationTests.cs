@@ -28,37 +28,21 @@ namespace Pelvitia.COBOL.Tests
                     "<extensions><adonetProviderInfoPlugins><plugin name=\"Npgsql\" type=\"System.Text.StringBuilder\" /></adonetProviderInfoPlugins></extensions>" +
                     "</pelvitia.cobol></configuration>");
 
-                AppDomainSetup setup = new AppDomainSetup
-                {
-                    ApplicationBase = Path.GetDirectoryName(new Uri(typeof(ConfigurationService).Assembly.CodeBase).LocalPath),
-                    ConfigurationFile = program,
-                };
-                AppDomain domain = AppDomain.CreateDomain("program", null, setup);
-                try
-                {
-                    domain.SetData("mapped", Path.Combine(files.Dir, "mapped.config"));
-                    domain.DoCallBack(ReadSections);
-                    Assert.Equal("program|True| value one|program2|prog1.dll|pgdsn|APPLICATION_DOMAIN|True|System.Text.StringBuilder|",
-                        (string)domain.GetData("result"));
-                }
-                finally
-                {
-                    AppDomain.Unload(domain);
-                }
+                Assert.Equal("program|True| value one|program2|prog1.dll|pgdsn|APPLICATION_DOMAIN|True|System.Text.StringBuilder|",
+                    CoreDomain.In(program, ReadSections));
             }
         }
 
         /// <summary>
-        /// Runs in the program's domain: reads its own settings, merges the mapped file (whose keys
-        /// win) and reads the runtime sections and an ADO.NET provider plug-in.
+        /// Runs in the program's domain: reads its own settings, merges the mapped file beside its
+        /// .config (whose keys win) and reads the runtime sections and an ADO.NET provider plug-in.
         /// </summary>
-        private static void ReadSections()
+        private static string ReadSections()
         {
-            AppDomain domain = AppDomain.CurrentDomain;
             string before = ConfigurationService.GetEnvironmentSettings()["ENV1"].Value;
             bool noEntries = ConfigurationService.GetEntrySettings().Count == 0;
-            ConfigurationService.ValidateMappedConfiguration((string)domain.GetData("mapped"));
-            domain.SetData("result", string.Join("|",
+            ConfigurationService.ValidateMappedConfiguration(Path.Combine(Path.GetDirectoryName(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile), "mapped.config"));
+            return string.Join("|",
                 before,
                 noEntries,
                 ConfigurationService.GetEnvironmentSettings()["ENV1"].Value,
@@ -68,7 +52,7 @@ namespace Pelvitia.COBOL.Tests
                 ConfigurationService.GetSqlConnectionScope()["@SQL_CONNECTION_SCOPE"].Value,
                 ConfigurationService.GetSqlDefaultInf()["@SQL_SERVER"] != null,
                 ConfigurationService.GetAdonetProviderInfoPluginType("Npgsql"),
-                ConfigurationService.GetAdonetProviderInfoPluginType("Other")));
+                ConfigurationService.GetAdonetProviderInfoPluginType("Other"));
         }
     }
 }

@@ -1,12 +1,10 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
-using System.Threading.Tasks;
 using Pelvitia.COBOL.Runtime.OmeLib;
 using Pelvitia.COBOL.Runtime.ProgramControl;
 using Pelvitia.COBOL.Runtime.Subroutine;
@@ -56,7 +54,7 @@ namespace Pelvitia.COBOL.Tests
     /// it. Tests whose state the runtime sets once per process (the run environment, SYSOUT and
     /// SYSIN bindings, configuration) run in an application domain of their own with its own .config.
     /// </summary>
-    public partial class CoreTests
+    public partial class CoreTests : TestFolder
     {
         /* DISPLAY and ACCEPT flags of the compiler */
         private const ulong ENVNAME = 0x02, ENVVALUE = 0x04, ARGVALUE = 0x08, ARGNUMBER = 0x10,
@@ -68,7 +66,7 @@ namespace Pelvitia.COBOL.Tests
         {
             private static readonly LIA Lia = CompiledProgram.Describe("COREMAIN", typeof(COREMAIN));
 
-            internal static T Procedure<T>(Func<ILI, int, T> statements) => Run(Lia, statements);
+            internal static T Procedure<T>(Func<ILI, int, T> statements) => Run.In(Lia, statements);
 
             /// <summary>A nested program, CALLed from its parent only.</summary>
             private static class __Cnt_CORENEST
@@ -82,7 +80,7 @@ namespace Pelvitia.COBOL.Tests
         {
             private static readonly LIA Lia = CompiledProgram.Describe("CORESUB", typeof(CORESUB), main: false);
 
-            internal static T Procedure<T>(Func<ILI, int, T> statements) => Run(Lia, statements);
+            internal static T Procedure<T>(Func<ILI, int, T> statements) => Run.In(Lia, statements);
         }
 
         /// <summary>A subprogram in the UTF-8 code (option byte 7 = 0).</summary>
@@ -90,7 +88,7 @@ namespace Pelvitia.COBOL.Tests
         {
             private static readonly LIA Lia = CompiledProgram.Describe("COREUTF", typeof(COREUTF), main: false, code: 0);
 
-            internal static T Procedure<T>(Func<ILI, int, T> statements) => Run(Lia, statements);
+            internal static T Procedure<T>(Func<ILI, int, T> statements) => Run.In(Lia, statements);
         }
 
         /// <summary>A subprogram compiled with another DECIMAL mode (option byte 2 = 1).</summary>
@@ -106,7 +104,7 @@ namespace Pelvitia.COBOL.Tests
                 return option;
             }
 
-            internal static T Procedure<T>(Func<ILI, int, T> statements) => Run(Lia, statements);
+            internal static T Procedure<T>(Func<ILI, int, T> statements) => Run.In(Lia, statements);
         }
 
         /// <summary>A COMMON nested program of this class: its sibling programs may CALL it.</summary>
@@ -120,21 +118,6 @@ namespace Pelvitia.COBOL.Tests
         private static class __Cnt_COREPRIV
         {
             public static int Procedure() => 3;
-        }
-
-        /// <summary>Program entry, the statements, program exit.</summary>
-        private static T Run<T>(LIA lia, Func<ILI, int, T> statements)
-        {
-            ILI ili = new ILI(0, lia);
-            int exit = Management.JMP1PLAN(ili, 0);
-            try
-            {
-                return statements(ili, exit);
-            }
-            finally
-            {
-                Management.JMP1PLAN(ili, exit);
-            }
         }
 
         /// <summary>What the statements give, or "abend " and the message of the abend they end with.</summary>
@@ -268,16 +251,9 @@ namespace Pelvitia.COBOL.Tests
         [Fact]
         public void C3_DisplayUponSysoutGoesToTheFileOfItsDDName()
         {
-            string file = Path.Combine(Path.GetTempPath(), "coreout-" + Guid.NewGuid().ToString("N") + ".txt");
-            try
-            {
-                CoreDomain.Run(new[] { "COREOUT", file }, null, null, SysoutFile);
-                Assert.Equal("LINE ONE\nA B\n", File.ReadAllText(file).Replace("\r\n", "\n"));
-            }
-            finally
-            {
-                File.Delete(file);
-            }
+            string file = Path.Combine(Dir, "coreout.txt");
+            CoreDomain.Run(new[] { "COREOUT", file }, null, null, SysoutFile);
+            Assert.Equal("LINE ONE\nA B\n", File.ReadAllText(file).Replace("\r\n", "\n"));
         }
 
         private static string SysoutFile()
@@ -323,17 +299,10 @@ namespace Pelvitia.COBOL.Tests
         [Fact]
         public void C4_AcceptFromSysinReadsTheFileOfItsDDName()
         {
-            string file = Path.Combine(Path.GetTempPath(), "corein-" + Guid.NewGuid().ToString("N") + ".txt");
+            string file = Path.Combine(Dir, "corein.txt");
             File.WriteAllText(file, "AB\nCDEFGHIJKLMN\n12\nLAST");
-            try
-            {
-                Assert.Equal("0:ABCDEFGHIJ|0:12  |0:LAST      |0:          |" + string.Concat(Enumerable.Repeat("JMP0200I-E The end of the SYSIN input was reached.\n", 2)),
-                    CoreDomain.Run(new[] { "COREIN", file }, null, null, SysinFile).Replace("\r\n", "\n"));
-            }
-            finally
-            {
-                File.Delete(file);
-            }
+            Assert.Equal("0:ABCDEFGHIJ|0:12  |0:LAST      |0:          |" + string.Concat(Enumerable.Repeat("JMP0200I-E The end of the SYSIN input was reached.\n", 2)),
+                CoreDomain.Run(new[] { "COREIN", file }, null, null, SysinFile).Replace("\r\n", "\n"));
         }
 
         private static string SysinFile()
@@ -350,9 +319,8 @@ namespace Pelvitia.COBOL.Tests
         [Fact]
         public void C5_CallAndCancelByName()
         {
-            string bin = CoreDomain.Bin;
-            string copy = Path.Combine(bin, "COREDLL.dll");
-            File.Copy(Path.Combine(bin, "Pelvitia.COBOL.Tests.dll"), copy, true);
+            string copy = Path.Combine(CompiledProgram.Bin, "COREDLL.dll");
+            File.Copy(Path.Combine(CompiledProgram.Bin, "Pelvitia.COBOL.Tests.dll"), copy, true);
             try
             {
                 Assert.Equal("E|1|Hello, ANN!|0|7|-|0",
@@ -447,28 +415,13 @@ namespace Pelvitia.COBOL.Tests
         [Theory]
         [InlineData("WORLD\n", "Hello, WORLD!", 0)]
         [InlineData("\n", "Hello, stranger!", 4)]
-        public async Task C7_ExampleRunsAsAUserStartsIt(string input, string greeting, int exitCode)
+        public void C7_ExampleRunsAsAUserStartsIt(string input, string greeting, int exitCode)
         {
             // echo WORLD | MONO_CFG_DIR=$PWD/bin/etc mono bin/HELLO.exe
-            ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(CoreDomain.Bin, "HELLO.exe") + "\"")
-            {
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-            psi.EnvironmentVariables["MONO_CFG_DIR"] = Path.Combine(CoreDomain.Bin, "etc");
-            using (Process p = Process.Start(psi))
-            {
-                p.StandardInput.Write(input);
-                p.StandardInput.Close();
-                Task<string> err = p.StandardError.ReadToEndAsync();
-                string output = await p.StandardOutput.ReadToEndAsync();
-                p.WaitForExit();
-                Assert.Equal("What is your name?\n" + greeting.PadRight(40) + "\n", output);
-                Assert.Equal("", await err);
-                Assert.Equal(exitCode, p.ExitCode);
-            }
+            var r = CompiledProgram.Mono(Path.Combine(CompiledProgram.Bin, "HELLO.exe"), input: input);
+            Assert.Equal("What is your name?\n" + greeting.PadRight(40) + "\n", r.Out);
+            Assert.Equal("", r.Err);
+            Assert.Equal(exitCode, r.Code);
         }
     }
 
@@ -479,8 +432,6 @@ namespace Pelvitia.COBOL.Tests
     /// </summary>
     internal sealed class CoreDomain : MarshalByRefObject
     {
-        internal static readonly string Bin = Path.GetDirectoryName(new Uri(typeof(COBOLData).Assembly.CodeBase).LocalPath);
-
         public string Call(Func<string> body)
         {
             try
@@ -514,7 +465,24 @@ namespace Pelvitia.COBOL.Tests
             {
                 System.Environment.SetEnvironmentVariable(process[i], process[i + 1]);
             }
-            AppDomain domain = AppDomain.CreateDomain("program", null, new AppDomainSetup { ApplicationBase = Bin, ConfigurationFile = config });
+            try
+            {
+                return In(config, body);
+            }
+            finally
+            {
+                for (int i = 0; i < names.Length; i++)
+                {
+                    System.Environment.SetEnvironmentVariable(names[i], saved[i]);
+                }
+                Directory.Delete(dir, true);
+            }
+        }
+
+        /// <summary>Runs the static method in an application domain of the application folder with the .config.</summary>
+        internal static string In(string config, Func<string> body)
+        {
+            AppDomain domain = AppDomain.CreateDomain("program", null, new AppDomainSetup { ApplicationBase = CompiledProgram.Bin, ConfigurationFile = config });
             try
             {
                 CoreDomain runner = (CoreDomain)domain.CreateInstanceAndUnwrap(typeof(CoreDomain).Assembly.FullName, typeof(CoreDomain).FullName);
@@ -523,11 +491,6 @@ namespace Pelvitia.COBOL.Tests
             finally
             {
                 AppDomain.Unload(domain);
-                for (int i = 0; i < names.Length; i++)
-                {
-                    System.Environment.SetEnvironmentVariable(names[i], saved[i]);
-                }
-                Directory.Delete(dir, true);
             }
         }
 

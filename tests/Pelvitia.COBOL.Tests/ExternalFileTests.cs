@@ -7,6 +7,7 @@ using System.Text;
 using Pelvitia.COBOL.Runtime.IO.ExternalFileHandler;
 using Pelvitia.COBOL.Runtime.IO.FileControl;
 using Xunit;
+using static Pelvitia.COBOL.Tests.File1;
 using static Pelvitia.COBOL.Tests.KeyedFileTests;
 
 namespace Pelvitia.COBOL.Tests
@@ -73,35 +74,11 @@ namespace Pelvitia.COBOL.Tests
     /// file handler the configuration names (a managed IHandler, or a native entry through the
     /// bridge f4fhexfh), one assigned with ",BTRV" to the Btrieve engine (stubs/W3BTRV7).
     /// </summary>
-    public class ExternalFileTests : IDisposable
+    public class ExternalFileTests : TestFolder
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "pelvitia-exfh-" + Guid.NewGuid().ToString("N"));
-        private readonly List<string> names = new List<string>();
-
         public ExternalFileTests()
         {
-            Directory.CreateDirectory(folder);
             MemoryFileHandler.Log.Clear();
-        }
-
-        public void Dispose()
-        {
-            foreach (string name in names) Environment.SetEnvironmentVariable(name, null);
-            Directory.Delete(folder, true);
-        }
-
-        private void Set(string name, string value)
-        {
-            names.Add(name);
-            Environment.SetEnvironmentVariable(name, value);
-        }
-
-        /// <summary>A DD name set to a file of the test folder, with the access method suffix.</summary>
-        private string Assign(string file, string suffix)
-        {
-            string ddname = "DD" + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant();
-            Set(ddname, Path.Combine(folder, file) + suffix);
-            return ddname;
         }
 
         private void ManagedHandler(string className)
@@ -117,7 +94,7 @@ namespace Pelvitia.COBOL.Tests
         /// </summary>
         private void NativeHandler(string entry)
         {
-            File.WriteAllText(Path.Combine(folder, "userexfh.c"), @"
+            File.WriteAllText(Path.Combine(Dir, "userexfh.c"), @"
 #include <stdio.h>
 #include <string.h>
 int USEREXFH(unsigned char *op, unsigned char *fcd)
@@ -140,39 +117,39 @@ int USEREXFH(unsigned char *op, unsigned char *fcd)
 }");
             Process gcc = Process.Start(new ProcessStartInfo("gcc", "-shared -fPIC -o libuserexfh.so userexfh.c")
             {
-                WorkingDirectory = folder,
+                WorkingDirectory = Dir,
                 UseShellExecute = false
             });
             gcc.WaitForExit();
             Assert.Equal(0, gcc.ExitCode);
             Set("@CBR_EXFH_API", entry);
-            Set("@CBR_EXFH_LOAD", Path.Combine(folder, "libuserexfh.so"));
+            Set("@CBR_EXFH_LOAD", Path.Combine(Dir, "libuserexfh.so"));
         }
 
         /// <summary>A record sequential file of 8-byte records.</summary>
         private byte[] SequentialFile(string suffix)
         {
-            return new FileDescription(FileDescription.Sequential, FMB1cm.FC2SQN, 8, 8, "SEQ-FILE", Assign("seq.dat", suffix)).Bytes;
+            return new FileDescription(FileDescription.Sequential, FMB1cm.FC2SQN, 8, 8, "SEQ-FILE", DD("seq.dat" + suffix)).Bytes;
         }
 
         /// <summary>OPEN OUTPUT, two WRITEs, CLOSE, OPEN INPUT, READ to AT END, CLOSE.</summary>
         private static List<string> WriteAndReadBack(byte[] fmb2)
         {
             var log = new List<string>();
-            KeyedProgram.Procedure(fmb2, 8, (p, ili) =>
+            KeyedProgram.Procedure(fmb2, p =>
             {
-                log.Add(p.Open(ili, OUTPUT));
+                log.Add(p.Open(OUTPUT));
                 foreach (string record in new[] { "REC1", "REC2" })
                 {
                     p.Move(record);
-                    log.Add(p.Run(ili, WRITE));
+                    log.Add(p.Run(WRITE));
                 }
-                log.Add(p.Run(ili, CLOSE));
-                log.Add(p.Open(ili, INPUT));
-                log.Add(p.Run(ili, READ) + " " + p.Text());
-                log.Add(p.Run(ili, READ) + " " + p.Text());
-                log.Add(p.Run(ili, READ));
-                log.Add(p.Run(ili, CLOSE));
+                log.Add(p.Run(CLOSE));
+                log.Add(p.Open(INPUT));
+                log.Add(p.Run(READ) + " " + p.Text());
+                log.Add(p.Run(READ) + " " + p.Text());
+                log.Add(p.Run(READ));
+                log.Add(p.Run(CLOSE));
             });
             return log;
         }
@@ -189,25 +166,25 @@ int USEREXFH(unsigned char *op, unsigned char *fcd)
             Assert.Equal(new[] { "00", "00", "00", "00", "00", "00 REC1", "00 REC2", "10", "00" }, WriteAndReadBack(SequentialFile(",EXFH")));
 
             var log = new List<string>();
-            byte[] fmb2 = IndexedDescription(FMB1cm.FC2DYN, 8, Assign("idx.dat", ",EXFH"), (0, 4, false), (4, 4, true));
-            KeyedProgram.Procedure(fmb2, 8, (p, ili) =>
+            byte[] fmb2 = IndexedDescription(FMB1cm.FC2DYN, 8, DD("idx.dat,EXFH"), (0, 4, false), (4, 4, true));
+            KeyedProgram.Procedure(fmb2, p =>
             {
-                log.Add(p.Open(ili, OUTPUT));
+                log.Add(p.Open(OUTPUT));
                 foreach (string record in new[] { "K003BBBB", "K001AAAA", "K002AAAA", "K001ZZZZ" })
                 {
                     p.Move(record);
-                    log.Add(p.Run(ili, WRITE));
+                    log.Add(p.Run(WRITE));
                 }
-                log.Add(p.Run(ili, CLOSE));
-                log.Add(p.Open(ili, INPUT));
+                log.Add(p.Run(CLOSE));
+                log.Add(p.Open(INPUT));
                 p.Move("K002");
-                log.Add(p.Run(ili, READ, KEYED, 0, 0) + " " + p.Text());
-                log.Add(p.Run(ili, READ) + " " + p.Text());
+                log.Add(p.Run(READ, KEYED, 0, 0) + " " + p.Text());
+                log.Add(p.Run(READ) + " " + p.Text());
                 p.Move("K009");
-                log.Add(p.Run(ili, READ, KEYED, 0, 0));
+                log.Add(p.Run(READ, KEYED, 0, 0));
                 p.Move("    BBBB");
-                log.Add(p.Run(ili, READ, KEYED, 0, 1) + " " + p.Text());
-                log.Add(p.Run(ili, CLOSE));
+                log.Add(p.Run(READ, KEYED, 0, 1) + " " + p.Text());
+                log.Add(p.Run(CLOSE));
             });
             Assert.Equal(new[] { "00", "00", "00", "00", "22", "00", "00", "00 K002AAAA", "00 K003BBBB", "23", "00 K003BBBB", "00" }, log);
             Assert.Equal(new[] { "OpenOutput", "Sequential FixedLength", "Write", "Write", "Close", "OpenInput", "Read", "Read", "Read", "Close",
@@ -224,7 +201,7 @@ int USEREXFH(unsigned char *op, unsigned char *fcd)
         {
             NativeHandler("USEREXFH");
             Assert.Equal(new[] { "00", "00", "00", "00", "00", "00 REC1", "00 REC2", "10", "00" }, WriteAndReadBack(SequentialFile(",EXFH")));
-            Assert.Equal("REC1    REC2    ", File.ReadAllText(Path.Combine(folder, "seq.dat")));
+            Assert.Equal("REC1    REC2    ", File.ReadAllText(Path.Combine(Dir, "seq.dat")));
         }
 
         /// <summary>
@@ -239,7 +216,7 @@ int USEREXFH(unsigned char *op, unsigned char *fcd)
             if (managed) ManagedHandler(name);
             else NativeHandler(name);
             string status = null;
-            KeyedProgram.Procedure(SequentialFile(",EXFH"), 8, (p, ili) => status = p.Open(ili, OUTPUT));
+            KeyedProgram.Procedure(SequentialFile(",EXFH"), p => status = p.Open(OUTPUT));
             Assert.Equal("90", status);
         }
 
@@ -259,29 +236,20 @@ int USEREXFH(unsigned char *op, unsigned char *fcd)
         public void KeyComponentTypes(byte attribute, byte flags, KeyComponentType type)
         {
             ManagedHandler(typeof(MemoryFileHandler).FullName);
-            byte[] fmb2 = IndexedDescription(FMB1cm.FC2DYN, 8, Assign("idx.dat", ",EXFH"), (0, 4, false));
+            byte[] fmb2 = IndexedDescription(FMB1cm.FC2DYN, 8, DD("idx.dat,EXFH"), (0, 4, false));
             // the segment list follows the 8-byte extension head and the 16-byte key entry
             int segment = BitConverter.ToInt16(fmb2, 6) + 8 + 16;
             fmb2[segment + 4] = attribute;
             fmb2[segment + 6] = flags;
-            KeyedProgram.Procedure(fmb2, 8, (p, ili) => p.Open(ili, OUTPUT));
+            KeyedProgram.Procedure(fmb2, p => p.Open(OUTPUT));
             Assert.Equal("Indexed FixedLength Primary 0/4 " + ((int)type).ToString("X2") + " 0", MemoryFileHandler.Log[1]);
         }
 
         /// <summary>Writes the records to a new indexed ,BTRV file (keys at 0 and, with duplicates, at 4).</summary>
         private string WriteBtrieve(byte access, params string[] records)
         {
-            string ddname = Assign("btrv.dat", ",BTRV");
-            KeyedProgram.Procedure(BtrieveDescription(access, ddname), 8, (p, ili) =>
-            {
-                Assert.Equal("00", p.Open(ili, OUTPUT));
-                foreach (string record in records)
-                {
-                    p.Move(record);
-                    Assert.Equal("00", p.Run(ili, WRITE));
-                }
-                Assert.Equal("00", p.Run(ili, CLOSE));
-            });
+            string ddname = DD("btrv.dat,BTRV");
+            KeyedProgram.WriteAll(BtrieveDescription(access, ddname), records);
             return ddname;
         }
 
@@ -300,31 +268,31 @@ int USEREXFH(unsigned char *op, unsigned char *fcd)
         {
             string ddname = WriteBtrieve(FMB1cm.FC2DYN, "K003BBBB", "K001AAAA", "K002AAAA", "K004CCCC");
             var log = new List<string>();
-            KeyedProgram.Procedure(BtrieveDescription(FMB1cm.FC2DYN, ddname), 8, (p, ili) =>
+            KeyedProgram.Procedure(BtrieveDescription(FMB1cm.FC2DYN, ddname), p =>
             {
-                log.Add(p.Open(ili, IO));
+                log.Add(p.Open(IO));
                 p.Move("K001ZZZZ");
-                log.Add(p.Run(ili, WRITE));
+                log.Add(p.Run(WRITE));
                 p.Move("K002");
-                log.Add(p.Run(ili, READ, KEYED, 0, 0) + " " + p.Text());
-                log.Add(p.Run(ili, READ) + " " + p.Text());
+                log.Add(p.Run(READ, KEYED, 0, 0) + " " + p.Text());
+                log.Add(p.Run(READ) + " " + p.Text());
                 p.Move("K003BXBX");
-                log.Add(p.Run(ili, REWRITE));
+                log.Add(p.Run(REWRITE));
                 p.Move("K009");
-                log.Add(p.Run(ili, READ, KEYED, 0, 0));
+                log.Add(p.Run(READ, KEYED, 0, 0));
                 p.Move("K001");
-                log.Add(p.Run(ili, DELETE));
+                log.Add(p.Run(DELETE));
                 p.Move("    AAAA");
-                log.Add(p.Run(ili, READ, KEYED, 0, 1) + " " + p.Text());
-                log.Add(p.Run(ili, CLOSE));
+                log.Add(p.Run(READ, KEYED, 0, 1) + " " + p.Text());
+                log.Add(p.Run(CLOSE));
             });
-            KeyedProgram.Procedure(BtrieveDescription(FMB1cm.FC2SQN, ddname), 8, (p, ili) =>
+            KeyedProgram.Procedure(BtrieveDescription(FMB1cm.FC2SQN, ddname), p =>
             {
-                log.Add(p.Open(ili, INPUT));
+                log.Add(p.Open(INPUT));
                 string status;
-                while ((status = p.Run(ili, READ)) == "00") log.Add(p.Text());
+                while ((status = p.Run(READ)) == "00") log.Add(p.Text());
                 log.Add(status);
-                log.Add(p.Run(ili, CLOSE));
+                log.Add(p.Run(CLOSE));
             });
             Assert.Equal(new[] { "00", "22", "00 K002AAAA", "00 K003BBBB", "00", "23", "00", "00 K002AAAA", "00",
                 "00", "K002AAAA", "K003BXBX", "K004CCCC", "10", "00" }, log);
@@ -343,13 +311,13 @@ int USEREXFH(unsigned char *op, unsigned char *fcd)
         {
             string ddname = WriteBtrieve(FMB1cm.FC2RND, "K003BBBB", "K001AAAA", "K002AAAA", "K004CCCC");
             string result = null;
-            KeyedProgram.Procedure(BtrieveDescription(FMB1cm.FC2DYN, ddname), 8, (p, ili) =>
+            KeyedProgram.Procedure(BtrieveDescription(FMB1cm.FC2DYN, ddname), p =>
             {
-                p.Open(ili, INPUT);
+                p.Open(INPUT);
                 p.Move(key);
-                result = p.Run(ili, START, relation, 4, keyno);
-                if (result == "00") result = p.Run(ili, READ) + " " + p.Text();
-                p.Run(ili, CLOSE);
+                result = p.Run(START, relation, 4, keyno);
+                if (result == "00") result = p.Run(READ) + " " + p.Text();
+                p.Run(CLOSE);
             });
             Assert.Equal(expected, result);
         }
@@ -362,16 +330,16 @@ int USEREXFH(unsigned char *op, unsigned char *fcd)
         public void BtrieveFileErrors()
         {
             var log = new List<string>();
-            KeyedProgram.Procedure(BtrieveDescription(FMB1cm.FC2SQN, Assign("none.dat", ",BTRV")), 8, (p, ili) =>
+            KeyedProgram.Procedure(BtrieveDescription(FMB1cm.FC2SQN, DD("none.dat,BTRV")), p =>
             {
-                log.Add(p.Open(ili, INPUT));
-                log.Add(p.Open(ili, OUTPUT));
+                log.Add(p.Open(INPUT));
+                log.Add(p.Open(OUTPUT));
                 foreach (string record in new[] { "K001AAAA", "K003AAAA", "K002AAAA" })
                 {
                     p.Move(record);
-                    log.Add(p.Run(ili, WRITE));
+                    log.Add(p.Run(WRITE));
                 }
-                log.Add(p.Run(ili, CLOSE));
+                log.Add(p.Run(CLOSE));
             });
             Assert.Equal(new[] { "35", "00", "00", "00", "21", "00" }, log);
         }
@@ -385,22 +353,22 @@ int USEREXFH(unsigned char *op, unsigned char *fcd)
         {
             byte[] fmb2 = SequentialFile(",BTRV");
             var log = WriteAndReadBack(fmb2);
-            KeyedProgram.Procedure(fmb2, 8, (p, ili) =>
+            KeyedProgram.Procedure(fmb2, p =>
             {
-                log.Add(p.Open(ili, 4));
+                log.Add(p.Open(4));
                 p.Move("REC3");
-                log.Add(p.Run(ili, WRITE));
-                log.Add(p.Run(ili, CLOSE));
-                log.Add(p.Open(ili, IO));
-                log.Add(p.Run(ili, READ) + " " + p.Text());
+                log.Add(p.Run(WRITE));
+                log.Add(p.Run(CLOSE));
+                log.Add(p.Open(IO));
+                log.Add(p.Run(READ) + " " + p.Text());
                 p.Move("REC1NEW");
-                log.Add(p.Run(ili, REWRITE));
-                log.Add(p.Run(ili, CLOSE));
-                log.Add(p.Open(ili, INPUT));
+                log.Add(p.Run(REWRITE));
+                log.Add(p.Run(CLOSE));
+                log.Add(p.Open(INPUT));
                 string status;
-                while ((status = p.Run(ili, READ)) == "00") log.Add(p.Text());
+                while ((status = p.Run(READ)) == "00") log.Add(p.Text());
                 log.Add(status);
-                log.Add(p.Run(ili, CLOSE));
+                log.Add(p.Run(CLOSE));
             });
             Assert.Equal(new[] { "00", "00", "00", "00", "00", "00 REC1", "00 REC2", "10", "00",
                 "00", "00", "00", "00", "00 REC1", "00", "00", "00", "REC1NEW", "REC2", "REC3", "10", "00" }, log);

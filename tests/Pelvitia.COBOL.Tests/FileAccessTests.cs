@@ -13,20 +13,8 @@ namespace Pelvitia.COBOL.Tests
     /// reaches the file access functions of the native file manager. R7: the file utility
     /// (COB_FILE_*), through the FileUtility driver, on the same files.
     /// </summary>
-    public class FileAccessTests : IDisposable
+    public class FileAccessTests : TestFolder
     {
-        private readonly string dir = Path.Combine(Path.GetTempPath(), "cobfa-" + Guid.NewGuid().ToString("N"));
-
-        public FileAccessTests()
-        {
-            Directory.CreateDirectory(dir);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(dir, true);
-        }
-
         private static class FAPROG
         {
             private static readonly LIA lia = Describe("FAPROG", typeof(FAPROG));
@@ -40,7 +28,7 @@ namespace Pelvitia.COBOL.Tests
         /// <summary>A PIC X(n) file name item, blank padded as a program holds it.</summary>
         private COBOLData Name(string file)
         {
-            return Data(Path.Combine(dir, file).PadRight(120));
+            return Data(Path.Combine(Dir, file).PadRight(120));
         }
 
         private static void Move(COBOLData item, string text)
@@ -172,7 +160,7 @@ namespace Pelvitia.COBOL.Tests
                 Move(rec, "SECOND");
                 Assert.Equal(0, S_IO.Procedure(5, fh, rec, 6));
                 Assert.Equal(0, S_IO.Procedure(2, fh));
-                Assert.Equal("FIRST\nSECOND\n", File.ReadAllText(Path.Combine(dir, "seq.txt")));
+                Assert.Equal("FIRST\nSECOND\n", File.ReadAllText(Path.Combine(Dir, "seq.txt")));
 
                 fh = S_IO.Procedure(1, name, 0, 8, -3);
                 Move(rec, "");
@@ -196,10 +184,10 @@ namespace Pelvitia.COBOL.Tests
         private COBOLData Cobfinf(string src, string srcAttr, int srcLen, string dst, string dstAttr, int dstLen)
         {
             byte[] b = new byte[7734];
-            Encoding.ASCII.GetBytes((src == null ? "" : Path.Combine(dir, src)).PadRight(520)).CopyTo(b, 0);
+            Encoding.ASCII.GetBytes((src == null ? "" : Path.Combine(Dir, src)).PadRight(520)).CopyTo(b, 0);
             Encoding.ASCII.GetBytes(srcAttr).CopyTo(b, 520);
             BitConverter.GetBytes(srcLen).CopyTo(b, 524);
-            Encoding.ASCII.GetBytes((dst == null ? "" : Path.Combine(dir, dst)).PadRight(520)).CopyTo(b, 528);
+            Encoding.ASCII.GetBytes((dst == null ? "" : Path.Combine(Dir, dst)).PadRight(520)).CopyTo(b, 528);
             Encoding.ASCII.GetBytes(dstAttr).CopyTo(b, 1048);
             BitConverter.GetBytes(dstLen).CopyTo(b, 1056);
             return new COBOLData(b, 0, b.Length);
@@ -227,21 +215,21 @@ namespace Pelvitia.COBOL.Tests
         [Fact]
         public void FileUtilityCommands()
         {
-            string seq = Path.Combine(dir, "seq.dat");
+            string seq = Path.Combine(Dir, "seq.dat");
             File.WriteAllText(seq, "0003C0001A0002B");
             FAPROG.Procedure(ili =>
             {
                 Assert.Equal(0, COB_FILE_COPY.Procedure(Cobfinf("seq.dat", "SF", 5, "copy.dat", "SF", 5)));
-                Assert.Equal("0003C0001A0002B", File.ReadAllText(Path.Combine(dir, "copy.dat")));
+                Assert.Equal("0003C0001A0002B", File.ReadAllText(Path.Combine(Dir, "copy.dat")));
                 COBOLData sort = Cobfinf("copy.dat", "SF", 5, null, "  ", 0);
                 SortKey(sort, 0, 1, 4, 1, 'D');
                 Assert.Equal(0, COB_FILE_SORT.Procedure(sort));
-                Assert.Equal("0003C0002B0001A", File.ReadAllText(Path.Combine(dir, "copy.dat")));
+                Assert.Equal("0003C0002B0001A", File.ReadAllText(Path.Combine(Dir, "copy.dat")));
 
                 Assert.Equal(0, COB_FILE_UNLOAD.Procedure(Cobfinf("seq.dat", "SF", 5, "seq.txt", "L ", 0)));
-                Assert.Equal("0003C\n0001A\n0002B\n", File.ReadAllText(Path.Combine(dir, "seq.txt")));
+                Assert.Equal("0003C\n0001A\n0002B\n", File.ReadAllText(Path.Combine(Dir, "seq.txt")));
                 Assert.Equal(0, COB_FILE_LOAD.Procedure(Cobfinf("seq.txt", "L ", 0, "seq2.dat", "SF", 5)));
-                Assert.Equal("0003C0001A0002B", File.ReadAllText(Path.Combine(dir, "seq2.dat")));
+                Assert.Equal("0003C0001A0002B", File.ReadAllText(Path.Combine(Dir, "seq2.dat")));
 
                 // an indexed file written through I$IO, unloaded in key order and loaded into a
                 // new indexed file with the record key given in the block
@@ -254,7 +242,7 @@ namespace Pelvitia.COBOL.Tests
                 }
                 Assert.Equal(0, I_IO.Procedure(2, fh));
                 Assert.Equal(0, COB_FILE_UNLOAD.Procedure(Cobfinf("idx.dat", "  ", 0, "idx.txt", "L ", 0)));
-                Assert.Equal("K001ZA01\nK002ZB02\nK003\\x01C03\n", File.ReadAllText(Path.Combine(dir, "idx.txt")));
+                Assert.Equal("K001ZA01\nK002ZB02\nK003\\x01C03\n", File.ReadAllText(Path.Combine(Dir, "idx.txt")));
                 COBOLData load = Cobfinf("idx.txt", "L ", 0, "idx2.dat", "IF", 8);
                 BitConverter.GetBytes((short)1).CopyTo(load.Block, 1060);
                 BitConverter.GetBytes((short)4).CopyTo(load.Block, 1068);
@@ -266,7 +254,7 @@ namespace Pelvitia.COBOL.Tests
                 Assert.Equal(0, I_IO.Procedure(2, fh));
 
                 Assert.Equal(0, COB_FILE_DELETE.Procedure(Cobfinf("idx2.dat", "I ", 0, null, "  ", 0)));
-                Assert.False(File.Exists(Path.Combine(dir, "idx2.dat")));
+                Assert.False(File.Exists(Path.Combine(Dir, "idx2.dat")));
                 Assert.Equal(8, COB_FILE_DELETE.Procedure(Cobfinf("idx2.dat", "I ", 0, null, "  ", 0)));
                 COBOLData missing = Cobfinf("none.dat", "SF", 5, "copy.dat", "SF", 5);
                 Assert.Equal(4, COB_FILE_COPY.Procedure(missing));
@@ -285,14 +273,14 @@ namespace Pelvitia.COBOL.Tests
         public void SortByNumericKeys(int attribute, string minus2, string plus1, string minus1, string zero)
         {
             byte[] records = Run.Pk(minus1 + "41" + minus2 + "42" + plus1 + "43" + minus1 + "44" + zero + "45");
-            File.WriteAllBytes(Path.Combine(dir, "num.dat"), records);
+            File.WriteAllBytes(Path.Combine(Dir, "num.dat"), records);
             FAPROG.Procedure(ili =>
             {
                 COBOLData sort = Cobfinf("num.dat", "SF", 3, "sorted.dat", "SF", 3);
                 SortKey(sort, 0, (short)attribute, 0, 2, 'A');
                 Assert.Equal(0, COB_FILE_SORT.Procedure(sort));
             });
-            byte[] sorted = File.ReadAllBytes(Path.Combine(dir, "sorted.dat"));
+            byte[] sorted = File.ReadAllBytes(Path.Combine(Dir, "sorted.dat"));
             Assert.Equal("BADEC", Encoding.ASCII.GetString(new[] { sorted[2], sorted[5], sorted[8], sorted[11], sorted[14] }));
         }
     }

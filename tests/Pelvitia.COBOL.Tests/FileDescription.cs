@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Pelvitia.COBOL.Runtime.IO.FileControl;
+using Pelvitia.COBOL.Runtime.IO.RecordFile;
+using Pelvitia.COBOL.Runtime.ProgramControl;
 
 namespace Pelvitia.COBOL.Tests
 {
@@ -81,9 +83,155 @@ namespace Pelvitia.COBOL.Tests
             return Extension(new byte[] { 2, 4, 4, 0 });
         }
 
+        /// <summary>
+        /// The keys of an indexed file, each one segment given as (position, length, duplicates);
+        /// the first is the RECORD KEY, the others ALTERNATE RECORD KEYs.
+        /// </summary>
+        internal FileDescription Keys(params (int position, int length, bool duplicates)[] keys)
+        {
+            // Extension: alternate key count, segment count, offset of the key table; then the key
+            // table (16 bytes a key) and the segment lists (8 bytes a segment). The offsets count
+            // from the start of the description, where the extension starts at xd.
+            int xd = fmb2.Count;
+            int count = keys.Length;
+            byte[] extension = new byte[8 + 16 * count + 8 * count];
+            BitConverter.GetBytes((short)(count - 1)).CopyTo(extension, 0);
+            BitConverter.GetBytes((short)count).CopyTo(extension, 2);
+            BitConverter.GetBytes(xd + 8).CopyTo(extension, 4);
+            for (int i = 0; i < count; i++)
+            {
+                int entry = 8 + 16 * i;
+                int segment = 8 + 16 * count + 8 * i;
+                BitConverter.GetBytes(xd + segment).CopyTo(extension, entry);
+                BitConverter.GetBytes((short)1).CopyTo(extension, entry + 4);
+                BitConverter.GetBytes((short)keys[i].length).CopyTo(extension, entry + 6);
+                BitConverter.GetBytes((short)i).CopyTo(extension, entry + 8);
+                extension[entry + 10] = keys[i].duplicates ? IndexedFile.FC2DPLFG : (byte)0;
+                BitConverter.GetBytes(keys[i].position).CopyTo(extension, entry + 12);
+                BitConverter.GetBytes(keys[i].position).CopyTo(extension, segment);
+                extension[segment + 5] = (byte)keys[i].length;
+            }
+            return Extension(extension);
+        }
+
         internal byte[] Bytes
         {
             get { return fmb2.ToArray(); }
+        }
+    }
+
+    /// <summary>
+    /// One file of a compiled program: FileInitialize builds its block from the FMB2, the
+    /// program points it at its record area and FILE STATUS item, and calls the statements;
+    /// each returns the FILE STATUS.
+    /// </summary>
+    internal class File1
+    {
+        /// <summary>Statement codes in fm1stprm[0] and the open modes in fm1omode.</summary>
+        internal const byte OPEN = 1, CLOSE = 2, WRITE = 3, READ = 4, REWRITE = 5, START = 6, DELETE = 7;
+        internal const byte INPUT = 1, IO = 2, OUTPUT = 3;
+
+        internal readonly ILI Ili;
+        internal readonly FMB1cm Fmb;
+        internal readonly COBOLData Record;
+        internal readonly COBOLData Status = CompiledProgram.Item(2);
+
+        internal File1(ILI ili, byte[] fmb2)
+            : this(ili, Initialize(ili, fmb2), null)
+        {
+        }
+
+        private File1(ILI ili, FMB1cm fmb, byte[] record)
+        {
+            Ili = ili;
+            Fmb = fmb;
+            Record = record == null ? CompiledProgram.Item(Fmb.fm2maxrl) : new COBOLData(record, 0, record.Length);
+            Fmb.fm1record = Record;
+            Fmb.fm1fsdata = Status;
+        }
+
+        private static FMB1cm Initialize(ILI ili, byte[] fmb2)
+        {
+            FMB1cm[] fmb1 = new FMB1cm[1];
+            FileInitialize.JMP5FINT(ili, 0, fmb2, new[] { 0 }, 0, 1, fmb1);
+            return fmb1[0];
+        }
+
+        /// <summary>An EXTERNAL file of the run unit: block and record area are shared.</summary>
+        internal static File1 External(ILI ili, byte[] fmb2)
+        {
+            FMB1cm[] fmb1 = new FMB1cm[1];
+            object[] record = new object[1];
+            FileInitialize.JMP5EXFL(ili, 0, fmb2, new[] { 0 }, 0, 1, fmb1, record);
+            return new File1(ili, fmb1[0], (byte[])record[0]);
+        }
+
+        /// <summary>
+        /// One I/O statement as the compiler emits it: the status item set to 00, the statement
+        /// code and its parameters in fm1stprm (options; then the key length and key number, or
+        /// the ADVANCING count), then the call.
+        /// </summary>
+        internal string Run(byte statement, byte options = 0, byte length = 0, byte keyno = 0)
+        {
+            Status.Block[Status.Offset] = Status.Block[Status.Offset + 1] = (byte)'0';
+            Fmb.fm1stprm[0] = statement;
+            Fmb.fm1stprm[1] = options;
+            Fmb.fm1stprm[2] = length;
+            Fmb.fm1stprm[3] = keyno;
+            switch (statement)
+            {
+                case OPEN: Fmb.JMP5OPEN(Ili); break;
+                case CLOSE: Fmb.JMP5CLOS(Ili); break;
+                case WRITE: Fmb.JMP5WRIT(Ili); break;
+                case READ: Fmb.JMP5READ(Ili); break;
+                case REWRITE: Fmb.JMP5RWRT(Ili); break;
+                case START: Fmb.JMP5STRT(Ili); break;
+                case DELETE: Fmb.JMP5DELT(Ili); break;
+            }
+            return CompiledProgram.Text(Status);
+        }
+
+        /// <summary>mode: 1 INPUT, 2 I-O, 3 OUTPUT, 4 EXTEND.</summary>
+        internal string Open(byte mode)
+        {
+            Fmb.fm1omode = mode;
+            return Run(OPEN);
+        }
+
+        internal string Close()
+        {
+            return Run(CLOSE);
+        }
+
+        internal string Write(string text)
+        {
+            Put(text);
+            return Run(WRITE);
+        }
+
+        internal string Rewrite(string text)
+        {
+            Put(text);
+            return Run(REWRITE);
+        }
+
+        /// <summary>
+        /// READ: the status, a blank and the record area. options is fm1stprm[1]: 0x40 the
+        /// statement has an AT END phrase.
+        /// </summary>
+        internal string Read(byte options = 0)
+        {
+            return Run(READ, options) + " " + CompiledProgram.Text(Record);
+        }
+
+        /// <summary>Moves the record to the record area and sets its length.</summary>
+        protected void Put(string text)
+        {
+            for (int i = 0; i < Record.Length; i++)
+            {
+                Record.Block[Record.Offset + i] = (byte)(i < text.Length ? text[i] : ' ');
+            }
+            Fmb.fm1crecl = text.Length;
         }
     }
 }

@@ -28,7 +28,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         private static COBOLData Item(byte[] b) { return Run.Item(b); }
-        private static COBOLData Text(string s) { return Run.Item(Run.Ascii(s)); }
+        private static COBOLData Text(string s) { return CompiledProgram.Data(s); }
 
         /// <summary>1.5, 4.0, -2.5 and 10.0 as PIC S9(4)V9 PACKED-DECIMAL, one after another.</summary>
         private static readonly byte[] PackedArguments = Run.Pk("00015C00040C00025D00100C");

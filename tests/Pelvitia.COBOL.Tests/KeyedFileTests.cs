@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Text;
 using Pelvitia.COBOL.Runtime.IO.FileControl;
 using Pelvitia.COBOL.Runtime.IO.RecordFile;
 using Pelvitia.COBOL.Runtime.ProgramControl;
 using Pelvitia.COBOL.Subroutines;
 using Xunit;
+using static Pelvitia.COBOL.Tests.File1;
 
 namespace Pelvitia.COBOL.Tests
 {
@@ -15,40 +15,10 @@ namespace Pelvitia.COBOL.Tests
     /// file blocks with FileInitialize.JMP5FINT from an FMB2 as the compiler writes it and calls
     /// the JMP5* statements, which reach the native file manager through the default driver.
     /// </summary>
-    public partial class KeyedFileTests : IDisposable
+    public partial class KeyedFileTests : TestFolder
     {
-        private readonly string folder;
-        private readonly List<string> names = new List<string>();
-
-        public KeyedFileTests()
-        {
-            folder = Path.Combine(Path.GetTempPath(), "pelvitia-keyed-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-        }
-
-        public void Dispose()
-        {
-            foreach (string name in names)
-            {
-                System.Environment.SetEnvironmentVariable(name, null);
-            }
-            Directory.Delete(folder, true);
-        }
-
-        /// <summary>A DD name of this test, set in the environment to a file in the temp folder.</summary>
-        private string Assign(string ddname)
-        {
-            string name = ddname + names.Count.ToString() + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant();
-            names.Add(name);
-            System.Environment.SetEnvironmentVariable(name, Path.Combine(folder, name.ToLowerInvariant() + ".dat"));
-            return name;
-        }
-
         #region The compiled program
 
-        /// <summary>Statement codes in fm1stprm[0] and the open modes in fm1omode.</summary>
-        internal const byte OPEN = 1, CLOSE = 2, WRITE = 3, READ = 4, REWRITE = 5, START = 6, DELETE = 7;
-        internal const byte INPUT = 1, IO = 2, OUTPUT = 3;
         /// <summary>fm1stprm[1] of READ: a keyed READ of a dynamic access file.</summary>
         internal const byte KEYED = 0x08;
         /// <summary>fm1stprm[1] of START: the relation in bits 0x70.</summary>
@@ -58,76 +28,46 @@ namespace Pelvitia.COBOL.Tests
         /// A program with one FD: its file block, record area, RELATIVE KEY and FILE STATUS item.
         /// The statements of a test run between the program's entry and its exit.
         /// </summary>
-        internal sealed class KeyedProgram
+        internal sealed class KeyedProgram : File1
         {
             private static readonly LIA lia = CompiledProgram.Describe("KEYEDPGM", typeof(KeyedProgram));
 
-            internal FMB1cm File;
-            internal COBOLData Record;
-            internal COBOLData Status;
-            internal COBOLData RelativeKey;
+            internal readonly COBOLData RelativeKey;
 
-            internal static void Procedure(byte[] fmb2, int maxrl, Action<KeyedProgram, ILI> statements)
+            private KeyedProgram(ILI ili, byte[] fmb2)
+                : base(ili, fmb2)
             {
-                ILI ili = new ILI(0, lia);
-                Management.JMP1PLAN(ili, 0);
-                try
+                if (Fmb is RelativeFile relative)
                 {
-                    KeyedProgram program = new KeyedProgram();
-                    FMB1cm[] fmb1 = new FMB1cm[1];
-                    FileInitialize.JMP5FINT(ili, 0, fmb2, new[] { 0 }, 0, 1, fmb1);
-                    program.File = fmb1[0];
-                    program.Record = CompiledProgram.Item(maxrl);
-                    program.Status = CompiledProgram.Item(2);
-                    program.File.fm1record = program.Record;
-                    program.File.fm1fsdata = program.Status;
-                    if (program.File is RelativeFile relative)
+                    RelativeKey = CompiledProgram.Data("0000");
+                    relative.fr1relkey = RelativeKey;
+                }
+            }
+
+            internal static void Procedure(byte[] fmb2, Action<KeyedProgram> statements)
+            {
+                Tests.Run.In(lia, ili => statements(new KeyedProgram(ili, fmb2)));
+            }
+
+            /// <summary>Writes a new file of the records: OPEN OUTPUT, a WRITE each, CLOSE, each with 00.</summary>
+            internal static void WriteAll(byte[] fmb2, params string[] records)
+            {
+                Procedure(fmb2, p =>
+                {
+                    Assert.Equal("00", p.Open(OUTPUT));
+                    foreach (string record in records)
                     {
-                        program.RelativeKey = CompiledProgram.Data("0000");
-                        relative.fr1relkey = program.RelativeKey;
+                        p.Move(record);
+                        Assert.Equal("00", p.Run(WRITE));
                     }
-                    statements(program, ili);
-                }
-                finally
-                {
-                    Management.JMP1PLAN(ili, 8);
-                }
+                    Assert.Equal("00", p.Run(CLOSE));
+                });
             }
 
-            /// <summary>
-            /// One I/O statement as the compiler emits it: the status item set to 00, the
-            /// statement parameters, then the call. Returns the FILE STATUS.
-            /// </summary>
-            internal string Run(ILI ili, byte statement, byte options = 0, byte length = 0, byte keyno = 0)
-            {
-                Status.Block[Status.Offset] = (byte)'0';
-                Status.Block[Status.Offset + 1] = (byte)'0';
-                File.fm1stprm[0] = statement;
-                File.fm1stprm[1] = options;
-                File.fm1stprm[2] = length;
-                File.fm1stprm[3] = keyno;
-                switch (statement)
-                {
-                    case OPEN: File.JMP5OPEN(ili); break;
-                    case CLOSE: File.JMP5CLOS(ili); break;
-                    case WRITE: File.fm1crecl = Record.Length; File.JMP5WRIT(ili); break;
-                    case READ: File.JMP5READ(ili); break;
-                    case REWRITE: File.fm1crecl = Record.Length; File.JMP5RWRT(ili); break;
-                    case START: File.JMP5STRT(ili); break;
-                    case DELETE: File.JMP5DELT(ili); break;
-                }
-                return CompiledProgram.Text(Status);
-            }
-
-            internal string Open(ILI ili, byte mode)
-            {
-                File.fm1omode = mode;
-                return Run(ili, OPEN);
-            }
-
+            /// <summary>Moves the text to the whole record area, blank padded.</summary>
             internal void Move(string text)
             {
-                Encoding.ASCII.GetBytes(text.PadRight(Record.Length)).CopyTo(Record.Block, Record.Offset);
+                Put(text.PadRight(Record.Length));
             }
 
             internal string Text()
@@ -154,36 +94,10 @@ namespace Pelvitia.COBOL.Tests
             return new FileDescription(FileDescription.Relative, access, maxrl, maxrl, "KEYED-FILE", ddname).RelativeKey("REL-KEY").Bytes;
         }
 
-        /// <summary>
-        /// An indexed file with one-segment keys, each given as (position, length, duplicates);
-        /// the first is the RECORD KEY, the others ALTERNATE RECORD KEYs.
-        /// </summary>
+        /// <summary>An indexed file with one-segment keys (FileDescription.Keys).</summary>
         internal static byte[] IndexedDescription(byte access, int maxrl, string ddname, params (int position, int length, bool duplicates)[] keys)
         {
-            FileDescription d = new FileDescription(FileDescription.Indexed, access, maxrl, maxrl, "KEYED-FILE", ddname);
-            // Extension: alternate key count, segment count, offset of the key table; then the key
-            // table (16 bytes a key) and the segment lists (8 bytes a segment). The offsets count
-            // from the start of the description, where the extension starts at xd.
-            int xd = d.Bytes.Length;
-            int count = keys.Length;
-            byte[] extension = new byte[8 + 16 * count + 8 * count];
-            BitConverter.GetBytes((short)(count - 1)).CopyTo(extension, 0);
-            BitConverter.GetBytes((short)count).CopyTo(extension, 2);
-            BitConverter.GetBytes(xd + 8).CopyTo(extension, 4);
-            for (int i = 0; i < count; i++)
-            {
-                int entry = 8 + 16 * i;
-                int segment = 8 + 16 * count + 8 * i;
-                BitConverter.GetBytes(xd + segment).CopyTo(extension, entry);
-                BitConverter.GetBytes((short)1).CopyTo(extension, entry + 4);
-                BitConverter.GetBytes((short)keys[i].length).CopyTo(extension, entry + 6);
-                BitConverter.GetBytes((short)i).CopyTo(extension, entry + 8);
-                extension[entry + 10] = keys[i].duplicates ? IndexedFile.FC2DPLFG : (byte)0;
-                BitConverter.GetBytes(keys[i].position).CopyTo(extension, entry + 12);
-                BitConverter.GetBytes(keys[i].position).CopyTo(extension, segment);
-                extension[segment + 5] = (byte)keys[i].length;
-            }
-            return d.Extension(extension).Bytes;
+            return new FileDescription(FileDescription.Indexed, access, maxrl, maxrl, "KEYED-FILE", ddname).Keys(keys).Bytes;
         }
 
         #endregion
@@ -195,33 +109,33 @@ namespace Pelvitia.COBOL.Tests
         [Fact]
         public void RelativeFileRandomAccess()
         {
-            byte[] fmb2 = RelativeDescription(FMB1cm.FC2DYN, 12, Assign("RELDD"));
+            byte[] fmb2 = RelativeDescription(FMB1cm.FC2DYN, 12, DD("rel.dat"));
             var log = new List<string>();
-            KeyedProgram.Procedure(fmb2, 12, (p, ili) =>
+            KeyedProgram.Procedure(fmb2, p =>
             {
-                log.Add(p.Open(ili, OUTPUT));
+                log.Add(p.Open(OUTPUT));
                 foreach (int key in new[] { 5, 2, 9 })
                 {
                     p.Key = key;
                     p.Move("REC" + key);
-                    log.Add(p.Run(ili, WRITE));
+                    log.Add(p.Run(WRITE));
                 }
-                log.Add(p.Run(ili, CLOSE));
-                log.Add(p.Open(ili, IO));
+                log.Add(p.Run(CLOSE));
+                log.Add(p.Open(IO));
                 p.Key = 2;
-                log.Add(p.Run(ili, READ, KEYED) + " " + p.Text());
+                log.Add(p.Run(READ, KEYED) + " " + p.Text());
                 p.Move("REC2 CHANGED");
-                log.Add(p.Run(ili, REWRITE));
+                log.Add(p.Run(REWRITE));
                 p.Key = 5;
-                log.Add(p.Run(ili, DELETE));
-                log.Add(p.Run(ili, READ, KEYED));
+                log.Add(p.Run(DELETE));
+                log.Add(p.Run(READ, KEYED));
                 p.Key = 3;
-                log.Add(p.Run(ili, START, GE));
-                log.Add(p.Run(ili, READ) + " " + p.Key + " " + p.Text());
-                log.Add(p.Run(ili, READ));
+                log.Add(p.Run(START, GE));
+                log.Add(p.Run(READ) + " " + p.Key + " " + p.Text());
+                log.Add(p.Run(READ));
                 p.Key = 2;
-                log.Add(p.Run(ili, READ, KEYED) + " " + p.Text());
-                log.Add(p.Run(ili, CLOSE));
+                log.Add(p.Run(READ, KEYED) + " " + p.Text());
+                log.Add(p.Run(CLOSE));
             });
             Assert.Equal(new[] { "00", "00", "00", "00", "00", "00", "00 REC2", "00", "00", "23",
                 "00", "00 9 REC9", "10", "00 REC2 CHANGED", "00" }, log);
@@ -234,37 +148,37 @@ namespace Pelvitia.COBOL.Tests
         [Fact]
         public void IndexedFilePrimaryAndAlternateKeys()
         {
-            byte[] fmb2 = IndexedDescription(FMB1cm.FC2DYN, 16, Assign("IDXDD"), (0, 4, false), (4, 4, false));
+            byte[] fmb2 = IndexedDescription(FMB1cm.FC2DYN, 16, DD("idx.dat"), (0, 4, false), (4, 4, false));
             var log = new List<string>();
-            KeyedProgram.Procedure(fmb2, 16, (p, ili) =>
+            KeyedProgram.Procedure(fmb2, p =>
             {
-                log.Add(p.Open(ili, OUTPUT));
+                log.Add(p.Open(OUTPUT));
                 foreach (string record in new[] { "K003ZC03", "K001ZA01", "K002ZB02" })
                 {
                     p.Move(record);
-                    log.Add(p.Run(ili, WRITE));
+                    log.Add(p.Run(WRITE));
                 }
                 p.Move("K002ZX99");
-                log.Add(p.Run(ili, WRITE));
-                log.Add(p.Run(ili, CLOSE));
-                log.Add(p.Open(ili, IO));
+                log.Add(p.Run(WRITE));
+                log.Add(p.Run(CLOSE));
+                log.Add(p.Open(IO));
                 p.Move("K003");
-                log.Add(p.Run(ili, READ, KEYED, 0, 0) + " " + p.Text());
+                log.Add(p.Run(READ, KEYED, 0, 0) + " " + p.Text());
                 p.Move("    ZA01");
-                log.Add(p.Run(ili, READ, KEYED, 0, 1) + " " + p.Text());
+                log.Add(p.Run(READ, KEYED, 0, 1) + " " + p.Text());
                 p.Move("K002");
-                log.Add(p.Run(ili, START, GE, 4, 0));
-                log.Add(p.Run(ili, READ) + " " + p.Text());
+                log.Add(p.Run(START, GE, 4, 0));
+                log.Add(p.Run(READ) + " " + p.Text());
                 p.Move("K002ZB02 NEW");
-                log.Add(p.Run(ili, REWRITE));
-                log.Add(p.Run(ili, READ) + " " + p.Text());
-                log.Add(p.Run(ili, READ));
+                log.Add(p.Run(REWRITE));
+                log.Add(p.Run(READ) + " " + p.Text());
+                log.Add(p.Run(READ));
                 p.Move("K001");
-                log.Add(p.Run(ili, DELETE));
-                log.Add(p.Run(ili, READ, KEYED, 0, 0));
+                log.Add(p.Run(DELETE));
+                log.Add(p.Run(READ, KEYED, 0, 0));
                 p.Move("K002");
-                log.Add(p.Run(ili, READ, KEYED, 0, 0) + " " + p.Text());
-                log.Add(p.Run(ili, CLOSE));
+                log.Add(p.Run(READ, KEYED, 0, 0) + " " + p.Text());
+                log.Add(p.Run(CLOSE));
             });
             Assert.Equal(new[] { "00", "00", "00", "00", "22", "00", "00", "00 K003ZC03", "00 K001ZA01",
                 "00", "00 K002ZB02", "00", "00 K003ZC03", "10", "00", "23", "00 K002ZB02 NEW", "00" }, log);
@@ -273,17 +187,17 @@ namespace Pelvitia.COBOL.Tests
         /// <summary>Writes a relative file with records in the given slots (random access).</summary>
         private string WriteRelative(params int[] slots)
         {
-            string ddname = Assign("RELDD");
-            KeyedProgram.Procedure(RelativeDescription(FMB1cm.FC2RND, 8, ddname), 8, (p, ili) =>
+            string ddname = DD("rel.dat");
+            KeyedProgram.Procedure(RelativeDescription(FMB1cm.FC2RND, 8, ddname), p =>
             {
-                Assert.Equal("00", p.Open(ili, OUTPUT));
+                Assert.Equal("00", p.Open(OUTPUT));
                 foreach (int slot in slots)
                 {
                     p.Key = slot;
                     p.Move("REC" + slot);
-                    Assert.Equal("00", p.Run(ili, WRITE));
+                    Assert.Equal("00", p.Run(WRITE));
                 }
-                Assert.Equal("00", p.Run(ili, CLOSE));
+                Assert.Equal("00", p.Run(CLOSE));
             });
             return ddname;
         }
@@ -305,16 +219,16 @@ namespace Pelvitia.COBOL.Tests
         {
             string ddname = WriteRelative(2, 5, 9);
             string result = null;
-            KeyedProgram.Procedure(RelativeDescription(FMB1cm.FC2DYN, 8, ddname), 8, (p, ili) =>
+            KeyedProgram.Procedure(RelativeDescription(FMB1cm.FC2DYN, 8, ddname), p =>
             {
-                p.Open(ili, INPUT);
+                p.Open(INPUT);
                 p.Key = key;
-                result = p.Run(ili, START, relation);
+                result = p.Run(START, relation);
                 if (result == "00")
                 {
-                    result = p.Run(ili, READ) + " " + p.Key + " " + p.Text();
+                    result = p.Run(READ) + " " + p.Key + " " + p.Text();
                 }
-                p.Run(ili, CLOSE);
+                p.Run(CLOSE);
             });
             Assert.Equal(expected, result);
         }
@@ -328,23 +242,23 @@ namespace Pelvitia.COBOL.Tests
         {
             string ddname = WriteRelative(2, 4, 5, 9);
             var log = new List<string>();
-            KeyedProgram.Procedure(RelativeDescription(FMB1cm.FC2RND, 8, ddname), 8, (p, ili) =>
+            KeyedProgram.Procedure(RelativeDescription(FMB1cm.FC2RND, 8, ddname), p =>
             {
-                p.Open(ili, IO);
+                p.Open(IO);
                 p.Key = 4;
-                log.Add(p.Run(ili, DELETE));
-                p.Run(ili, CLOSE);
+                log.Add(p.Run(DELETE));
+                p.Run(CLOSE);
             });
-            KeyedProgram.Procedure(RelativeDescription(FMB1cm.FC2SQN, 8, ddname), 8, (p, ili) =>
+            KeyedProgram.Procedure(RelativeDescription(FMB1cm.FC2SQN, 8, ddname), p =>
             {
-                p.Open(ili, INPUT);
+                p.Open(INPUT);
                 string status;
-                while ((status = p.Run(ili, READ)) == "00")
+                while ((status = p.Run(READ)) == "00")
                 {
                     log.Add(p.Key + " " + p.Text());
                 }
                 log.Add(status);
-                p.Run(ili, CLOSE);
+                p.Run(CLOSE);
             });
             Assert.Equal(new[] { "00", "2 REC2", "5 REC5", "9 REC9", "10" }, log);
         }
@@ -365,15 +279,15 @@ namespace Pelvitia.COBOL.Tests
         {
             string ddname = WriteRelative(2, 4, 5);
             string result = null;
-            KeyedProgram.Procedure(RelativeDescription(FMB1cm.FC2RND, 8, ddname), 8, (p, ili) =>
+            KeyedProgram.Procedure(RelativeDescription(FMB1cm.FC2RND, 8, ddname), p =>
             {
-                p.Open(ili, IO);
+                p.Open(IO);
                 p.Key = 4;
-                Assert.Equal("00", p.Run(ili, DELETE));
+                Assert.Equal("00", p.Run(DELETE));
                 p.Key = key;
                 p.Move("NEW" + key);
-                result = p.Run(ili, statement);
-                p.Run(ili, CLOSE);
+                result = p.Run(statement);
+                p.Run(CLOSE);
             });
             Assert.Equal(expected, result);
         }
@@ -381,17 +295,8 @@ namespace Pelvitia.COBOL.Tests
         /// <summary>Writes an indexed file with keys at 0 (4 bytes) and alternate keys at 4 and 8.</summary>
         private string WriteIndexed(params string[] records)
         {
-            string ddname = Assign("IDXDD");
-            KeyedProgram.Procedure(IndexedKeys(FMB1cm.FC2RND, ddname), 16, (p, ili) =>
-            {
-                Assert.Equal("00", p.Open(ili, OUTPUT));
-                foreach (string record in records)
-                {
-                    p.Move(record);
-                    Assert.Equal("00", p.Run(ili, WRITE));
-                }
-                Assert.Equal("00", p.Run(ili, CLOSE));
-            });
+            string ddname = DD("idx.dat");
+            KeyedProgram.WriteAll(IndexedKeys(FMB1cm.FC2RND, ddname), records);
             return ddname;
         }
 
@@ -424,16 +329,16 @@ namespace Pelvitia.COBOL.Tests
         {
             string ddname = WriteIndexed("K005A   Z5", "K001C   Z1", "K003B   Z3");
             string result = null;
-            KeyedProgram.Procedure(IndexedKeys(FMB1cm.FC2DYN, ddname), 16, (p, ili) =>
+            KeyedProgram.Procedure(IndexedKeys(FMB1cm.FC2DYN, ddname), p =>
             {
-                p.Open(ili, INPUT);
+                p.Open(INPUT);
                 p.Move(new string(' ', 4 * keyno) + key);
-                result = p.Run(ili, START, relation, length, keyno);
+                result = p.Run(START, relation, length, keyno);
                 if (result == "00")
                 {
-                    result = p.Run(ili, READ) + " " + p.Text();
+                    result = p.Run(READ) + " " + p.Text();
                 }
-                p.Run(ili, CLOSE);
+                p.Run(CLOSE);
             });
             Assert.Equal(expected, result);
         }
@@ -448,18 +353,18 @@ namespace Pelvitia.COBOL.Tests
         {
             string ddname = WriteIndexed("K001A   Z1", "K002B   Z2");
             var log = new List<string>();
-            KeyedProgram.Procedure(IndexedKeys(FMB1cm.FC2DYN, ddname), 16, (p, ili) =>
+            KeyedProgram.Procedure(IndexedKeys(FMB1cm.FC2DYN, ddname), p =>
             {
-                p.Open(ili, IO);
+                p.Open(IO);
                 p.Move("K009B   Z9");
-                log.Add(p.Run(ili, WRITE));
+                log.Add(p.Run(WRITE));
                 p.Move("K004C   Z2");
-                log.Add(p.Run(ili, WRITE));
+                log.Add(p.Run(WRITE));
                 p.Move("    B   ");
-                log.Add(p.Run(ili, READ, KEYED, 0, 1) + " " + p.Text());
-                log.Add(p.Run(ili, READ) + " " + p.Text());
-                log.Add(p.Run(ili, READ));
-                p.Run(ili, CLOSE);
+                log.Add(p.Run(READ, KEYED, 0, 1) + " " + p.Text());
+                log.Add(p.Run(READ) + " " + p.Text());
+                log.Add(p.Run(READ));
+                p.Run(CLOSE);
             });
             Assert.Equal(new[] { "02", "22", "02 K002B   Z2", "00 K009B   Z9", "10" }, log);
         }
@@ -477,12 +382,12 @@ namespace Pelvitia.COBOL.Tests
         {
             string ddname = WriteIndexed("K001A   Z1", "K003B   Z3");
             string result = null;
-            KeyedProgram.Procedure(IndexedKeys(FMB1cm.FC2RND, ddname), 16, (p, ili) =>
+            KeyedProgram.Procedure(IndexedKeys(FMB1cm.FC2RND, ddname), p =>
             {
-                p.Open(ili, IO);
+                p.Open(IO);
                 p.Move(record);
-                result = p.Run(ili, statement, options, 0, keyno);
-                p.Run(ili, CLOSE);
+                result = p.Run(statement, options, 0, keyno);
+                p.Run(CLOSE);
             });
             Assert.Equal("23", result);
         }
@@ -497,7 +402,7 @@ namespace Pelvitia.COBOL.Tests
             string ddname = WriteIndexed("K005A   Z5", "K001C   Z1", "K003B   Z3");
             COBOLData name = CompiledProgram.Data(System.Environment.GetEnvironmentVariable(ddname).PadRight(200));
             var log = new List<string>();
-            KeyedProgram.Procedure(IndexedKeys(FMB1cm.FC2DYN, ddname), 16, (p, ili) =>
+            KeyedProgram.Procedure(IndexedKeys(FMB1cm.FC2DYN, ddname), p =>
             {
                 int fh = I_IO.Procedure(1, name, 2);
                 COBOLData rec = CompiledProgram.Data("K003".PadRight(16));
@@ -508,12 +413,12 @@ namespace Pelvitia.COBOL.Tests
                 log.Add(I_IO.Procedure(9, fh, rec, (short)0).ToString());
                 log.Add(I_IO.Procedure(2, fh).ToString());
 
-                log.Add(p.Open(ili, INPUT));
+                log.Add(p.Open(INPUT));
                 p.Move("K004");
-                log.Add(p.Run(ili, READ, KEYED, 0, 0) + " " + p.Text());
+                log.Add(p.Run(READ, KEYED, 0, 0) + " " + p.Text());
                 p.Move("    D");
-                log.Add(p.Run(ili, READ, KEYED, 0, 1) + " " + p.Text());
-                p.Run(ili, CLOSE);
+                log.Add(p.Run(READ, KEYED, 0, 1) + " " + p.Text());
+                p.Run(CLOSE);
             });
             Assert.Equal(new[] { "16 K003B   Z3", "16 K005A   Z5", "0", "0", "00",
                 "00 K004D   Z4", "00 K004D   Z4" }, log);

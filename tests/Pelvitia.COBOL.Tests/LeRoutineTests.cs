@@ -1,9 +1,6 @@
 using System;
-using System.CodeDom.Compiler;
-using System.Diagnostics;
 using System.IO;
 using System.Text;
-using Microsoft.CSharp;
 using Pelvitia.COBOL.Runtime.ProgramControl;
 using Pelvitia.COBOL.Subroutines;
 using Xunit;
@@ -15,7 +12,7 @@ namespace Pelvitia.COBOL.Tests
     /// R5 and R11: the LE routines with their feedback codes, called by a compiled program, and
     /// the CompatibleLE driver the runtime loads for them.
     /// </summary>
-    public class LeRoutineTests
+    public class LeRoutineTests : TestFolder
     {
         /// <summary>A compiled program that calls the LE routines.</summary>
         private static class LETEST
@@ -139,7 +136,7 @@ namespace Pelvitia.COBOL.Tests
 
                 // CALL "CEESDLG1" by name, then CANCEL it.
                 object[] args = { 1000.0, fc, 0.0 };
-                Assert.Equal(0, (int)Dyna(ili, "CEESDLG1").Invoke(null, args));
+                Assert.Equal(0, (int)Dyna(ili, "CEESDLG1", typeof(LETEST)).Invoke(null, args));
                 Assert.Equal((3.0, CEE000), ((double)args[2], Token(fc)));
                 System.Reflection.MethodInfo cancel;
                 Assert.Equal(0, DynamicCall.JMP1DYNA(ili, 8, Data("CEESDLG1"), 8, 0, typeof(LETEST), out cancel));
@@ -149,60 +146,43 @@ namespace Pelvitia.COBOL.Tests
             });
         }
 
-        /// <summary>CALL by name: the method JMP1DYNA finds for the name.</summary>
-        private static System.Reflection.MethodInfo Dyna(ILI ili, string name)
-        {
-            System.Reflection.MethodInfo method;
-            Assert.Equal(0, DynamicCall.JMP1DYNA(ili, 0, Data(name), name.Length, 0, typeof(LETEST), out method));
-            return method;
-        }
-
         /// <summary>R5: CEE3SRP, CEEMOUT to the message file of @CBR_LE_MSGFILE, CEE3CTY through the CompatibleLE driver.</summary>
         [Fact]
         public void ConditionAndServiceRoutines()
         {
-            string file = Path.Combine(Path.GetTempPath(), "ceemout-" + Guid.NewGuid().ToString("N") + ".txt");
-            string saved = Environment.GetEnvironmentVariable("@CBR_LE_MSGFILE");
-            Environment.SetEnvironmentVariable("@CBR_LE_MSGFILE", file + ",OTHER");
-            try
+            string file = Path.Combine(Dir, "ceemout.txt");
+            Set("@CBR_LE_MSGFILE", file + ",OTHER");
+            LETEST.Procedure(ili =>
             {
-                LETEST.Procedure(ili =>
+                COBOLData fc = Fc();
+                Assert.Equal(-1, CEE3SRP.Procedure(new COBOLData(new byte[4], 0, 4), fc));
+                Assert.Equal(FJX999, Token(fc));
+
+                Assert.Equal(0, CEEMOUT.Procedure(VString("FIRST LINE", 256), Int(2), fc));
+                Assert.Equal(CEE000, Token(fc));
+                Assert.Equal(0, CEEMOUT.Procedure(VString("SECOND", 256), Int(2), fc));
+                Assert.Equal("FIRST LINE\nSECOND\n", File.ReadAllText(file));
+                Assert.Equal(-1, CEEMOUT.Procedure(VString("NOT WRITTEN", 256), Int(1), fc));
+                Assert.Equal("000301c35943454500000000", Token(fc)); // CEE0E3
+
+                COBOLData country = Item(2);
+                Assert.Equal(0, CEE3CTY.Procedure(Int(1), country, fc));
+                Assert.Equal(("US", CEE000), (Text(country), Token(fc)));
+                try
                 {
-                    COBOLData fc = Fc();
-                    Assert.Equal(-1, CEE3SRP.Procedure(new COBOLData(new byte[4], 0, 4), fc));
-                    Assert.Equal(FJX999, Token(fc));
-
-                    Assert.Equal(0, CEEMOUT.Procedure(VString("FIRST LINE", 256), Int(2), fc));
-                    Assert.Equal(CEE000, Token(fc));
-                    Assert.Equal(0, CEEMOUT.Procedure(VString("SECOND", 256), Int(2), fc));
-                    Assert.Equal("FIRST LINE\nSECOND\n", File.ReadAllText(file));
-                    Assert.Equal(-1, CEEMOUT.Procedure(VString("NOT WRITTEN", 256), Int(1), fc));
-                    Assert.Equal("000301c35943454500000000", Token(fc)); // CEE0E3
-
-                    COBOLData country = Item(2);
+                    Assert.Equal(0, CEE3CTY.Procedure(Int(2), Data("JP"), fc));
                     Assert.Equal(0, CEE3CTY.Procedure(Int(1), country, fc));
-                    Assert.Equal(("US", CEE000), (Text(country), Token(fc)));
-                    try
-                    {
-                        Assert.Equal(0, CEE3CTY.Procedure(Int(2), Data("JP"), fc));
-                        Assert.Equal(0, CEE3CTY.Procedure(Int(1), country, fc));
-                        Assert.Equal("JP", Text(country));
-                        Assert.Equal(-1, CEE3CTY.Procedure(Int(2), Data("XX"), fc));
-                        Assert.Equal("00020d7a5143454500000000", Token(fc)); // CEE3BQ
-                        Assert.Equal(-1, CEE3CTY.Procedure(Int(3), country, fc));
-                        Assert.Equal("00030d7b5943454500000000", Token(fc)); // CEE3BR
-                    }
-                    finally
-                    {
-                        CEE3CTY.Procedure(Int(2), Data("US"), fc);
-                    }
-                });
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("@CBR_LE_MSGFILE", saved);
-                File.Delete(file);
-            }
+                    Assert.Equal("JP", Text(country));
+                    Assert.Equal(-1, CEE3CTY.Procedure(Int(2), Data("XX"), fc));
+                    Assert.Equal("00020d7a5143454500000000", Token(fc)); // CEE3BQ
+                    Assert.Equal(-1, CEE3CTY.Procedure(Int(3), country, fc));
+                    Assert.Equal("00030d7b5943454500000000", Token(fc)); // CEE3BR
+                }
+                finally
+                {
+                    CEE3CTY.Procedure(Int(2), Data("US"), fc);
+                }
+            });
         }
 
         /// <summary>R11: CEEDAYS then CEEDATE through the CompatibleLE driver the runtime loads by name, as the CEE* entries reach it.</summary>
@@ -258,48 +238,20 @@ namespace Pelvitia.COBOL.Tests
         [Fact]
         public void AbendEndsTheRun()
         {
-            string bin = Path.GetDirectoryName(new Uri(typeof(Program).Assembly.CodeBase).LocalPath);
-            string dir = Path.Combine(Path.GetTempPath(), "ceeabd-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            try
-            {
-                string source =
-                    "using Pelvitia.COBOL; using Pelvitia.COBOL.Runtime.ProgramControl;\n" +
-                    "public static class ABDPROG {\n" +
-                    "  static readonly LIA lia = Management.JMP1PLAI(new byte[] { " + string.Join(", ", Options()) + " },\n" +
-                    "    new object[] { new byte[4] }, new[] { \"ABDPROG\" }, \"ABDPROG\", typeof(ABDPROG));\n" +
-                    "  public static int Main() {\n" +
-                    "    ILI ili = new ILI(0, lia);\n" +
-                    "    Management.JMP1PLAN(ili, 0);\n" +
-                    "    Pelvitia.COBOL.Subroutines.CEE3ABD.Procedure(new COBOLData(new byte[] { 0, 0, 0, 42 }, 0, 4), new COBOLData(new byte[4], 0, 4));\n" +
-                    "    Management.JMP1PLAN(ili, 8);\n" +
-                    "    return 0;\n" +
-                    "  }\n" +
-                    "}\n";
-                CompilerParameters options = new CompilerParameters(new[] { "System.dll", Path.Combine(bin, "Pelvitia.COBOL.dll") }, Path.Combine(dir, "ABDPROG.exe"))
-                {
-                    GenerateExecutable = true,
-                };
-                CompilerResults compiled = new CSharpCodeProvider().CompileAssemblyFromSource(options, source);
-                Assert.Empty(compiled.Errors);
-
-                ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(dir, "ABDPROG.exe") + "\"")
-                {
-                    WorkingDirectory = dir,
-                    UseShellExecute = false,
-                };
-                psi.EnvironmentVariables["MONO_PATH"] = bin;
-                psi.EnvironmentVariables["MONO_CFG_DIR"] = Path.Combine(bin, "etc");
-                using (Process p = Process.Start(psi))
-                {
-                    p.WaitForExit();
-                    Assert.Equal(42, p.ExitCode);
-                }
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+            string source =
+                "using Pelvitia.COBOL; using Pelvitia.COBOL.Runtime.ProgramControl;\n" +
+                "public static class ABDPROG {\n" +
+                "  static readonly LIA lia = Management.JMP1PLAI(new byte[] { " + string.Join(", ", Options()) + " },\n" +
+                "    new object[] { new byte[4] }, new[] { \"ABDPROG\" }, \"ABDPROG\", typeof(ABDPROG));\n" +
+                "  public static int Main() {\n" +
+                "    ILI ili = new ILI(0, lia);\n" +
+                "    Management.JMP1PLAN(ili, 0);\n" +
+                "    Pelvitia.COBOL.Subroutines.CEE3ABD.Procedure(new COBOLData(new byte[] { 0, 0, 0, 42 }, 0, 4), new COBOLData(new byte[4], 0, 4));\n" +
+                "    Management.JMP1PLAN(ili, 8);\n" +
+                "    return 0;\n" +
+                "  }\n" +
+                "}\n";
+            Assert.Equal(42, Apart(Dir, "ABDPROG", source, "", "System.dll", Path.Combine(Bin, "Pelvitia.COBOL.dll")).Code);
         }
     }
 }

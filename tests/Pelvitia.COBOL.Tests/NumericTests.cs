@@ -8,50 +8,6 @@ using Xunit;
 namespace Pelvitia.COBOL.Tests
 {
     /// <summary>
-    /// Runs statements inside a compiled program: the entry a procedure division makes
-    /// (new ILI, JMP1PLAN 0) and the exit it makes with the code the entry returned.
-    /// </summary>
-    internal static class Run
-    {
-        internal static void In(LIA lia, Action<ILI> statements)
-        {
-            ILI ili = new ILI(0, lia);
-            int code = Management.JMP1PLAN(ili, 0);
-            try
-            {
-                statements(ili);
-            }
-            finally
-            {
-                Management.JMP1PLAN(ili, code);
-            }
-        }
-
-        /// <summary>Packed decimal from its hex digits, e.g. "123C" is +123.</summary>
-        internal static byte[] Pk(string hex)
-        {
-            byte[] b = new byte[hex.Length / 2];
-            for (int i = 0; i < b.Length; i++) b[i] = Convert.ToByte(hex.Substring(2 * i, 2), 16);
-            return b;
-        }
-
-        internal static string Hex(byte[] b)
-        {
-            return BitConverter.ToString(b).Replace("-", "");
-        }
-
-        internal static COBOLData Item(byte[] b)
-        {
-            return new COBOLData(b, 0, b.Length);
-        }
-
-        internal static byte[] Ascii(string s)
-        {
-            return Encoding.ASCII.GetBytes(s);
-        }
-    }
-
-    /// <summary>
     /// N1-N12: arithmetic, conversions, comparisons, moves, edits, STRING/UNSTRING, SEARCH ALL
     /// and floating point, called the way a compiled program calls them.
     /// </summary>
@@ -80,7 +36,7 @@ namespace Pelvitia.COBOL.Tests
         private static byte[] Pk(string hex) { return Run.Pk(hex); }
         private static string Hex(byte[] b) { return Run.Hex(b); }
         private static COBOLData Item(byte[] b) { return Run.Item(b); }
-        private static COBOLData Text(string s) { return Run.Item(Run.Ascii(s)); }
+        private static COBOLData Text(string s) { return CompiledProgram.Data(s); }
 
         /// <summary>Attribute word of a numeric item: scale, digits, type flag.</summary>
         private static uint Info(int digits, int scale, int flag = 0)

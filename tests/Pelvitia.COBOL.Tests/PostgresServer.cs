@@ -3,8 +3,6 @@ using System.Data.Odbc;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 
 namespace Pelvitia.COBOL.Tests
 {
@@ -29,11 +27,7 @@ namespace Pelvitia.COBOL.Tests
 
         public PostgresServer()
         {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            Port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-
+            Port = CoreTests.FreePort();
             Directory.CreateDirectory(Dir);
             // initdb refuses to run as root: the cluster then belongs to the postgres user.
             if (Environment.UserName == "root")

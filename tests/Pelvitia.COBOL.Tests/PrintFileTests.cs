@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using Pelvitia.COBOL.Runtime.IO.FileControl;
 using Pelvitia.COBOL.Runtime.IO.PrintFile;
@@ -15,104 +14,44 @@ namespace Pelvitia.COBOL.Tests
     /// presentation file); the program sets the statement code and its ADVANCING phrase in
     /// fm1stprm, the record length, and calls the JMP5* statement.
     /// </summary>
-    public class PrintFileTests : IDisposable
+    public class PrintFileTests : TestFolder
     {
-        private readonly string dir = Path.Combine(Path.GetTempPath(), "pelvitia-pf-" + Guid.NewGuid().ToString("N"));
-        private readonly List<string> names = new List<string>();
-
-        public PrintFileTests()
-        {
-            Directory.CreateDirectory(dir);
-        }
-
-        public void Dispose()
-        {
-            foreach (string name in names) Environment.SetEnvironmentVariable(name, null);
-            Directory.Delete(dir, true);
-        }
-
-        private void Set(string name, string value)
-        {
-            names.Add(name);
-            Environment.SetEnvironmentVariable(name, value);
-        }
-
         /// <summary>
         /// fm1stprm[1] of WRITE ... AFTER ADVANCING: the line count form (the count in
         /// fm1stprm[2..3]) and the channel form, whose channel 1 in fm1stprm[3] is PAGE.
         /// </summary>
         private const byte LINES = 0x00, PAGE = 0x01;
 
-        /// <summary>A main program of the 85 standard; JMP1PLAN on entry and exit.</summary>
+        /// <summary>A main program of the 85 standard.</summary>
         private static class Program1
         {
-            private static readonly LIA lia = Describe();
-
-            private static LIA Describe()
-            {
-                byte[] option = CompiledProgram.Options();
-                option[4] = 3;
-                return Management.JMP1PLAI(option, new object[] { new byte[4] }, new[] { "PFPGM1" }, typeof(Program1).FullName, typeof(Program1));
-            }
-
-            internal static string Run(Func<ILI, string> procedure)
-            {
-                ILI ili = new ILI(0, lia);
-                int code = Management.JMP1PLAN(ili, 0);
-                try
-                {
-                    return procedure(ili);
-                }
-                finally
-                {
-                    Management.JMP1PLAN(ili, code);
-                }
-            }
+            internal static readonly LIA Lia = CompiledProgram.Describe("PFPGM1", typeof(Program1), level: 3);
         }
 
         /// <summary>
-        /// A print file of the program with its record area and FILE STATUS item. With LINAGE the
-        /// program keeps LINAGE-COUNTER in fs1lngct: OPEN sets the page with JMP5LNG2, a WRITE that
-        /// does not fit the page body skips the lines JMP5LNG1 says are left and the top margin.
+        /// A print file of the program. With LINAGE the program keeps LINAGE-COUNTER in
+        /// fs1lngct: OPEN sets the page with JMP5LNG2, a WRITE that does not fit the page body
+        /// skips the lines JMP5LNG1 says are left and the top margin.
         /// </summary>
-        private sealed class PrintFile1
+        private sealed class PrintFile1 : File1
         {
-            internal readonly ILI Ili;
-            internal readonly FMB1cm Fmb;
-            internal readonly COBOLData Record;
-            internal readonly COBOLData Status = CompiledProgram.Item(2);
             private int[] linage;
 
             internal PrintFile1(ILI ili, byte[] fmb2)
+                : base(ili, fmb2)
             {
-                Ili = ili;
-                FMB1cm[] fmb1 = new FMB1cm[1];
-                FileInitialize.JMP5FINT(ili, 0, fmb2, new[] { 0 }, 0, 1, fmb1);
-                Fmb = fmb1[0];
-                Record = CompiledProgram.Item(Fmb.fm2maxrl);
-                Fmb.fm1record = Record;
-                Fmb.fm1fsdata = Status;
             }
 
             /// <summary>OPEN OUTPUT, then the LINAGE values (body, footing, top, bottom) if any.</summary>
             internal string Open(params int[] page)
             {
-                Fmb.fm1omode = 3;
-                Statement(1, 0, 0);
-                Fmb.JMP5OPEN(Ili);
+                string status = base.Open(OUTPUT);
                 if (page.Length == 4)
                 {
                     linage = page;
                     Fmb.JMP5LNG2(Ili.ILILIAA, page[0], page[1], page[2], page[3]);
                 }
-                return CompiledProgram.Text(Status);
-            }
-
-            internal string Close()
-            {
-                Statement(2, 0, 0);
-                Fmb.JMP5CLOS(Ili);
-                return CompiledProgram.Text(Status);
+                return status;
             }
 
             /// <summary>WRITE ... AFTER ADVANCING count LINES, or PAGE.</summary>
@@ -125,25 +64,10 @@ namespace Pelvitia.COBOL.Tests
                     count = advancing == PAGE ? 0 : Fmb.JMP5LNG1(Ili) + linage[2];
                     counter = 1;
                 }
-                Statement(3, advancing, count);
-                for (int i = 0; i < Record.Length; i++)
-                {
-                    Record.Block[Record.Offset + i] = (byte)(i < text.Length ? text[i] : ' ');
-                }
-                Fmb.fm1crecl = text.Length;
-                Fmb.JMP5WRIT(Ili);
+                Put(text);
+                string status = Run(WRITE, advancing, (byte)count, (byte)(count >> 8 | (advancing == PAGE ? 1 : 0)));
                 if (linage != null) file.fs1lngct = counter;
-                return CompiledProgram.Text(Status);
-            }
-
-            private void Statement(byte code, byte advancing, int count)
-            {
-                Array.Clear(Fmb.fm1stprm, 0, Fmb.fm1stprm.Length);
-                Fmb.fm1stprm[0] = code;
-                Fmb.fm1stprm[1] = advancing;
-                BitConverter.GetBytes((ushort)count).CopyTo(Fmb.fm1stprm, 2);
-                if (advancing == PAGE) Fmb.fm1stprm[3] = 1;
-                Status.Block[Status.Offset] = Status.Block[Status.Offset + 1] = (byte)'0';
+                return status;
             }
         }
 
@@ -161,9 +85,8 @@ namespace Pelvitia.COBOL.Tests
         [Fact]
         public void ReportToTextFile()
         {
-            string path = Path.Combine(dir, "report.txt");
-            Set("PFTXT1", path);
-            string result = Program1.Run(ili => WriteReport(ili, "PFTXT1"));
+            string path = Assign("PFTXT1", "report.txt");
+            string result = Run.In(Program1.Lia, ili => WriteReport(ili, "PFTXT1"));
             Assert.Equal("0000000000000000000000", result);
             Assert.Equal("TITLE\n\nLINE 1\nLINE 2\nLINE 3\n\n\n\nLINE 4\nLINE 5\nLINE 6\n\fTOTAL\nEND\n", File.ReadAllText(path));
         }
@@ -190,10 +113,10 @@ namespace Pelvitia.COBOL.Tests
         public void ReportToPrinter()
         {
             Set("PELVITIA_PRINTERS", "TESTPRT");
-            Set("PELVITIA_PRINTOUT", dir);
+            Set("PELVITIA_PRINTOUT", Dir);
             Set("PFPRT1", "PRTNAME:TESTPRT");
             Set("PFPRT2", "PRTNAME:NOSUCHPRT");
-            string result = Program1.Run(ili =>
+            string result = Run.In(Program1.Lia, ili =>
             {
                 PrintFile1 input = new PrintFile1(ili, Report("PFPRT1"));
                 input.Fmb.fm1omode = 1;
@@ -202,7 +125,7 @@ namespace Pelvitia.COBOL.Tests
             });
             Assert.Equal("0000000000000000000000|30|90", result);
             Assert.Equal("document PFPGM1\npage 1\n0 400 TITLE\n0 600 LINE 1\n0 700 LINE 2\n0 800 LINE 3\n0 1200 LINE 4\n0 1300 LINE 5\n0 1400 LINE 6\n"
-                + "page 2\n0 400 TOTAL\n0 500 END\n", File.ReadAllText(Path.Combine(dir, "TESTPRT.txt")));
+                + "page 2\n0 400 TOTAL\n0 500 END\n", File.ReadAllText(Path.Combine(Dir, "TESTPRT.txt")));
         }
 
         /// <summary>
@@ -233,8 +156,8 @@ namespace Pelvitia.COBOL.Tests
         public void FormRecordsToFormEngine()
         {
             Set("PELVITIA_FORMS", "HEAD;ITEM");
-            Set("PELVITIA_FORMOUT", dir);
-            string result = Program1.Run(ili =>
+            Set("PELVITIA_FORMOUT", Dir);
+            string result = Run.In(Program1.Lia, ili =>
             {
                 string log = "";
                 foreach (byte organization in new byte[] { 0x7C, 0x74 })
@@ -249,7 +172,7 @@ namespace Pelvitia.COBOL.Tests
             });
             Assert.Equal("0000000000|0000000000|009000", result);
             Assert.Equal("open\nHEAD REPORT\nITEM APPLES\nITEM PEARS\nclose\nopen\nHEAD REPORT\nITEM APPLES\nITEM PEARS\nclose\nopen\nclose\n",
-                File.ReadAllText(Path.Combine(dir, "forms.txt")));
+                File.ReadAllText(Path.Combine(Dir, "forms.txt")));
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using Pelvitia.COBOL.Runtime.IO.FileControl;
 using Pelvitia.COBOL.Runtime.ProgramControl;
@@ -15,179 +14,21 @@ namespace Pelvitia.COBOL.Tests
     /// calls the JMP5* statement. The files go through the default driver (IO.CobolFile, loaded by
     /// name), MiddleFrame and NativeFrame to the native file manager.
     /// </summary>
-    public class RecordFileTests : IDisposable
+    public class RecordFileTests : TestFolder
     {
-        private readonly string dir = Path.Combine(Path.GetTempPath(), "pelvitia-rf-" + Guid.NewGuid().ToString("N"));
-        private readonly List<string> names = new List<string>();
-
-        public RecordFileTests()
-        {
-            Directory.CreateDirectory(dir);
-        }
-
-        public void Dispose()
-        {
-            foreach (string name in names) Environment.SetEnvironmentVariable(name, null);
-            Directory.Delete(dir, true);
-        }
-
-        /// <summary>Sets the DD name to a file in the test folder and returns the file's path.</summary>
-        private string Assign(string dd, string file)
-        {
-            string path = Path.Combine(dir, file);
-            names.Add(dd);
-            Environment.SetEnvironmentVariable(dd, path);
-            return path;
-        }
-
-        /// <summary>
-        /// One file of a compiled program: its block, record area and FILE STATUS item, and the
-        /// statements as the program calls them; each returns the FILE STATUS.
-        /// </summary>
-        internal sealed class File1
-        {
-            internal readonly ILI Ili;
-            internal readonly FMB1cm Fmb;
-            internal readonly COBOLData Record;
-            internal readonly COBOLData Status = CompiledProgram.Item(2);
-
-            internal File1(ILI ili, byte[] fmb2)
-                : this(ili, Initialize(ili, fmb2), null)
-            {
-            }
-
-            private File1(ILI ili, FMB1cm fmb, byte[] record)
-            {
-                Ili = ili;
-                Fmb = fmb;
-                Record = record == null ? CompiledProgram.Item(Fmb.fm2maxrl) : new COBOLData(record, 0, record.Length);
-                Fmb.fm1record = Record;
-                Fmb.fm1fsdata = Status;
-            }
-
-            private static FMB1cm Initialize(ILI ili, byte[] fmb2)
-            {
-                FMB1cm[] fmb1 = new FMB1cm[1];
-                FileInitialize.JMP5FINT(ili, 0, fmb2, new[] { 0 }, 0, 1, fmb1);
-                return fmb1[0];
-            }
-
-            /// <summary>An EXTERNAL file of the run unit: block and record area are shared.</summary>
-            internal static File1 External(ILI ili, byte[] fmb2)
-            {
-                FMB1cm[] fmb1 = new FMB1cm[1];
-                object[] record = new object[1];
-                FileInitialize.JMP5EXFL(ili, 0, fmb2, new[] { 0 }, 0, 1, fmb1, record);
-                return new File1(ili, fmb1[0], (byte[])record[0]);
-            }
-
-            /// <summary>mode: 1 INPUT, 2 I-O, 3 OUTPUT, 4 EXTEND.</summary>
-            internal string Open(byte mode)
-            {
-                Fmb.fm1omode = mode;
-                Statement(1);
-                Fmb.JMP5OPEN(Ili);
-                return CompiledProgram.Text(Status);
-            }
-
-            internal string Close()
-            {
-                Statement(2);
-                Fmb.JMP5CLOS(Ili);
-                return CompiledProgram.Text(Status);
-            }
-
-            internal string Write(string text)
-            {
-                Statement(3);
-                Put(text);
-                Fmb.JMP5WRIT(Ili);
-                return CompiledProgram.Text(Status);
-            }
-
-            internal string Rewrite(string text)
-            {
-                Statement(5);
-                Put(text);
-                Fmb.JMP5RWRT(Ili);
-                return CompiledProgram.Text(Status);
-            }
-
-            /// <summary>
-            /// READ: the status, a blank and the record area. options is fm1stprm[1]: 0x40 the
-            /// statement has an AT END phrase.
-            /// </summary>
-            internal string Read(byte options = 0)
-            {
-                Statement(4);
-                Fmb.fm1stprm[1] = options;
-                Fmb.JMP5READ(Ili);
-                return CompiledProgram.Text(Status) + " " + CompiledProgram.Text(Record);
-            }
-
-            private void Statement(byte code)
-            {
-                Array.Clear(Fmb.fm1stprm, 0, Fmb.fm1stprm.Length);
-                Fmb.fm1stprm[0] = code;
-                Status.Block[Status.Offset] = Status.Block[Status.Offset + 1] = (byte)'0';
-            }
-
-            /// <summary>Moves the record to the record area and sets its length.</summary>
-            private void Put(string text)
-            {
-                for (int i = 0; i < Record.Length; i++)
-                {
-                    Record.Block[Record.Offset + i] = (byte)(i < text.Length ? text[i] : ' ');
-                }
-                Fmb.fm1crecl = text.Length;
-            }
-        }
-
         /// <summary>
         /// A main program compiled under the 85 standard (option byte 4 is 3, whose file status
-        /// table FileCommon.JMP5IOER uses); on entry and exit it calls JMP1PLAN as the compiler
-        /// emits.
+        /// table FileCommon.JMP5IOER uses).
         /// </summary>
         private static class Program1
         {
-            internal static readonly LIA Lia = Describe85("RFPGM1", typeof(Program1));
-
-            internal static LIA Describe85(string name, Type type)
-            {
-                byte[] option = CompiledProgram.Options();
-                option[4] = 3;
-                return Management.JMP1PLAI(option, new object[] { new byte[4] }, new[] { name }, type.FullName, type);
-            }
-
-            internal static string Run(Func<ILI, string> procedure)
-            {
-                return Enter(Lia, procedure);
-            }
-
-            internal static string Enter(LIA lia, Func<ILI, string> procedure)
-            {
-                ILI ili = new ILI(0, lia);
-                int code = Management.JMP1PLAN(ili, 0);
-                try
-                {
-                    return procedure(ili);
-                }
-                finally
-                {
-                    Management.JMP1PLAN(ili, code);
-                }
-            }
+            internal static readonly LIA Lia = CompiledProgram.Describe("RFPGM1", typeof(Program1), level: 3);
         }
 
         /// <summary>A subprogram, called by Program1.</summary>
         private static class Program2
         {
             internal static readonly LIA Lia = CompiledProgram.Describe("RFPGM2", typeof(Program2), main: false);
-
-            internal static string Run(Func<ILI, string> procedure)
-            {
-                return Program1.Enter(Lia, procedure);
-            }
         }
 
         /// <summary>A main program of the older standard (option byte 4 is 0).</summary>
@@ -205,7 +46,7 @@ namespace Pelvitia.COBOL.Tests
         public void SequentialWriteReadAtEndExtend()
         {
             string path = Assign("RFSEQ1", "seq1.dat");
-            string result = Program1.Run(ili =>
+            string result = Run.In(Program1.Lia, ili =>
             {
                 File1 f = new File1(ili, Sequential(8, 8, "SEQ-FILE", "RFSEQ1"));
                 string log = f.Open(3);
@@ -225,8 +66,8 @@ namespace Pelvitia.COBOL.Tests
         {
             string path = Assign("RFMOD1", "kept.dat");
             File.WriteAllText(path, "OLDREC01");
-            Environment.SetEnvironmentVariable("RFMOD1", path + ",,MOD");
-            string result = Program1.Run(ili =>
+            Set("RFMOD1", path + ",,MOD");
+            string result = Run.In(Program1.Lia, ili =>
             {
                 File1 f = new File1(ili, Sequential(8, 8, "MOD-FILE", "RFMOD1"));
                 return f.Open(3) + f.Write("NEWREC01") + f.Close();
@@ -238,11 +79,11 @@ namespace Pelvitia.COBOL.Tests
         [Fact]
         public void ConcatReadsTheMembersOneAfterAnother()
         {
-            string a = Assign("RFCAT1", "a.dat"), b = Path.Combine(dir, "b.dat");
+            string a = Assign("RFCAT1", "a.dat"), b = Path.Combine(Dir, "b.dat");
             File.WriteAllText(a, "AREC0001AREC0002");
             File.WriteAllText(b, "BREC0001");
-            Environment.SetEnvironmentVariable("RFCAT1", "x,,CONCAT(" + a + " " + b + ")");
-            string result = Program1.Run(ili =>
+            Set("RFCAT1", "x,,CONCAT(" + a + " " + b + ")");
+            string result = Run.In(Program1.Lia, ili =>
             {
                 File1 f = new File1(ili, Sequential(8, 8, "CAT-FILE", "RFCAT1"));
                 return f.Open(1) + "|" + f.Read() + "|" + f.Read() + "|" + f.Read() + "|" + f.Read().Substring(0, 2) + "|" + f.Close();
@@ -255,7 +96,7 @@ namespace Pelvitia.COBOL.Tests
         {
             string path = Assign("RFLSQ1", "lines.txt");
             string written = null;
-            string result = Program1.Run(ili =>
+            string result = Run.In(Program1.Lia, ili =>
             {
                 File1 f = new File1(ili, new FileDescription(FileDescription.LineSequential, FMB1cm.FC2SQN, 10, 1, "LSQ-FILE", "RFLSQ1")
                     .Extension(new byte[4]).Bytes);
@@ -273,7 +114,7 @@ namespace Pelvitia.COBOL.Tests
         public void MissingFileGivesStatus35AndUseProcedure()
         {
             Assign("RFMIS1", "missing.dat");
-            string result = Program1.Run(ili =>
+            string result = Run.In(Program1.Lia, ili =>
             {
                 File1 f = new File1(ili, Sequential(8, 8, "MIS-FILE", "RFMIS1"));
                 f.Fmb.fm1uselist = new[] { 3, -1, -1, -1, -1 };
@@ -288,11 +129,11 @@ namespace Pelvitia.COBOL.Tests
         {
             string path = Assign("RFEXT1", "external.dat");
             FMB1cm inCalled = null;
-            string result = Program1.Run(ili =>
+            string result = Run.In(Program1.Lia, ili =>
             {
                 File1 f = File1.External(ili, Sequential(6, 6, "RF-EXT-FILE", "RFEXT1"));
                 string log = f.Open(3) + f.Write("MAIN01");
-                log += "|" + Program2.Run(ili2 =>
+                log += "|" + Run.In(Program2.Lia, ili2 =>
                 {
                     // The called program's own description names the same file.
                     File1 g = File1.External(ili2, Sequential(6, 6, "RF-EXT-FILE", "RFEXT1"));
@@ -316,7 +157,7 @@ namespace Pelvitia.COBOL.Tests
         public void OptionalFileMissingAtOpen(bool standard85, byte mode, string expected, bool created)
         {
             string path = Assign("RFOPT1", "optional.dat");
-            string result = Program1.Enter(standard85 ? Program1.Lia : Program74.Lia, ili =>
+            string result = Run.In(standard85 ? Program1.Lia : Program74.Lia, ili =>
             {
                 File1 f = new File1(ili, Sequential(4, 4, "OPT-FILE", "RFOPT1", flag2: FMB1cm.NF171C));
                 string log = f.Open(mode);
@@ -341,7 +182,7 @@ namespace Pelvitia.COBOL.Tests
         {
             string path = Assign("RFVAR1", "variable.dat");
             byte[] bytes = null;
-            string result = Program1.Run(ili =>
+            string result = Run.In(Program1.Lia, ili =>
             {
                 File1 f = new File1(ili, Sequential(10, 2, "VAR-FILE", "RFVAR1", flag2: 0x0C));
                 string log = f.Open(3) + f.Write("AB") + f.Write("ABCDEFGHIJ") + "|" + f.Write("A") + "|" + f.Write("ABCDEFGHIJK") + "|" + f.Close();
@@ -363,9 +204,8 @@ namespace Pelvitia.COBOL.Tests
         public void OpenRefusedReachesStatus()
         {
             Assign("RFLCK1", "locked.dat");
-            names.Add("RFLCK2");
-            Environment.SetEnvironmentVariable("RFLCK2", dir);
-            string result = Program1.Run(ili =>
+            Set("RFLCK2", Dir);
+            string result = Run.In(Program1.Lia, ili =>
             {
                 File1 owner = new File1(ili, Sequential(4, 4, "LCK-FILE", "RFLCK1", lockMode: 2));
                 File1 other = new File1(ili, Sequential(4, 4, "LCK-FILE2", "RFLCK1"));
@@ -393,10 +233,10 @@ namespace Pelvitia.COBOL.Tests
         [InlineData("RF-REL-EXT2", "REL-KEX", 8, "REL-NAME")]
         public void ExternalDeclarationsMustMatch(string fd, string keyName, int max, string attribute)
         {
-            string result = Program1.Run(ili =>
+            string result = Run.In(Program1.Lia, ili =>
             {
                 File1 first = File1.External(ili, Relative(fd, "REL-KEY", 8));
-                return Program2.Run(ili2 =>
+                return Run.In(Program2.Lia, ili2 =>
                 {
                     File1 same = File1.External(ili2, Relative(fd, "REL-KEY", 8));
                     COBOLRuntimeException e = Assert.Throws<COBOLRuntimeException>(() => File1.External(ili2, Relative(fd, keyName, max)));

@@ -1,11 +1,9 @@
 using System;
-using System.CodeDom.Compiler;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using Microsoft.CSharp;
 using Pelvitia.COBOL.Runtime.IO.FileControl;
 using Xunit;
+using static Pelvitia.COBOL.Tests.File1;
 
 namespace Pelvitia.COBOL.Tests
 {
@@ -34,15 +32,15 @@ namespace Pelvitia.COBOL.Tests
         public static string OtherRun(string ddname)
         {
             var log = new List<string>();
-            KeyedProgram.Procedure(SharedDescription(ddname), 16, (p, ili) =>
+            KeyedProgram.Procedure(SharedDescription(ddname), p =>
             {
-                log.Add(p.Open(ili, OUTPUT));
-                log.Add(p.Open(ili, IO));
+                log.Add(p.Open(OUTPUT));
+                log.Add(p.Open(IO));
                 p.Move("K001");
-                log.Add(p.Run(ili, READ, KEYED));
+                log.Add(p.Run(READ, KEYED));
                 p.Move("K002 RUN B");
-                log.Add(p.Run(ili, WRITE));
-                log.Add(p.Run(ili, CLOSE));
+                log.Add(p.Run(WRITE));
+                log.Add(p.Run(CLOSE));
             });
             return string.Join(" ", log);
         }
@@ -55,50 +53,34 @@ namespace Pelvitia.COBOL.Tests
         [Fact]
         public void TwoRunsShareAnIndexedFile()
         {
-            string bin = Path.GetDirectoryName(new Uri(typeof(KeyedFileTests).Assembly.CodeBase).LocalPath);
-            CompilerParameters options = new CompilerParameters(new[] { Path.Combine(bin, "Pelvitia.COBOL.Tests.dll") },
-                Path.Combine(folder, "RUNB.exe")) { GenerateExecutable = true };
-            CompilerResults compiled = new CSharpCodeProvider().CompileAssemblyFromSource(options,
-                "public static class RUNB { public static void Main(string[] a) {\n" +
-                "  System.Console.Write(Pelvitia.COBOL.Tests.KeyedFileTests.OtherRun(a[0])); } }\n");
-            Assert.Empty(compiled.Errors);
-
-            string ddname = Assign("SHRDD");
+            string ddname = DD("shr.dat");
             var log = new List<string>();
-            KeyedProgram.Procedure(SharedDescription(ddname), 16, (p, ili) =>
+            KeyedProgram.Procedure(SharedDescription(ddname), p =>
             {
-                log.Add(p.Open(ili, OUTPUT));
-                log.Add(p.Run(ili, CLOSE));
-                log.Add(p.Open(ili, IO));
+                log.Add(p.Open(OUTPUT));
+                log.Add(p.Run(CLOSE));
+                log.Add(p.Open(IO));
                 p.Move("K001 RUN A");
-                log.Add(p.Run(ili, WRITE));
+                log.Add(p.Run(WRITE));
                 p.Move("K001");
-                log.Add(p.Run(ili, READ, KEYED));
+                log.Add(p.Run(READ, KEYED));
 
-                ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(folder, "RUNB.exe") + "\" " + ddname)
-                {
-                    UseShellExecute = false,
-                    RedirectStandardOutput = true,
-                };
-                psi.EnvironmentVariables["MONO_PATH"] = bin;
-                psi.EnvironmentVariables["MONO_CFG_DIR"] = Path.Combine(bin, "etc");
-                using (Process other = Process.Start(psi))
-                {
-                    log.Add(other.StandardOutput.ReadToEnd());
-                    other.WaitForExit();
-                }
+                log.Add(CompiledProgram.Apart(Dir, "RUNB",
+                    "public static class RUNB { public static void Main(string[] a) {\n" +
+                    "  System.Console.Write(Pelvitia.COBOL.Tests.KeyedFileTests.OtherRun(a[0])); } }\n",
+                    ddname, Path.Combine(CompiledProgram.Bin, "Pelvitia.COBOL.Tests.dll")).Out);
 
                 p.Move("K003 RUN A");
-                log.Add(p.Run(ili, WRITE));
-                log.Add(p.Run(ili, CLOSE));
-                log.Add(p.Open(ili, INPUT));
+                log.Add(p.Run(WRITE));
+                log.Add(p.Run(CLOSE));
+                log.Add(p.Open(INPUT));
                 string status;
-                while ((status = p.Run(ili, READ)) == "00")
+                while ((status = p.Run(READ)) == "00")
                 {
                     log.Add(p.Text());
                 }
                 log.Add(status);
-                p.Run(ili, CLOSE);
+                p.Run(CLOSE);
             });
             Assert.Equal(new[] { "00", "00", "00", "00", "00", "93 00 99 00 00", "00", "00", "00",
                 "K001 RUN A", "K002 RUN B", "K003 RUN A", "10" }, log);

@@ -6,7 +6,6 @@ using Pelvitia.COBOL.Runtime.IO.FileControl;
 using Pelvitia.COBOL.Runtime.ProgramControl;
 using Pelvitia.COBOL.Runtime.Sort;
 using Xunit;
-using File1 = Pelvitia.COBOL.Tests.RecordFileTests.File1;
 
 namespace Pelvitia.COBOL.Tests
 {
@@ -18,49 +17,14 @@ namespace Pelvitia.COBOL.Tests
     /// by the program through the record-file drivers. The Sort loads the driver "Sort" (022) by
     /// name, which calls the native sort engine (libF5FHSORT.so) through 009's NativeSort.
     /// </summary>
-    public class SortTests : IDisposable
+    public class SortTests : TestFolder
     {
-        private readonly string dir = Path.Combine(Path.GetTempPath(), "pelvitia-srt-" + Guid.NewGuid().ToString("N"));
-        private readonly List<string> names = new List<string>();
         private static readonly LIA Lia = CompiledProgram.Describe("SRTPGM1", typeof(SortTests));
 
         // sm0flag1 bits; SMB1 and SMB2 flags; key sequence, attribute and sign codes
         private const byte SRT = 128, SWAC_INIT = 8, FAL = 4, END = 2;
         private const byte FIX = 128, STA = 32, IRC = 32, ORC = 16, EQL = 8;
         private const byte ASC = 0, DSC = 1, CH1 = 0x81, ZDL = 0x2e, PDL = 0x08, SGN = 128;
-
-        public SortTests()
-        {
-            Directory.CreateDirectory(dir);
-        }
-
-        public void Dispose()
-        {
-            foreach (string name in names) Environment.SetEnvironmentVariable(name, null);
-            Directory.Delete(dir, true);
-        }
-
-        private string Assign(string dd, string file)
-        {
-            string path = Path.Combine(dir, file);
-            names.Add(dd);
-            Environment.SetEnvironmentVariable(dd, path);
-            return path;
-        }
-
-        private static string Run(Func<ILI, string> procedure)
-        {
-            ILI ili = new ILI(0, Lia);
-            int code = Management.JMP1PLAN(ili, 0);
-            try
-            {
-                return procedure(ili);
-            }
-            finally
-            {
-                Management.JMP1PLAN(ili, code);
-            }
-        }
 
         /// <summary>
         /// One SORT or MERGE statement with its blocks as the compiler writes them: SMB1 (flags,
@@ -186,7 +150,7 @@ namespace Pelvitia.COBOL.Tests
             string input = Assign("SRTIN1", "in.dat"), output = Assign("SRTOUT1", "out.dat");
             File.WriteAllBytes(input, Array.ConvertAll(string.Concat(Employees).ToCharArray(), c => (byte)c));
             List<string> sorted = new List<string>();
-            string result = Run(ili =>
+            string result = Run.In(Lia, ili =>
             {
                 Statement s = new Statement(ili, true, FIX | STA, 10, IRC | ORC | EQL, (short)(usingGiving ? 1 : 0), null,
                     new[] { 1, 2, DSC, CH1, 0 }, new[] { 3, 3, ASC, PDL, SGN });
@@ -235,7 +199,7 @@ namespace Pelvitia.COBOL.Tests
         {
             File.WriteAllText(Assign("SRTMRG1", "in1.dat"), "01RF1A 00UF1B 00CF1C 04@F1D ");
             File.WriteAllText(Assign("SRTMRG2", "in2.dat"), "00WF2A 00CF2B 01EF2C ");
-            string result = Run(ili =>
+            string result = Run.In(Lia, ili =>
             {
                 Statement m = new Statement(ili, false, FIX, 7, ORC, 2, null, new[] { 1, 3, ASC, ZDL, SGN });
                 File1[] inputs =
@@ -280,7 +244,7 @@ namespace Pelvitia.COBOL.Tests
             table['A'] = 0x42;
             table['b'] = 0x43;
             table['B'] = 0x44;
-            string result = Run(ili =>
+            string result = Run.In(Lia, ili =>
             {
                 Statement s = new Statement(ili, true, FIX, 2, IRC | ORC, 0, table, new[] { 1, 1, ASC, CH1, 0 });
                 foreach (string r in new[] { "B1", "a2", "b3", "A4" }) s.Release(CompiledProgram.Data(r));

@@ -52,16 +52,7 @@ namespace Pelvitia.COBOL.Tests
                 plugins +
                 "</adonetProviderInfoPlugins></extensions>" +
                 "</pelvitia.cobol></configuration>");
-            AppDomain domain = AppDomain.CreateDomain("program", null, new AppDomainSetup { ApplicationBase = CoreDomain.Bin, ConfigurationFile = config });
-            try
-            {
-                CoreDomain runner = (CoreDomain)domain.CreateInstanceAndUnwrap(typeof(CoreDomain).Assembly.FullName, typeof(CoreDomain).FullName);
-                return runner.Call(body);
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
+            return CoreDomain.In(config, body);
         }
 
         /// <summary>
@@ -221,16 +212,7 @@ namespace Pelvitia.COBOL.Tests
         /// <summary>Program entry, the statements, program exit.</summary>
         internal static string Run(Func<SqlProgram, string> statements)
         {
-            ILI ili = new ILI(0, Lia);
-            int exit = Management.JMP1PLAN(ili, 0);
-            try
-            {
-                return statements(new SqlProgram(ili));
-            }
-            finally
-            {
-                Management.JMP1PLAN(ili, exit);
-            }
+            return Tests.Run.In(Lia, ili => statements(new SqlProgram(ili)));
         }
 
         /// <summary>SQLCODE and SQLSTATE as the program sees them after a statement.</summary>

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Pelvitia.COBOL.InteropServices.Win32;
@@ -15,20 +14,8 @@ namespace Pelvitia.COBOL.Tests
     /// R1-R4, R8, R10: the callable subroutines, called by a compiled program statically and by
     /// name (JMP1DYNA).
     /// </summary>
-    public class SubroutineTests : IDisposable
+    public class SubroutineTests : TestFolder
     {
-        private readonly string dir = Path.Combine(Path.GetTempPath(), "subr-" + Guid.NewGuid().ToString("N"));
-
-        public SubroutineTests()
-        {
-            Directory.CreateDirectory(dir);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(dir, true);
-        }
-
         /// <summary>A compiled program that calls the subroutines.</summary>
         private static class SUBRTEST
         {
@@ -48,24 +35,16 @@ namespace Pelvitia.COBOL.Tests
             return new COBOLData(block, 0, length);
         }
 
-        /// <summary>CALL by name: the method JMP1DYNA finds for the name.</summary>
-        private static MethodInfo Dyna(ILI ili, string name)
-        {
-            MethodInfo method;
-            Assert.Equal(0, DynamicCall.JMP1DYNA(ili, 0, Data(name), name.Length, 0, typeof(SUBRTEST), out method));
-            return method;
-        }
-
         /// <summary>R1: create, write, close, open, read, flush, close a byte-stream file; a missing file.</summary>
         [Fact]
         public void ByteStreamFileRoundTrip()
         {
-            string name = Path.Combine(dir, "bytes.dat");
+            string name = Path.Combine(Dir, "bytes.dat");
             SUBRTEST.Procedure(ili =>
             {
                 COBOLData handle = Item(8);
                 Assert.Equal((short)0, CBL_CREATE_FILE.Procedure(Data(name + " "), Bin(3, 2), Bin(0, 2), Bin(0, 2), handle));
-                Assert.Equal((short)0, (short)Dyna(ili, "CBL_WRITE_FILE").Invoke(null, new object[] { handle, Bin(0, 8), Bin(5, 4), Bin(0, 2), Data("HELLO") }));
+                Assert.Equal((short)0, (short)Dyna(ili, "CBL_WRITE_FILE", typeof(SUBRTEST)).Invoke(null, new object[] { handle, Bin(0, 8), Bin(5, 4), Bin(0, 2), Data("HELLO") }));
                 Assert.Equal((short)0, CBL_CLOSE_FILE.Procedure(handle));
                 Assert.Equal("HELLO", File.ReadAllText(name));
 
@@ -83,7 +62,7 @@ namespace Pelvitia.COBOL.Tests
                 Assert.Equal("HELLO!", File.ReadAllText(name));
 
                 Assert.Equal((short)30, CBL_CLOSE_FILE.Procedure(handle));
-                Assert.Equal((short)30, CBL_OPEN_FILE.Procedure(Data(Path.Combine(dir, "missing.dat") + " "), Bin(1, 2), Bin(0, 2), Bin(0, 2), handle));
+                Assert.Equal((short)30, CBL_OPEN_FILE.Procedure(Data(Path.Combine(Dir, "missing.dat") + " "), Bin(1, 2), Bin(0, 2), Bin(0, 2), handle));
             });
         }
 
@@ -91,7 +70,7 @@ namespace Pelvitia.COBOL.Tests
         [Fact]
         public void DirectoryAndFileRoutines()
         {
-            string sub = Path.Combine(dir, "sub");
+            string sub = Path.Combine(Dir, "sub");
             string cwd = Directory.GetCurrentDirectory();
             try
             {
@@ -186,7 +165,7 @@ namespace Pelvitia.COBOL.Tests
                 Assert.Equal(new byte[] { 0, 1, 0, 8, 0, 10, 0, 4, 0, 15, 0, 3, 0, 17 }, new ArraySegment<byte>(parms.Block, 6, 14));
 
                 COBOLData joined = Item(30);
-                Assert.Equal((short)0, (short)Dyna(ili, "CBL_JOIN_FILENAME").Invoke(null, new object[] { parms, joined, name, name, name }));
+                Assert.Equal((short)0, (short)Dyna(ili, "CBL_JOIN_FILENAME", typeof(SUBRTEST)).Invoke(null, new object[] { parms, joined, name, name, name }));
                 Assert.Equal("/usr/lib/prog.cbl", Text(joined).TrimEnd());
                 Assert.Equal(new byte[] { 0, 17 }, new ArraySegment<byte>(parms.Block, 18, 2));
                 // A join field shorter than the name: status 1.
@@ -229,16 +208,7 @@ namespace Pelvitia.COBOL.Tests
 
             internal static int Procedure(COBOLData caller)
             {
-                ILI ili = new ILI(0, lia);
-                int code = Management.JMP1PLAN(ili, 0);
-                try
-                {
-                    return C_CALLEDBY.Procedure(caller);
-                }
-                finally
-                {
-                    Management.JMP1PLAN(ili, code);
-                }
+                return Run.In(lia, ili => C_CALLEDBY.Procedure(caller));
             }
         }
 
@@ -250,7 +220,7 @@ namespace Pelvitia.COBOL.Tests
             {
                 Func<COBOLData> left = () => new COBOLData(new byte[] { 0x0C, 0x0F }, 0, 2);
                 COBOLData right = new COBOLData(new byte[] { 0x0A, 0xF0 }, 0, 2);
-                Assert.Equal((short)0, (short)Dyna(ili, "CBL_OR").Invoke(null, new object[] { left(), right, 2 }));
+                Assert.Equal((short)0, (short)Dyna(ili, "CBL_OR", typeof(SUBRTEST)).Invoke(null, new object[] { left(), right, 2 }));
                 Assert.Equal(new byte[] { 0x0E, 0xFF }, right.Block);
                 var operations = new (Func<COBOLData, COBOLData, int, short> Call, byte[] Result)[]
                 {
@@ -345,7 +315,7 @@ namespace Pelvitia.COBOL.Tests
         [Fact]
         public void ProcessSleepAndMemory()
         {
-            string made = Path.Combine(dir, "made.txt");
+            string made = Path.Combine(Dir, "made.txt");
             SUBRTEST.Procedure(ili =>
             {
                 Assert.Equal(0, C_SYSTEM.Procedure(Data("true".PadRight(40))));
@@ -355,7 +325,7 @@ namespace Pelvitia.COBOL.Tests
                 Assert.Equal(-1, C_SYSTEM.Procedure(Data(new string(' ', 40))));
                 // C$RUN does not wait for the command.
                 Assert.Equal(0, C_RUN.Procedure(Data("touch " + made + " ")));
-                Assert.Equal(-1, C_RUN.Procedure(Data(Path.Combine(dir, "no-such-command") + " ")));
+                Assert.Equal(-1, C_RUN.Procedure(Data(Path.Combine(Dir, "no-such-command") + " ")));
                 System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
                 for (int i = 0; i < 50 && !File.Exists(made); i++)
                 {
@@ -441,7 +411,7 @@ namespace Pelvitia.COBOL.Tests
                 memset(six, 'z', (IntPtr)3);
                 Assert.Equal("zzzdef", Text(six));
 
-                Assert.Equal(0, (int)Dyna(ili, "JMPCINT2").Invoke(null, null));
+                Assert.Equal(0, (int)Dyna(ili, "JMPCINT2", typeof(SUBRTEST)).Invoke(null, null));
                 Assert.Equal(0, JMPCINT3.Procedure());
             });
         }

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Xml;
 using Pelvitia.COBOL.Tools.Configuration;
@@ -10,13 +9,10 @@ namespace Pelvitia.COBOL.Tests
     /// <summary>
     /// T1: CBRToConfig run as a user runs it (mono CBRToConfig.exe ...) on files made in a temp folder.
     /// </summary>
-    public class ToolsTests : IDisposable
+    public class ToolsTests : TestFolder
     {
-        internal readonly string Dir = Path.Combine(Path.GetTempPath(), "cbrtoconfig-" + Guid.NewGuid().ToString("N"));
-
         public ToolsTests()
         {
-            Directory.CreateDirectory(Dir);
             // SERVER LIST names SRV1 only, so SRV2 is no server.
             File.WriteAllText(Path.Combine(Dir, "odbc.inf"),
                 "[SERVER LIST]\nSRV1=\n[SRV1]\n@SQL_DATASRC=pgdsn\n@SQL_VALUE_N_PADDING=OFF\n" +
@@ -34,34 +30,11 @@ namespace Pelvitia.COBOL.Tests
                 "[REL]\n@CBR_ENTRYFILE=entry.inf\n");
         }
 
-        public void Dispose()
-        {
-            Directory.Delete(Dir, true);
-        }
-
-        /// <summary>
-        /// Runs mono CBRToConfig.exe in the folder dir, with the machine.config the build made
-        /// (bin/etc), and gives its exit code, standard output and standard error.
-        /// </summary>
+        /// <summary>Runs mono CBRToConfig.exe in the folder dir.</summary>
         internal static (int Code, string Out, string Err) Run(string dir, string args)
         {
             // CodeBase, not Location: the test runner may run shadow copies of the assemblies.
-            string exe = new Uri(typeof(CBRToConfig).Assembly.CodeBase).LocalPath;
-            ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + exe + "\" " + args)
-            {
-                WorkingDirectory = dir,
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-            psi.EnvironmentVariables["MONO_CFG_DIR"] = Path.Combine(Path.GetDirectoryName(exe), "etc");
-            using (Process p = Process.Start(psi))
-            {
-                var err = p.StandardError.ReadToEndAsync();
-                string output = p.StandardOutput.ReadToEnd();
-                p.WaitForExit();
-                return (p.ExitCode, output, err.Result);
-            }
+            return CompiledProgram.Mono(new Uri(typeof(CBRToConfig).Assembly.CodeBase).LocalPath, args, dir);
         }
 
         private static XmlDocument Xml(string text)
