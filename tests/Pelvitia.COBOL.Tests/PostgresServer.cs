@@ -10,7 +10,9 @@ namespace Pelvitia.COBOL.Tests
     /// A PostgreSQL cluster of the tests' own (Debian's postgresql packages), made with initdb in a
     /// temp folder and started with pg_ctl on a free loopback port; stopped and removed at the end.
     /// It is reached through unixODBC with Debian's psqlODBC driver, named in an odbcinst.ini of
-    /// that folder (ODBCSYSINI), beside an odbc.ini with a data source of the database.
+    /// that folder (ODBCSYSINI), beside an odbc.ini with a data source of the database. unixODBC
+    /// keeps the first ODBCSYSINI of the process, which an earlier test may have used, so the
+    /// odbc.ini is named as the user's (ODBCINI) too, which it reads each time.
     /// </summary>
     public sealed class PostgresServer : IDisposable
     {
@@ -18,6 +20,7 @@ namespace Pelvitia.COBOL.Tests
         internal readonly int Port;
         private readonly string bin = Directory.GetDirectories("/usr/lib/postgresql").OrderBy(d => d).Last() + "/bin";
         private readonly string odbcSysIni = Environment.GetEnvironmentVariable("ODBCSYSINI");
+        private readonly string odbcIni = Environment.GetEnvironmentVariable("ODBCINI");
 
         /// <summary>The ODBC data source of the cluster's database (odbc.ini).</summary>
         internal const string Dsn = "PGDSN";
@@ -42,6 +45,7 @@ namespace Pelvitia.COBOL.Tests
             File.WriteAllText(Path.Combine(Dir, "odbc.ini"), "[" + Dsn + "]\nDriver=PostgreSQL Unicode\nServername=127.0.0.1\nPort=" + Port +
                 "\nDatabase=postgres\n");
             Environment.SetEnvironmentVariable("ODBCSYSINI", Dir);
+            Environment.SetEnvironmentVariable("ODBCINI", Path.Combine(Dir, "odbc.ini"));
             Execute("CREATE TABLE emp (id INTEGER PRIMARY KEY, name CHAR(10), sal NUMERIC(7,2))");
         }
 
@@ -70,6 +74,7 @@ namespace Pelvitia.COBOL.Tests
             finally
             {
                 Environment.SetEnvironmentVariable("ODBCSYSINI", odbcSysIni);
+                Environment.SetEnvironmentVariable("ODBCINI", odbcIni);
                 Directory.Delete(Dir, true);
             }
         }
