@@ -164,9 +164,7 @@ namespace Pelvitia.COBOL.Tools.Configuration
                 }
                 else
                 {
-                    XmlDocument doc = new XmlDocument();
-                    doc.Load(config.FilePath);
-                    doc.Save(outfile);
+                    File.Copy(config.FilePath, outfile, true);
                 }
             }
             catch (UsageException)
