@@ -44,13 +44,6 @@ namespace Pelvitia.COBOL.Configuration
         }
 
         /// <summary>
-        /// Gets the runtime configuration associated with the current section.
-        /// </summary>
-        /// <value>
-        /// A <see cref="RuntimeSectionGroup"/> that represents the 
-        /// cobConfig/runtime section of the configuration file.
-        /// </value>
-        /// <summary>
         /// Gets the name of the group. Mono leaves the name of a group read from a file unset:
         /// it is then the last part of the group's path.
         /// </summary>
@@ -59,6 +52,13 @@ namespace Pelvitia.COBOL.Configuration
             get { return base.Name ?? SectionGroupName.Substring(SectionGroupName.LastIndexOf('/') + 1); }
         }
 
+        /// <summary>
+        /// Gets the runtime configuration associated with the current section.
+        /// </summary>
+        /// <value>
+        /// A <see cref="RuntimeSectionGroup"/> that represents the 
+        /// cobConfig/runtime section of the configuration file.
+        /// </value>
         [ConfigurationProperty("runtime")]
         public RuntimeSectionGroup Runtime
         {
