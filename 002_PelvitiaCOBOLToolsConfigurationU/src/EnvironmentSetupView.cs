@@ -8,6 +8,11 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
     internal class EnvironmentSetupView : DataGridView
     {
         /// <summary>
+        /// Whether the program runs under Mono, whose grid needs the workarounds below.
+        /// </summary>
+        private static readonly bool IsMono = System.Type.GetType("Mono.Runtime") != null;
+
+        /// <summary>
         /// Set while SelectionChanged is raised. Mono raises it again whenever the current cell
         /// is set, even to the cell already current, which the program's handler does: one raised
         /// while one is handled is dropped, as .NET raises none then.
@@ -21,7 +26,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
         protected override void OnDataBindingComplete(DataGridViewBindingCompleteEventArgs e)
         {
             base.OnDataBindingComplete(e);
-            if (System.Type.GetType("Mono.Runtime") != null && this.IsHandleCreated)
+            if (IsMono && this.IsHandleCreated)
             {
                 this.BeginInvoke(new MethodInvoker(delegate
                 {
@@ -51,7 +56,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
         /// </summary>
         protected override void OnUserAddedRow(DataGridViewRowEventArgs e)
         {
-            if (System.Type.GetType("Mono.Runtime") == null)
+            if (!IsMono)
             {
                 base.OnUserAddedRow(e);
                 return;
@@ -124,7 +129,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
             public override void Remove(DataGridViewRow dataGridViewRow)
             {
                 System.Data.DataRowView item = dataGridViewRow.DataBoundItem as System.Data.DataRowView;
-                if (System.Type.GetType("Mono.Runtime") != null && item != null)
+                if (IsMono && item != null)
                 {
                     item.Delete();
                     return;
