@@ -255,5 +255,28 @@ namespace Pelvitia.COBOL.Tests
             });
             Assert.Equal("a2A4b3B1", result);
         }
+
+        /// <summary>
+        /// A SORT whose open the engine refuses (a key past the end of the record; the status,
+        /// SM1F_STA, reports it) is closed by the next call, which gives the engine back: the next
+        /// SORT of the run unit sorts.
+        /// </summary>
+        [Fact]
+        public void SortAfterRefusedOpen()
+        {
+            string result = Run.In(Lia, ili =>
+            {
+                Statement refused = new Statement(ili, true, FIX | STA, 2, IRC | ORC, 0, null, new[] { 1, 3, ASC, CH1, 0 });
+                string status = refused.Sort.sm0stats + " ";
+                refused.Close();
+                Statement s = new Statement(ili, true, FIX, 2, IRC | ORC, 0, null, new[] { 1, 2, ASC, CH1, 0 });
+                foreach (string r in new[] { "B1", "A2" }) s.Release(CompiledProgram.Data(r));
+                s.End();
+                status += s.Return() + s.Return();
+                s.Close();
+                return status;
+            });
+            Assert.Equal("SM0ERROR A2B1", result);
+        }
     }
 }

@@ -770,13 +770,13 @@ namespace Pelvitia.COBOL.Runtime.Sort
 					zpswatw.swastfn |= SWAcm.SWASTFNC.SWAEPLG;
 				}
 
+				zpwzgbsrt = (IComSortDriver)zpliap.ILIRCBA.RCBWPCBA.PCBGBSRT;
 				// cbsclse is skipped when the SWA was never built, when allocation failed (92),
 				// when the code is -2, and when the open did not finish (SWAPRLG still set).
 				if (sm0swapt != null && zpswatw.swaerrcd != -2 && zpswatw.swaerrcd != 92 && (zpswatw.swastfn & SWAcm.SWASTFNC.SWAPRLG) == 0)
 				{
 					IntPtr zpstrpter = (IntPtr) (286261248);
 
-					zpwzgbsrt = (IComSortDriver)zpliap.ILIRCBA.RCBWPCBA.PCBGBSRT;
 					zpbkno = zpwzgbsrt.cbsclse(zpstrpter,
 									 ref zpswatw.swabsfun,
 									 ref zpswatw.swabsprm,
