@@ -202,12 +202,12 @@ static int ls_write(fhandle* h, const fmreq* rq, const uint8_t* rec)
             b[p++] = '\n';
         b[p++] = '\f';
     } else if (after) {
+        if (h->pendff)
+            b[p++] = '\f';
         if (cnt == 0 && h->unterminated)
             b[p++] = '\r';
         for (i = 0; i < cnt; i++)
             b[p++] = '\n';
-        if (h->pendff)
-            b[p++] = '\f';
     } else {
         if (h->unterminated)
             b[p++] = '\n';

@@ -18,9 +18,10 @@ namespace Pelvitia.COBOL.Tests
     {
         /// <summary>
         /// fm1stprm[1] of WRITE ... AFTER ADVANCING: the line count form (the count in
-        /// fm1stprm[2..3]) and the channel form, whose channel 1 in fm1stprm[3] is PAGE.
+        /// fm1stprm[2..3]) and the channel form, whose channel 1 in fm1stprm[3] is PAGE; X'08'
+        /// added makes it BEFORE ADVANCING.
         /// </summary>
-        private const byte LINES = 0x00, PAGE = 0x01;
+        private const byte LINES = 0x00, PAGE = 0x01, BEFORE = 0x08;
 
         /// <summary>A main program of the 85 standard.</summary>
         private static class Program1
@@ -54,7 +55,7 @@ namespace Pelvitia.COBOL.Tests
                 return status;
             }
 
-            /// <summary>WRITE ... AFTER ADVANCING count LINES, or PAGE.</summary>
+            /// <summary>WRITE ... AFTER (or BEFORE) ADVANCING count LINES, or PAGE.</summary>
             internal string Write(string text, byte advancing, int count = 0)
             {
                 LineSequentialFile file = Fmb as LineSequentialFile;
@@ -65,7 +66,7 @@ namespace Pelvitia.COBOL.Tests
                     counter = 1;
                 }
                 Put(text);
-                string status = Run(WRITE, advancing, (byte)count, (byte)(count >> 8 | (advancing == PAGE ? 1 : 0)));
+                string status = Run(WRITE, advancing, (byte)count, (byte)(count >> 8 | ((advancing & PAGE) != 0 ? 1 : 0)));
                 if (linage != null) file.fs1lngct = counter;
                 return status;
             }
@@ -100,6 +101,26 @@ namespace Pelvitia.COBOL.Tests
             log += f.Write("LINE 4", LINES, 2) + f.Write("LINE 5", LINES, 1) + f.Write("LINE 6", LINES, 1);
             log += f.Write("TOTAL", PAGE) + f.Write("END", LINES, 1);
             return log + f.Close();
+        }
+
+        /// <summary>
+        /// WRITE ... BEFORE ADVANCING PAGE, then AFTER ADVANCING 2 LINES: the form feed owed by
+        /// the first comes before the two line ends, so the second record is on line 3 of the new
+        /// page.
+        /// </summary>
+        [Fact]
+        public void AfterAdvancingAfterBeforePage()
+        {
+            string path = Assign("PFTXT2", "report.txt");
+            string result = Run.In(Program1.Lia, ili =>
+            {
+                PrintFile1 f = new PrintFile1(ili, Report("PFTXT2"));
+                string log = f.Open();
+                log += f.Write("A", BEFORE | PAGE) + f.Write("B", LINES, 2);
+                return log + f.Close();
+            });
+            Assert.Equal("00000000", result);
+            Assert.Equal("A\n\f\n\nB\n", File.ReadAllText(path));
         }
 
         /// <summary>
