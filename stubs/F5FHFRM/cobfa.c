@@ -313,6 +313,10 @@ int cobfa_open(const char* fname, int openflg, const fa_keylist* keylist, int re
         pthread_mutex_unlock(&cflock);
         return fail(FA_EBADFILE, 39);
     }
+    if (has == 0 && mode != FA_OUTPUT && !(fl & FA_OPTIONAL) && access(fname, F_OK) != 0) {
+        pthread_mutex_unlock(&cflock);
+        return fail(FA_EFNAME, 35);
+    }
     if (has > 0) {
         if (varlen < 0)
             varlen = hvarlen;

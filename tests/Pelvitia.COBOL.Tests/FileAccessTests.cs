@@ -263,6 +263,21 @@ namespace Pelvitia.COBOL.Tests
         }
 
         /// <summary>
+        /// UNLOAD of an indexed file that is not there, with the file's own record length (0):
+        /// the open reports the missing file, not the length.
+        /// </summary>
+        [Fact]
+        public void UnloadMissingIndexedFile()
+        {
+            FAPROG.Procedure(ili =>
+            {
+                COBOLData missing = Cobfinf("none.dat", "I ", 0, "none.txt", "L ", 0);
+                Assert.Equal(12, COB_FILE_UNLOAD.Procedure(missing));
+                Assert.EndsWith(": the file is not there or cannot be opened", Message(missing));
+            });
+        }
+
+        /// <summary>
         /// COB_FILE_SORT by numeric keys: signed binary (big-endian), native binary and packed
         /// decimal keys order negative values before positive ones; equal keys keep their order.
         /// </summary>
