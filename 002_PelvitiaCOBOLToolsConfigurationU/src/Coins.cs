@@ -6,7 +6,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 {
 	internal static class Coins
 	{
-		private const int KEY = 1726937;
+		private const int KEY = 0xA66E1;
 		private static long time(IntPtr ptr)
 		{
             DateTime dt1970 = new DateTime(1970, 1, 1, 0, 0, 0);

@@ -3,9 +3,11 @@ using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Windows.Forms;
 using Pelvitia.COBOL.Interfaces;
 using Pelvitia.COBOL.Runtime.ProgramControl;
 using Pelvitia.COBOL.Runtime.SQL;
+using Pelvitia.COBOL.Tools.Configuration.UI;
 using Xunit;
 
 namespace Pelvitia.COBOL.Tests
@@ -177,6 +179,22 @@ namespace Pelvitia.COBOL.Tests
                 base.SetErrorInformation(e, ref state, ref code, ref message, ref embed);
                 code = -102;
             }
+        }
+
+        /// <summary>
+        /// Q5: the configuration program's password cell encodes the text typed as it saves
+        /// @SQL_PASSWORD; the runtime decodes it to that text, and CONNECT to the server uses it.
+        /// </summary>
+        [Fact]
+        public void ConnectWithAPasswordTheConfigurationProgramSaved()
+        {
+            DataGridViewEnvironmentEditorCell cell = new DataGridViewEnvironmentEditorCell { EditorStyle = EnvironmentEditor.EnvironmentEditorStyle.Password, ValueType = typeof(string) };
+            string saved = (string)cell.ParseFormattedValue("Kestrel#7", new DataGridViewCellStyle(), null, null);
+            byte[] password = new byte[128];
+            Assert.Equal(9, SQLComproc.ydec_cin(Encoding.UTF8.GetBytes(saved), password));
+            Assert.Equal("Kestrel#7", Encoding.UTF8.GetString(password, 0, 9));
+            Assert.Equal("0 00000", Run(() => SqlProgram.Run(p => p.Exec(SqlConst.ZCCONNEC, connection: p.Connection((1, "SRV5")))),
+                servers: "<server name=\"SRV5\" type=\"adonet\"><add key=\"@SQL_DATASRC\" value=\"PG\" /><add key=\"@SQL_PASSWORD\" value=\"" + saved + "\" /></server>"));
         }
     }
 
