@@ -478,8 +478,8 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 			{
 				return;
 			}
-			// Each table is written back only when its tree node exists. A removed section
-			// therefore keeps whatever is already in the config object.
+			// Each table is written back only when its tree node exists, so a section that is not
+			// shown keeps what the config object holds; the Remove methods empty a deleted one.
 			PelvitiaCobolSectionGroup group = PelvitiaCobolSectionGroup.GetSectionGroup(config);
 			if (appSettingsNode != null)
 			{
@@ -808,6 +808,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 			}
 			runtimeNode.Nodes.Remove(entrySettingsNode);
 			entrySettingsNode = null;
+			PelvitiaCobol.Runtime.EntrySettings.Entries.Clear();
 			UpdateConfig();
 			SetDirty(true);
 		}
@@ -853,6 +854,12 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 				sqlOptionInfNode = null;
 				sqlConnectionScopeNode = null;
 				sqlConnectionPoolingNode = null;
+				SqlSettingsSectionGroup sqlSettings = PelvitiaCobol.Runtime.SqlSettings;
+				sqlSettings.ServerList.Servers.Clear();
+				sqlSettings.SqlDefaultInf.Informations.Clear();
+				sqlSettings.ConnectionScope.Informations.Clear();
+				sqlSettings.ConnectionPooling.Informations.Clear();
+				sqlSettings.SqlOptionInf.Options.Clear();
 				SetDirty(true);
 			}
 			else
@@ -935,6 +942,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 				RemoveTable(sqlOptionInfNode.FullPath);
 				sqlSettingsNode.Nodes.Remove(sqlOptionInfNode);
 				sqlOptionInfNode = null;
+				PelvitiaCobol.Runtime.SqlSettings.SqlOptionInf.Options.Clear();
 			}
 			// Server information that referred to the removed option is cleared to an empty
 			// string.

@@ -159,5 +159,28 @@ namespace Pelvitia.COBOL.Tests
                 Assert.Equal("Dsn=testdsn;uid=u1", dialog.ConnectionString);
             }
         }
+
+        [Fact]
+        public void DeletedSectionsAreAbsentFromTheSavedFile()
+        {
+            string file = Path.Combine(Dir, "app.config");
+            File.WriteAllText(file, Config.Replace("</serverList>",
+                "</serverList><sqlOptionInf><option name=\"OPT1\" description=\"OPT1\"><add key=\"@SQL_ODBC_CURSORS\" value=\"SQL_CUR_USE_DRIVER\" /></option></sqlOptionInf>"));
+            Call("OpenConfigFile", file, false);
+
+            // The last SQL option goes; the server stays.
+            Call("RemoveSqlOptionInfo", "OPT1");
+            Call("Save");
+            Assert.Null(Saved(file, "//sqlOptionInf/option"));
+            Assert.NotNull(Saved(file, "//serverList/server[@name='SRV1']"));
+
+            // The entry settings and the last server go; the environment settings stay.
+            Call("RemoveEntryInfo");
+            Call("RemoveSqlInfo", "SRV1");
+            Call("Save");
+            Assert.Null(Saved(file, "//entrySettings/add"));
+            Assert.Null(Saved(file, "//serverList/server"));
+            Assert.Equal("out.txt", Saved(file, "//environmentSettings/add[@key='SYSOUT']/@value").Value);
+        }
     }
 }
