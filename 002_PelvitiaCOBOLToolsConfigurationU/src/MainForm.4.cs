@@ -869,12 +869,12 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
             {
                 if ((node.Parent == sqlServerListNode) || (node.Parent == sqlOptionInfNode))
                 {
-                    // A server or option child node can be deleted from the main menu only when
-                    // the tree has focus; with the grid focused, delete applies to the selected
-                    // row instead.
+                    // A server or option child node can be deleted or renamed from the main menu
+                    // only when the tree has focus; with the grid focused, delete applies to the
+                    // selected row instead.
                     if (this.treeView1.Focused)
                     {
-                        deleteMenuItem.Enabled = true;
+                        deleteMenuItem.Enabled = renameMenuItem.Enabled = true;
                     }
                     deleteContextMenuItem.Visible = true;
                     renameMenuItem.Visible = renameContextMenuItem.Visible = true;

@@ -182,5 +182,32 @@ namespace Pelvitia.COBOL.Tests
             Assert.Null(Saved(file, "//serverList/server"));
             Assert.Equal("out.txt", Saved(file, "//environmentSettings/add[@key='SYSOUT']/@value").Value);
         }
+
+        [Fact]
+        public void EditRenameRenamesTheSelectedServer()
+        {
+            string file = Path.Combine(Dir, "app.config");
+            File.WriteAllText(file, Config);
+            Call("OpenConfigFile", file, false);
+            TreeView tree = (TreeView)typeof(MainForm).GetField("treeView1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+            ToolStripMenuItem rename = (ToolStripMenuItem)typeof(MainForm).GetField("renameMenuItem", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+            TreeNode server = ((TreeNode)typeof(MainForm).GetField("sqlServerListNode", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Nodes[0];
+            tree.SelectedNode = server;
+            tree.Focus();
+            Pump();
+
+            // Edit > Rename, as the menu opens and is chosen, starts the label edit; the typed name
+            // renames the server.
+            Call("editMenuItem_Click", null, EventArgs.Empty);
+            Assert.True(rename.Enabled);
+            rename.PerformClick();
+            Pump();
+            Assert.True(server.IsEditing);
+            tree.Controls.OfType<TextBox>().First().Text = "SRV9";
+            server.EndEdit(false);
+            Pump();
+            Assert.NotNull(Table("sqlServerListNode").Rows.Find("SRV9"));
+            Assert.Null(Table("sqlServerListNode").Rows.Find("SRV1"));
+        }
     }
 }
