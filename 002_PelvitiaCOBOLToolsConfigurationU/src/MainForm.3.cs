@@ -138,6 +138,109 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 		}
 
 		//============================================================================================
+		private void ExportEntry()
+		{
+			SaveFileDialog saveFileDlg = new SaveFileDialog();
+			saveFileDlg.Filter = Pelvitia.COBOL.Tools.Configuration.UI.Properties.Resources.entFileFilter + "|" + Pelvitia.COBOL.Tools.Configuration.UI.Properties.Resources.allFileFilter;
+			if (saveFileDlg.ShowDialog(this) == DialogResult.OK)
+			{
+				ExportEntryInfoToEntryFile(saveFileDlg.FileName);
+			}
+		}
+
+		//============================================================================================
+		private void ExportOdbc()
+		{
+			SaveFileDialog saveFileDlg = new SaveFileDialog();
+			saveFileDlg.Filter = Pelvitia.COBOL.Tools.Configuration.UI.Properties.Resources.infFileFilter + "|" + Pelvitia.COBOL.Tools.Configuration.UI.Properties.Resources.allFileFilter;
+			if (saveFileDlg.ShowDialog(this) == DialogResult.OK)
+			{
+				ExportSqlInfoToOdbcInfFile(saveFileDlg.FileName);
+			}
+		}
+
+		//============================================================================================
+		private bool ExportEntryInfoToEntryFile(string fileName)
+		{
+			// The file is written as AddNewEntryInfoFromEntryFile reads it: an ENTRY section of
+			// key=value lines, in the encoding PrivateProfile reads by default.
+			return WriteProfile(fileName, delegate(StreamWriter writer)
+			{
+				writer.WriteLine("[ENTRY]");
+				EntryKeyValueElementCollection entries = PelvitiaCobol.Runtime.EntrySettings.Entries;
+				foreach (string key in entries.AllKeys)
+				{
+					writer.WriteLine(key + "=" + entries[key].Value);
+				}
+			});
+		}
+
+		//============================================================================================
+		private bool ExportSqlInfoToOdbcInfFile(string fileName)
+		{
+			// The file is written as AddNewSqlInfoFromOdbcInfFile reads it. SERVER LIST names the
+			// server sections, so the option sections after them are not read as servers.
+			return WriteProfile(fileName, delegate(StreamWriter writer)
+			{
+				SqlSettingsSectionGroup sqlSettings = PelvitiaCobol.Runtime.SqlSettings;
+				writer.WriteLine("[SERVER LIST]");
+				foreach (SqlServerElement server in sqlSettings.ServerList.Servers)
+				{
+					writer.WriteLine(server.Name + "=");
+				}
+				foreach (SqlServerElement server in sqlSettings.ServerList.Servers)
+				{
+					WriteProfileSection(writer, server.Name, server.Informations);
+				}
+				WriteProfileSection(writer, "SQL_DEFAULT_INF", sqlSettings.SqlDefaultInf.Informations);
+				WriteProfileSection(writer, "CONNECTION_SCOPE", sqlSettings.ConnectionScope.Informations);
+				if (sqlSettings.ConnectionPooling.Informations.Count > 0)
+				{
+					WriteProfileSection(writer, "CONNECTION_POOLING", sqlSettings.ConnectionPooling.Informations);
+				}
+				foreach (SqlOptionElement option in sqlSettings.SqlOptionInf.Options)
+				{
+					WriteProfileSection(writer, option.Name, option.Informations);
+				}
+			});
+		}
+
+		//============================================================================================
+		private bool WriteProfile(string fileName, Action<StreamWriter> write)
+		{
+			// The grid's pending edit and the tables reach the config object first, as a save does.
+			SetWaitCursor();
+			CommitCell();
+			UpdateConfig();
+			try
+			{
+				using (StreamWriter writer = new StreamWriter(fileName, false, System.Text.Encoding.Default))
+				{
+					write(writer);
+				}
+			}
+			catch (Exception ex)
+			{
+				ResetWaitCursor();
+				string message = String.Format(Pelvitia.COBOL.Tools.Configuration.UI.Properties.Resources.cannotSaveMessage, fileName) + "\n" + Pelvitia.COBOL.Tools.Configuration.UI.Properties.Resources.detailMessage + ex.Message;
+				MessageBox.Show(this, message, Pelvitia.COBOL.Tools.Configuration.UI.Properties.Resources.applicationTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return false;
+			}
+			ResetWaitCursor();
+			return true;
+		}
+
+		//============================================================================================
+		private static void WriteProfileSection(StreamWriter writer, string section, KeyValueConfigurationCollection collection)
+		{
+			writer.WriteLine("[" + section + "]");
+			foreach (string key in collection.AllKeys)
+			{
+				writer.WriteLine(key + "=" + collection[key].Value);
+			}
+		}
+
+		//============================================================================================
 		private void OpenConfigFile(string inputFileName, bool closeIfFail)
 		{
 			SetWaitCursor();

@@ -596,6 +596,26 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
         }
 
         /// <summary>
+        /// Event handler for the menu item that exports the entry information file
+        /// </summary>
+        /// <param name="sender">Object</param>
+        /// <param name="e">Event information</param>
+        private void exportEntryInfoFileMenuItem_Click(object sender, EventArgs e)
+        {
+            ExportEntry();
+        }
+
+        /// <summary>
+        /// Event handler for the menu item that exports the ODBC information file
+        /// </summary>
+        /// <param name="sender">Object</param>
+        /// <param name="e">Event information</param>
+        private void exportOdbcInfoFileMenuItem_Click(object sender, EventArgs e)
+        {
+            ExportOdbc();
+        }
+
+        /// <summary>
         /// TabControlが切り替わる時の処理
         /// </summary>
         /// <param name="sender">オブジェクト</param>

@@ -146,8 +146,10 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
             this.exportMenuItem.Visible = false;
             this.exportEntryInfoFileMenuItem.Name = "exportEntryInfoFileMenuItem";
             this.exportEntryInfoFileMenuItem.Text = "&Entry Information File...";
+            this.exportEntryInfoFileMenuItem.Click += new System.EventHandler(this.exportEntryInfoFileMenuItem_Click);
             this.exportOdbcInfoFileMenuItem.Name = "exportOdbcInfoFileMenuItem";
             this.exportOdbcInfoFileMenuItem.Text = "&ODBC Information File...";
+            this.exportOdbcInfoFileMenuItem.Click += new System.EventHandler(this.exportOdbcInfoFileMenuItem_Click);
             this.toolStripSeparator2.Name = "toolStripSeparator2";
             this.saveMenuItem.Name = "saveMenuItem";
             this.saveMenuItem.ShortcutKeys = Keys.Control | Keys.S;

@@ -209,5 +209,28 @@ namespace Pelvitia.COBOL.Tests
             Assert.NotNull(Table("sqlServerListNode").Rows.Find("SRV9"));
             Assert.Null(Table("sqlServerListNode").Rows.Find("SRV1"));
         }
+
+        [Fact]
+        public void ExportsEntryAndOdbcInformationFilesThatImportBack()
+        {
+            string file = Path.Combine(Dir, "app.config");
+            File.WriteAllText(file, Config.Replace("</sqlDefaultInf>",
+                "</sqlDefaultInf><connectionScope><add key=\"@SQL_CONNECTION_SCOPE\" value=\"THREAD\" /></connectionScope>"));
+            Call("OpenConfigFile", file, false);
+            Func<string, string> rows = path => string.Join(";", ((DataTable)Call("GetTable", path)).Rows.Cast<DataRow>().Select(r => string.Join("=", r.ItemArray)));
+            Func<string, string> node = field => ((TreeNode)typeof(MainForm).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).FullPath;
+            string[] paths = { node("entrySettingsNode"), node("sqlServerListNode"), node("sqlServerListNode") + "\\SRV1",
+                node("sqlDefaultInfNode"), node("sqlConnectionScopeNode") };
+            string[] before = paths.Select(rows).ToArray();
+
+            string ent = Path.Combine(Dir, "entry.ent");
+            string inf = Path.Combine(Dir, "odbc.inf");
+            Assert.True((bool)Call("ExportEntryInfoToEntryFile", ent));
+            Assert.True((bool)Call("ExportSqlInfoToOdbcInfFile", inf));
+            Call("New");
+            Assert.True((bool)Call("AddNewEntryInfoFromEntryFile", ent));
+            Assert.True((bool)Call("AddNewSqlInfoFromOdbcInfFile", inf));
+            Assert.Equal(before, paths.Select(rows).ToArray());
+        }
     }
 }
