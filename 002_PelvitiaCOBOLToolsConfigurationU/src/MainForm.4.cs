@@ -596,6 +596,26 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
         }
 
         /// <summary>
+        /// Event handler for the menu item that exports the entry information file
+        /// </summary>
+        /// <param name="sender">Object</param>
+        /// <param name="e">Event information</param>
+        private void exportEntryInfoFileMenuItem_Click(object sender, EventArgs e)
+        {
+            ExportEntry();
+        }
+
+        /// <summary>
+        /// Event handler for the menu item that exports the ODBC information file
+        /// </summary>
+        /// <param name="sender">Object</param>
+        /// <param name="e">Event information</param>
+        private void exportOdbcInfoFileMenuItem_Click(object sender, EventArgs e)
+        {
+            ExportOdbc();
+        }
+
+        /// <summary>
         /// TabControlが切り替わる時の処理
         /// </summary>
         /// <param name="sender">オブジェクト</param>
@@ -869,12 +889,12 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
             {
                 if ((node.Parent == sqlServerListNode) || (node.Parent == sqlOptionInfNode))
                 {
-                    // A server or option child node can be deleted from the main menu only when
-                    // the tree has focus; with the grid focused, delete applies to the selected
-                    // row instead.
+                    // A server or option child node can be deleted or renamed from the main menu
+                    // only when the tree has focus; with the grid focused, delete applies to the
+                    // selected row instead.
                     if (this.treeView1.Focused)
                     {
-                        deleteMenuItem.Enabled = true;
+                        deleteMenuItem.Enabled = renameMenuItem.Enabled = true;
                     }
                     deleteContextMenuItem.Visible = true;
                     renameMenuItem.Visible = renameContextMenuItem.Visible = true;

@@ -159,5 +159,78 @@ namespace Pelvitia.COBOL.Tests
                 Assert.Equal("Dsn=testdsn;uid=u1", dialog.ConnectionString);
             }
         }
+
+        [Fact]
+        public void DeletedSectionsAreAbsentFromTheSavedFile()
+        {
+            string file = Path.Combine(Dir, "app.config");
+            File.WriteAllText(file, Config.Replace("</serverList>",
+                "</serverList><sqlOptionInf><option name=\"OPT1\" description=\"OPT1\"><add key=\"@SQL_ODBC_CURSORS\" value=\"SQL_CUR_USE_DRIVER\" /></option></sqlOptionInf>"));
+            Call("OpenConfigFile", file, false);
+
+            // The last SQL option goes; the server stays.
+            Call("RemoveSqlOptionInfo", "OPT1");
+            Call("Save");
+            Assert.Null(Saved(file, "//sqlOptionInf/option"));
+            Assert.NotNull(Saved(file, "//serverList/server[@name='SRV1']"));
+
+            // The entry settings and the last server go; the environment settings stay.
+            Call("RemoveEntryInfo");
+            Call("RemoveSqlInfo", "SRV1");
+            Call("Save");
+            Assert.Null(Saved(file, "//entrySettings/add"));
+            Assert.Null(Saved(file, "//serverList/server"));
+            Assert.Equal("out.txt", Saved(file, "//environmentSettings/add[@key='SYSOUT']/@value").Value);
+        }
+
+        [Fact]
+        public void EditRenameRenamesTheSelectedServer()
+        {
+            string file = Path.Combine(Dir, "app.config");
+            File.WriteAllText(file, Config);
+            Call("OpenConfigFile", file, false);
+            TreeView tree = (TreeView)typeof(MainForm).GetField("treeView1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+            ToolStripMenuItem rename = (ToolStripMenuItem)typeof(MainForm).GetField("renameMenuItem", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+            TreeNode server = ((TreeNode)typeof(MainForm).GetField("sqlServerListNode", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Nodes[0];
+            tree.SelectedNode = server;
+            tree.Focus();
+            Pump();
+
+            // Edit > Rename, as the menu opens and is chosen, starts the label edit; the typed name
+            // renames the server.
+            Call("editMenuItem_Click", null, EventArgs.Empty);
+            Assert.True(rename.Enabled);
+            rename.PerformClick();
+            Pump();
+            Assert.True(server.IsEditing);
+            tree.Controls.OfType<TextBox>().First().Text = "SRV9";
+            server.EndEdit(false);
+            Pump();
+            Assert.NotNull(Table("sqlServerListNode").Rows.Find("SRV9"));
+            Assert.Null(Table("sqlServerListNode").Rows.Find("SRV1"));
+        }
+
+        [Fact]
+        public void ExportsEntryAndOdbcInformationFilesThatImportBack()
+        {
+            string file = Path.Combine(Dir, "app.config");
+            File.WriteAllText(file, Config.Replace("</sqlDefaultInf>",
+                "</sqlDefaultInf><connectionScope><add key=\"@SQL_CONNECTION_SCOPE\" value=\"THREAD\" /></connectionScope>"));
+            Call("OpenConfigFile", file, false);
+            Func<string, string> rows = path => string.Join(";", ((DataTable)Call("GetTable", path)).Rows.Cast<DataRow>().Select(r => string.Join("=", r.ItemArray)));
+            Func<string, string> node = field => ((TreeNode)typeof(MainForm).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).FullPath;
+            string[] paths = { node("entrySettingsNode"), node("sqlServerListNode"), node("sqlServerListNode") + "\\SRV1",
+                node("sqlDefaultInfNode"), node("sqlConnectionScopeNode") };
+            string[] before = paths.Select(rows).ToArray();
+
+            string ent = Path.Combine(Dir, "entry.ent");
+            string inf = Path.Combine(Dir, "odbc.inf");
+            Assert.True((bool)Call("ExportEntryInfoToEntryFile", ent));
+            Assert.True((bool)Call("ExportSqlInfoToOdbcInfFile", inf));
+            Call("New");
+            Assert.True((bool)Call("AddNewEntryInfoFromEntryFile", ent));
+            Assert.True((bool)Call("AddNewSqlInfoFromOdbcInfFile", inf));
+            Assert.Equal(before, paths.Select(rows).ToArray());
+        }
     }
 }
