@@ -84,7 +84,11 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
         {
             foreach (ConnectionStringSettings connectionString in collection)
             {
-                table.Rows.Add(new object[] { connectionString.Name, connectionString.ProviderName, connectionString.ConnectionString });
+                // Only the file's own entries: those inherited from machine.config are left out.
+                if (connectionString.ElementInformation.Properties["name"].ValueOrigin != PropertyValueOrigin.Inherited)
+                {
+                    table.Rows.Add(new object[] { connectionString.Name, connectionString.ProviderName, connectionString.ConnectionString });
+                }
             }
         }
         #endregion

@@ -313,8 +313,6 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 		{
 			CommitDataSet();
 
-			// Every section is written whole: Mono's modified-only save drops what a section read
-			// from the file holds unless the program changed it.
 			// A null name or the current path means an in-place save. The old file is first copied
 			// to ".bak", overwriting an older backup. A failed copy is ignored so the save still
 			// goes ahead.
@@ -327,7 +325,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 				catch
 				{
 				}
-				config.Save(ConfigurationSaveMode.Full);
+				config.Save();
 				DeleteTempConfigFile();
 				this.configLastUpdateTime = DateTime.UtcNow;
 			}
@@ -335,7 +333,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 			{
 				// Save As writes to a new file and then reopens it with reopen=true. This rebinds
 				// the config to the new path but keeps the grid and tree as they are.
-				config.SaveAs(fileName, ConfigurationSaveMode.Full);
+				config.SaveAs(fileName);
 				DeleteTempConfigFile();
 				OpenConfigFile(fileName, false, true);
 			}
@@ -548,8 +546,8 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 				}
 			}
 			// Deleted rows are skipped because reading their fields throws. A row that is present
-			// is added when its key is new and written only when its value differs, so unchanged
-			// elements stay untouched.
+			// is added when its key is new and written otherwise, even unchanged: Mono's
+			// modified-only save writes a section only with the elements written into it.
 			foreach (DataRow row in table.Rows)
 			{
 				if ((row.RowState & DataRowState.Deleted) != DataRowState.Deleted)
@@ -561,7 +559,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 					{
 						collection.Add(key, value);
 					}
-					else if (element.Value != value)
+					else
 					{
 						element.Value = value;
 					}
@@ -591,7 +589,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 					{
 						collection.Add(key, value);
 					}
-					else if (element.Value != value)
+					else
 					{
 						element.Value = value;
 					}
@@ -607,7 +605,12 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 			List<string> names = new List<string>();
 			foreach (ConnectionStringSettings element in collection)
 			{
-				names.Add(element.Name);
+				// Entries inherited from machine.config are not the file's: the grid does not list
+				// them and they stay.
+				if (element.ElementInformation.Properties["name"].ValueOrigin != PropertyValueOrigin.Inherited)
+				{
+					names.Add(element.Name);
+				}
 			}
 			foreach (string name in names)
 			{
@@ -629,7 +632,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 						element = new ConnectionStringSettings(name, connectionstring, providerName);
 						collection.Add(element);
 					}
-					else if (element.ProviderName != providerName || element.ConnectionString != connectionstring)
+					else
 					{
 						element.ProviderName = providerName;
 						element.ConnectionString = connectionstring;
@@ -661,7 +664,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 					{
 						collection.Add(name, type, description);
 					}
-					else if (element.Type != type || element.Description != description)
+					else
 					{
 						element.Type = type;
 						element.Description = description;
@@ -692,7 +695,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 					{
 						collection.Add(name, description);
 					}
-					else if (element.Description != description)
+					else
 					{
 						element.Description = description;
 					}

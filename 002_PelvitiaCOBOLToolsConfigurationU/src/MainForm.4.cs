@@ -632,7 +632,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
             // The editor's in-memory state is written into the temporary copy, so the preview
             // shows unsaved edits without touching the real file.
             UpdateConfig(cfg);
-            cfg.Save(ConfigurationSaveMode.Full);
+            cfg.Save();
 
             Uri url = new Uri(previewfile);
             webBrowser1.Url = url;

@@ -159,5 +159,18 @@ namespace Pelvitia.COBOL.Tests
                 Assert.Equal("Dsn=testdsn;uid=u1", dialog.ConnectionString);
             }
         }
+
+        [Fact]
+        public void SavesNothingInheritedFromMachineConfig()
+        {
+            string file = Path.Combine(Dir, "app.config");
+            File.WriteAllText(file, Config);
+            Call("OpenConfigFile", file, false);
+            // The grid lists the file's own connection string, not machine.config's.
+            Assert.Equal(new[] { "pg" }, Table("connectionStringsNode").Rows.Cast<DataRow>().Select(r => (string)r["Name"]));
+            Call("Save");
+            Assert.Equal(1, Saved(file, "/configuration/connectionStrings").ChildNodes.Count);
+            Assert.Null(Saved(file, "/configuration/appSettings/@file"));
+        }
     }
 }
