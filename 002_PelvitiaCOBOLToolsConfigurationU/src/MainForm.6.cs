@@ -164,7 +164,12 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 
 			// Every reload compares the new file against the collections of the current
 			// configuration, so all reloads must run before config is replaced.
-			ReloadAppSettings( latest );
+			// appSettings hidden by /AppSettings- is left unread, so the save writes it as the
+			// reloaded file has it.
+			if( appSettingsNode != null )
+			{
+				ReloadAppSettings( latest );
+			}
 			ReloadConnectionStringSettings( latest );
 			RuntimeSectionGroup runtime = PelvitiaCobolSectionGroup.GetSectionGroup( latest ).Runtime;
 			ReloadEnvironmentSettings( runtime );

@@ -17,7 +17,7 @@ namespace Pelvitia.COBOL.Tests
     /// </summary>
     public class ConfigurationProgramTests : TestFolder
     {
-        private readonly MainForm form;
+        private MainForm form;
 
         private const string Config =
             "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<configuration>\n" +
@@ -160,6 +160,15 @@ namespace Pelvitia.COBOL.Tests
             }
         }
 
+        /// <summary>Starts the form again, as the program is started with these arguments.</summary>
+        private void Start(params string[] args)
+        {
+            form.Dispose();
+            form = new MainForm(new[] { "program" }.Concat(args).ToArray());
+            form.Show();
+            Pump();
+        }
+
         [Fact]
         public void SavesNothingInheritedFromMachineConfig()
         {
@@ -171,6 +180,22 @@ namespace Pelvitia.COBOL.Tests
             Call("Save");
             Assert.Equal(1, Saved(file, "/configuration/connectionStrings").ChildNodes.Count);
             Assert.Null(Saved(file, "/configuration/appSettings/@file"));
+        }
+
+        [Fact]
+        public void ReloadsAFileWithHiddenAppSettings()
+        {
+            string file = Path.Combine(Dir, "app.config");
+            File.WriteAllText(file, Config);
+            Start("/AppSettings-");
+            Call("OpenConfigFile", file, false);
+            // The file changes outside the program.
+            File.WriteAllText(file, Config.Replace("v1", "v2").Replace("out.txt", "other.txt"));
+            File.SetLastWriteTimeUtc(file, DateTime.UtcNow.AddMinutes(1));
+            Call("reloadMenuItem_Click", null, EventArgs.Empty);
+            Assert.Equal("other.txt", Table("environmentSettingsNode").Rows.Find("SYSOUT")["Value"]);
+            Call("Save");
+            Assert.Equal("v2", Saved(file, "/configuration/appSettings/add[@key='k1']/@value").Value);
         }
     }
 }
