@@ -154,7 +154,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 			try
 			{
 				var map = new ExeConfigurationFileMap();
-				map.ExeConfigFilename = inputFileName;
+				map.ExeConfigFilename = Path.GetFullPath(inputFileName);
 				config = System.Configuration.ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
 			}
 			catch (Exception ex)
@@ -170,7 +170,9 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 				return;
 			}
 
-			configFileName = inputFileName;
+			// The full path: a relative name resolves against the starting directory, which
+			// /Workdir: changes afterwards.
+			configFileName = Path.GetFullPath(inputFileName);
 			configLastUpdateTime = DateTime.UtcNow;
 
 			// A reopen after Save As only updates config and the file name, and does not rebuild

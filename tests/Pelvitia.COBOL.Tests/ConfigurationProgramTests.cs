@@ -197,5 +197,28 @@ namespace Pelvitia.COBOL.Tests
             Call("Save");
             Assert.Equal("v2", Saved(file, "/configuration/appSettings/add[@key='k1']/@value").Value);
         }
+
+        [Fact]
+        public void SavesTheOpenedFileAfterWorkdir()
+        {
+            string file = Path.Combine(Dir, "app.config");
+            File.WriteAllText(file, Config);
+            Directory.CreateDirectory(Path.Combine(Dir, "wd"));
+            string cwd = Directory.GetCurrentDirectory();
+            try
+            {
+                // The relative input name resolves against the starting directory.
+                Directory.SetCurrentDirectory(Dir);
+                Start("app.config", "/Workdir:wd");
+                Call("AddNewSqlInfo", "SRV2", true);
+                Call("Save");
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(cwd);
+            }
+            Assert.NotNull(Saved(file, "//sqlSettings/serverList/server[@name='SRV2']"));
+            Assert.False(File.Exists(Path.Combine(Dir, "wd", "app.config")));
+        }
     }
 }
