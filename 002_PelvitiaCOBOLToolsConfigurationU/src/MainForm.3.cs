@@ -257,7 +257,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 			try
 			{
 				var map = new ExeConfigurationFileMap();
-				map.ExeConfigFilename = inputFileName;
+				map.ExeConfigFilename = Path.GetFullPath(inputFileName);
 				config = System.Configuration.ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
 			}
 			catch (Exception ex)
@@ -273,7 +273,9 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 				return;
 			}
 
-			configFileName = inputFileName;
+			// The full path: a relative name resolves against the starting directory, which
+			// /Workdir: changes afterwards.
+			configFileName = Path.GetFullPath(inputFileName);
 			configLastUpdateTime = DateTime.UtcNow;
 
 			// A reopen after Save As only updates config and the file name, and does not rebuild
@@ -416,8 +418,6 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 		{
 			CommitDataSet();
 
-			// Every section is written whole: Mono's modified-only save drops what a section read
-			// from the file holds unless the program changed it.
 			// A null name or the current path means an in-place save. The old file is first copied
 			// to ".bak", overwriting an older backup. A failed copy is ignored so the save still
 			// goes ahead.
@@ -430,7 +430,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 				catch
 				{
 				}
-				config.Save(ConfigurationSaveMode.Full);
+				config.Save();
 				DeleteTempConfigFile();
 				this.configLastUpdateTime = DateTime.UtcNow;
 			}
@@ -438,7 +438,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 			{
 				// Save As writes to a new file and then reopens it with reopen=true. This rebinds
 				// the config to the new path but keeps the grid and tree as they are.
-				config.SaveAs(fileName, ConfigurationSaveMode.Full);
+				config.SaveAs(fileName);
 				DeleteTempConfigFile();
 				OpenConfigFile(fileName, false, true);
 			}
@@ -651,8 +651,8 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 				}
 			}
 			// Deleted rows are skipped because reading their fields throws. A row that is present
-			// is added when its key is new and written only when its value differs, so unchanged
-			// elements stay untouched.
+			// is added when its key is new and written otherwise, even unchanged: Mono's
+			// modified-only save writes a section only with the elements written into it.
 			foreach (DataRow row in table.Rows)
 			{
 				if ((row.RowState & DataRowState.Deleted) != DataRowState.Deleted)
@@ -664,7 +664,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 					{
 						collection.Add(key, value);
 					}
-					else if (element.Value != value)
+					else
 					{
 						element.Value = value;
 					}
@@ -694,7 +694,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 					{
 						collection.Add(key, value);
 					}
-					else if (element.Value != value)
+					else
 					{
 						element.Value = value;
 					}
@@ -710,7 +710,12 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 			List<string> names = new List<string>();
 			foreach (ConnectionStringSettings element in collection)
 			{
-				names.Add(element.Name);
+				// Entries inherited from machine.config are not the file's: the grid does not list
+				// them and they stay.
+				if (element.ElementInformation.Properties["name"].ValueOrigin != PropertyValueOrigin.Inherited)
+				{
+					names.Add(element.Name);
+				}
 			}
 			foreach (string name in names)
 			{
@@ -732,7 +737,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 						element = new ConnectionStringSettings(name, connectionstring, providerName);
 						collection.Add(element);
 					}
-					else if (element.ProviderName != providerName || element.ConnectionString != connectionstring)
+					else
 					{
 						element.ProviderName = providerName;
 						element.ConnectionString = connectionstring;
@@ -764,7 +769,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 					{
 						collection.Add(name, type, description);
 					}
-					else if (element.Type != type || element.Description != description)
+					else
 					{
 						element.Type = type;
 						element.Description = description;
@@ -795,7 +800,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 					{
 						collection.Add(name, description);
 					}
-					else if (element.Description != description)
+					else
 					{
 						element.Description = description;
 					}

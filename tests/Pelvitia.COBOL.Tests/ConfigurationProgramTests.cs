@@ -17,7 +17,7 @@ namespace Pelvitia.COBOL.Tests
     /// </summary>
     public class ConfigurationProgramTests : TestFolder
     {
-        private readonly MainForm form;
+        private MainForm form;
 
         private const string Config =
             "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<configuration>\n" +
@@ -231,6 +231,67 @@ namespace Pelvitia.COBOL.Tests
             Assert.True((bool)Call("AddNewEntryInfoFromEntryFile", ent));
             Assert.True((bool)Call("AddNewSqlInfoFromOdbcInfFile", inf));
             Assert.Equal(before, paths.Select(rows).ToArray());
+        }
+
+        /// <summary>Starts the form again, as the program is started with these arguments.</summary>
+        private void Start(params string[] args)
+        {
+            form.Dispose();
+            form = new MainForm(new[] { "program" }.Concat(args).ToArray());
+            form.Show();
+            Pump();
+        }
+
+        [Fact]
+        public void SavesNothingInheritedFromMachineConfig()
+        {
+            string file = Path.Combine(Dir, "app.config");
+            File.WriteAllText(file, Config);
+            Call("OpenConfigFile", file, false);
+            // The grid lists the file's own connection string, not machine.config's.
+            Assert.Equal(new[] { "pg" }, Table("connectionStringsNode").Rows.Cast<DataRow>().Select(r => (string)r["Name"]));
+            Call("Save");
+            Assert.Equal(1, Saved(file, "/configuration/connectionStrings").ChildNodes.Count);
+            Assert.Null(Saved(file, "/configuration/appSettings/@file"));
+        }
+
+        [Fact]
+        public void ReloadsAFileWithHiddenAppSettings()
+        {
+            string file = Path.Combine(Dir, "app.config");
+            File.WriteAllText(file, Config);
+            Start("/AppSettings-");
+            Call("OpenConfigFile", file, false);
+            // The file changes outside the program.
+            File.WriteAllText(file, Config.Replace("v1", "v2").Replace("out.txt", "other.txt"));
+            File.SetLastWriteTimeUtc(file, DateTime.UtcNow.AddMinutes(1));
+            Call("reloadMenuItem_Click", null, EventArgs.Empty);
+            Assert.Equal("other.txt", Table("environmentSettingsNode").Rows.Find("SYSOUT")["Value"]);
+            Call("Save");
+            Assert.Equal("v2", Saved(file, "/configuration/appSettings/add[@key='k1']/@value").Value);
+        }
+
+        [Fact]
+        public void SavesTheOpenedFileAfterWorkdir()
+        {
+            string file = Path.Combine(Dir, "app.config");
+            File.WriteAllText(file, Config);
+            Directory.CreateDirectory(Path.Combine(Dir, "wd"));
+            string cwd = Directory.GetCurrentDirectory();
+            try
+            {
+                // The relative input name resolves against the starting directory.
+                Directory.SetCurrentDirectory(Dir);
+                Start("app.config", "/Workdir:wd");
+                Call("AddNewSqlInfo", "SRV2", true);
+                Call("Save");
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(cwd);
+            }
+            Assert.NotNull(Saved(file, "//sqlSettings/serverList/server[@name='SRV2']"));
+            Assert.False(File.Exists(Path.Combine(Dir, "wd", "app.config")));
         }
     }
 }
