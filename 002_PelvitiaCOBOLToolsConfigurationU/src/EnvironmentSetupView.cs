@@ -84,6 +84,38 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
         }
 
         /// <summary>
+        /// Set while an edit begins: filling the editing control then changes no value.
+        /// </summary>
+        private bool beginningEdit;
+
+        /// <inheritdoc />
+        public override bool BeginEdit(bool selectAll)
+        {
+            this.beginningEdit = true;
+            try
+            {
+                return base.BeginEdit(selectAll);
+            }
+            finally
+            {
+                this.beginningEdit = false;
+            }
+        }
+
+        /// <summary>
+        /// Mono's grid raises no CurrentCellDirtyStateChanged when its editing control reports a
+        /// change, which .NET raises: on Mono it is raised here for a change made in an edit.
+        /// </summary>
+        public override void NotifyCurrentCellDirty(bool dirty)
+        {
+            base.NotifyCurrentCellDirty(dirty);
+            if (IsMono && dirty && !this.beginningEdit)
+            {
+                this.OnCurrentCellDirtyStateChanged(System.EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
         /// On Mono, leaving a row being added in which no edit began drops it, as .NET does.
         /// </summary>
         protected override bool SetCurrentCellAddressCore(int columnIndex, int rowIndex, bool setAnchorCellAddress, bool validateCurrentCell, bool throughMouseClick)

@@ -159,5 +159,31 @@ namespace Pelvitia.COBOL.Tests
                 Assert.Equal("Dsn=testdsn;uid=u1", dialog.ConnectionString);
             }
         }
+
+        private DataGridView Grid
+        {
+            get { return (DataGridView)typeof(MainForm).GetField("dataGridView1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form); }
+        }
+
+        /// <summary>Types text into a cell of the grid's current row through its editing control.</summary>
+        private void TypeInto(int column, string text)
+        {
+            Grid.CurrentCell = Grid.CurrentRow.Cells[column];
+            Grid.BeginEdit(true);
+            Grid.EditingControl.Text = text;
+            Pump();
+        }
+
+        [Fact]
+        public void AValueTypedIntoACellMarksTheFileChanged()
+        {
+            string file = Path.Combine(Dir, "app.config");
+            File.WriteAllText(file, Config);
+            Call("OpenConfigFile", file, false);
+            Grid.CurrentCell = Grid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells[0].Value == "SYSOUT").Cells[0];
+            TypeInto(1, "typed.txt");
+            // The title marks the file changed, and closing would ask whether to save it.
+            Assert.StartsWith(file + "* - ", form.Text);
+        }
     }
 }
