@@ -61,9 +61,16 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
                 base.OnUserAddedRow(e);
                 return;
             }
-            System.Data.DataRowView adding = this.BindingContext[this.DataSource, this.DataMember ?? string.Empty].Current as System.Data.DataRowView;
+            BindingManagerBase manager = this.BindingContext[this.DataSource, this.DataMember ?? string.Empty];
+            System.Data.DataRowView adding = manager.Current as System.Data.DataRowView;
             if (this.droppingNewRow || (adding != null && adding.IsNew))
             {
+                // Asked for the row for new records below the row being added (an edit in that
+                // row has ended): the added row is ended, which puts it into its table.
+                if (!this.droppingNewRow && manager.Position != this.CurrentCellAddress.Y)
+                {
+                    manager.EndCurrentEdit();
+                }
                 return;
             }
             base.OnUserAddedRow(e);

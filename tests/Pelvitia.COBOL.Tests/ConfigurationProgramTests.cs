@@ -165,6 +165,14 @@ namespace Pelvitia.COBOL.Tests
             get { return (DataGridView)typeof(MainForm).GetField("dataGridView1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form); }
         }
 
+        /// <summary>Selects one of the form's tree nodes, which shows its table in the grid.</summary>
+        private void SelectNode(string nodeField)
+        {
+            TreeView tree = (TreeView)typeof(MainForm).GetField("treeView1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+            tree.SelectedNode = (TreeNode)typeof(MainForm).GetField(nodeField, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+            Pump();
+        }
+
         /// <summary>Types text into a cell of the grid's current row through its editing control.</summary>
         private void TypeInto(int column, string text)
         {
@@ -184,6 +192,20 @@ namespace Pelvitia.COBOL.Tests
             TypeInto(1, "typed.txt");
             // The title marks the file changed, and closing would ask whether to save it.
             Assert.StartsWith(file + "* - ", form.Text);
+        }
+
+        [Fact]
+        public void ARowAddedAndTypedIsSavedAtOnce()
+        {
+            string file = Path.Combine(Dir, "app.config");
+            File.WriteAllText(file, Config);
+            Call("OpenConfigFile", file, false);
+            SelectNode("appSettingsNode");
+            Call("addEnvironmentVariableMenuItem_Click", null, EventArgs.Empty);
+            TypeInto(0, "Locale");
+            TypeInto(1, "en-GB");
+            Call("saveMenuItem_Click", null, EventArgs.Empty);
+            Assert.NotNull(Saved(file, "/configuration/appSettings/add[@key='Locale' and @value='en-GB']"));
         }
     }
 }
