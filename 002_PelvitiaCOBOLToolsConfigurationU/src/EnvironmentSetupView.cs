@@ -61,8 +61,9 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
                 base.OnUserAddedRow(e);
                 return;
             }
+            // An empty list has no current item: no row is being added to it.
             BindingManagerBase manager = this.BindingContext[this.DataSource, this.DataMember ?? string.Empty];
-            System.Data.DataRowView adding = manager.Current as System.Data.DataRowView;
+            System.Data.DataRowView adding = manager.Count == 0 ? null : manager.Current as System.Data.DataRowView;
             if (this.droppingNewRow || (adding != null && adding.IsNew))
             {
                 // Asked for the row for new records below the row being added (an edit in that

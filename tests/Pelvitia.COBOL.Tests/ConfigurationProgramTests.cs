@@ -195,6 +195,21 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
+        public void EditAddOnAnEmptyTableAddsARowThatIsSaved()
+        {
+            // The file has no entrySettings: Edit > Add Entry Settings adds the section and a row.
+            string file = Path.Combine(Dir, "app.config");
+            File.WriteAllText(file, Config.Replace("<entrySettings><add key=\"PROG1\" value=\"prog1.dll\" /></entrySettings>\n", ""));
+            Call("OpenConfigFile", file, false);
+            Call("addEntrySettingsMenuItem_Click", null, EventArgs.Empty);
+            TypeInto(0, "PROG2");
+            TypeInto(1, "prog2.dll");
+            Grid.EndEdit();
+            Call("saveMenuItem_Click", null, EventArgs.Empty);
+            Assert.NotNull(Saved(file, "//entrySettings/add[@key='PROG2' and @value='prog2.dll']"));
+        }
+
+        [Fact]
         public void ARowAddedAndTypedIsSavedAtOnce()
         {
             string file = Path.Combine(Dir, "app.config");
