@@ -44,7 +44,8 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
         private System.Data.DataRowView untouchedNewRow;
 
         /// <summary>
-        /// Set while an untouched row being added is dropped on Mono.
+        /// Set on Mono while a row is removed or an untouched row being added is dropped: the
+        /// current cell that moves then must not start another row.
         /// </summary>
         private bool droppingNewRow;
 
@@ -171,7 +172,21 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
                 System.Data.DataRowView item = dataGridViewRow.DataBoundItem as System.Data.DataRowView;
                 if (IsMono && item != null)
                 {
-                    item.Delete();
+                    EnvironmentSetupView view = (EnvironmentSetupView)this.DataGridView;
+                    view.droppingNewRow = true;
+                    try
+                    {
+                        item.Delete();
+                    }
+                    finally
+                    {
+                        view.droppingNewRow = false;
+                    }
+                    // A current cell moved onto the row for new records starts its row now.
+                    if (view.CurrentCell != null && view.CurrentCell.RowIndex == view.NewRowIndex)
+                    {
+                        view.OnUserAddedRow(new DataGridViewRowEventArgs(view.CurrentRow));
+                    }
                     return;
                 }
                 base.Remove(dataGridViewRow);

@@ -927,10 +927,11 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
             DataTable table = configDataSet.Tables.Add(MakeTableName(name));
             if (table != null)
             {
-                // Deleting any row marks the document dirty. Additions and edits are not tracked
-                // by this handler.
+                // Deleting any row marks the document dirty once the deletion is over, so that an
+                // auto save does not run while the row is removed. Additions and edits are not
+                // tracked by this handler.
                 table.RowDeleted += delegate {
-                    this.SetDirty(true);
+                    this.BeginInvoke(new MethodInvoker(delegate { this.SetDirty(true); }));
                 };
             }
             return table;

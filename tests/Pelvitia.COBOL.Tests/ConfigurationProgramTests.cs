@@ -222,5 +222,25 @@ namespace Pelvitia.COBOL.Tests
             Call("saveMenuItem_Click", null, EventArgs.Empty);
             Assert.NotNull(Saved(file, "/configuration/appSettings/add[@key='Locale' and @value='en-GB']"));
         }
+
+        [Fact]
+        public void WithAutoSaveADeletedRowIsWrittenAtOnce()
+        {
+            string file = Path.Combine(Dir, "app.config");
+            File.WriteAllText(file, Config.Replace("</serverList>", "<server name=\"SRV2\" type=\"odbc\" description=\"SRV2\" /></serverList>"));
+            typeof(MainForm).GetField("callFormArgs", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, new[] { "program", "/AutoSave" });
+            Call("CheckArguments");
+            Call("OpenConfigFile", file, false);
+            // The last row of the environment settings, then a server of the server list.
+            Grid.CurrentCell = Grid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells[0].Value == "SYSOUT").Cells[0];
+            Call("deleteRowContextMenuItem_Click", null, EventArgs.Empty);
+            Assert.Null(Saved(file, "//environmentSettings/add[@key='SYSOUT']"));
+            Assert.NotNull(Saved(file, "//environmentSettings/add[@key='@CBR_CSV_TYPE']"));
+            SelectNode("sqlServerListNode");
+            Grid.CurrentCell = Grid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells[0].Value == "SRV2").Cells[0];
+            Call("deleteRowContextMenuItem_Click", null, EventArgs.Empty);
+            Assert.Null(Saved(file, "//serverList/server[@name='SRV2']"));
+            Assert.NotNull(Saved(file, "//serverList/server[@name='SRV1']"));
+        }
     }
 }
