@@ -44,7 +44,8 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
         private System.Data.DataRowView untouchedNewRow;
 
         /// <summary>
-        /// Set while an untouched row being added is dropped on Mono.
+        /// Set on Mono while a row is removed or an untouched row being added is dropped: the
+        /// current cell that moves then must not start another row.
         /// </summary>
         private bool droppingNewRow;
 
@@ -61,9 +62,17 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
                 base.OnUserAddedRow(e);
                 return;
             }
-            System.Data.DataRowView adding = this.BindingContext[this.DataSource, this.DataMember ?? string.Empty].Current as System.Data.DataRowView;
+            // An empty list has no current item: no row is being added to it.
+            BindingManagerBase manager = this.BindingContext[this.DataSource, this.DataMember ?? string.Empty];
+            System.Data.DataRowView adding = manager.Count == 0 ? null : manager.Current as System.Data.DataRowView;
             if (this.droppingNewRow || (adding != null && adding.IsNew))
             {
+                // Asked for the row for new records below the row being added (an edit in that
+                // row has ended): the added row is ended, which puts it into its table.
+                if (!this.droppingNewRow && manager.Position != this.CurrentCellAddress.Y)
+                {
+                    manager.EndCurrentEdit();
+                }
                 return;
             }
             base.OnUserAddedRow(e);
@@ -81,6 +90,38 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
         {
             this.untouchedNewRow = null;
             base.OnCellBeginEdit(e);
+        }
+
+        /// <summary>
+        /// Set while an edit begins: filling the editing control then changes no value.
+        /// </summary>
+        private bool beginningEdit;
+
+        /// <inheritdoc />
+        public override bool BeginEdit(bool selectAll)
+        {
+            this.beginningEdit = true;
+            try
+            {
+                return base.BeginEdit(selectAll);
+            }
+            finally
+            {
+                this.beginningEdit = false;
+            }
+        }
+
+        /// <summary>
+        /// Mono's grid raises no CurrentCellDirtyStateChanged when its editing control reports a
+        /// change, which .NET raises: on Mono it is raised here for a change made in an edit.
+        /// </summary>
+        public override void NotifyCurrentCellDirty(bool dirty)
+        {
+            base.NotifyCurrentCellDirty(dirty);
+            if (IsMono && dirty && !this.beginningEdit)
+            {
+                this.OnCurrentCellDirtyStateChanged(System.EventArgs.Empty);
+            }
         }
 
         /// <summary>
@@ -131,7 +172,21 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
                 System.Data.DataRowView item = dataGridViewRow.DataBoundItem as System.Data.DataRowView;
                 if (IsMono && item != null)
                 {
-                    item.Delete();
+                    EnvironmentSetupView view = (EnvironmentSetupView)this.DataGridView;
+                    view.droppingNewRow = true;
+                    try
+                    {
+                        item.Delete();
+                    }
+                    finally
+                    {
+                        view.droppingNewRow = false;
+                    }
+                    // A current cell moved onto the row for new records starts its row now.
+                    if (view.CurrentCell != null && view.CurrentCell.RowIndex == view.NewRowIndex)
+                    {
+                        view.OnUserAddedRow(new DataGridViewRowEventArgs(view.CurrentRow));
+                    }
                     return;
                 }
                 base.Remove(dataGridViewRow);

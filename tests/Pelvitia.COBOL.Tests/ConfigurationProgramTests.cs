@@ -293,5 +293,87 @@ namespace Pelvitia.COBOL.Tests
             Assert.NotNull(Saved(file, "//sqlSettings/serverList/server[@name='SRV2']"));
             Assert.False(File.Exists(Path.Combine(Dir, "wd", "app.config")));
         }
+
+        private DataGridView Grid
+        {
+            get { return (DataGridView)typeof(MainForm).GetField("dataGridView1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form); }
+        }
+
+        /// <summary>Selects one of the form's tree nodes, which shows its table in the grid.</summary>
+        private void SelectNode(string nodeField)
+        {
+            TreeView tree = (TreeView)typeof(MainForm).GetField("treeView1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+            tree.SelectedNode = (TreeNode)typeof(MainForm).GetField(nodeField, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+            Pump();
+        }
+
+        /// <summary>Types text into a cell of the grid's current row through its editing control.</summary>
+        private void TypeInto(int column, string text)
+        {
+            Grid.CurrentCell = Grid.CurrentRow.Cells[column];
+            Grid.BeginEdit(true);
+            Grid.EditingControl.Text = text;
+            Pump();
+        }
+
+        [Fact]
+        public void AValueTypedIntoACellMarksTheFileChanged()
+        {
+            string file = Path.Combine(Dir, "app.config");
+            File.WriteAllText(file, Config);
+            Call("OpenConfigFile", file, false);
+            Grid.CurrentCell = Grid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells[0].Value == "SYSOUT").Cells[0];
+            TypeInto(1, "typed.txt");
+            // The title marks the file changed, and closing would ask whether to save it.
+            Assert.StartsWith(file + "* - ", form.Text);
+        }
+
+        [Fact]
+        public void EditAddOnAnEmptyTableAddsARowThatIsSaved()
+        {
+            // The file has no entrySettings: Edit > Add Entry Settings adds the section and a row.
+            string file = Path.Combine(Dir, "app.config");
+            File.WriteAllText(file, Config.Replace("<entrySettings><add key=\"PROG1\" value=\"prog1.dll\" /></entrySettings>\n", ""));
+            Call("OpenConfigFile", file, false);
+            Call("addEntrySettingsMenuItem_Click", null, EventArgs.Empty);
+            TypeInto(0, "PROG2");
+            TypeInto(1, "prog2.dll");
+            Grid.EndEdit();
+            Call("saveMenuItem_Click", null, EventArgs.Empty);
+            Assert.NotNull(Saved(file, "//entrySettings/add[@key='PROG2' and @value='prog2.dll']"));
+        }
+
+        [Fact]
+        public void ARowAddedAndTypedIsSavedAtOnce()
+        {
+            string file = Path.Combine(Dir, "app.config");
+            File.WriteAllText(file, Config);
+            Call("OpenConfigFile", file, false);
+            SelectNode("appSettingsNode");
+            Call("addEnvironmentVariableMenuItem_Click", null, EventArgs.Empty);
+            TypeInto(0, "Locale");
+            TypeInto(1, "en-GB");
+            Call("saveMenuItem_Click", null, EventArgs.Empty);
+            Assert.NotNull(Saved(file, "/configuration/appSettings/add[@key='Locale' and @value='en-GB']"));
+        }
+
+        [Fact]
+        public void WithAutoSaveADeletedRowIsWrittenAtOnce()
+        {
+            string file = Path.Combine(Dir, "app.config");
+            File.WriteAllText(file, Config.Replace("</serverList>", "<server name=\"SRV2\" type=\"odbc\" description=\"SRV2\" /></serverList>"));
+            Start("/AutoSave");
+            Call("OpenConfigFile", file, false);
+            // The last row of the environment settings, then a server of the server list.
+            Grid.CurrentCell = Grid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells[0].Value == "SYSOUT").Cells[0];
+            Call("deleteRowContextMenuItem_Click", null, EventArgs.Empty);
+            Assert.Null(Saved(file, "//environmentSettings/add[@key='SYSOUT']"));
+            Assert.NotNull(Saved(file, "//environmentSettings/add[@key='@CBR_CSV_TYPE']"));
+            SelectNode("sqlServerListNode");
+            Grid.CurrentCell = Grid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells[0].Value == "SRV2").Cells[0];
+            Call("deleteRowContextMenuItem_Click", null, EventArgs.Empty);
+            Assert.Null(Saved(file, "//serverList/server[@name='SRV2']"));
+            Assert.NotNull(Saved(file, "//serverList/server[@name='SRV1']"));
+        }
     }
 }
