@@ -62,10 +62,15 @@ namespace Pelvitia.COBOL.Tests
             return result;
         }
 
+        /// <summary>One of the form's own (private) fields.</summary>
+        private T Field<T>(string name)
+        {
+            return (T)typeof(MainForm).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+        }
+
         private DataTable Table(string nodeField)
         {
-            TreeNode node = (TreeNode)typeof(MainForm).GetField(nodeField, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-            return (DataTable)Call("GetTable", node.FullPath);
+            return (DataTable)Call("GetTable", Field<TreeNode>(nodeField).FullPath);
         }
 
         private XmlNode Saved(string file, string xpath)
@@ -75,18 +80,60 @@ namespace Pelvitia.COBOL.Tests
             return doc.SelectSingleNode(xpath);
         }
 
+        /// <summary>Writes app.config into the temp folder and opens it.</summary>
+        private string Open(string config)
+        {
+            string file = Path.Combine(Dir, "app.config");
+            File.WriteAllText(file, config);
+            Call("OpenConfigFile", file, false);
+            return file;
+        }
+
+        /// <summary>Starts the form again, as the program is started with these arguments.</summary>
+        private void Start(params string[] args)
+        {
+            form.Dispose();
+            form = new MainForm(new[] { "program" }.Concat(args).ToArray());
+            form.Show();
+            Pump();
+        }
+
+        private DataGridView Grid
+        {
+            get { return Field<DataGridView>("dataGridView1"); }
+        }
+
+        /// <summary>Makes the grid row of this key (or name) the current one.</summary>
+        private void SelectRow(string key)
+        {
+            Grid.CurrentCell = Grid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells[0].Value == key).Cells[0];
+        }
+
+        /// <summary>Selects one of the form's tree nodes, which shows its table in the grid.</summary>
+        private void SelectNode(string nodeField)
+        {
+            Field<TreeView>("treeView1").SelectedNode = Field<TreeNode>(nodeField);
+            Pump();
+        }
+
+        /// <summary>Types text into a cell of the grid's current row through its editing control.</summary>
+        private void TypeInto(int column, string text)
+        {
+            Grid.CurrentCell = Grid.CurrentRow.Cells[column];
+            Grid.BeginEdit(true);
+            Grid.EditingControl.Text = text;
+            Pump();
+        }
+
         [Fact]
         public void OpensEditsAndSavesAConfigurationFile()
         {
-            string file = Path.Combine(Dir, "app.config");
-            File.WriteAllText(file, Config);
-            Call("OpenConfigFile", file, false);
+            string file = Open(Config);
 
             Table("environmentSettingsNode").Rows.Find("SYSOUT")["Value"] = "changed.txt";
             Table("environmentSettingsNode").Rows.Add("NEWVAR", "new");
             // The grid shows the environment settings: its current row is deleted as the menu does.
-            DataGridView grid = (DataGridView)typeof(MainForm).GetField("dataGridView1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-            grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells[0].Value == "@CBR_CSV_TYPE").Cells[0];
+            SelectRow("@CBR_CSV_TYPE");
             Call("deleteRowContextMenuItem_Click", null, EventArgs.Empty);
             // A server added and removed again leaves the server list as it was.
             Call("AddNewSqlInfo", "SRV2", true);
@@ -163,10 +210,8 @@ namespace Pelvitia.COBOL.Tests
         [Fact]
         public void DeletedSectionsAreAbsentFromTheSavedFile()
         {
-            string file = Path.Combine(Dir, "app.config");
-            File.WriteAllText(file, Config.Replace("</serverList>",
+            string file = Open(Config.Replace("</serverList>",
                 "</serverList><sqlOptionInf><option name=\"OPT1\" description=\"OPT1\"><add key=\"@SQL_ODBC_CURSORS\" value=\"SQL_CUR_USE_DRIVER\" /></option></sqlOptionInf>"));
-            Call("OpenConfigFile", file, false);
 
             // The last SQL option goes; the server stays.
             Call("RemoveSqlOptionInfo", "OPT1");
@@ -186,12 +231,10 @@ namespace Pelvitia.COBOL.Tests
         [Fact]
         public void EditRenameRenamesTheSelectedServer()
         {
-            string file = Path.Combine(Dir, "app.config");
-            File.WriteAllText(file, Config);
-            Call("OpenConfigFile", file, false);
-            TreeView tree = (TreeView)typeof(MainForm).GetField("treeView1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-            ToolStripMenuItem rename = (ToolStripMenuItem)typeof(MainForm).GetField("renameMenuItem", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-            TreeNode server = ((TreeNode)typeof(MainForm).GetField("sqlServerListNode", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Nodes[0];
+            Open(Config);
+            TreeView tree = Field<TreeView>("treeView1");
+            ToolStripMenuItem rename = Field<ToolStripMenuItem>("renameMenuItem");
+            TreeNode server = Field<TreeNode>("sqlServerListNode").Nodes[0];
             tree.SelectedNode = server;
             tree.Focus();
             Pump();
@@ -213,12 +256,10 @@ namespace Pelvitia.COBOL.Tests
         [Fact]
         public void ExportsEntryAndOdbcInformationFilesThatImportBack()
         {
-            string file = Path.Combine(Dir, "app.config");
-            File.WriteAllText(file, Config.Replace("</sqlDefaultInf>",
+            Open(Config.Replace("</sqlDefaultInf>",
                 "</sqlDefaultInf><connectionScope><add key=\"@SQL_CONNECTION_SCOPE\" value=\"THREAD\" /></connectionScope>"));
-            Call("OpenConfigFile", file, false);
             Func<string, string> rows = path => string.Join(";", ((DataTable)Call("GetTable", path)).Rows.Cast<DataRow>().Select(r => string.Join("=", r.ItemArray)));
-            Func<string, string> node = field => ((TreeNode)typeof(MainForm).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).FullPath;
+            Func<string, string> node = field => Field<TreeNode>(field).FullPath;
             string[] paths = { node("entrySettingsNode"), node("sqlServerListNode"), node("sqlServerListNode") + "\\SRV1",
                 node("sqlDefaultInfNode"), node("sqlConnectionScopeNode") };
             string[] before = paths.Select(rows).ToArray();
@@ -233,21 +274,10 @@ namespace Pelvitia.COBOL.Tests
             Assert.Equal(before, paths.Select(rows).ToArray());
         }
 
-        /// <summary>Starts the form again, as the program is started with these arguments.</summary>
-        private void Start(params string[] args)
-        {
-            form.Dispose();
-            form = new MainForm(new[] { "program" }.Concat(args).ToArray());
-            form.Show();
-            Pump();
-        }
-
         [Fact]
         public void SavesNothingInheritedFromMachineConfig()
         {
-            string file = Path.Combine(Dir, "app.config");
-            File.WriteAllText(file, Config);
-            Call("OpenConfigFile", file, false);
+            string file = Open(Config);
             // The grid lists the file's own connection string, not machine.config's.
             Assert.Equal(new[] { "pg" }, Table("connectionStringsNode").Rows.Cast<DataRow>().Select(r => (string)r["Name"]));
             Call("Save");
@@ -258,10 +288,8 @@ namespace Pelvitia.COBOL.Tests
         [Fact]
         public void ReloadsAFileWithHiddenAppSettings()
         {
-            string file = Path.Combine(Dir, "app.config");
-            File.WriteAllText(file, Config);
             Start("/AppSettings-");
-            Call("OpenConfigFile", file, false);
+            string file = Open(Config);
             // The file changes outside the program.
             File.WriteAllText(file, Config.Replace("v1", "v2").Replace("out.txt", "other.txt"));
             File.SetLastWriteTimeUtc(file, DateTime.UtcNow.AddMinutes(1));
@@ -294,35 +322,11 @@ namespace Pelvitia.COBOL.Tests
             Assert.False(File.Exists(Path.Combine(Dir, "wd", "app.config")));
         }
 
-        private DataGridView Grid
-        {
-            get { return (DataGridView)typeof(MainForm).GetField("dataGridView1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form); }
-        }
-
-        /// <summary>Selects one of the form's tree nodes, which shows its table in the grid.</summary>
-        private void SelectNode(string nodeField)
-        {
-            TreeView tree = (TreeView)typeof(MainForm).GetField("treeView1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-            tree.SelectedNode = (TreeNode)typeof(MainForm).GetField(nodeField, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-            Pump();
-        }
-
-        /// <summary>Types text into a cell of the grid's current row through its editing control.</summary>
-        private void TypeInto(int column, string text)
-        {
-            Grid.CurrentCell = Grid.CurrentRow.Cells[column];
-            Grid.BeginEdit(true);
-            Grid.EditingControl.Text = text;
-            Pump();
-        }
-
         [Fact]
         public void AValueTypedIntoACellMarksTheFileChanged()
         {
-            string file = Path.Combine(Dir, "app.config");
-            File.WriteAllText(file, Config);
-            Call("OpenConfigFile", file, false);
-            Grid.CurrentCell = Grid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells[0].Value == "SYSOUT").Cells[0];
+            string file = Open(Config);
+            SelectRow("SYSOUT");
             TypeInto(1, "typed.txt");
             // The title marks the file changed, and closing would ask whether to save it.
             Assert.StartsWith(file + "* - ", form.Text);
@@ -332,9 +336,7 @@ namespace Pelvitia.COBOL.Tests
         public void EditAddOnAnEmptyTableAddsARowThatIsSaved()
         {
             // The file has no entrySettings: Edit > Add Entry Settings adds the section and a row.
-            string file = Path.Combine(Dir, "app.config");
-            File.WriteAllText(file, Config.Replace("<entrySettings><add key=\"PROG1\" value=\"prog1.dll\" /></entrySettings>\n", ""));
-            Call("OpenConfigFile", file, false);
+            string file = Open(Config.Replace("<entrySettings><add key=\"PROG1\" value=\"prog1.dll\" /></entrySettings>\n", ""));
             Call("addEntrySettingsMenuItem_Click", null, EventArgs.Empty);
             TypeInto(0, "PROG2");
             TypeInto(1, "prog2.dll");
@@ -346,9 +348,7 @@ namespace Pelvitia.COBOL.Tests
         [Fact]
         public void ARowAddedAndTypedIsSavedAtOnce()
         {
-            string file = Path.Combine(Dir, "app.config");
-            File.WriteAllText(file, Config);
-            Call("OpenConfigFile", file, false);
+            string file = Open(Config);
             SelectNode("appSettingsNode");
             Call("addEnvironmentVariableMenuItem_Click", null, EventArgs.Empty);
             TypeInto(0, "Locale");
@@ -360,17 +360,15 @@ namespace Pelvitia.COBOL.Tests
         [Fact]
         public void WithAutoSaveADeletedRowIsWrittenAtOnce()
         {
-            string file = Path.Combine(Dir, "app.config");
-            File.WriteAllText(file, Config.Replace("</serverList>", "<server name=\"SRV2\" type=\"odbc\" description=\"SRV2\" /></serverList>"));
             Start("/AutoSave");
-            Call("OpenConfigFile", file, false);
+            string file = Open(Config.Replace("</serverList>", "<server name=\"SRV2\" type=\"odbc\" description=\"SRV2\" /></serverList>"));
             // The last row of the environment settings, then a server of the server list.
-            Grid.CurrentCell = Grid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells[0].Value == "SYSOUT").Cells[0];
+            SelectRow("SYSOUT");
             Call("deleteRowContextMenuItem_Click", null, EventArgs.Empty);
             Assert.Null(Saved(file, "//environmentSettings/add[@key='SYSOUT']"));
             Assert.NotNull(Saved(file, "//environmentSettings/add[@key='@CBR_CSV_TYPE']"));
             SelectNode("sqlServerListNode");
-            Grid.CurrentCell = Grid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells[0].Value == "SRV2").Cells[0];
+            SelectRow("SRV2");
             Call("deleteRowContextMenuItem_Click", null, EventArgs.Empty);
             Assert.Null(Saved(file, "//serverList/server[@name='SRV2']"));
             Assert.NotNull(Saved(file, "//serverList/server[@name='SRV1']"));
