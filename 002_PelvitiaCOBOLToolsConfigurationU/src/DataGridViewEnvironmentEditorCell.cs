@@ -253,6 +253,17 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
       if (editor != null)
       {
         editor.SelectedIndexChanged -= new EventHandler(DropDownBox_SelectedIndexChanged);
+        // .NET's grid takes the editing control away, and the focus from it, when the edit ends or
+        // is cancelled; Mono's leaves it shown and typed into with no edit under it: it is hidden
+        // until the next edit.
+        if (EnvironmentSetupView.IsMono)
+        {
+          if (editor.ContainsFocus)
+          {
+            this.DataGridView.Focus();
+          }
+          editor.Visible = false;
+        }
       }
       base.DetachEditingControl();
     }

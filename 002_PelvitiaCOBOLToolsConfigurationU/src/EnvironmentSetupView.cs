@@ -10,7 +10,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
         /// <summary>
         /// Whether the program runs under Mono, whose grid needs the workarounds below.
         /// </summary>
-        private static readonly bool IsMono = System.Type.GetType("Mono.Runtime") != null;
+        internal static readonly bool IsMono = System.Type.GetType("Mono.Runtime") != null;
 
         /// <summary>
         /// Set while SelectionChanged is raised. Mono raises it again whenever the current cell
@@ -97,13 +97,21 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
         /// </summary>
         private bool beginningEdit;
 
-        /// <inheritdoc />
+        /// <summary>
+        /// Begins an edit. Mono's grid keeps the focus when an edit begins, where .NET's hands it
+        /// to the editing control, which on Mono is focused here.
+        /// </summary>
         public override bool BeginEdit(bool selectAll)
         {
             this.beginningEdit = true;
             try
             {
-                return base.BeginEdit(selectAll);
+                bool begun = base.BeginEdit(selectAll);
+                if (IsMono && begun && this.Focused)
+                {
+                    this.EditingControl.Focus();
+                }
+                return begun;
             }
             finally
             {
@@ -135,11 +143,13 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
                 this.untouchedNewRow = null;
                 if (added.IsNew)
                 {
-                    // Dropping it moves the current cell, which must not start another row.
+                    // The grid's own cancel drops it and puts the row for new records back, which
+                    // cancelling the item alone leaves out. Dropping it moves the current cell,
+                    // which must not start another row.
                     this.droppingNewRow = true;
                     try
                     {
-                        added.CancelEdit();
+                        this.CancelEdit();
                     }
                     finally
                     {

@@ -4,6 +4,7 @@ using System.Configuration;
 using System.Data;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 
 using Pelvitia.COBOL.Configuration;
@@ -449,15 +450,45 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 		{
 			// AcceptChanges can rebuild the grid's bound rows and lose the selection. The cell
 			// address is saved here and put back afterwards, so the user stays on the same cell.
+			// Mono's grid rebuilds them without RowsAdded, which gives each row its editors, and
+			// ends the cell's edit, which .NET's keeps: the rows get their editors again and the
+			// edit goes on, in the control typed into, with the caret where it was.
 			Point currentCell = dataGridView1.CurrentCellAddress;
+			bool editing = dataGridView1.IsCurrentCellInEditMode;
+			Control typing = editing ? dataGridView1.EditingControl : null;
+			while (typing != null && !typing.Focused)
+			{
+				typing = typing.Controls.Cast<Control>().FirstOrDefault(control => control.ContainsFocus);
+			}
+			ComboBox list = typing as ComboBox;
+			TextBoxBase text = typing as TextBoxBase;
+			int start = list != null ? list.SelectionStart : text != null ? text.SelectionStart : 0;
+			int length = list != null ? list.SelectionLength : text != null ? text.SelectionLength : 0;
 
 			configDataSet.AcceptChanges();
+			dataGridView1_RowsAdded(dataGridView1, new DataGridViewRowsAddedEventArgs(0, dataGridView1.RowCount));
 
 			// The stored address may no longer exist once deleted rows have been accepted, so it
 			// is checked before it is restored.
 			if (currentCell.X != -1 && currentCell.Y != -1 && dataGridView1.Rows[currentCell.Y] != null && dataGridView1.Rows[currentCell.Y].Cells[currentCell.X] != null)
 			{
 				dataGridView1.CurrentCell = dataGridView1.Rows[currentCell.Y].Cells[currentCell.X];
+				if (editing && !dataGridView1.IsCurrentCellInEditMode)
+				{
+					dataGridView1.BeginEdit(false);
+					if (typing != null)
+					{
+						typing.Select();
+						if (list != null)
+						{
+							list.Select(start, length);
+						}
+						if (text != null)
+						{
+							text.Select(start, length);
+						}
+					}
+				}
 			}
 		}
 

@@ -121,7 +121,18 @@ namespace Pelvitia.COBOL.Tests
         {
             Grid.CurrentCell = Grid.CurrentRow.Cells[column];
             Grid.BeginEdit(true);
-            Grid.EditingControl.Text = text;
+            // A key at a time, the first replacing the selected text.
+            for (int i = 1; i <= text.Length; i++)
+            {
+                Grid.EditingControl.Text = text.Substring(0, i);
+                Pump();
+            }
+        }
+
+        /// <summary>Presses a key that the grid handles itself (Return, Escape).</summary>
+        private void Press(Keys key)
+        {
+            Grid.GetType().GetMethod("ProcessDialogKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Grid, new object[] { key });
             Pump();
         }
 
@@ -330,6 +341,54 @@ namespace Pelvitia.COBOL.Tests
             TypeInto(1, "typed.txt");
             // The title marks the file changed, and closing would ask whether to save it.
             Assert.StartsWith(file + "* - ", form.Text);
+        }
+
+        [Fact]
+        public void WithAutoSaveAValueTypedIntoACellIsWrittenWhole()
+        {
+            Start("/AutoSave");
+            string file = Open(Config);
+            SelectRow("SYSOUT");
+            TypeInto(1, "/data/pay2026.dat");
+            Assert.Equal("/data/pay2026.dat", Saved(file, "//environmentSettings/add[@key='SYSOUT']/@value").Value);
+        }
+
+        [Fact]
+        public void AValueTypedInTheLastRowAfterTheRowForNewRecordsIsSaved()
+        {
+            Start("/AutoSave");
+            string file = Open(Config);
+            SelectRow("SYSOUT");
+            TypeInto(1, "a");
+            // Return ends the edit and moves on, to the row for new records, which starts a row;
+            // leaving it untouched drops that row.
+            Press(Keys.Return);
+            SelectRow("SYSOUT");
+            TypeInto(1, "typed.txt");
+            Assert.Equal("typed.txt", Saved(file, "//environmentSettings/add[@key='SYSOUT']/@value").Value);
+        }
+
+        [Fact]
+        public void AValueTypedAfterEscapeEndedTheEditIsSaved()
+        {
+            string file = Open(Config);
+            SelectRow("@CBR_CSV_TYPE");
+            Grid.CurrentCell = Grid.CurrentRow.Cells[1];
+            Grid.BeginEdit(true);
+            // Escape (which also closes an open choice list) reaches the grid and ends the edit.
+            Press(Keys.Escape);
+            // The cell's text clicked: an editor still shown there takes the click, else the cell
+            // does, which begins an edit.
+            System.Drawing.Rectangle cell = Grid.GetCellDisplayRectangle(1, Grid.CurrentRow.Index, false);
+            if (Grid.GetChildAtPoint(new System.Drawing.Point(cell.X + 2, cell.Y + cell.Height / 2), GetChildAtPointSkip.Invisible) == null)
+            {
+                Grid.BeginEdit(true);
+            }
+            // The keys typed go to the editor.
+            Assert.True(Grid.EditingControl.ContainsFocus);
+            Grid.EditingControl.Text = "MODE-1";
+            Call("saveMenuItem_Click", null, EventArgs.Empty);
+            Assert.Equal("MODE-1", Saved(file, "//environmentSettings/add[@key='@CBR_CSV_TYPE']/@value").Value);
         }
 
         [Fact]
