@@ -374,6 +374,11 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
                 {
                     if (this.EditorStyle == EnvironmentEditorStyle.Culture || this.EditorStyle == EnvironmentEditorStyle.TimeZone)
                     {
+                        if (this.DropDownBox.SelectedValue == null)
+                        {
+                            return null;
+                        }
+
                         return this.DropDownBox.SelectedValue.ToString();
                     }
 
@@ -772,13 +777,13 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
                 {
                     if (this.EditingControl is ComboBox)
                     {
-                        this.SetDropDownSelectedItem(previous, false);
+                        this.SetDropDownSelectedItem(previous, true);
                     }
                 }
             }
             catch (Exception ex)
             {
-                this.SetDropDownSelectedItem(previous, false);
+                this.SetDropDownSelectedItem(previous, true);
                 MessageBox.Show(
                     this,
                     ex.Message,
