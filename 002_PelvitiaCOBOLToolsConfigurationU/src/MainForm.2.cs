@@ -589,7 +589,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
             }
             this.SetDirty(true);
             this.ResetWaitCursor();
-            if (!onDataGridView)
+            if (!onDataGridView && (addedNode != null))
             {
                 this.treeView1.SelectedNode = addedNode;
                 addedNode.BeginEdit();
@@ -632,7 +632,7 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
             }
             this.SetDirty(true);
             this.ResetWaitCursor();
-            if (!onDataGridView)
+            if (!onDataGridView && (addedNode != null))
             {
                 this.treeView1.SelectedNode = addedNode;
                 addedNode.BeginEdit();
