@@ -202,6 +202,9 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 			Win32Native.EnumPorts(Win32Native.NULL, level, null, 0, out cbBuf, out pcReturned);
 
 			byte[] pPorts = new byte[cbBuf];
+			GCHandle pinHandle = GCHandle.Alloc(pPorts, GCHandleType.Pinned);
+			try
+			{
 			Win32Native.EnumPorts(Win32Native.NULL, level, pPorts, cbBuf, out cbBuf, out pcReturned);
 
 			Type portInfoType = typeof(Win32Native.PORT_INFO_1);
@@ -220,6 +223,11 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 				offset += increment;
 			}
 			return ports;
+			}
+			finally
+			{
+				pinHandle.Free();
+			}
 		}
 	}
 
