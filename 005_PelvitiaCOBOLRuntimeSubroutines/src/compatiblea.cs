@@ -1786,10 +1786,19 @@ namespace Pelvitia.COBOL.Runtime.Subroutines
 				if( cobfa.strec( zaFileHandle, 9, uint.MaxValue ) == -1 )
 				{
 					FileCommons.SetFileErrnoFromCobfa();
-					return 1;
+					// Nothing at or after record 0 means the file is empty, so the first record is 1.
+					if( cobfa.strec( zaFileHandle, 7, 0 ) != -1 )
+					{
+						cobfa.strec( zaFileHandle, 5, keyval );
+						return 1;
+					}
+					zaKeyval = 1;
 				}
-				// 再度IO#readに相当する呼び出しを行った状態に戻しながら最大値 + 1 を用意
-				zaKeyval = (int)cobfa.recnum() + 1;
+				else
+				{
+					// 再度IO#readに相当する呼び出しを行った状態に戻しながら最大値 + 1 を用意
+					zaKeyval = (int)cobfa.recnum() + 1;
+				}
 				// The result of restoring the position is not checked; the write goes ahead
 				// anyway.
 				cobfa.strec( zaFileHandle, 5, keyval );
