@@ -322,7 +322,7 @@ namespace Pelvitia.COBOL.Tools.DataConnection
         /// </summary>
         private void ShowErrorMessage(ODBC32Native.SQLHDBC hdbc)
         {
-            using (OdbcBuffer<char> buffSqlState = new OdbcBuffer<char>(5))
+            using (OdbcBuffer<char> buffSqlState = new OdbcBuffer<char>(6))
             {
                 using (OdbcBuffer<char> buffMessageBuff = new OdbcBuffer<char>(512))
                 {
@@ -422,12 +422,20 @@ namespace Pelvitia.COBOL.Tools.DataConnection
 
         private void refreshButton_Click(object sender, EventArgs e)
         {
-            this.dsnComboBox.Items.Clear();
-            EnumerateDataSources();
+            IsConnectionStringChanging = true;
+            try
+            {
+                this.dsnComboBox.Items.Clear();
+                EnumerateDataSources();
 
-            // Re-selects the current DSN in the new list. If it no longer exists, nothing is
-            // selected.
-            SelectDSN();
+                // Re-selects the current DSN in the new list. If it no longer exists, nothing is
+                // selected.
+                SelectDSN();
+            }
+            finally
+            {
+                IsConnectionStringChanging = false;
+            }
         }
 
         public override string HelpF1Keyword
