@@ -61,7 +61,7 @@ namespace Pelvitia.COBOL.Tools.DataConnection
 
             EnumerateProviders("SQLOLEDB");
             // A new builder is empty, so the default provider is preset.
-            if (connectionStringBuilder.ConnectionString == string.Empty)
+            if (connectionStringBuilder.ConnectionString == string.Empty && defaultProvider != null)
             {
                 connectionStringBuilder.Provider = defaultProvider.Name;
             }
