@@ -116,18 +116,20 @@ namespace Pelvitia.COBOL.Tools.DataConnection
                 attachDbFileRadioButton.Enabled = true;
             }
 
-            // A non-empty InitialCatalog selects the database mode even when AttachDBFilename is
-            // also set.
-            if (connectionStringBuilder.InitialCatalog != null && connectionStringBuilder.InitialCatalog != String.Empty)
-            {
-                selectDBRadioButton.Checked = true;
-                databaseComboBox.Text = connectionStringBuilder.InitialCatalog;
-            }
-            else if (connectionStringBuilder.AttachDBFilename != null && connectionStringBuilder.AttachDBFilename != String.Empty)
+            // A non-empty AttachDBFilename selects the attach mode, and InitialCatalog is then the
+            // logical name. The values are read first because checking a radio button clears them.
+            string attachDbFileName = connectionStringBuilder.AttachDBFilename;
+            string initialCatalog = connectionStringBuilder.InitialCatalog;
+            if (attachDbFileName != null && attachDbFileName != String.Empty)
             {
                 attachDbFileRadioButton.Checked = true;
-                attachDbFileTextBox.Text = this.connectionStringBuilder.AttachDBFilename;
-                logicalNameTextBox.Text = connectionStringBuilder.InitialCatalog;
+                attachDbFileTextBox.Text = attachDbFileName;
+                logicalNameTextBox.Text = initialCatalog;
+            }
+            else if (initialCatalog != null && initialCatalog != String.Empty)
+            {
+                selectDBRadioButton.Checked = true;
+                databaseComboBox.Text = initialCatalog;
             }
             else
             {
