@@ -198,6 +198,19 @@ namespace Pelvitia.COBOL.Runtime.SQL.Extension
             }
         }
 
+        //COM+コンテキストが同じトランザクションで実行中か確認する（コンテキストが無い場合はfalse）
+        private static bool yIsInContextTransaction(Transaction zaTransaction)
+        {
+            try
+            {
+                return ContextUtil.IsInTransaction && ContextUtil.SystemTransaction == zaTransaction;
+            }
+            catch (System.Runtime.InteropServices.COMException)
+            {
+                return false;
+            }
+        }
+
         //分散トランザクションに参加する
         //=>《Ado.netサブ・モジュール共通制御機能・yAttachToCurrentTransaction》 9.2
         public void yAdonetAttachToCurrentTransaction(SqlCnn zaSqlCnn)
@@ -213,7 +226,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.Extension
                     {
                         //ContextUtil.IsInTransaction == falseの場合は分散トランザクションに参加していない
                         //ContextUtil.SystemTransaction != Transaction.Current 違うトランザクションの処理設定する
-                        if (ContextUtil.IsInTransaction == false || ContextUtil.SystemTransaction != Transaction.Current)
+                        if (!yIsInContextTransaction(Transaction.Current))
                         {
                             // Enlisting is skipped when the COM+ context already runs in this same
                             // transaction, so the connection is not enlisted twice.
