@@ -12,10 +12,10 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl
 	{
 		private static readonly object classLocker = new Object();
 		/// <summary>
-		/// Bit flags recording which one-time checks have run; a "Checked" bit is set before the
-		/// check itself, so a failing check is never retried.
+		/// Bit flags recording which one-time checks have run; a "Checked" bit is set once the
+		/// check itself has run, so a failing check is never retried.
 		/// </summary>
-		private static State state = State.InitialState;
+		private static volatile State state = State.InitialState;
 		private static Type roleEnvironmentClass = null;
 		private static AzureStorageAPIWrapper azureStorageAPIWrapper = null;
 
@@ -80,13 +80,10 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl
 					{
 						if ((state & State.IsInAzureChecked) == 0)
 						{
-							// The checked bit is set before CheckIsInAzure runs, so an exception
-							// there leaves IsInAzure false for good.
-							state |= State.IsInAzureChecked;
-							if (CheckIsInAzure())
-							{
-								state |= State.IsInAzure;
-							}
+							// The checked bit is set together with the result once CheckIsInAzure
+							// has run, so a failing check leaves IsInAzure false for good.
+							bool isInAzure = CheckIsInAzure();
+							state |= isInAzure ? (State.IsInAzureChecked | State.IsInAzure) : State.IsInAzureChecked;
 						}
 					}
 				}
@@ -181,7 +178,6 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl
 			{
 				if ((state & checkedFlag) == 0)
 				{
-					state |= checkedFlag;
 					try
 					{
 						Assembly azureAssembly =
@@ -195,6 +191,7 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl
 					{
 						type = null;
 					}
+					state |= checkedFlag;
 				}
 			}
 		}
