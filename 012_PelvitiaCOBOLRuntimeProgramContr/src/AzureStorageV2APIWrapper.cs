@@ -42,9 +42,8 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl
                 // TimeSpan.
                 blobRequestOptions.ServerTimeout = new TimeSpan?(TimeSpan.FromSeconds(timeout));
             }
-            // OpenWrite does not truncate, so an existing file longer than the blob keeps its
-            // trailing bytes.
-            using (Stream outputStream = File.OpenWrite(localFilePath))
+            // FileMode.Create truncates an existing file, so only the blob content remains.
+            using (Stream outputStream = new FileStream(localFilePath, FileMode.Create, FileAccess.Write, FileShare.None))
             {
                 cloudBlob.DownloadToStream(outputStream, null, blobRequestOptions, null);
             }
