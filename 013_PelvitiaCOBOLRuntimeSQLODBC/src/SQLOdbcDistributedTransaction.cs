@@ -116,8 +116,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ODBC
                         {
                             // マネージドトランザクション接続状態、かつ、
                             // 接続済みマネージドトランザクションと現行トランザクションが同一の時
-                            if ((System.EnterpriseServices.ContextUtil.IsInTransaction == true)
-                            && (System.EnterpriseServices.ContextUtil.SystemTransaction == System.Transactions.Transaction.Current))
+                            if (yIsInManagedTransaction())
                             {
                                 // 分散トランザクションへ接続済みの為、何もせず復帰
                             }
@@ -175,6 +174,24 @@ namespace Pelvitia.COBOL.Runtime.SQL.ODBC
                 }
             }
             return 0;
+        }
+
+        /// <summary>
+        /// マネージドトランザクション接続状態、かつ、現行トランザクションと同一かの判定
+        /// </summary>
+        /// <returns></returns>
+        private static bool yIsInManagedTransaction()
+        {
+            try
+            {
+                return (System.EnterpriseServices.ContextUtil.IsInTransaction == true)
+                    && (System.EnterpriseServices.ContextUtil.SystemTransaction == System.Transactions.Transaction.Current);
+            }
+            catch (COMException)
+            {
+                // COM+コンテキスト外
+                return false;
+            }
         }
 
         /// <summary>
