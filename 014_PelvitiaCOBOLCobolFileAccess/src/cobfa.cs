@@ -382,13 +382,13 @@ namespace Pelvitia.COBOL.CobolFileAccess
                             {
                                 if (keyinfo == null)
                                 {
-                                    pt_key_ptr = IntPtr.Zero;
+                                    // A missing descriptor is sent as a null pointer; its slot stays unused.
                                 }
                                 else
                                 {
                                     Marshal.StructureToPtr(keyinfo, pt_key_ptr, false);
                                 }
-                                local_fa_keylist.kl_key_ptr[count] = pt_key_ptr;
+                                local_fa_keylist.kl_key_ptr[count] = keyinfo == null ? IntPtr.Zero : pt_key_ptr;
                                 // Each descriptor takes size bytes, so descriptor n starts at base
                                 // + n * size; with size 100, the third key sits at base + 200.
                                 pt_key_ptr = (IntPtr)((long)pt_key_ptr + size);
@@ -439,13 +439,13 @@ namespace Pelvitia.COBOL.CobolFileAccess
                             {
                                 if (keyinfo == null)
                                 {
-                                    pt_key_ptr = IntPtr.Zero;
+                                    // A missing descriptor is sent as a null pointer; its slot stays unused.
                                 }
                                 else
                                 {
                                     Marshal.StructureToPtr(keyinfo, pt_key_ptr, false);
                                 }
-                                local_fa_keylist.kl_key_ptr[count] = pt_key_ptr;
+                                local_fa_keylist.kl_key_ptr[count] = keyinfo == null ? IntPtr.Zero : pt_key_ptr;
                                 // Addresses fit in 32 bits in a 32-bit process, so int arithmetic
                                 // is enough here.
                                 pt_key_ptr = (IntPtr)((int)pt_key_ptr + size);
