@@ -237,7 +237,7 @@ namespace Pelvitia.COBOL.Configuration
         /// <param name="key">the key of the element to retrieve.</param>
         public EntryKeyValueElement Get(string key)
         {
-            return (EntryKeyValueElement)base[key];
+            return (EntryKeyValueElement)base.BaseGet(key);
         }
 
         /// <summary>
