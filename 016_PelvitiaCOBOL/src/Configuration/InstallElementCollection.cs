@@ -87,7 +87,7 @@ namespace Pelvitia.COBOL.Configuration
 
         public InstallElement Get(string key)
         {
-            return (InstallElement)base[key];
+            return (InstallElement)base.BaseGet(key);
         }
 
         /// <summary>
