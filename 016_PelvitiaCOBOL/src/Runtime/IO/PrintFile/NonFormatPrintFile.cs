@@ -609,8 +609,10 @@ namespace Pelvitia.COBOL.Runtime.IO.PrintFile
 
                 case FiscVPrinterType.TVFS: // 3
                     // at_localfn is null if its conversion failed, in which case errtype is
-                    // ZCCNVERR. For TVFS and UserDefined this call then throws before that error
-                    // is reported. The same applies to the lookup in the None case.
+                    // ZCCNVERR. For TVFS and UserDefined the routing is then skipped so that error
+                    // is reported. The lookup in the None case is still made with the null name.
+                    if (at_localfn == null)
+                        break;
                     output_backend = ychklwpr(zaili.ILIRCBA, at_localfn, at_localfn.Length, cconnectkind);
 
                     if (output_backend == ZCLW || output_backend == ZCPTXT)
@@ -629,6 +631,8 @@ namespace Pelvitia.COBOL.Runtime.IO.PrintFile
                     break;
 
                 case FiscVPrinterType.UserDefined: // 4
+                    if (at_localfn == null)
+                        break;
                     output_backend = ychklwpr(zaili.ILIRCBA, at_localfn, at_localfn.Length, cconnectkind);
 
                     if (output_backend == ZCLW || output_backend == ZCPTXT)
@@ -746,16 +750,16 @@ namespace Pelvitia.COBOL.Runtime.IO.PrintFile
 
             for (count = 0; count < zaacnaml; count++)
             {
-                // Reads count + 1, count + 2 and count + 3 without checking the length, so a value
-                // ending in a lone comma or in a partial INF( can read past the end of the string.
+                // Reads count + 1, count + 2 and count + 3 only when they lie within the length,
+                // so a value ending in a lone comma or in a partial INF( is not matched.
                 // In the ",,INF(name)" string built by the caller, the section name is collected
                 // here.
-                if (zaacnama[count] == ',' && zaacnama[count + 1] == ',')
+                if (zaacnama[count] == ',' && count + 1 < zaacnaml && zaacnama[count + 1] == ',')
                 {
                     count += 2;
                     for (; count < zaacnaml; count++)
                     {
-                        if (zaacnama[count] == 'I' && zaacnama[count + 1] == 'N'
+                        if (count + 3 < zaacnaml && zaacnama[count] == 'I' && zaacnama[count + 1] == 'N'
                             && zaacnama[count + 2] == 'F' && zaacnama[count + 3] == '(')
                         {
                             count += 4;
