@@ -1185,9 +1185,9 @@ namespace Pelvitia.COBOL.Runtime.IO.PrintFile {
 				if((this.fm2flag4 & 0x10) == 0 ) {
 					this.fp1grp = zaxecia.xecigpid;
 				} else {
-					// A numeric group is returned as four digits. For example, 37 becomes "0037".
-					// Only the first four bytes are copied back.
-					byte[]	wkdat = zaili.ILILIAA.LIAENCODING_X.GetBytes( zaxecia.xecignum.ToString( "d4" ) );
+					// A numeric group is returned as a binary 32-bit number, in the byte order it
+					// was read in. Only the first four bytes are copied back.
+					byte[]	wkdat = System.BitConverter.GetBytes( zaxecia.xecignum );
 					ByteBlock.Copy( this.fp1grp.Block, this.fp1grp.Offset, wkdat, 0, 4);
 				}
 			}
