@@ -787,12 +787,12 @@ namespace Pelvitia.COBOL.Runtime.IO.PrintFile
                 {
                     case 'L':       // [FACT]LPI
                         nc++;
-                        if (zapFCB[nc] != 'P')
+                        if (zapFCB.Length <= nc || zapFCB[nc] != 'P')
                         {
                             return (-1);
                         }
                         nc++;
-                        if (zapFCB[nc] != 'I')
+                        if (zapFCB.Length <= nc || zapFCB[nc] != 'I')
                         {
                             return (-1);
                         }
@@ -802,7 +802,7 @@ namespace Pelvitia.COBOL.Runtime.IO.PrintFile
                         }
 
                         nc++;
-                        if (zapFCB[nc] != '(')
+                        if (zapFCB.Length <= nc || zapFCB[nc] != '(')
                         {
                             return (-1);
                         }
@@ -849,7 +849,7 @@ namespace Pelvitia.COBOL.Runtime.IO.PrintFile
                         break;
 
                     case 'S':       // [FACT]SIZE
-                        if (zapFCB[nc + 1] != 'I' || zapFCB[nc + 2] != 'Z' || zapFCB[nc + 3] != 'E')
+                        if (zapFCB.Length <= nc + 3 || zapFCB[nc + 1] != 'I' || zapFCB[nc + 2] != 'Z' || zapFCB[nc + 3] != 'E')
                         {
                             return (-1);
                         }
@@ -858,7 +858,7 @@ namespace Pelvitia.COBOL.Runtime.IO.PrintFile
                         {
                             return (-1);
                         }
-                        if (zapFCB[nc] != '(')
+                        if (zapFCB.Length <= nc || zapFCB[nc] != '(')
                         {
                             return (-1);
                         }
@@ -878,7 +878,7 @@ namespace Pelvitia.COBOL.Runtime.IO.PrintFile
                         break;
 
                     case 'F':       // [FACT]FORM
-                        if (zapFCB[nc + 1] != 'O' || zapFCB[nc + 2] != 'R' || zapFCB[nc + 3] != 'M')
+                        if (zapFCB.Length <= nc + 3 || zapFCB[nc + 1] != 'O' || zapFCB[nc + 2] != 'R' || zapFCB[nc + 3] != 'M')
                         {
                             return (-1);
                         }
@@ -887,7 +887,7 @@ namespace Pelvitia.COBOL.Runtime.IO.PrintFile
                         {
                             return (-1);
                         }
-                        if (zapFCB[nc] != '(')
+                        if (zapFCB.Length <= nc || zapFCB[nc] != '(')
                         {
                             return (-1);
                         }
