@@ -1260,7 +1260,7 @@ namespace Pelvitia.COBOL.Runtime.IO.RecordFile
 			// After a START with the reverse option, reads continue in reverse order.
 			if(((FWAvk)fm1fwa).fwksdbrv == "RVSD")
 			{ 
-				rdcd = rdcd | 0x00002000;
+				rdcd = (rdcd & ~0x00004000u) | 0x00002000;
 			}
 			// Bits 0x06 of fm1stprm[1] both set selects one read option. Bit 0x04 alone selects a
 			// different one.
