@@ -900,14 +900,19 @@ namespace Pelvitia.COBOL.Runtime.IO.RecordFile
 			if (fsyldrl > fm1crecl)
 			{
 				// For code 0 or 1 with bit 0x80 of fs2raflg set, the record is filled with the
-				// two-byte blank in pairs. Example: fm2maxrl 10 and a read length of 7 give writes
-				// at offsets 7–8 and 9–10, so one byte beyond the record is written when the gap
-				// is odd.
+				// two-byte blank in pairs. Example: fm2maxrl 10 and a read length of 7 give a pair
+				// at offsets 7–8 and a single-byte blank at offset 9, so nothing is written beyond
+				// the record when the gap is odd.
 				if (((zaili.ILILIAA.LIACODE) == 0 || (zaili.ILILIAA.LIACODE) == 1) && (fs2raflg & 0x80) == 0x80)
 				{
 					fsytblen = 0;
 					do
 					{
+						if (fsytblen + 1 == (fsyldrl - fm1crecl))
+						{
+							fm1record.Block[fm1record.Offset + fm1crecl + fsytblen] = zaili.ILILIAA.LIABLKX[0];
+							break;
+						}
 						fm1record.Block[fm1record.Offset + fm1crecl + fsytblen + 0] = zaili.ILILIAA.LIABLKN[0];
 						fm1record.Block[fm1record.Offset + fm1crecl + fsytblen + 1] = zaili.ILILIAA.LIABLKN[1];
 						fsytblen += 2;
