@@ -548,12 +548,15 @@ namespace Pelvitia.COBOL.Runtime.Intrinsics
                 }
             }
 
-            // The unused high bytes of zax stay zero, so a result shorter than 8 bytes is not
-            // sign-extended into the Int64.
+            // The unused high bytes of zax take the sign of the result, so a result shorter than
+            // 8 bytes is sign-extended into the Int64.
             Int16 zadl = (Int16)zadlen;
             zadl >>= 1;
             for (zw = 0; zw < zadl; zw++)
                 System.Buffer.BlockCopy(BitConverter.GetBytes((UInt16)zawf.b[zw]), 0, zax, 2 * zw, 2);
+            if ((zawf.b[11] & 0x8000u) != 0)
+                for (zw = 2 * zadl; zw < 8; zw++)
+                    zax[zw] = 0xff;
             zad = BitConverter.ToInt64(zax, 0);
         }
         //--------------------------------------------------------------------------
