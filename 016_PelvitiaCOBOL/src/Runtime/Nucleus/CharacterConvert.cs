@@ -192,13 +192,14 @@ namespace Pelvitia.COBOL.Runtime.Nucleus
                         );
                         if ((customizedFlag & ZCJAPAN) != 0)
                         {
-                            // The loop advances by 2 per filler pair, so an odd pad length writes
-                            // one byte past the pad area.
+                            // The loop advances by 2 per filler pair, so an odd pad length ends
+                            // with only the first filler byte.
                             for (int i2 = 0; i2 < zvrcvlen - zvsndlen; i2++)
                             {
                                 cmacnsobuf[cmacnsooffset + i2] = fillerChar2Bytes[0];
                                 i2++;
-                                cmacnsobuf[cmacnsooffset + i2] = fillerChar2Bytes[1];
+                                if (i2 < zvrcvlen - zvsndlen)
+                                    cmacnsobuf[cmacnsooffset + i2] = fillerChar2Bytes[1];
                             }
                         }
                         else
@@ -223,7 +224,8 @@ namespace Pelvitia.COBOL.Runtime.Nucleus
                             {
                                 cmacnsobuf[cmacnsooffset + zvsndlen + i2] = fillerChar2Bytes[0];
                                 i2++;
-                                cmacnsobuf[cmacnsooffset + zvsndlen + i2] = fillerChar2Bytes[1];
+                                if (i2 < zvrcvlen - zvsndlen)
+                                    cmacnsobuf[cmacnsooffset + zvsndlen + i2] = fillerChar2Bytes[1];
                             }
                         }
                         else
