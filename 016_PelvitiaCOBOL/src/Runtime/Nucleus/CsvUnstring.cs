@@ -604,10 +604,10 @@ namespace Pelvitia.COBOL.Runtime.Nucleus
 					} /* 分割されたデータあり */
 					if ((zaunstref.zgentrya [ 0 ] & ZCBYFORM) != 0)
 					{ /* 文字集合規定渡し */
-						// In the national fill, an odd byte count is first evened out with one
-						// single-byte blank, so that the two-byte blanks stay aligned on character
-						// boundaries.
-						if ((ilnen % 2) != 0)
+						// In the national fill, an odd byte count that is shorter than the field is
+						// first evened out with one single-byte blank, so that the two-byte blanks
+						// stay aligned on character boundaries.
+						if ((ilnen % 2) != 0 && ilnen < zaunstref.zgrcvadr.Length)
 						{ /* 文字数が奇数 */
 							zaunstref.zgrcvadr.Block[zaunstref.zgrcvadr.Offset + ilnen] = zaunstref.zgchar.chblka;
 							ilnen += 1;
