@@ -809,9 +809,9 @@ namespace Pelvitia.COBOL.Runtime.Nucleus
                         {
                             dworknum = dworknum * ZCFLTTBL[(Int16)((tjjsu % 10) - 1)];
                         }
-                        if ((tjjsu / 10) != 0)
+                        if (((tjjsu / 10) % 10) != 0)
                         {
-                            dworknum = dworknum * ZCPWTB10[(Int16)((tjjsu / 10) - 1)];
+                            dworknum = dworknum * ZCPWTB10[(Int16)(((tjjsu / 10) % 10) - 1)];
                         }
                         if ((tjjsu / 100) != 0)
                         {
@@ -824,9 +824,9 @@ namespace Pelvitia.COBOL.Runtime.Nucleus
                         {
                             dworknum = dworknum / ZCFLTTBL[(Int16)((-tjjsu % 10) - 1)];
                         }
-                        if ((-tjjsu / 10) != 0)
+                        if (((-tjjsu / 10) % 10) != 0)
                         {
-                            dworknum = dworknum / ZCPWTB10[(Int16)((-tjjsu / 10) - 1)];
+                            dworknum = dworknum / ZCPWTB10[(Int16)(((-tjjsu / 10) % 10) - 1)];
                         }
                         if ((-tjjsu / 100) != 0)
                         {
