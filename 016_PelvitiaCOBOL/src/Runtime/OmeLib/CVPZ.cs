@@ -95,7 +95,7 @@ namespace Pelvitia.COBOL.Runtime.OmeLib
             {
                 work = (byte)(((int)OPD2[POS2] & 0x0F) << 4);
                 POS2--;
-                OPD1[POS1] |= work;
+                OPD1[POS1] = (byte)((OPD1[POS1] & 0x0F) | work);
                 OPD1_N--;
                 POS1--;
             }
