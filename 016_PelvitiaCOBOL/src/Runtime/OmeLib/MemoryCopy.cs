@@ -595,10 +595,14 @@ namespace Pelvitia.COBOL.Runtime.OmeLib
                 return;
             }
 
-            // Only source lengths 0, 2, 4 and 8 copy data; any other length skips the copy but
+            // Only source lengths 0, 1, 2, 4 and 8 copy data; any other length skips the copy but
             // still pads as if SrcLeng bytes had been written.
             switch (SrcLeng)
             {
+                case 1:
+                    DestArray[DestOfs] = (byte)(SrcChar);
+                    break;
+
                 case 2:
                     DestArray[DestOfs] = (byte)(SrcChar);
                     // A target shorter than the source keeps only its leading low-order bytes and
