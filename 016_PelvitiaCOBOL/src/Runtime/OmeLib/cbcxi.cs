@@ -450,7 +450,7 @@ namespace Pelvitia.COBOL.Runtime.OmeLib {
                         }
                         PP--;
                         QQ--;
-                        RESLT = unchecked((sbyte)(OPD2[PP] - OPD3[QQ]));
+                        RESLT = OPD2[PP] - OPD3[QQ];
                         if ( INT2 == OPD3_L ) {
                             QQ = OPD3_OFS;
                             INT2 = 0;
