@@ -38,6 +38,9 @@ namespace Pelvitia.COBOL.Runtime.OmeLib
 
                 if (sgn1 != sgn2)
                 {
+                    // Plus and minus zero compare equal.
+                    if ((i >> 4) == 0 && (imm3 >> 4) == 0)
+                        return 0;
                     // With unequal signs, the smaller mapped code ranks as the greater value.
                     if (sgn1 < sgn2)
                         return 1;
