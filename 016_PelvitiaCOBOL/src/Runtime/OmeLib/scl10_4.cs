@@ -25,12 +25,12 @@ namespace Pelvitia.COBOL.Runtime.OmeLib
             WK_LOW = CONVCOB.ConvCobolToI8_HL(WK_AREA, 0, 16, false);
             WK_HIGH = CONVCOB.ConvCobolToI8_HL(WK_AREA, 0, 16, true);
 
-            // The 10..13 range multiplies by 1 << SCALE, a power of two, unlike the power-of-ten
-            // factors used in the other ranges.
+            // The 10..13 range multiplies by 10^9, the same power-of-ten factor as the 14..18
+            // range.
             if (SCALE >= 10 & SCALE <= 13)
             {
                 // The argument order here is (HIGH, LOW), reversed from the first MLTB5 call.
-                WK_LOW2 = 1 << SCALE;
+                WK_LOW2 = 1000000000;
                 WK_HIGH2 = 0;
                 mltb.MLTB5(WK_HIGH, WK_LOW, WK_LOW2, WK_HIGH2, OPD1, OPD1_OFS, OPD1_L);
             }
