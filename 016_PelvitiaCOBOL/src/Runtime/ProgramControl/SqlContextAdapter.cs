@@ -72,13 +72,16 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl {
         }
     }
     /// <summary>
-    /// Uses the same method found for the string overload.
+    /// Looks up the Send overload that accepts a reader on the current pipe.
     /// </summary>
     public static void SendToSqlPipe(SqlDataReader reader) {
         if (sqlPipeProp != null && sendMethod != null) {
             object zap = sqlPipeProp.GetValue(null, null);
             if (zap != null) {
-                sendMethod.Invoke(zap, new object[] { reader });
+                MethodInfo readerSend = zap.GetType().GetMethod("Send", new Type[] { typeof(SqlDataReader) });
+                if (readerSend != null) {
+                    readerSend.Invoke(zap, new object[] { reader });
+                }
             }
         }
     }
