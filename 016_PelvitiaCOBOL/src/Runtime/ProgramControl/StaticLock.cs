@@ -26,8 +26,8 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl
         public  const int LKETMOUT =     -1; // Timeout error code - only for User lock request
         public  const int LKEOTHER =     -2; // Error code - only for User lock and unlock request
         /// <summary>
-        /// Lock indexes 0 to 70; the array built below has 70 slots (0 to 69), so index 70 is
-        /// outside it and raises IndexOutOfRangeException.
+        /// Lock indexes 0 to 70; the array built below has 71 slots (0 to 70), one for each
+        /// index.
         /// </summary>
         public  const int LKY0000     =0;
 		public  const int LKY0001    =1;
@@ -107,13 +107,13 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl
         private StaticLock() { }
 
         /// <summary>
-        /// Builds the 70 mutexes for PCBWSSYC; none is owned at creation, so the first WaitOne on
+        /// Builds the 71 mutexes for PCBWSSYC; none is owned at creation, so the first WaitOne on
         /// any index succeeds at once.
         /// </summary>
         internal static System.Threading.Mutex[] InitializeStaticLock()
         {
-            System.Threading.Mutex[] SSYC = new System.Threading.Mutex [70]; // array of Mutex for lock
-            for (int i=0; i < 70; i++)
+            System.Threading.Mutex[] SSYC = new System.Threading.Mutex [zgmaxkey + 1]; // array of Mutex for lock
+            for (int i=0; i <= zgmaxkey; i++)
             {
                 SSYC[i] = new System.Threading.Mutex(initiallyOwned: false);
             }
@@ -260,9 +260,9 @@ namespace Pelvitia.COBOL.Runtime.ProgramControl
                 }
                 case StaticLock.SLKDESTROY:// destroy mutex class
                 {
-                    // Closes all 70 mutexes and sets them to null; after this any lock request on
+                    // Closes all mutexes and sets them to null; after this any lock request on
                     // this PCB fails with a NullReferenceException.
-                    for (int _i = 0; _i<70; _i++)
+                    for (int _i = 0; _i<zapcbref.PCBWSSYC.Length; _i++)
                     {
                         zapcbref.PCBWSSYC[_i].Close();
                         zapcbref.PCBWSSYC[_i]=null;
