@@ -560,9 +560,10 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET {
                     return;
                 }
                 // Enum.IsDefined compares names case-sensitively, while the Parse below ignores
-                // case. optionstr is not upper-cased here, so a value must be written exactly as a
-                // member name to be matched. When it names no member, this method begins no
+                // case. optionstr is upper-cased here, as in ysetcopt, so a value in any case is
+                // matched. When it names no member, this method begins no
                 // transaction and atsSqlTran keeps its previous value.
+                optionstr = optionstr.ToUpper();
                 if (Enum.IsDefined(typeof(ISOLATION_Value), optionstr)) {
                     IsolationLevel il =
                         (IsolationLevel)Enum.Parse(typeof(ISOLATION_Value), optionstr, true);
