@@ -57,7 +57,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
             sqlDbTypes.Add("smallmoney", SqlDbType.SmallMoney);
             sqlDbTypes.Add("text", SqlDbType.Text);
             sqlDbTypes.Add("timestamp", SqlDbType.Timestamp);
-            sqlDbTypes.Add("time", SqlDbType.Timestamp);
+            sqlDbTypes.Add("time", SqlDbType.Time);
             sqlDbTypes.Add("tinyint", SqlDbType.TinyInt);
             sqlDbTypes.Add("udt", SqlDbType.Udt);
             sqlDbTypes.Add("uniqueidentifier", SqlDbType.UniqueIdentifier);
@@ -206,7 +206,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
 
                   bool isOutput = dr.GetBoolean(dr.GetOrdinal("is_output"));
                   int ordinal = dr.GetInt32(dr.GetOrdinal("ordinal"));
-                  if (isOutput) {
+                  if (isOutput && ordinal != 0) {
                      // SQL Server OUTPUT parameters also accept input, so InputOutput rather than
                      // Output keeps any value the caller supplies.
                      p.Direction = ParameterDirection.InputOutput;
@@ -315,7 +315,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
                   int ordinal = dr.GetInt32(dr.GetOrdinal("ordinal"));
                   // OUTPUT parameters also accept input, so they become InputOutput. parameter_id
                   // 0 is a function's return value.
-                  if (isOutput) {
+                  if (isOutput && ordinal != 0) {
                      p.Direction = ParameterDirection.InputOutput;
                   }
                   else if (ordinal == 0) {
@@ -413,7 +413,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
                   int ordinal = dr.GetInt32(dr.GetOrdinal("ordinal"));
                   // OUTPUT parameters become InputOutput, and parameter_id 0, a function's return
                   // value, becomes ReturnValue.
-                  if (isOutput) {
+                  if (isOutput && ordinal != 0) {
                      p.Direction = ParameterDirection.InputOutput;
                   }
                   else if (ordinal == 0) {
