@@ -259,6 +259,10 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
 
             // The state is left-padded with '0' to five characters, so "2000" becomes "02000". A
             // longer state is not cut here, but only its first five bytes are copied below.
+            if (sqlState == null)
+            {
+                sqlState = "";
+            }
             while (sqlState.Length < 5)
             {
                 sqlState = "0" + sqlState;
