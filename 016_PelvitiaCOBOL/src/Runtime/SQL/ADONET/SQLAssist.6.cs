@@ -452,21 +452,21 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
                                     break;
                             }
 
-                            // For varying character types, the 2- or 4-byte area at t is also
-                            // zeroed according to the length-field width of each type.
+                            // For varying character types, the 2- or 4-byte length field just
+                            // before t is also zeroed according to the width of each type.
                             switch (zaSqlBlock.zsSUHostVars[(int)v].SqlTipb & 255u)
                             {
                                 case 131:
                                 case 132:
                                 case 147:
                                 case 148:
-                                    ByteBlock.Set(zaSqlBlock.zsSUHostVars[(int)v].SqlHostVarCOBOL.Block, t, (byte)0, 2);
+                                    ByteBlock.Set(zaSqlBlock.zsSUHostVars[(int)v].SqlHostVarCOBOL.Block, t - 2, (byte)0, 2);
                                     break;
                                 case 133:
                                 case 134:
                                 case 149:
                                 case 150:
-                                    ByteBlock.Set(zaSqlBlock.zsSUHostVars[(int)v].SqlHostVarCOBOL.Block, t, (byte)0, 4);
+                                    ByteBlock.Set(zaSqlBlock.zsSUHostVars[(int)v].SqlHostVarCOBOL.Block, t - 4, (byte)0, 4);
                                     break;
                             }
 
