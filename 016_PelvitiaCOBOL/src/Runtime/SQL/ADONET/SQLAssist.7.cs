@@ -209,7 +209,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
                         if (yvctrishv >= 0)
                         {
 
-                            yvoffset = zaSqlBlock.zsSUHostVars[yvctrishv].SqlHostVarCOBOL.Offset + zaSqlBlock.zsHostVars[yvctrfnum].SqlIndicatorRelOffset;
+                            yvoffset = zaSqlBlock.zsSUHostVars[yvctrishv].SqlHostVarCOBOL.Offset + zaSqlBlock.zsHostVars[yvctrindpt].SqlIndicatorRelOffset;
 
                             ydata2 = BitConverter.GetBytes((Int16)(-1));
 
@@ -795,9 +795,9 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
                         if (yvctrishv >= 0)
                         {
 
-                            yvoffset = zaSqlBlock.zsSUHostVars[yvctrishv].SqlHostVarCOBOL.Offset + zaSqlBlock.zsHostVars[yvctrfnum].SqlIndicatorRelOffset;
+                            yvoffset = zaSqlBlock.zsSUHostVars[yvctrishv].SqlHostVarCOBOL.Offset + zaSqlBlock.zsHostVars[yvctrindpt].SqlIndicatorRelOffset;
 
-                            ByteBlock.Set(zaSqlBlock.zsSUHostVars[yvctrishv].SqlHostVarCOBOL.Block, zaSqlBlock.zsSUHostVars[yvctrishv].SqlHostVarCOBOL.Offset, (Byte)0, 2);
+                            ByteBlock.Set(zaSqlBlock.zsSUHostVars[yvctrishv].SqlHostVarCOBOL.Block, yvoffset, (Byte)0, 2);
                         }
 
                     }
