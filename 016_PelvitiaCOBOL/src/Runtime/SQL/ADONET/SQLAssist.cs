@@ -544,9 +544,9 @@ public static partial class SQLAssist
         zsSqlText = CLR.tsSqlString.Trim(); //20210610ch 
 
         // The position is taken from the upper-cased copy and used to cut the original text. This
-        // relies on upper-casing keeping the length; the cut drops from the space before CURRENT
-        // to the end, leaving a trailing "WHERE".
-        lj = lSw_str.LastIndexOf(" CURRENT ");
+        // relies on upper-casing keeping the length; the cut drops from the whitespace before
+        // CURRENT to the end, leaving a trailing "WHERE".
+        lj = Regex.Match(lSw_str, "\\sCURRENT\\s", RegexOptions.RightToLeft).Index;
         // Without WHERE CURRENT OF, CommandText is never set here, and the key condition below is
         // built on an empty text.
         if (ychkwherecurrentof(lSw_str))
@@ -641,7 +641,11 @@ public static partial class SQLAssist
 
         // No affected row means the row was changed or removed since the fetch; this is reported
         // as its own error. After an execution error, ln is 0 but the error was already reported,
-        // so control falls through.
+        // so only the error code is returned.
+        if (lErrorDivertflg)
+        {
+            return (int)SQLCODE.YCOB_EC_SYSERROR;
+        }
         if (ln is 0 && lErrorDivertflg is false)
         {
             yerrmsg(zarcb, ref zaSqlBlock, null, -999999006, true, zaSqlUnit);
