@@ -1052,6 +1052,10 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
                                 SqlAdonetOptions.yensureHaveTran(zarcb, zaSqlCnn, ref zaSqlBlock, ref zConErr);
                             }
                         }
+                        else
+                        {
+                            SqlAdonetOptions.yensureHaveTran(zarcb, zaSqlCnn, ref zaSqlBlock, ref zdReadErr);
+                        }
 
                         zaSqlCnn.atsSqlCommand.Dispose();
                     }
