@@ -1038,8 +1038,12 @@ namespace Pelvitia.COBOL.Runtime.SQL
 							, PCB.SYNC_SQL_CONTROL);
 					}
 				}
-				// When another thread already built the application information, zaCnnScope stays
-				// APPLICATION and zaFirstLoading stays false.
+				// When another thread already built the application information, zaCnnScope is
+				// taken from it and zaFirstLoading stays false.
+				if (zaili.ILILIAA.LIAPCBA.PCBWODBC != null)
+				{
+					zaCnnScope = ((SqlAppDomainInfo)zaili.ILILIAA.LIAPCBA.PCBWODBC).asCnnScope;
+				}
 				return wlSqlReturn;
 			}
 
