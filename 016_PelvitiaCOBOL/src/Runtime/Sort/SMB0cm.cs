@@ -148,14 +148,14 @@ namespace Pelvitia.COBOL.Runtime.Sort
     //05  SM1SMSIZ  OCCURS 5 TIMES PIC S9(9) COMP-5.
     public int sm1smsiz {
       // Each slot is selected by the current sm1swkno, so set sm1swkno first. The slot starts at
-      // 12 + 8 * sm1swkno; for example, sm1swkno = 2 gives offset 28. A negative sm1swkno moves
+      // 12 + 4 * sm1swkno; for example, sm1swkno = 2 gives offset 20. A negative sm1swkno moves
       // the read before byte 12.
-      get { return (int)BitConverter.ToUInt32(sm0smb1p.Block, sm0smb1p.Offset + 12+8*sm1swkno); }
+      get { return (int)BitConverter.ToUInt32(sm0smb1p.Block, sm0smb1p.Offset + 12+4*sm1swkno); }
       set { byte[] b = BitConverter.GetBytes(value);
-        sm0smb1p.Block[sm0smb1p.Offset + 12+8*sm1swkno] = b[0];
-        sm0smb1p.Block[sm0smb1p.Offset + 12+8*sm1swkno + 1] = b[1];
-        sm0smb1p.Block[sm0smb1p.Offset + 12+8*sm1swkno + 2] = b[2];
-        sm0smb1p.Block[sm0smb1p.Offset + 12+8*sm1swkno + 3] = b[3];
+        sm0smb1p.Block[sm0smb1p.Offset + 12+4*sm1swkno] = b[0];
+        sm0smb1p.Block[sm0smb1p.Offset + 12+4*sm1swkno + 1] = b[1];
+        sm0smb1p.Block[sm0smb1p.Offset + 12+4*sm1swkno + 2] = b[2];
+        sm0smb1p.Block[sm0smb1p.Offset + 12+4*sm1swkno + 3] = b[3];
       }
     }
     #endregion
