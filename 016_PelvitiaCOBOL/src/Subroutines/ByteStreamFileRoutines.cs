@@ -208,8 +208,9 @@ public static class ByteStreamFileRoutines
             if (zaOpType == 3)
             {
                 zsPCB.PCBWCBLF.Remove(zsFileHandle);
+                return 0;
             }
-            return 0;
+            return 34;
         }
         catch
         {
