@@ -118,8 +118,8 @@ public sealed class CBL_DIR_SCAN_READ : Program
             System.Int32 zsSize = default;
             Int16 zsAttribute = default;
             zsEntryName = zsInfo.Name;
-            // The name length counts characters, not encoded bytes.
-            zsNameLen = (Int16)zsInfo.Name.Length;
+            // The name length counts the encoded bytes written after it.
+            zsNameLen = (Int16)Commons.StrToBytes(zsInfo.Name).Length;
 
             // ESCAPE_PATTERN has the same value, 1, as FILE_EXIST, so this bit marks the entry as
             // a file.
@@ -188,7 +188,7 @@ public sealed class CBL_DIR_SCAN_READ : Program
             Int16 zsAttribute = default;
 
             zsEntryName = zsDifo.Name;
-            zsNameLen = (Int16)zsEntryName.Length;
+            zsNameLen = (Int16)Commons.StrToBytes(zsEntryName).Length;
             // SEARCG_DIRECTORY has the value 2, the same as DIR_EXIST.
             zsAttribute |= CBLCommons.SEARCG_DIRECTORY;
             if ((zsDifo.Attributes & System.IO.FileAttributes.ReadOnly) != 0)
