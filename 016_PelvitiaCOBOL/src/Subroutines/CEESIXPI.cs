@@ -43,10 +43,10 @@ namespace Pelvitia.COBOL.Subroutines
                 else
                 {
                     // Math.Pow works in double, so results are rounded for large magnitudes, and
-                    // the cast to int is unchecked, so a result beyond the 32-bit range does not
-                    // fit. Negative exponents give fractions that truncate toward zero, e.g. 2^-1
-                    // = 0.5 becomes 0.
-                    RESULT = ((int)Math.Pow((double)PARM1, (double)PARM2));
+                    // the cast to int is checked, so a result beyond the 32-bit range raises an
+                    // overflow and is reported as a failure. Negative exponents give fractions
+                    // that truncate toward zero, e.g. 2^-1 = 0.5 becomes 0.
+                    RESULT = checked((int)Math.Pow((double)PARM1, (double)PARM2));
                     LE_COMMON.Int32toCbl(RESULT, ref zaResult);
 
                     System.Buffer.BlockCopy(FEEDBACK_VALUES.CEE000, 0, zaFC.Block, zaFC.Offset, zaFC.Length);
