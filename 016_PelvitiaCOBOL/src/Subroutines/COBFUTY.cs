@@ -483,9 +483,9 @@ namespace Pelvitia.COBOL.Subroutines
                 // データベース内で実行されている場合
                 if (Pelvitia.COBOL.Runtime.ProgramControl.Management.JMP1PCBD().PCBBSQLCLR == true)
                 {
-                    // The message goes straight to byte 6200 of the block, where CobfMessage sits,
-                    // without unpacking the block.
-                    System.Buffer.BlockCopy(tmpdatabase2, 0, zacobfinf.Block, ZCMESS_OFFSET, tmpdatabase2.Length);
+                    // The message goes straight to byte 6200 of the parameter block, where
+                    // CobfMessage sits, without unpacking the block.
+                    System.Buffer.BlockCopy(tmpdatabase2, 0, zacobfinf.Block, zacobfinf.Offset + ZCMESS_OFFSET, tmpdatabase2.Length);
                     return -1;
                 }
                 // データベース外の場合
@@ -507,9 +507,11 @@ namespace Pelvitia.COBOL.Subroutines
                 tmp_cobfinf3.ByteToObject();
                 
                 // Both wrappers now share one object. A name converted through tmp_cobfinf2
-                // therefore also changes tmp_cobfinf3, and that converted name is what gets copied
-                // back to the caller.
+                // therefore also changes tmp_cobfinf3, so the caller's original names are kept
+                // aside here and put back before the image is copied back to the caller.
                 tmp_cobfinf2.obj_cobfinf = tmp_cobfinf3.obj_cobfinf;
+                byte[] tmp_srcname = tmp_cobfinf3.obj_cobfinf.SrcFileName;
+                byte[] tmp_dstname = tmp_cobfinf3.obj_cobfinf.DstFileName;
 
                 // 既定のエンコーディングの場合はファイル名をUTF-8へ変換する
                 if (tmp_CALLILI.ILILIAA.LIAENCODING_X == Encoding.Default)
@@ -536,6 +538,8 @@ namespace Pelvitia.COBOL.Subroutines
                     // Because the object is shared, this replaces the array that the next line
                     // packs.
                     tmp_cobfinf3.obj_cobfinf.CobfMessage = System.Text.Encoding.Convert(System.Text.Encoding.UTF8, tmp_CALLILI.ILILIAA.LIAENCODING_X, tmp_cobfinf2.obj_cobfinf.CobfMessage, 0, 1024);
+                    tmp_cobfinf3.obj_cobfinf.SrcFileName = tmp_srcname;
+                    tmp_cobfinf3.obj_cobfinf.DstFileName = tmp_dstname;
                 }
                 tmp_cobfinf3.ObjectToByte();
                 // The whole 7734-byte image is written back, so every field the driver changed
