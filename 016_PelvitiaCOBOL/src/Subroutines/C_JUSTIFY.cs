@@ -122,13 +122,13 @@ namespace Pelvitia.COBOL.Subroutines
             zatrailingspace = 0;
 
             // count spaces only.
-            while (zaInputBytes[iStringStart] == ' ') {
+            while (iStringStart < iLength && zaInputBytes[iStringStart] == ' ') {
                 iStringStart++;
             }
             zaleadingspace = iStringStart;
 
             iStringEnd = iLength - 1;
-            while (zaInputBytes[iStringEnd] == ' ') {
+            while (iStringEnd >= iStringStart && zaInputBytes[iStringEnd] == ' ') {
                 iStringEnd--;
             }
             zatrailingspace = iLength - iStringEnd - 1;
