@@ -136,7 +136,7 @@ namespace Pelvitia.COBOL.Subroutines
                 bufIndex += tmpBytes.Length;
 
                 // file size copy
-                tmpBytes = RCB.RCBWCILI.ILILIAA.LIAENCODING_X.GetBytes(zaFileSize);
+                tmpBytes = BitConverter.GetBytes(int.Parse(zaFileSize));
                 // The size is copied at the current offset with no length check against the field.
                 Buffer.BlockCopy(tmpBytes, 0, zaListInfo.Block, bufIndex, tmpBytes.Length);
 
