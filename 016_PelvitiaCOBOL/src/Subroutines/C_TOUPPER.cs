@@ -79,7 +79,7 @@ namespace Pelvitia.COBOL.Subroutines
             [CBLRoutineParam( "TEXT-LEN",
                 TypeName = "BINARY-SHORT SIGNED" )]
             [ByValue]
-            [COBOLData( "BINARY-SHORT SIGNED" )]
+            [COBOLData( "{;3;;2;8:5:0;20}" )]
             short zaStringLength )
         {
             try
