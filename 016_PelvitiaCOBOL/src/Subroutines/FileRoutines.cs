@@ -328,7 +328,7 @@ namespace Pelvitia.COBOL.Subroutines {
       Buffer.BlockCopy(spaceBytes, 0, zaRealFile.Block, (zaRealFile.Offset + buff.Length), Math.Min(spaceBytes.Length, zaRealFile.Length - buff.Length));
       // The path length is not checked against the area here; CBL_LOCATE_ROOT returns 3 when it
       // would exceed the stated capacity.
-      Buffer.BlockCopy(buffer, 0, zaRealFile.Block, (zaRealFile.Offset + buff.Length), buffer.Length);
+      Buffer.BlockCopy(buffer, 0, zaRealFile.Block, (zaRealFile.Offset + buff.Length), Math.Min(buffer.Length, zaRealFile.Length - buff.Length));
 
       //Copy area for output for Existence parameter
       buff = BitConverter.GetBytes(existFlag);
@@ -450,7 +450,7 @@ namespace Pelvitia.COBOL.Subroutines {
             case 1:
               currentIndex = 1; //Begining index of environment variable value
               // Mode 1 returns the first entry plus the file part without checking the file.
-              for (int eValueIndex = 0; (eValueIndex < eValue.Length) && (eValue[currentIndex] != 0x00); currentIndex = eValueIndex + 2, eValueIndex++) {
+              for (int eValueIndex = 0; (eValueIndex < eValue.Length) && (eValue[currentIndex] != 0x00); eValueIndex++) {
                 if ((eValue[eValueIndex] == ';') || (eValue[eValueIndex] == 0x00)) {
                   localVar = "";
                   // Only the first entry is taken, because the method returns on the first
