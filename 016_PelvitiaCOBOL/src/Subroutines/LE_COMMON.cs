@@ -1049,11 +1049,10 @@ namespace Pelvitia.COBOL.Subroutines
         /// </summary>
         internal static char[] CblToCharArray(ref COBOLData zsData)
         {
-            // A first byte of zero, or one equal to the code of the character '0' (48), makes the
-            // method return null rather than an empty array, so callers must check for null before
-            // using the result. Only the first byte is tested: an item that starts with any other
-            // byte is decoded in full, even if NULs follow.
-            if (zsData.Block[zsData.Offset] == '\0' || zsData.Block[zsData.Offset] == '0')
+            // A first byte of zero makes the method return null rather than an empty array, so
+            // callers must check for null before using the result. Only the first byte is tested:
+            // an item that starts with any other byte is decoded in full, even if NULs follow.
+            if (zsData.Block[zsData.Offset] == '\0')
                 return null;
             // With a single-byte encoding the array has exactly zsData.Length characters. With a
             // multi-byte encoding it can be shorter.
