@@ -62,6 +62,9 @@ namespace Pelvitia.COBOL.Subroutines {
       }
 
       buff = rcb.RCBWCILI.ILILIAA.LIAENCODING_X.GetBytes(resArg);
+      if (buff.Length > zaStringLength) {
+        return (-1);
+      }
       // The converted bytes are written from the start of the field; a case change that alters the
       // byte count changes how many bytes are written.
       Buffer.BlockCopy(buff, 0, zaString.Block, zaString.Offset, buff.Length);
