@@ -172,7 +172,7 @@ namespace Pelvitia.COBOL.Runtime.IO.GDIPrint
         internal const byte ZCBINDBC = 0x20; // ﾊﾞｲﾝﾄﾞﾌｫｰﾑのCPI指　   (1.....有)
 
         // gpibit3
-        internal const byte ZCMIXCPI = unchecked((byte)0x80); // ﾊﾞｲﾝﾄﾞﾌｫｰﾑのCPI混在  (1.....有)
+        internal const byte ZCMIXCPI = unchecked((byte)0x10); // ﾊﾞｲﾝﾄﾞﾌｫｰﾑのCPI混在  (1.....有)
 
         // gpibit4
         internal const byte ZCOLQLTY = 0x80; // [ｵｰﾊﾞｰﾚｲ ｸﾞﾚｰﾃｨｰｺｰﾄﾞ] (1低解像度/ｸﾞﾚｰ形式値が優先)
