@@ -1509,7 +1509,7 @@ IComExfhDriver yCreateObject (RCB zarcba, ACBX zaacbxa)
 
     // We handle the INF position and load environment variable by searching the CBR_EXFH environment.
 
-    if(fln == 0)
+    if(fln == 0 && !string.IsNullOrEmpty(inffile))
     {
         // Standard test  (EXFH_API)
        
