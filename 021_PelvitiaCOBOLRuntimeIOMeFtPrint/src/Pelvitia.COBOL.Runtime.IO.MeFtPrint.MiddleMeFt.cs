@@ -151,9 +151,10 @@ namespace Pelvitia.COBOL.Runtime.IO.MeFtPrint
 			unsafe
 			{
 				// The bytes use the system ANSI code page. The pointer stays valid only inside
-				// this block. An empty PrinterInfFile gives an empty array, which a fixed
-				// statement turns into a null pointer.
-				fixed (byte* ptr = Encoding.Default.GetBytes(PrinterInfFile))
+				// this block. A name is passed as a C string with its terminating zero byte. An
+				// empty PrinterInfFile gives an empty array, which a fixed statement turns into a
+				// null pointer.
+				fixed (byte* ptr = Encoding.Default.GetBytes(PrinterInfFile.Length == 0 ? PrinterInfFile : PrinterInfFile + "\0"))
 				{
 					result = MiddleMeFt.MefpOpen_unmanaged(mecb, dcom, (IntPtr)((void*)ptr), env);
 				}
