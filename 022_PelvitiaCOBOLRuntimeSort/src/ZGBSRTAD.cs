@@ -528,10 +528,9 @@ namespace Pelvitia.COBOL.Runtime.Sort
                 {
                     try
                     {
-                        // The function area is sized IntPtr.Size * 8: 64 bytes in a 64-bit
-                        // process, 32 bytes in a 32-bit one. build_bsfunc always writes 64 bytes
-                        // into it.
-                        zaswa.fix_bsfunc = new byte[IntPtr.Size * 8];
+                        // The function area is sized to 64 bytes in every process, matching the
+                        // 64 bytes that build_bsfunc always writes into it.
+                        zaswa.fix_bsfunc = new byte[64];
                         // This buffer is pinned here and is released only in Final_SWAcm. If an
                         // exception is raised while allocating or pinning, 92 is returned before
                         // anything is passed to the library.
