@@ -144,6 +144,29 @@ namespace Pelvitia.COBOL.Tests
             });
         }
 
+        /// <summary>R$IO write with record number -1 appends: on an empty file it writes record 1.</summary>
+        [Fact]
+        public void RelativeFileWriteAtEnd()
+        {
+            FAPROG.Procedure(ili =>
+            {
+                COBOLData name = Name("relend.dat");
+                Assert.Equal(0, R_IO.Procedure(3, name, Data("10,10")));
+                int fh = R_IO.Procedure(1, name, 2, 10, 10);
+                Assert.True(fh >= 0);
+                COBOLData rec = Item(10);
+                Move(rec, "FIRST");
+                Assert.Equal(0, R_IO.Procedure(8, fh, rec, 10, -1));
+                Move(rec, "SECOND");
+                Assert.Equal(0, R_IO.Procedure(8, fh, rec, 10, -1));
+                Assert.Equal(11, R_IO.Procedure(4, fh, rec, 1));
+                Assert.Equal("FIRST     ", Text(rec));
+                Assert.Equal(11, R_IO.Procedure(4, fh, rec, 2));
+                Assert.Equal("SECOND    ", Text(rec));
+                Assert.Equal(0, R_IO.Procedure(2, fh));
+            });
+        }
+
         /// <summary>S$IO on a line sequential file: written, then read back to its end.</summary>
         [Fact]
         public void SequentialFileByHandle()
