@@ -218,6 +218,41 @@ namespace Pelvitia.COBOL.Tests
             }
         }
 
+        /// <summary>The builder control a connection string dialog shows.</summary>
+        private static object BuilderControl(ConnectionStringBuilderDialog dialog)
+        {
+            return typeof(ConnectionStringBuilderDialog)
+                .GetField("currentBuilderControl", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+        }
+
+        [Fact]
+        public void ConnectionStringDialogsKeepTheStringGiven()
+        {
+            // Refreshing the ODBC data sources keeps the attributes beside the DSN.
+            string ini = Path.Combine(Dir, "odbc.ini");
+            File.WriteAllText(ini, "[testdsn]\nDriver=PostgreSQL Unicode\nServername=localhost\n");
+            Set("ODBCINI", ini);
+            using (ConnectionStringBuilderDialog dialog = new ConnectionStringBuilderDialog("System.Data.Odbc"))
+            {
+                dialog.ConnectionString = "Dsn=testdsn;UID=u1";
+                object builder = BuilderControl(dialog);
+                builder.GetType().GetMethod("refreshButton_Click", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(builder, new object[] { null, EventArgs.Empty });
+                Assert.Equal("Dsn=testdsn;uid=u1", dialog.ConnectionString);
+            }
+
+            // An attached database file keeps its path and its logical name.
+            using (ConnectionStringBuilderDialog dialog = new ConnectionStringBuilderDialog("System.Data.SqlClient"))
+            {
+                dialog.ConnectionString = "Data Source=srv1;Initial Catalog=db1;Integrated Security=True";
+                dialog.ConnectionString = "Data Source=srv1;AttachDbFilename=/data/db2.mdf;Integrated Security=True";
+                Assert.Contains("AttachDbFilename=/data/db2.mdf", dialog.ConnectionString);
+                dialog.ConnectionString = "Data Source=srv1;AttachDbFilename=/data/db3.mdf;Initial Catalog=logical3;Integrated Security=True";
+                Assert.Contains("AttachDbFilename=/data/db3.mdf", dialog.ConnectionString);
+                Assert.Contains("Initial Catalog=logical3", dialog.ConnectionString);
+            }
+        }
+
         [Fact]
         public void DeletedSectionsAreAbsentFromTheSavedFile()
         {
