@@ -69,6 +69,11 @@ namespace Pelvitia.COBOL.Tests
                 Assert.Equal("True|True|False False|0:FROM THE BLOB||HELLO\n",
                     CoreDomain.Run(settings, null, role.Concat(new[] { "RoleRoot", Dir }).ToArray(), InARole).Replace("\r\n", "\n"));
                 Assert.Equal("FROM THE BLOB\n", File.ReadAllText(Path.Combine(Dir, "data", "cloudin.txt")));
+                // A longer file already at the path is replaced by the blob's content.
+                File.WriteAllText(Path.Combine(Dir, "data", "cloudin.txt"), "AN EARLIER FILE THAT IS LONGER\n");
+                Assert.Equal("True|True|False False|0:FROM THE BLOB||HELLO\n",
+                    CoreDomain.Run(settings, null, role.Concat(new[] { "RoleRoot", Dir }).ToArray(), InARole).Replace("\r\n", "\n"));
+                Assert.Equal("FROM THE BLOB\n", File.ReadAllText(Path.Combine(Dir, "data", "cloudin.txt")));
             }
             finally
             {
