@@ -28,7 +28,7 @@ namespace Pelvitia.COBOL.Tests
                     "<extensions><adonetProviderInfoPlugins><plugin name=\"Npgsql\" type=\"System.Text.StringBuilder\" /></adonetProviderInfoPlugins></extensions>" +
                     "</pelvitia.cobol></configuration>");
 
-                Assert.Equal("program|True| value one|program2|prog1.dll|pgdsn|APPLICATION_DOMAIN|True|System.Text.StringBuilder|",
+                Assert.Equal("program|True| value one|program2|prog1.dll|prog1.dll|pgdsn|APPLICATION_DOMAIN|True|System.Text.StringBuilder|",
                     CoreDomain.In(program, ReadSections));
             }
         }
@@ -48,6 +48,7 @@ namespace Pelvitia.COBOL.Tests
                 ConfigurationService.GetEnvironmentSettings()["ENV1"].Value,
                 ConfigurationService.GetEnvironmentSettings()["ENV2"].Value,
                 ConfigurationService.GetEntrySettings()["PROG1"].Value,
+                ConfigurationService.GetEntrySettings().Get("PROG1").Value,
                 ConfigurationService.GetSqlServerList()["SRV1"].Informations["@SQL_DATASRC"].Value,
                 ConfigurationService.GetSqlConnectionScope()["@SQL_CONNECTION_SCOPE"].Value,
                 ConfigurationService.GetSqlDefaultInf()["@SQL_SERVER"] != null,
