@@ -830,7 +830,7 @@ namespace Pelvitia.COBOL.Runtime.IO.PrintFile
 
                     case 'C':       // [FACT]CHXX
                         nc++;
-                        if (zapFCB[nc] != 'H')
+                        if (zapFCB.Length <= nc || zapFCB[nc] != 'H')
                         {
                             return (-1);
                         }
