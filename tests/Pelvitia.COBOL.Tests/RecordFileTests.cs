@@ -110,6 +110,31 @@ namespace Pelvitia.COBOL.Tests
             Assert.Equal("00000000|00|00 FIRST LINE|00 SECOND    |00 THIRD     |10|00", result);
         }
 
+        /// <summary>A main program whose national items are UCS-2 (option byte 7 is 1).</summary>
+        private static class ProgramUcs2
+        {
+            internal static readonly LIA Lia = CompiledProgram.Describe("RFPGMN", typeof(ProgramUcs2), code: 1, level: 3);
+        }
+
+        /// <summary>
+        /// A line sequential file of national records (X'80' in its extension): a line shorter
+        /// than the record is padded with the national blank (20 00) in pairs, an odd byte left
+        /// at the end with the alphanumeric blank, within the record area.
+        /// </summary>
+        [Fact]
+        public void NationalLineSequentialRecordIsPaddedWithinTheRecord()
+        {
+            Assign("RFLSQN", "national.txt");
+            string result = Run.In(ProgramUcs2.Lia, ili =>
+            {
+                File1 f = new File1(ili, new FileDescription(FileDescription.LineSequential, FMB1cm.FC2SQN, 10, 1, "LSQ-FILE", "RFLSQN")
+                    .Extension(new byte[] { 0x80, 0, 0, 0 }).Bytes);
+                string log = f.Open(3) + f.Write("ABC") + f.Write("ABCD") + f.Close();
+                return log + "|" + f.Open(1) + "|" + f.Read() + "|" + f.Read() + "|" + f.Close();
+            });
+            Assert.Equal("00000000|00|00 ABC \0 \0 \0 |00 ABCD \0 \0 \0|00", result);
+        }
+
         [Fact]
         public void MissingFileGivesStatus35AndUseProcedure()
         {
