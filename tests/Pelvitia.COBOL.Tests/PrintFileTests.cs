@@ -195,5 +195,28 @@ namespace Pelvitia.COBOL.Tests
             Assert.Equal("open\nHEAD REPORT\nITEM APPLES\nITEM PEARS\nclose\nopen\nHEAD REPORT\nITEM APPLES\nITEM PEARS\nclose\nopen\nclose\n",
                 File.ReadAllText(Path.Combine(Dir, "forms.txt")));
         }
+
+        /// <summary>
+        /// A presentation file whose GROUP is a binary number (fm2flag4 X'10'): the group item
+        /// holds the same number after each WRITE.
+        /// </summary>
+        [Fact]
+        public void NumericGroupKeptThroughWrites()
+        {
+            Set("PELVITIA_FORMS", "ITEM");
+            Set("PELVITIA_FORMOUT", Dir);
+            string result = Run.In(Program1.Lia, ili =>
+            {
+                byte[] fmb2 = Form(0x74, "PFFRM2");
+                fmb2[3] = 0x10;
+                PrintFile1 f = new PrintFile1(ili, fmb2);
+                PresentationFile p = (PresentationFile)f.Fmb;
+                p.fp1symd = CompiledProgram.Data("PRT");
+                p.fp1grp = new COBOLData(BitConverter.GetBytes(37), 0, 4);
+                string log = f.Open() + WriteForm(f, "ITEM", "APPLES") + WriteForm(f, "ITEM", "PEARS") + f.Close();
+                return log + "|" + BitConverter.ToInt32(p.fp1grp.Block, p.fp1grp.Offset);
+            });
+            Assert.Equal("00000000|37", result);
+        }
     }
 }
