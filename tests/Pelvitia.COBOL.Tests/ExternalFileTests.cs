@@ -373,5 +373,16 @@ int USEREXFH(unsigned char *op, unsigned char *fcd)
             Assert.Equal(new[] { "00", "00", "00", "00", "00", "00 REC1", "00 REC2", "10", "00",
                 "00", "00", "00", "00", "00 REC1", "00", "00", "00", "REC1NEW", "REC2", "REC3", "10", "00" }, log);
         }
+
+        /// <summary>
+        /// An assignment with a second comma but no INF( clause after it: the handler is still
+        /// the one the environment names.
+        /// </summary>
+        [Fact]
+        public void HandlerFromTheEnvironmentWithoutInf()
+        {
+            ManagedHandler(typeof(MemoryFileHandler).FullName);
+            Assert.Equal(new[] { "00", "00", "00", "00", "00", "00 REC1", "00 REC2", "10", "00" }, WriteAndReadBack(SequentialFile(",EXFH,")));
+        }
     }
 }
