@@ -150,6 +150,29 @@ namespace Pelvitia.COBOL.Tests
         }
 
         /// <summary>
+        /// A default FCB (@DefaultFCB_Name) whose text ends in a cut keyword: the first WRITE to
+        /// the printer fails with a status, as for any FCB it cannot read, and the file closes.
+        /// </summary>
+        [Theory]
+        [InlineData("LPI((6,1)),L")]
+        [InlineData("SIZE(66),FOR")]
+        [InlineData("CH1(4),C")]
+        public void CutFcbFailsTheFirstWrite(string fcb)
+        {
+            Set("PELVITIA_PRINTERS", "TESTPRT");
+            Set("PELVITIA_PRINTOUT", Dir);
+            Set("PFPRT3", "PRTNAME:TESTPRT");
+            Set("@DefaultFCB_Name", "FCBTST");
+            Set("FCBTST", fcb);
+            string result = Run.In(Program1.Lia, ili =>
+            {
+                PrintFile1 f = new PrintFile1(ili, Report("PFPRT3"));
+                return f.Open() + f.Write("A", LINES, 1) + f.Close();
+            });
+            Assert.Equal("009000", result);
+        }
+
+        /// <summary>
         /// A print file with FORMAT (X'7C') or a presentation file (X'74') of the DD name: its
         /// FMB2 extension holds the length of the format name (8) at +4.
         /// </summary>
