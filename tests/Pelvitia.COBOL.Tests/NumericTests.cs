@@ -133,6 +133,7 @@ namespace Pelvitia.COBOL.Tests
             {
                 Assert.Equal(-1, cbpi.CBPI(Pk("123C"), 0, 2, 3, 2, Pk("00124C"), 0, 3, 5, 3));
                 Assert.Equal(0, cbpi.CBPI(Pk("000D"), 0, 2, 3, 2, Pk("0C"), 0, 1, 1, 1));
+                Assert.Equal(0, cbpi.CBPI_CobImm(Pk("000C"), 0, 2, 3, 2, 0, 0, 0, 0x0D, 1, 1, 1));
                 Assert.Equal(-1, cbzi.CBZI(Run.Ascii("012U"), 0, 4, 4, 5, Run.Ascii("0124"), 0, 4, 4, 0));
                 // The compiler's class table: zero marks the characters of the class.
                 byte[] numeric = new byte[256];
@@ -337,6 +338,9 @@ namespace Pelvitia.COBOL.Tests
                 Assert.Equal(-12.34, back);
                 FloatConvert.JMP2EFIF(ili, Text("+1.25E+02"), Info(4, 2, 0x80), out back, 8u);
                 Assert.Equal(125.0, back);
+                // Exponent -99 with one decimal: the power of ten is 10^-100.
+                FloatConvert.JMP2EFIF(ili, Text("+1.5E-99"), Info(3, 1, 0x80), out back, 8u);
+                Assert.Equal(1.5, back * 1E99, 12);
                 COBOLData ef = Text(".........");
                 d = -0.000123;
                 FloatConvert.JMP2IFEF(ili, ref d, 8u, ef, Info(4, 2, 0x80));
@@ -472,6 +476,17 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Theory]
+        [InlineData(100, 2, 700L)]
+        [InlineData(10, 10, 70000000000L)]      // 10 times 10^9
+        [InlineData(100000, 14, 700000000000000L)]
+        public void BinaryScaleUp(int factor, int scale, long expected)
+        {
+            byte[] r = new byte[16];
+            scl10_4.SCL10_4(r, 0, 16, 0, 7, factor, scale);
+            Assert.Equal(expected, BitConverter.ToInt64(r, 0));
+        }
+
+        [Theory]
         [InlineData("0125", 0, 125L)]   // no sign
         [InlineData("-125", 2, -125L)]  // leading separate
         [InlineData("125-", 3, -125L)]  // trailing separate
@@ -596,6 +611,8 @@ namespace Pelvitia.COBOL.Tests
         [InlineData("ABC", 2, 0x00u, "AB")]     // truncated on the right
         [InlineData("ABC", 2, 0x80u, "BC")]     // justified: truncated on the left
         [InlineData("AB", 6, 0x30200040u, "AB 0 0")] // two-byte filler
+        [InlineData("AB", 5, 0x30200040u, "AB 0 ")]  // two-byte filler, odd pad: stays in the field
+        [InlineData("AB", 5, 0x302000C0u, " 0 AB")]  // justified, odd pad: the data is kept
         public void MoveTruncatesAndPads(string send, int length, uint flag, string expected)
         {
             Run.In(Program.Lia, ili =>
@@ -718,6 +735,7 @@ namespace Pelvitia.COBOL.Tests
         [InlineData("+7", 0x60, 0, 3, "00G")]         // trailing overpunch +7
         [InlineData("-7", 0x60, 0, 3, "00W")]
         [InlineData("-7", 0x68, 0, 3, "07-")]         // trailing separate
+        [InlineData("abc", 0x80, 0, 3, "abc")]        // national, odd length filled exactly
         public void UnstringStoresOneField(string send, int flags, int decimals, int length, string expected)
         {
             Run.In(Program.Lia, ili =>
