@@ -26,7 +26,7 @@ public sealed class CBL_DIR_SCAN_READ : Program
     ///       127 - Some other error has occurred. </returns>
     [CBLRoutine("CBL_DIR_SCAN_READ", Returning = "STATUS-CODE", TypeName = "PIC S9(9) COMP-5")]
     [return: COBOLData("{;1;;4;8:9:0;15}")]
-    public static int Procedure([CBLRoutineParam("FILE-HANDLE", TypeName = "BINARY-LONG SIGNED")][COBOLData("BINARY-LONG SIGNED")] ref int zaHandle, [CBLRoutineParam("ENTRY", TypeName = "CBL_DIR_SCAN_READ Group Item")][COBOLData(@"{;c1;;25{;1;;2;0:4:0;15}{;c1;2;23{;1;2;2;0:4:0;15}{;1;4;2;0:2:0;15}{;1;6;2;0:2:0;15}{;1;8;2;0:2:0;15}{;1;10;2;0:2:0;15}{;1;12;2;0:2:0;15}{;1;14;2;0:2:0;15}{;1;16;2;0:1:0;15}{SIZ;1;18;4;0:8:0;15}{;c1;22;3{;1;22;2;0:2:0;15}{;82;24;1;;;a0;:1:1:1}}}}")] COBOLData zaEntry)
+    public static int Procedure([CBLRoutineParam("FILE-HANDLE", TypeName = "BINARY-LONG SIGNED")][COBOLData("{;3;;4;8:10:0;21}")] ref int zaHandle, [CBLRoutineParam("ENTRY", TypeName = "CBL_DIR_SCAN_READ Group Item")][COBOLData(@"{;c1;;25{;1;;2;0:4:0;15}{;c1;2;23{;1;2;2;0:4:0;15}{;1;4;2;0:2:0;15}{;1;6;2;0:2:0;15}{;1;8;2;0:2:0;15}{;1;10;2;0:2:0;15}{;1;12;2;0:2:0;15}{;1;14;2;0:2:0;15}{;1;16;2;0:1:0;15}{SIZ;1;18;4;0:8:0;15}{;c1;22;3{;1;22;2;0:2:0;15}{;82;24;1;;;a0;:1:1:1}}}}")] COBOLData zaEntry)
     {
         try
         {
