@@ -19,7 +19,7 @@ public sealed class CBL_DIR_SCAN_END : Program
     [CBLRoutine("CBL_DIR_SCAN_END", Returning = "STATUS-CODE", TypeName = "PIC S9(9) COMP-5")]
     [AcRoutine]
     [return: COBOLData("{;1;;4;8:9:0;15}")]
-    public static int Procedure([CBLRoutineParam("FILE-HANDLE", TypeName = "BINARY-LONG SIGNED")][COBOLData("BINARY-LONG SIGNED")] int zaHandle)
+    public static int Procedure([CBLRoutineParam("FILE-HANDLE", TypeName = "BINARY-LONG SIGNED")][COBOLData("{;3;;4;8:10:0;21}")] int zaHandle)
     {
         try
         {
