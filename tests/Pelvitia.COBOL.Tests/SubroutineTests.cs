@@ -147,6 +147,39 @@ namespace Pelvitia.COBOL.Tests
             }
         }
 
+        /// <summary>A compiled program whose alphanumeric items are UTF-8 (code 0).</summary>
+        private static class UTF8TEST
+        {
+            private static readonly LIA lia = Describe("UTF8TEST", typeof(UTF8TEST), code: 0);
+
+            internal static void Procedure(Action<ILI> body)
+            {
+                Run.In(lia, body);
+            }
+        }
+
+        /// <summary>R2: CBL_DIR_SCAN_READ in a UTF-8 program gives the length of a non-ASCII name in bytes.</summary>
+        [Fact]
+        public void DirectoryScanOfUtf8Names()
+        {
+            string sub = Path.Combine(Dir, "utf8");
+            Directory.CreateDirectory(sub);
+            File.WriteAllText(Path.Combine(sub, "caf\u00e9.txt"), "abc");
+            UTF8TEST.Procedure(ili =>
+            {
+                int handle = 0;
+                byte[] pattern = new byte[2 + 80];
+                string pat = Path.Combine(sub, "*.txt");
+                BitConverter.GetBytes((short)pat.Length).CopyTo(pattern, 0);
+                System.Text.Encoding.ASCII.GetBytes(pat).CopyTo(pattern, 2);
+                Assert.Equal(0, CBL_DIR_SCAN_START.Procedure(ref handle, new COBOLData(pattern, 0, pattern.Length), 1, 2));
+                COBOLData entry = Item(24 + 40);
+                Assert.Equal(0, CBL_DIR_SCAN_READ.Procedure(ref handle, entry));
+                Assert.Equal("caf\u00e9.txt", System.Text.Encoding.UTF8.GetString(entry.Block, 24, BitConverter.ToInt16(entry.Block, 22)));
+                Assert.Equal(0, CBL_DIR_SCAN_END.Procedure(handle));
+            });
+        }
+
         /// <summary>R2: CBL_SPLIT_FILENAME then CBL_JOIN_FILENAME give the name back; C$MYFILE and C$CALLEDBY name the caller.</summary>
         [Fact]
         public void FileNameRoutines()
@@ -277,6 +310,10 @@ namespace Pelvitia.COBOL.Tests
                 Assert.Equal(0, C_JUSTIFY.Procedure(justified, Data("L")));
                 Assert.Equal("ab        ", Text(justified));
                 Assert.Equal(-1, C_JUSTIFY.Procedure(justified, Data("X")));
+                // A blank field stays blank.
+                COBOLData blank = Item(6);
+                Assert.Equal(0, C_JUSTIFY.Procedure(blank));
+                Assert.Equal("      ", Text(blank));
 
                 COBOLData hex = Item(8);
                 Assert.Equal(0, ASCII2HEX.Procedure(Data("AB"), hex));
