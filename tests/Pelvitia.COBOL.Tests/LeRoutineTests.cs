@@ -88,6 +88,9 @@ namespace Pelvitia.COBOL.Tests
                 Assert.Equal((-32, CEE000), (Int(result), Token(fc)));
                 Assert.Equal(-1, CEESIXPI.Procedure(Int(0), Int(-1), fc, result));
                 Assert.Equal("000207d35143454500000000", Token(fc)); // CEE1UJ
+                // 10 to the 12th is past the 32-bit range.
+                Assert.Equal(-1, CEESIXPI.Procedure(Int(10), Int(12), fc, result));
+                Assert.Equal("0004270e61464a5800000000", Token(fc)); // FJX998
 
                 float f = 1.5f, fr = 0;
                 Assert.Equal(0, CEESSXPI.Procedure(ref f, Int(2), fc, ref fr));
