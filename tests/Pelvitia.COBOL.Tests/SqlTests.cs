@@ -196,6 +196,38 @@ namespace Pelvitia.COBOL.Tests
             Assert.Equal("0 00000", Run(() => SqlProgram.Run(p => p.Exec(SqlConst.ZCCONNEC, connection: p.Connection((1, "SRV5")))),
                 servers: "<server name=\"SRV5\" type=\"adonet\"><add key=\"@SQL_DATASRC\" value=\"PG\" /><add key=\"@SQL_PASSWORD\" value=\"" + saved + "\" /></server>"));
         }
+
+        /// <summary>
+        /// Q6: an isolation level written in lower case still begins the transaction that ROLLBACK
+        /// undoes; a FETCH of NULL into a VARCHAR item after a value clears its length as well as
+        /// its text.
+        /// </summary>
+        [Fact]
+        public void IsolationInLowerCaseAndFetchOfNullIntoAVarchar()
+        {
+            server.Execute("DELETE FROM emp");
+            Assert.Equal("0 00000|0 00000|0 00000|0:0|0 00000|0 00000 5 ALICE|0 00000 0 ",
+                Run(() => SqlProgram.Run(p =>
+                {
+                    SqlUnitInfo cursor = new SqlUnitInfo();
+                    var into = new[] { (SqlConst.ZCVRCHR2, 140, 12, true) };
+                    string r = string.Join("|",
+                        p.Exec(SqlConst.ZCCONNEC, connection: p.Connection((1, "SRV6"))),
+                        p.Exec(SqlConst.ZCINSERT, "INSERT INTO emp (id) VALUES (1)"),
+                        p.Exec(SqlConst.ZCROLLBA),
+                        p.Count(2, "SRV6"),
+                        p.Exec(SqlConst.ZCOPEN, "SELECT v FROM (VALUES (1, 'ALICE'), (2, NULL)) AS t (id, v) ORDER BY id", cursor: "C2", unit: cursor));
+                    for (int row = 0; row < 2; row++)
+                    {
+                        r += "|" + p.Exec(SqlConst.ZCFETCH, "FETCH C2 INTO ?", into, cursor: "C2", unit: cursor);
+                        int length = BitConverter.ToInt16(p.Storage, 140);
+                        r += " " + length + " " + p.Text(142, length);
+                    }
+                    p.Exec(SqlConst.ZCCLOSE, cursor: "C2", unit: cursor);
+                    return r;
+                }),
+                servers: "<server name=\"SRV6\" type=\"adonet\"><add key=\"@SQL_DATASRC\" value=\"PG\" /><add key=\"@SQL_ISOLATION\" value=\"read_committed\" /></server>"));
+        }
     }
 
     /// <summary>
