@@ -228,6 +228,29 @@ namespace Pelvitia.COBOL.Tests
                 }),
                 servers: "<server name=\"SRV6\" type=\"adonet\"><add key=\"@SQL_DATASRC\" value=\"PG\" /><add key=\"@SQL_ISOLATION\" value=\"read_committed\" /></server>"));
         }
+
+        /// <summary>
+        /// Q7: EXECUTE IMMEDIATE of UPDATE ... WHERE CURRENT OF with a line break before CURRENT
+        /// updates the row a FOR UPDATE cursor fetched.
+        /// </summary>
+        [Fact]
+        public void PositionedUpdateWithALineBreak()
+        {
+            server.Execute("DELETE FROM emp", "INSERT INTO emp VALUES (1, 'ALICE', 1)");
+            Assert.Equal("0 00000|0 00000|0 00000|0 00000|0 00000|0 00000 CAROL     ",
+                Run(() => SqlProgram.Run(p =>
+                {
+                    SqlUnitInfo cursor = new SqlUnitInfo();
+                    Encoding.ASCII.GetBytes("UPDATE emp SET name = 'CAROL' WHERE\nCURRENT OF C3".PadRight(60)).CopyTo(p.Storage, 132);
+                    return string.Join("|",
+                        p.Exec(SqlConst.ZCCONNEC, connection: p.Connection((1, "SRV1"))),
+                        p.Exec(SqlConst.ZCOPEN, "SELECT id, name FROM emp FOR UPDATE", cursor: "C3", unit: cursor),
+                        p.Exec(SqlConst.ZCFETCH, "FETCH C3 INTO ?", new[] { (SqlConst.ZCINTEGR, 100, 4, true) }, cursor: "C3", unit: cursor),
+                        p.Exec(SqlConst.ZCEXEIMM, vars: new[] { (SqlConst.ZCCHAR, 132, 60, false) }),
+                        p.Exec(SqlConst.ZCCOMMIT),
+                        p.Exec(SqlConst.ZCSELECT, "SELECT name FROM emp WHERE id = 1", new[] { (SqlConst.ZCCHAR, 104, 10, true) }) + " " + p.Text(104, 10));
+                })));
+        }
     }
 
     /// <summary>
