@@ -13,7 +13,7 @@ using Xunit;
 namespace Pelvitia.COBOL.Tests
 {
     /// <summary>
-    /// C10: the cloud role (012). The role is the stand-in host of stubs/ServiceRuntime, set up by
+    /// The cloud role (012). The role is the stand-in host of stubs/ServiceRuntime, set up by
     /// environment variables; the blobs come from the storage emulator azurite (npm), which the test
     /// starts on a free loopback port with a folder of its own and stops at the end. The runtime asks
     /// CloudServices once per process, so each run has an application domain of its own.
@@ -25,7 +25,7 @@ namespace Pelvitia.COBOL.Tests
             "AccountKey=Eby8vdM02xNOcqFlqUwJPLlmEtlCDXJ1OUzFT50uSRZ6IFsuFq2UVErCz4I6tq/K1SZFPTOtr/KBHBeksoGMGw==";
 
         [Fact]
-        public void C10_InACloudRoleALocalStorageFileComesFromItsBlobAndDisplayGoesToTheTrace()
+        public void InACloudRoleALocalStorageFileComesFromItsBlobAndDisplayGoesToTheTrace()
         {
             Directory.CreateDirectory(Path.Combine(Dir, "azurite"));
             int port = FreePort();

@@ -12,7 +12,7 @@ using Xunit;
 namespace Pelvitia.COBOL.Tests
 {
     /// <summary>
-    /// T2, T3: the configuration program's main form driven through its own methods on files made
+    /// The configuration program's main form driven through its own methods on files made
     /// in a temp folder, and the connection string dialog it opens (shown under Xvfb).
     /// </summary>
     public class ConfigurationProgramTests : TestFolder

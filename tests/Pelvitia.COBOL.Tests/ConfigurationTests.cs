@@ -6,7 +6,7 @@ using Xunit;
 namespace Pelvitia.COBOL.Tests
 {
     /// <summary>
-    /// C8: a program reads its configuration sections through ConfigurationService, merged with a
+    /// A program reads its configuration sections through ConfigurationService, merged with a
     /// mapped file that CBRToConfig wrote. The program runs in an application domain of its own,
     /// with its own .config, so the merged state of ConfigurationService stays there.
     /// </summary>

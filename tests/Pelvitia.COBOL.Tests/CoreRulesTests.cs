@@ -7,7 +7,7 @@ using Xunit;
 namespace Pelvitia.COBOL.Tests
 {
     /// <summary>
-    /// The rules, branches and error paths the core jobs rest on.
+    /// The rules, branches and error paths the runtime's start rests on.
     /// </summary>
     public partial class CoreTests
     {

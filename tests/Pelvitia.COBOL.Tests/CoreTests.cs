@@ -50,7 +50,7 @@ public static class COREDLL
 namespace Pelvitia.COBOL.Tests
 {
     /// <summary>
-    /// C1-C6, C9, C11: the runtime's start (016 ProgramControl, 003, 010) as compiled programs call
+    /// The runtime's start (016 ProgramControl, 003, 010) as compiled programs call
     /// it. Tests whose state the runtime sets once per process (the run environment, SYSOUT and
     /// SYSIN bindings, configuration) run in an application domain of their own with its own .config.
     /// </summary>
@@ -187,7 +187,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void C1_RunUnitStartsWithConfigurationThenProcessEnvironmentAndJobDate()
+        public void RunUnitStartsWithConfigurationThenProcessEnvironmentAndJobDate()
         {
             string r = CoreDomain.Run(new[] { "@CBR_JOBDATE", "2024.02.29", "CORE_C1", "config" }, null,
                 new[] { "CORE_C1", "process", "CORE_C1P", "process only" }, RunUnit);
@@ -207,7 +207,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void C2_StopRunEndsWithItsStatusAndAnAbendWritesItsMessage()
+        public void StopRunEndsWithItsStatusAndAnAbendWritesItsMessage()
         {
             StopRunException stop = Assert.Throws<StopRunException>(() =>
                 COREMAIN.Procedure<int>((ili, entry) => { Management.JMP1PLAS(ili, 3); return 0; }));
@@ -220,7 +220,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void C3_DisplayUponConsoleSyserrEnvironmentAndArgumentNumber()
+        public void DisplayUponConsoleSyserrEnvironmentAndArgumentNumber()
         {
             string[] args = System.Environment.GetCommandLineArgs();
             string accepted = null;
@@ -249,7 +249,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void C3_DisplayUponSysoutGoesToTheFileOfItsDDName()
+        public void DisplayUponSysoutGoesToTheFileOfItsDDName()
         {
             string file = Path.Combine(Dir, "coreout.txt");
             CoreDomain.Run(new[] { "COREOUT", file }, null, null, SysoutFile);
@@ -269,7 +269,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void C4_AcceptFromConsoleArgumentsAndEnvironment()
+        public void AcceptFromConsoleArgumentsAndEnvironment()
         {
             // A new run unit starts at the first argument, and each ARGUMENT-VALUE moves on.
             string[] args = System.Environment.GetCommandLineArgs();
@@ -297,7 +297,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void C4_AcceptFromSysinReadsTheFileOfItsDDName()
+        public void AcceptFromSysinReadsTheFileOfItsDDName()
         {
             string file = Path.Combine(Dir, "corein.txt");
             File.WriteAllText(file, "AB\nCDEFGHIJKLMN\n12\nLAST");
@@ -317,7 +317,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void C5_CallAndCancelByName()
+        public void CallAndCancelByName()
         {
             string copy = Path.Combine(CompiledProgram.Bin, "COREDLL.dll");
             File.Copy(Path.Combine(CompiledProgram.Bin, "Pelvitia.COBOL.Tests.dll"), copy, true);
@@ -355,7 +355,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void C6_ExternalDataIsSharedByTwoPrograms()
+        public void ExternalDataIsSharedByTwoPrograms()
         {
             ExternalInfo[] info = { new ExternalInfo("CORE-EXT-C6", typeof(byte[]), 4) };
             object[] first = new object[1], second = new object[1];
@@ -370,7 +370,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void C9_EachThreadHasItsOwnRunUnit()
+        public void EachThreadHasItsOwnRunUnit()
         {
             LIA lia = CompiledProgram.Describe("CORETHRD", typeof(CoreTests));
             ILI[] ilis = new ILI[3];
@@ -399,7 +399,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void C11_PointerIsAllocatedAndFreed()
+        public void PointerIsAllocatedAndFreed()
         {
             COBOLData pointer = CompiledProgram.Item(4);
             Assert.Equal(0, MemoryAllocator.Alloc(pointer, 100));
@@ -415,7 +415,7 @@ namespace Pelvitia.COBOL.Tests
         [Theory]
         [InlineData("WORLD\n", "Hello, WORLD!", 0)]
         [InlineData("\n", "Hello, stranger!", 4)]
-        public void C7_ExampleRunsAsAUserStartsIt(string input, string greeting, int exitCode)
+        public void ExampleRunsAsAUserStartsIt(string input, string greeting, int exitCode)
         {
             // echo WORLD | MONO_CFG_DIR=$PWD/bin/etc mono bin/HELLO.exe
             var r = CompiledProgram.Mono(Path.Combine(CompiledProgram.Bin, "HELLO.exe"), input: input);

@@ -7,7 +7,7 @@ using static Pelvitia.COBOL.Tests.CompiledProgram;
 namespace Pelvitia.COBOL.Tests
 {
     /// <summary>
-    /// R9: database connector sessions (COB_PRDB_*), called by a compiled program; the runtime
+    /// Database connector sessions (COB_PRDB_*), called by a compiled program; the runtime
     /// loads the connector by name from the application folder.
     /// </summary>
     public class DatabaseConnectorTests

@@ -70,7 +70,7 @@ namespace Pelvitia.COBOL.Tests
     }
 
     /// <summary>
-    /// F6, F7 from a compiled program's OPEN: a file assigned with ",EXFH" goes to the external
+    /// From a compiled program's OPEN: a file assigned with ",EXFH" goes to the external
     /// file handler the configuration names (a managed IHandler, or a native entry through the
     /// bridge f4fhexfh), one assigned with ",BTRV" to the Btrieve engine (stubs/W3BTRV7).
     /// </summary>
@@ -155,7 +155,7 @@ int USEREXFH(unsigned char *op, unsigned char *fcd)
         }
 
         /// <summary>
-        /// F6: the managed handler named by @CBR_EXFH_CLASS/@CBR_EXFH_LOAD gets the statements of
+        /// The managed handler named by @CBR_EXFH_CLASS/@CBR_EXFH_LOAD gets the statements of
         /// a sequential and of an indexed file with the file described as FileInitialize reads
         /// the FMB2; its statuses and records reach the program's FILE STATUS and record area.
         /// </summary>
@@ -193,7 +193,7 @@ int USEREXFH(unsigned char *op, unsigned char *fcd)
         }
 
         /// <summary>
-        /// F6: the native handler named by @CBR_EXFH_API/@CBR_EXFH_LOAD is loaded through 018's
+        /// The native handler named by @CBR_EXFH_API/@CBR_EXFH_LOAD is loaded through 018's
         /// kernel32 calls and called through JMP5CLEX; the file it wrote holds the records.
         /// </summary>
         [Fact]
@@ -259,7 +259,7 @@ int USEREXFH(unsigned char *op, unsigned char *fcd)
         }
 
         /// <summary>
-        /// F7: an indexed ,BTRV file: WRITE (a duplicate key 22), READ by key, READ NEXT,
+        /// An indexed ,BTRV file: WRITE (a duplicate key 22), READ by key, READ NEXT,
         /// REWRITE, a missing key (23), DELETE, READ by the alternate key, and the file read back
         /// by a second program's OPEN.
         /// </summary>

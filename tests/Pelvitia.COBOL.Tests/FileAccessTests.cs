@@ -9,8 +9,8 @@ using static Pelvitia.COBOL.Tests.CompiledProgram;
 namespace Pelvitia.COBOL.Tests
 {
     /// <summary>
-    /// R6: record files by handle (I$IO, R$IO, S$IO), called by a compiled program; CompatibleA
-    /// reaches the file access functions of the native file manager. R7: the file utility
+    /// Record files by handle (I$IO, R$IO, S$IO), called by a compiled program; CompatibleA
+    /// reaches the file access functions of the native file manager. The file utility
     /// (COB_FILE_*), through the FileUtility driver, on the same files.
     /// </summary>
     public class FileAccessTests : TestFolder
@@ -232,7 +232,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         /// <summary>
-        /// R7: COPY, SORT, UNLOAD then LOAD of a sequential and of an indexed file, DELETE, and a
+        /// COPY, SORT, UNLOAD then LOAD of a sequential and of an indexed file, DELETE, and a
         /// missing input file.
         /// </summary>
         [Fact]

@@ -11,7 +11,7 @@ using IntrinsicRange = Pelvitia.COBOL.Runtime.Intrinsics.Range;
 namespace Pelvitia.COBOL.Tests
 {
     /// <summary>
-    /// N13-N18: the intrinsic functions and program switches, called the way a compiled program
+    /// The intrinsic functions and program switches, called the way a compiled program
     /// calls them: the function's initial entry, one call per argument list, the result entry.
     /// </summary>
     public class IntrinsicTests
@@ -75,7 +75,7 @@ namespace Pelvitia.COBOL.Tests
         [InlineData("RANGE", 12.5)]
         [InlineData("SUM", 13.0)]
         [InlineData("VARIANCE", 20.5625)]
-        public void N13_StatisticsOnFixedAndFloatingPath(string name, double expected)
+        public void StatisticsOnFixedAndFloatingPath(string name, double expected)
         {
             Run.In(Program.Lia, ili =>
             {
@@ -90,7 +90,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void N13_PresentValueOnFixedAndFloatingPath()
+        public void PresentValueOnFixedAndFloatingPath()
         {
             Run.In(Program.Lia, ili =>
             {
@@ -117,7 +117,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void N14_NumvalAndNumvalC()
+        public void NumvalAndNumvalC()
         {
             Run.In(Program.Lia, ili =>
             {
@@ -137,7 +137,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void N15_RandomWithAndWithoutSeed()
+        public void RandomWithAndWithoutSeed()
         {
             Run.In(Program.Lia, ili =>
             {
@@ -154,7 +154,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void N16_ReverseAndStoredCharLength()
+        public void ReverseAndStoredCharLength()
         {
             Run.In(Program.Lia, ili =>
             {
@@ -168,7 +168,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void N17_NationalOfDisplayOfAndUnicodeConversions()
+        public void NationalOfDisplayOfAndUnicodeConversions()
         {
             Run.In(Program.Lia, ili =>
             {
@@ -200,7 +200,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void N18_ProgramSwitches()
+        public void ProgramSwitches()
         {
             Run.In(Program.Lia, ili =>
             {
@@ -220,7 +220,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         // ---------------------------------------------------------------------------------
-        // The rules the jobs rest on.
+        // The rules the functions above rest on.
         // ---------------------------------------------------------------------------------
 
         /// <summary>SUM of binary S9(18) arguments on the fixed path, into a 16-byte result.</summary>

@@ -103,7 +103,7 @@ namespace Pelvitia.COBOL.Tests
         #endregion
 
         /// <summary>
-        /// F3: random WRITE, keyed READ, REWRITE, DELETE, START and READ NEXT on a relative file
+        /// Random WRITE, keyed READ, REWRITE, DELETE, START and READ NEXT on a relative file
         /// with dynamic access, and INVALID KEY (23) for a deleted record.
         /// </summary>
         [Fact]
@@ -142,7 +142,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         /// <summary>
-        /// F4: WRITE in random order, READ by the primary and by the alternate key, START >=,
+        /// WRITE in random order, READ by the primary and by the alternate key, START >=,
         /// READ NEXT in key order, a duplicate primary key (22), REWRITE and DELETE.
         /// </summary>
         [Fact]
@@ -393,7 +393,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         /// <summary>
-        /// F8: the file access functions (I$IO, called by the program) read by key an indexed
+        /// The file access functions (I$IO, called by the program) read by key an indexed
         /// file the program wrote, and the program reads by key the record they wrote.
         /// </summary>
         [Fact]

@@ -9,7 +9,7 @@ using static Pelvitia.COBOL.Tests.CompiledProgram;
 namespace Pelvitia.COBOL.Tests
 {
     /// <summary>
-    /// R5 and R11: the LE routines with their feedback codes, called by a compiled program, and
+    /// The LE routines with their feedback codes, called by a compiled program, and
     /// the CompatibleLE driver the runtime loads for them.
     /// </summary>
     public class LeRoutineTests : TestFolder
@@ -66,7 +66,7 @@ namespace Pelvitia.COBOL.Tests
         private const string CEE000 = "000000000000000000000000";
         private const string FJX999 = "0004270f61464a5800000000";
 
-        /// <summary>R5: the math routines, each with a good argument (CEE000, 0) and a rejected one.</summary>
+        /// <summary>The math routines, each with a good argument (CEE000, 0) and a rejected one.</summary>
         [Fact]
         public void MathRoutinesAndFeedbackCodes()
         {
@@ -149,7 +149,7 @@ namespace Pelvitia.COBOL.Tests
             });
         }
 
-        /// <summary>R5: CEE3SRP, CEEMOUT to the message file of @CBR_LE_MSGFILE, CEE3CTY through the CompatibleLE driver.</summary>
+        /// <summary>CEE3SRP, CEEMOUT to the message file of @CBR_LE_MSGFILE, CEE3CTY through the CompatibleLE driver.</summary>
         [Fact]
         public void ConditionAndServiceRoutines()
         {
@@ -188,7 +188,7 @@ namespace Pelvitia.COBOL.Tests
             });
         }
 
-        /// <summary>R11: CEEDAYS then CEEDATE through the CompatibleLE driver the runtime loads by name, as the CEE* entries reach it.</summary>
+        /// <summary>CEEDAYS then CEEDATE through the CompatibleLE driver the runtime loads by name, as the CEE* entries reach it.</summary>
         [Fact]
         public void DriverDateRoundTrip()
         {
@@ -213,7 +213,7 @@ namespace Pelvitia.COBOL.Tests
             });
         }
 
-        /// <summary>R11: arguments out of range get the feedback code of their own condition.</summary>
+        /// <summary>Arguments out of range get the feedback code of their own condition.</summary>
         [Fact]
         public void DriverRangeErrors()
         {
@@ -237,7 +237,7 @@ namespace Pelvitia.COBOL.Tests
             });
         }
 
-        /// <summary>R5: CEE3ABD ends the run unit with the abend code as exit code; run as a compiled program of its own.</summary>
+        /// <summary>CEE3ABD ends the run unit with the abend code as exit code; run as a compiled program of its own.</summary>
         [Fact]
         public void AbendEndsTheRun()
         {

@@ -8,7 +8,7 @@ using Xunit;
 namespace Pelvitia.COBOL.Tests
 {
     /// <summary>
-    /// N1-N12: arithmetic, conversions, comparisons, moves, edits, STRING/UNSTRING, SEARCH ALL
+    /// Arithmetic, conversions, comparisons, moves, edits, STRING/UNSTRING, SEARCH ALL
     /// and floating point, called the way a compiled program calls them.
     /// </summary>
     public class NumericTests
@@ -45,7 +45,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void N1_PackedDecimalArithmetic()
+        public void PackedDecimalArithmetic()
         {
             Run.In(Program.Lia, ili =>
             {
@@ -74,7 +74,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void N2_BinaryArithmeticAndCompare()
+        public void BinaryArithmeticAndCompare()
         {
             Run.In(Program.Lia, ili =>
             {
@@ -98,7 +98,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void N3_ZonedPackedBinaryConversions()
+        public void ZonedPackedBinaryConversions()
         {
             Run.In(Program.Lia, ili =>
             {
@@ -127,7 +127,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void N4_NumericAndClassComparisons()
+        public void NumericAndClassComparisons()
         {
             Run.In(Program.Lia, ili =>
             {
@@ -145,7 +145,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void N5_BitAndBooleanOperations()
+        public void BitAndBooleanOperations()
         {
             Run.In(Program.Lia, ili =>
             {
@@ -166,7 +166,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void N6_AlphanumericJustifiedMovesAndTranslate()
+        public void AlphanumericJustifiedMovesAndTranslate()
         {
             Run.In(Program.Lia, ili =>
             {
@@ -193,7 +193,7 @@ namespace Pelvitia.COBOL.Tests
         private static readonly byte[] DeEditMask = { 4, 0, 0x40, 0, 3, 3, 2, 1, 3, 2, 6, 1 };
 
         [Fact]
-        public void N7_EditedMovesAndDeEditing()
+        public void EditedMovesAndDeEditing()
         {
             Run.In(Program.Lia, ili =>
             {
@@ -211,7 +211,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void N8_AlphanumericCompareWithCollatingSequence()
+        public void AlphanumericCompareWithCollatingSequence()
         {
             Run.In(CollatingProgram.Lia, ili =>
             {
@@ -236,7 +236,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void N9_LargeDivideAndDivideByZero()
+        public void LargeDivideAndDivideByZero()
         {
             Run.In(Program.Lia, ili =>
             {
@@ -258,7 +258,7 @@ namespace Pelvitia.COBOL.Tests
         private static readonly int[,] UnstringItems = { { 0, 0, 0, 3 }, { 0x40, 1, 3, 4 }, { 0x78, 0, 7, 3 } };
 
         [Fact]
-        public void N10_StringAndUnstringWithDelimitersPointerAndOverflow()
+        public void StringAndUnstringWithDelimitersPointerAndOverflow()
         {
             Run.In(Program.Lia, ili =>
             {
@@ -303,7 +303,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void N11_SearchAllOverKeyedTable()
+        public void SearchAllOverKeyedTable()
         {
             Run.In(Program.Lia, ili =>
             {
@@ -325,7 +325,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         [Fact]
-        public void N12_FloatingPointConversionsBothWays()
+        public void FloatingPointConversionsBothWays()
         {
             Run.In(Program.Lia, ili =>
             {
@@ -349,7 +349,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         // ---------------------------------------------------------------------------------
-        // The rules the jobs rest on.
+        // The rules the arithmetic and conversions above rest on.
         // ---------------------------------------------------------------------------------
 
         [Theory]

@@ -9,7 +9,7 @@ using Xunit;
 namespace Pelvitia.COBOL.Tests
 {
     /// <summary>
-    /// P1, P2, P3: print files as a compiled program drives them. FileInitialize.JMP5FINT builds
+    /// Print files as a compiled program drives them. FileInitialize.JMP5FINT builds
     /// the print file from the compiler's FMB2 (X'08' without FORMAT, X'7C' with FORMAT, X'74'
     /// presentation file); the program sets the statement code and its ADVANCING phrase in
     /// fm1stprm, the record length, and calls the JMP5* statement.
@@ -79,7 +79,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         /// <summary>
-        /// P1: a report written to the text file the DD name names, with AFTER ADVANCING 1, 2 and
+        /// A report written to the text file the DD name names, with AFTER ADVANCING 1, 2 and
         /// PAGE, and LINAGE 5 LINES, TOP 1, BOTTOM 2: a line that does not fit the body moves to
         /// the next page past the bottom and top margins.
         /// </summary>
@@ -124,7 +124,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         /// <summary>
-        /// P2: the report to PRTNAME:, a printer of the printer stand-in (IO.GDIPrint loaded by
+        /// The report to PRTNAME:, a printer of the printer stand-in (IO.GDIPrint loaded by
         /// name); each page holds its lines at the positions the driver drew them: 600 dots per
         /// inch, 6 lines per inch, channel 1 on line 4. A printer the spooler does not know fails
         /// the OPEN with the status of a system error; OPEN INPUT of a printer is refused before
@@ -191,7 +191,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         /// <summary>
-        /// P3: a print file with FORMAT and a presentation file (symbolic destination PRT) each
+        /// A print file with FORMAT and a presentation file (symbolic destination PRT) each
         /// opened, three form records written and closed through the form print driver (IO.MeFtPrint
         /// loaded by name) and the form engine stand-in, which gets them in order; a format the
         /// engine does not know reaches FILE STATUS.

@@ -7,7 +7,7 @@ using Xunit;
 namespace Pelvitia.COBOL.Tests
 {
     /// <summary>
-    /// F1, F2, F5: record sequential and line sequential files, the file status and EXTERNAL
+    /// Record sequential and line sequential files, the file status and EXTERNAL
     /// files, as a compiled program drives them: FileInitialize.JMP5FINT builds the file blocks
     /// from the compiler's FMB2, the program points them at its record area and FILE STATUS item,
     /// sets the open mode, the statement code and the record length, moves "00" to the status and

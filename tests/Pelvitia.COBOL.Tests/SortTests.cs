@@ -10,7 +10,7 @@ using Xunit;
 namespace Pelvitia.COBOL.Tests
 {
     /// <summary>
-    /// S1, S2: SORT and MERGE as a compiled program drives them: it makes the Sort from its SMB1
+    /// SORT and MERGE as a compiled program drives them: it makes the Sort from its SMB1
     /// block, hands it the SMB2 block (flags, USING count, key table), the output area and the
     /// record area, and calls JMP6SOMG with the open, end-of-input and close bits of sm0flag1,
     /// JMP6RELS for RELEASE and JMP6RETN for RETURN. USING and GIVING files are read and written

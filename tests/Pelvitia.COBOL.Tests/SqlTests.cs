@@ -13,7 +13,7 @@ using Xunit;
 namespace Pelvitia.COBOL.Tests
 {
     /// <summary>
-    /// Q1-Q4: embedded SQL as a compiled program runs it, every statement a call of
+    /// Embedded SQL as a compiled program runs it, every statement a call of
     /// SQLControl.JMP9SQLI, against the tests' own PostgreSQL. Each test runs in an application
     /// domain of its own whose .config holds the server list and the connection strings.
     /// </summary>
@@ -58,7 +58,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         /// <summary>
-        /// Q1: CONNECT to a listed server by name and to the default server, SET CONNECTION between
+        /// CONNECT to a listed server by name and to the default server, SET CONNECTION between
         /// them, COMMIT and ROLLBACK seen by a SELECT on the other connection or after the ROLLBACK,
         /// DISCONNECT CURRENT and ALL; a statement on a connection that is gone, or DISCONNECT
         /// without connections, reports the connection error.
@@ -87,7 +87,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         /// <summary>
-        /// Q2: the rows of SqlProgram.Rows (INSERT, SELECT INTO, a cursor); PREPARE from a host
+        /// The rows of SqlProgram.Rows (INSERT, SELECT INTO, a cursor); PREPARE from a host
         /// variable and EXECUTE with host variables, and no EXECUTE once JMP9SQLC released the
         /// units; a missing table's SQLSTATE and SQLCODE (the driver's native error).
         /// </summary>
@@ -115,7 +115,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         /// <summary>
-        /// Q3: through the ODBC driver (part 013), for a server whose access mode is ODBC: CONNECT,
+        /// Through the ODBC driver (part 013), for a server whose access mode is ODBC: CONNECT,
         /// the rows of SqlProgram.Rows, COMMIT, ROLLBACK seen by a SELECT, a missing table's
         /// SQLSTATE, DISCONNECT.
         /// </summary>
@@ -139,7 +139,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         /// <summary>
-        /// Q4: a provider plug-in named in the configuration and one the SQL.Extension part finds
+        /// A provider plug-in named in the configuration and one the SQL.Extension part finds
         /// in the program's assembly through its MEF catalogue, each chosen by the provider name of
         /// its server's connection string and reporting the error of a statement.
         /// </summary>
@@ -182,7 +182,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         /// <summary>
-        /// Q5: the configuration program's password cell encodes the text typed as it saves
+        /// The configuration program's password cell encodes the text typed as it saves
         /// @SQL_PASSWORD; the runtime decodes it to that text, and CONNECT to the server uses it.
         /// </summary>
         [Fact]
@@ -198,7 +198,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         /// <summary>
-        /// Q6: an isolation level written in lower case still begins the transaction that ROLLBACK
+        /// An isolation level written in lower case still begins the transaction that ROLLBACK
         /// undoes; a FETCH of NULL into a VARCHAR item after a value clears its length as well as
         /// its text.
         /// </summary>
@@ -230,7 +230,7 @@ namespace Pelvitia.COBOL.Tests
         }
 
         /// <summary>
-        /// Q7: EXECUTE IMMEDIATE of UPDATE ... WHERE CURRENT OF with a line break before CURRENT
+        /// EXECUTE IMMEDIATE of UPDATE ... WHERE CURRENT OF with a line break before CURRENT
         /// updates the row a FOR UPDATE cursor fetched.
         /// </summary>
         [Fact]

@@ -11,7 +11,7 @@ using static Pelvitia.COBOL.Tests.CompiledProgram;
 namespace Pelvitia.COBOL.Tests
 {
     /// <summary>
-    /// R1-R4, R8, R10: the callable subroutines, called by a compiled program statically and by
+    /// The callable subroutines, called by a compiled program statically and by
     /// name (JMP1DYNA).
     /// </summary>
     public class SubroutineTests : TestFolder
@@ -35,7 +35,7 @@ namespace Pelvitia.COBOL.Tests
             return new COBOLData(block, 0, length);
         }
 
-        /// <summary>R1: create, write, close, open, read, flush, close a byte-stream file; a missing file.</summary>
+        /// <summary>Create, write, close, open, read, flush, close a byte-stream file; a missing file.</summary>
         [Fact]
         public void ByteStreamFileRoundTrip()
         {
@@ -66,7 +66,7 @@ namespace Pelvitia.COBOL.Tests
             });
         }
 
-        /// <summary>R2: directories, scans and file operations.</summary>
+        /// <summary>Directories, scans and file operations.</summary>
         [Fact]
         public void DirectoryAndFileRoutines()
         {
@@ -158,7 +158,7 @@ namespace Pelvitia.COBOL.Tests
             }
         }
 
-        /// <summary>R2: CBL_DIR_SCAN_READ in a UTF-8 program gives the length of a non-ASCII name in bytes.</summary>
+        /// <summary>CBL_DIR_SCAN_READ in a UTF-8 program gives the length of a non-ASCII name in bytes.</summary>
         [Fact]
         public void DirectoryScanOfUtf8Names()
         {
@@ -180,7 +180,7 @@ namespace Pelvitia.COBOL.Tests
             });
         }
 
-        /// <summary>R2: CBL_SPLIT_FILENAME then CBL_JOIN_FILENAME give the name back; C$MYFILE and C$CALLEDBY name the caller.</summary>
+        /// <summary>CBL_SPLIT_FILENAME then CBL_JOIN_FILENAME give the name back; C$MYFILE and C$CALLEDBY name the caller.</summary>
         [Fact]
         public void FileNameRoutines()
         {
@@ -245,7 +245,7 @@ namespace Pelvitia.COBOL.Tests
             }
         }
 
-        /// <summary>R3: the bit routines on two bytes 0x0C 0x0F and 0x0A 0xF0.</summary>
+        /// <summary>The bit routines on two bytes 0x0C 0x0F and 0x0A 0xF0.</summary>
         [Fact]
         public void BitRoutines()
         {
@@ -285,7 +285,7 @@ namespace Pelvitia.COBOL.Tests
             });
         }
 
-        /// <summary>R3: case, justification, hex and octal, and regular expressions.</summary>
+        /// <summary>Case, justification, hex and octal, and regular expressions.</summary>
         [Fact]
         public void TextRoutines()
         {
@@ -348,7 +348,7 @@ namespace Pelvitia.COBOL.Tests
             });
         }
 
-        /// <summary>R4: C$SYSTEM and C$RUN start commands, C$SLEEP waits, CBL_ALLOC_MEM and CBL_FREE_MEM2 manage a POINTER's storage.</summary>
+        /// <summary>C$SYSTEM and C$RUN start commands, C$SLEEP waits, CBL_ALLOC_MEM and CBL_FREE_MEM2 manage a POINTER's storage.</summary>
         [Fact]
         public void ProcessSleepAndMemory()
         {
@@ -387,7 +387,7 @@ namespace Pelvitia.COBOL.Tests
             });
         }
 
-        /// <summary>R8: a named lock held by one run unit times out in another thread's run unit until it is released.</summary>
+        /// <summary>A named lock held by one run unit times out in another thread's run unit until it is released.</summary>
         [Fact]
         public void NamedDataLocks()
         {
@@ -433,7 +433,7 @@ namespace Pelvitia.COBOL.Tests
         private static extern IntPtr memset(
             [In, Out][MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(COBOLDataACPMarshaler), MarshalCookie = "{;82;;6}")] object text, int value, IntPtr count);
 
-        /// <summary>R10: COBOL data to and from native functions through the 004 marshalers; the native run unit started and ended by JMPCINT2/3.</summary>
+        /// <summary>COBOL data to and from native functions through the 004 marshalers; the native run unit started and ended by JMPCINT2/3.</summary>
         [Fact]
         public void NativeCalls()
         {

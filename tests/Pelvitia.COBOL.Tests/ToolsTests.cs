@@ -7,7 +7,7 @@ using Xunit;
 namespace Pelvitia.COBOL.Tests
 {
     /// <summary>
-    /// T1: CBRToConfig run as a user runs it (mono CBRToConfig.exe ...) on files made in a temp folder.
+    /// CBRToConfig run as a user runs it (mono CBRToConfig.exe ...) on files made in a temp folder.
     /// </summary>
     public class ToolsTests : TestFolder
     {
