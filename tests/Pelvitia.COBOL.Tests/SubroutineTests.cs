@@ -81,13 +81,7 @@ namespace Pelvitia.COBOL.Tests
                     File.WriteAllText(Path.Combine(sub, "a.txt"), "abc");
                     File.WriteAllText(Path.Combine(sub, "b.dat"), "12345");
 
-                    // CBL_DIR_SCAN: pattern item is a 2-byte native length then the text.
-                    int handle = 0;
-                    byte[] pattern = new byte[2 + 80];
-                    string pat = Path.Combine(sub, "*.txt");
-                    BitConverter.GetBytes((short)pat.Length).CopyTo(pattern, 0);
-                    System.Text.Encoding.ASCII.GetBytes(pat).CopyTo(pattern, 2);
-                    Assert.Equal(0, CBL_DIR_SCAN_START.Procedure(ref handle, new COBOLData(pattern, 0, pattern.Length), 1, 2));
+                    int handle = StartScan(Path.Combine(sub, "*.txt"));
                     COBOLData entry = Item(24 + 40);
                     Assert.Equal(0, CBL_DIR_SCAN_READ.Procedure(ref handle, entry));
                     Assert.Equal("a.txt", Text(new COBOLData(entry.Block, 24, BitConverter.ToInt16(entry.Block, 22))));
@@ -158,6 +152,17 @@ namespace Pelvitia.COBOL.Tests
             }
         }
 
+        /// <summary>CBL_DIR_SCAN_START on a pattern item: a 2-byte native length then the text.</summary>
+        private static int StartScan(string pat)
+        {
+            int handle = 0;
+            byte[] pattern = new byte[2 + 80];
+            BitConverter.GetBytes((short)pat.Length).CopyTo(pattern, 0);
+            System.Text.Encoding.ASCII.GetBytes(pat).CopyTo(pattern, 2);
+            Assert.Equal(0, CBL_DIR_SCAN_START.Procedure(ref handle, new COBOLData(pattern, 0, pattern.Length), 1, 2));
+            return handle;
+        }
+
         /// <summary>CBL_DIR_SCAN_READ in a UTF-8 program gives the length of a non-ASCII name in bytes.</summary>
         [Fact]
         public void DirectoryScanOfUtf8Names()
@@ -167,12 +172,7 @@ namespace Pelvitia.COBOL.Tests
             File.WriteAllText(Path.Combine(sub, "caf\u00e9.txt"), "abc");
             UTF8TEST.Procedure(ili =>
             {
-                int handle = 0;
-                byte[] pattern = new byte[2 + 80];
-                string pat = Path.Combine(sub, "*.txt");
-                BitConverter.GetBytes((short)pat.Length).CopyTo(pattern, 0);
-                System.Text.Encoding.ASCII.GetBytes(pat).CopyTo(pattern, 2);
-                Assert.Equal(0, CBL_DIR_SCAN_START.Procedure(ref handle, new COBOLData(pattern, 0, pattern.Length), 1, 2));
+                int handle = StartScan(Path.Combine(sub, "*.txt"));
                 COBOLData entry = Item(24 + 40);
                 Assert.Equal(0, CBL_DIR_SCAN_READ.Procedure(ref handle, entry));
                 Assert.Equal("caf\u00e9.txt", System.Text.Encoding.UTF8.GetString(entry.Block, 24, BitConverter.ToInt16(entry.Block, 22)));
