@@ -136,6 +136,13 @@ namespace Pelvitia.COBOL.Tests
             Pump();
         }
 
+        /// <summary>The builder control a connection string dialog shows.</summary>
+        private static object BuilderControl(ConnectionStringBuilderDialog dialog)
+        {
+            return typeof(ConnectionStringBuilderDialog)
+                .GetField("currentBuilderControl", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+        }
+
         [Fact]
         public void OpensEditsAndSavesAConfigurationFile()
         {
@@ -199,8 +206,7 @@ namespace Pelvitia.COBOL.Tests
             {
                 Assert.False(dialog.IsDisposed);
                 dialog.ConnectionString = "Data Source=" + db;
-                ICobolConnectionStringBuilderUI builder = (ICobolConnectionStringBuilderUI)typeof(ConnectionStringBuilderDialog)
-                    .GetField("currentBuilderControl", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+                ICobolConnectionStringBuilderUI builder = (ICobolConnectionStringBuilderUI)BuilderControl(dialog);
                 Assert.Equal("CommonConnectionStringBuilderControl", builder.GetType().Name);
                 builder.TestConnection();
                 Assert.True(File.Exists(db));
@@ -215,29 +221,10 @@ namespace Pelvitia.COBOL.Tests
             {
                 dialog.ConnectionString = "Dsn=testdsn;UID=u1";
                 Assert.Equal("Dsn=testdsn;uid=u1", dialog.ConnectionString);
-            }
-        }
-
-        /// <summary>The builder control a connection string dialog shows.</summary>
-        private static object BuilderControl(ConnectionStringBuilderDialog dialog)
-        {
-            return typeof(ConnectionStringBuilderDialog)
-                .GetField("currentBuilderControl", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
-        }
-
-        [Fact]
-        public void ConnectionStringDialogsKeepTheStringGiven()
-        {
-            // Refreshing the ODBC data sources keeps the attributes beside the DSN.
-            string ini = Path.Combine(Dir, "odbc.ini");
-            File.WriteAllText(ini, "[testdsn]\nDriver=PostgreSQL Unicode\nServername=localhost\n");
-            Set("ODBCINI", ini);
-            using (ConnectionStringBuilderDialog dialog = new ConnectionStringBuilderDialog("System.Data.Odbc"))
-            {
-                dialog.ConnectionString = "Dsn=testdsn;UID=u1";
-                object builder = BuilderControl(dialog);
-                builder.GetType().GetMethod("refreshButton_Click", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .Invoke(builder, new object[] { null, EventArgs.Empty });
+                // Refreshing the data sources keeps the attributes beside the DSN.
+                object odbc = BuilderControl(dialog);
+                odbc.GetType().GetMethod("refreshButton_Click", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(odbc, new object[] { null, EventArgs.Empty });
                 Assert.Equal("Dsn=testdsn;uid=u1", dialog.ConnectionString);
             }
 
