@@ -223,16 +223,16 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
             switch (zafmb1cm.fm2flag1 & 0xFC)
             {
                 case (0x60):
-                    m_fcd.FileOrganization = (FileOrgs)FileOrgs.Indexed;
+                    m_fcd.FileOrganization = FileOrgs.Indexed;
                     break;
                 case (0x50):
-                    m_fcd.FileOrganization = (FileOrgs)FileOrgs.Relative;
+                    m_fcd.FileOrganization = FileOrgs.Relative;
                     break;
                 case (0x40):
-                    m_fcd.FileOrganization = (FileOrgs)FileOrgs.Sequential;
+                    m_fcd.FileOrganization = FileOrgs.Sequential;
                     break;
                 case (0x0c):
-                    m_fcd.FileOrganization = (FileOrgs)FileOrgs.LineSequential;
+                    m_fcd.FileOrganization = FileOrgs.LineSequential;
                     break;
                 default:
                     break;
@@ -241,13 +241,13 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
             switch (zafmb1cm.fm2acmod)
             {
                 case (1):
-                    m_fcd.UserStatusAccessMode = (AccessModes)AccessModes.Sequential;
+                    m_fcd.UserStatusAccessMode = AccessModes.Sequential;
                     break;
                 case (2):
-                    m_fcd.UserStatusAccessMode = (AccessModes)AccessModes.Random;
+                    m_fcd.UserStatusAccessMode = AccessModes.Random;
                     break;
                 case (3):
-                    m_fcd.UserStatusAccessMode = (AccessModes)AccessModes.Dynamic;
+                    m_fcd.UserStatusAccessMode = AccessModes.Dynamic;
                     break;
                 default:
                     break;
@@ -257,16 +257,16 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
             switch (zafmb1cm.fm2lkmod)
             {
                 case (0):
-                    m_fcd.LockMode = (OpenLockModes)OpenLockModes.Auto;
+                    m_fcd.LockMode = OpenLockModes.Auto;
                     break;
                 case (1):
-                    m_fcd.LockMode = (OpenLockModes)OpenLockModes.Manual;
+                    m_fcd.LockMode = OpenLockModes.Manual;
                     break;
                 case (3):
-                    m_fcd.LockMode = (OpenLockModes)OpenLockModes.ManualWithLocks;
+                    m_fcd.LockMode = OpenLockModes.ManualWithLocks;
                     break;
                 case (2):
-                    m_fcd.LockMode = (OpenLockModes)OpenLockModes.Exclusive;
+                    m_fcd.LockMode = OpenLockModes.Exclusive;
                     break;
                 default:
                     break;
@@ -282,11 +282,11 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
             m_fcd.MaxRecordLength = (ushort)zafmb1cm.fm2maxrl;
             if ((zafmb1cm.fm2flag2 & 8) == 8)
             {
-                m_fcd.RecordingMode = (RecordingModes)RecordingModes.VariableLength;
+                m_fcd.RecordingMode = RecordingModes.VariableLength;
             }
             else
             {
-                m_fcd.RecordingMode = (RecordingModes)RecordingModes.FixedLength;
+                m_fcd.RecordingMode = RecordingModes.FixedLength;
             }
             m_fcd.MinimumRecordLength = (ushort)zafmb1cm.fm2minrl;
             // A blank 1024-character name is the fallback when the low nibble of axrfiinf is not
@@ -379,11 +379,11 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
         /// </summary>
         public void SetOpenMode()
         {
-            m_fcd.OpenMode = (OpenModes)OpenModes.InputOutput;
+            m_fcd.OpenMode = OpenModes.InputOutput;
         }
         public void SetExclusive()
         {
-            m_fcd.LockMode = (OpenLockModes)OpenLockModes.Exclusive;
+            m_fcd.LockMode = OpenLockModes.Exclusive;
         }
         public void AddOptionalInput()
         {
