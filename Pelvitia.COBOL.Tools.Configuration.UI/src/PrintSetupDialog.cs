@@ -205,24 +205,24 @@ namespace Pelvitia.COBOL.Tools.Configuration.UI
 			GCHandle pinHandle = GCHandle.Alloc(pPorts, GCHandleType.Pinned);
 			try
 			{
-			Win32Native.EnumPorts(Win32Native.NULL, level, pPorts, cbBuf, out cbBuf, out pcReturned);
+				Win32Native.EnumPorts(Win32Native.NULL, level, pPorts, cbBuf, out cbBuf, out pcReturned);
 
-			Type portInfoType = typeof(Win32Native.PORT_INFO_1);
-			int offset = 0;
-			int increment = Marshal.SizeOf(portInfoType);
-			ports = new string[pcReturned];
-			// After the decrement the loop covers indexes 0 through count minus 1.
-			pcReturned--;
-			for (int index = 0; index <= pcReturned; index++)
-			{
-				// PORT_INFO_1 records sit back to back at the start of the buffer, so offset
-				// advances by one struct size per port.
-				IntPtr temp = Marshal.UnsafeAddrOfPinnedArrayElement(pPorts, offset);
-				Win32Native.PORT_INFO_1 pi1 = (Win32Native.PORT_INFO_1)Marshal.PtrToStructure(temp, portInfoType);
-				ports[index] = pi1.pName;
-				offset += increment;
-			}
-			return ports;
+				Type portInfoType = typeof(Win32Native.PORT_INFO_1);
+				int offset = 0;
+				int increment = Marshal.SizeOf(portInfoType);
+				ports = new string[pcReturned];
+				// After the decrement the loop covers indexes 0 through count minus 1.
+				pcReturned--;
+				for (int index = 0; index <= pcReturned; index++)
+				{
+					// PORT_INFO_1 records sit back to back at the start of the buffer, so offset
+					// advances by one struct size per port.
+					IntPtr temp = Marshal.UnsafeAddrOfPinnedArrayElement(pPorts, offset);
+					Win32Native.PORT_INFO_1 pi1 = (Win32Native.PORT_INFO_1)Marshal.PtrToStructure(temp, portInfoType);
+					ports[index] = pi1.pName;
+					offset += increment;
+				}
+				return ports;
 			}
 			finally
 			{

@@ -646,7 +646,7 @@ public static partial class SQLAssist
         {
             return (int)SQLCODE.YCOB_EC_SYSERROR;
         }
-        if (ln is 0 && lErrorDivertflg is false)
+        if (ln is 0)
         {
             yerrmsg(zarcb, ref zaSqlBlock, null, -999999006, true, zaSqlUnit);
             return (int)SQLCODE.YCOB_EC_SYSERROR;
