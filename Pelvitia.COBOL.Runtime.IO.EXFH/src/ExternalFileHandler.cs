@@ -310,9 +310,10 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
 
         /// <summary>
         /// If the handler is still loaded, sends function 0x80FA through CallFileSystem before
-        /// unloading the library, because the call needs the entry point in that library. After
-        /// FreeFileHandler the handle is zero, so this call is skipped. The record buffer from
-        /// AllocRecordBuf is released here either way.
+        /// unloading the library, because the call needs the entry point in that library. The
+        /// call is only sent once SetFileControlDescriptor has given the FCD a file name and
+        /// record area to send. After FreeFileHandler the handle is zero, so this call is
+        /// skipped. The record buffer from AllocRecordBuf is released here either way.
         /// </summary>
         ~ExternalFileHandler()
         {
@@ -320,9 +321,12 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
             if (IntPtr.Zero != m_syshdl)
             {
                 // Close File   
-                m_funcnum = 0x80FA;
+                if (null != m_fcd.fcd_flname)
+                {
+                    m_funcnum = 0x80FA;
 
-                CallFileSystem();
+                    CallFileSystem();
+                }
 
                // Unload DLL which stores API of Extend File handler
                 FreeLibrary(m_syshdl);
