@@ -141,6 +141,10 @@ namespace Pelvitia.COBOL.Tests
                 Assert.Equal(0, cbclsj.CBCLSJ(Run.Ascii("0123"), 0, 4, numeric, 0, 256, 0));
                 Assert.Equal(-1, cbclsj.CBCLSJ(Run.Ascii("01A3"), 0, 4, numeric, 0, 256, 0));
                 Assert.Equal(0, cbclsj.CBCLSJ(Run.Ascii("123-"), 0, 4, numeric, 0, 256, 4));
+                // ALPHABETIC: a field of letters and spaces only, its last byte a letter, passes.
+                byte[] alphabetic = new byte[256];
+                for (int i = 0; i < 256; i++) alphabetic[i] = (byte)(i >= 'A' && i <= 'Z' || i == ' ' ? 0 : 1);
+                Assert.Equal(0, cbclsj.CBCLSJ(Run.Ascii("AB C"), 0, 4, alphabetic, 0, 256, 1));
             });
         }
 

@@ -53,11 +53,11 @@ namespace Pelvitia.COBOL.Runtime.OmeLib {
 						if (x != (byte)0)
 							return -1;
 					}
-					// The last byte must have a nonzero entry equal to entry 15.
+					// The last byte may be in the class or have an entry equal to entry 15.
 					c = OPD2[d++];
 					x = OPD3[OPD3_OFS + c];
 					if (x == (byte)0)
-						return -1;
+						break;
 					if (x != OPD3[OPD3_OFS + 15])
 						return -1;
 					break;
