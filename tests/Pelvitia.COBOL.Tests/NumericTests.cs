@@ -349,6 +349,12 @@ namespace Pelvitia.COBOL.Tests
                 d = -0.000123;
                 FloatConvert.JMP2IFEF(ili, ref d, 8u, ef, Info(4, 2, 0x80));
                 Assert.Equal("-1.23E-04", CompiledProgram.Text(ef));
+                // A floating result into a field longer than its image: the image, then zeros.
+                byte[] f = new byte[10];
+                Floating.ConvR4ToCobol(1.5f, f, 0, 6);
+                Assert.Equal(Hex(BitConverter.GetBytes(1.5f)) + "000000000000", Hex(f));
+                Floating.ConvR8ToCobol(1.5, f, 0, 10);
+                Assert.Equal(Hex(BitConverter.GetBytes(1.5)) + "0000", Hex(f));
             });
         }
 

@@ -15,12 +15,15 @@ namespace Pelvitia.COBOL.Runtime.OmeLib
     {
         /// <summary>
         /// Writes the first OPD1_L bytes of the float's in-memory byte image, in BitConverter order
-        /// (the machine's byte order), into OPD1 starting at OPD1_OFS.
+        /// (the machine's byte order), into OPD1 starting at OPD1_OFS; bytes past the image are
+        /// written as zeros.
         /// </summary>
         public static void ConvR4ToCobol(float ans, byte[] OPD1, int OPD1_OFS, int OPD1_L)
         {
-            // GetBytes on a float always gives 4 bytes, so this array holds indexes 0 to 3.
-            Byte[] bans = BitConverter.GetBytes(ans);
+            // GetBytes on a float gives 4 bytes; they start a zero-filled array long enough for
+            // every case below, so a longer target reads zeros past index 3.
+            Byte[] bans = new Byte[Math.Max(8, OPD1_L)];
+            BitConverter.GetBytes(ans).CopyTo(bans, 0);
 
             // Lengths 1 to 8 are copied one byte at a time, advancing OPD1_OFS after each byte.
             // Any other length goes to Buffer.BlockCopy.
@@ -89,11 +92,12 @@ namespace Pelvitia.COBOL.Runtime.OmeLib
 
         /// <summary>
         /// Same as ConvR4ToCobol, but with the 8-byte image of a double, so every case from 1 to 8
-        /// reads bytes that exist.
+        /// reads bytes of the image; a longer target gets zeros past it.
         /// </summary>
         public static void ConvR8ToCobol(double ans, byte[] OPD1, int OPD1_OFS, int OPD1_L)
         {
-            Byte[] bans = BitConverter.GetBytes(ans);
+            Byte[] bans = new Byte[Math.Max(8, OPD1_L)];
+            BitConverter.GetBytes(ans).CopyTo(bans, 0);
 
             switch (OPD1_L)
             {
