@@ -1797,9 +1797,9 @@ namespace Pelvitia.COBOL.Runtime.Nucleus
                 // key's order.
                 if (zresult < 0) /* equal or low */
                 {
-                    // If bit 0 of zsyodr is set (key-order byte bit 0x80), the table is treated as
-                    // descending. A table entry smaller than the search value then means the match
-                    // lies at higher indexes.
+                    // If bit 0 of zsyodr is set (key-order byte bit 0x80), the key is ascending. A
+                    // table entry smaller than the search value then means the match lies at higher
+                    // indexes.
                     if ((zalkpct[zsmyfrst].zsyodr & 0x01) != 0)
                     {
                         zlow = zidx1 + 1;
