@@ -251,6 +251,19 @@ namespace Pelvitia.COBOL.Tests
                         p.Exec(SqlConst.ZCSELECT, "SELECT name FROM emp WHERE id = 1", new[] { (SqlConst.ZCCHAR, 104, 10, true) }) + " " + p.Text(104, 10));
                 })));
         }
+
+        /// <summary>
+        /// SELECT INTO a packed item with two decimals of a quotient whose scale (25) is more than
+        /// the 19 digits a value is laid out in: the item takes the quotient cut to two decimals.
+        /// </summary>
+        [Fact]
+        public void SelectIntoAPackedItemOfAQuotient()
+        {
+            Assert.Equal("0 00000|0 00000 00-33-33-3C",
+                Run(() => SqlProgram.Run(p => string.Join("|",
+                    p.Exec(SqlConst.ZCCONNEC, connection: p.Connection((1, "SRV1"))),
+                    p.Exec(SqlConst.ZCSELECT, "SELECT CAST(1000 AS NUMERIC(30,25)) / 3", new[] { (SqlProgram.Packed(7, 2), 128, 4, true) }) + " " + BitConverter.ToString(p.Storage, 128, 4)))));
+        }
     }
 
     /// <summary>

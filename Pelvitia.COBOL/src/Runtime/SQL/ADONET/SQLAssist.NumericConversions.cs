@@ -122,8 +122,9 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
 
 
             // Only the low and middle words of the decimal are read, so the mantissa is assumed to
-            // fit in 64 bits; the high word is ignored.
-            bits = System.Decimal.GetBits(zadecimal);
+            // fit in 64 bits; the high word is ignored. Digits past the field's scale are cut off
+            // first, so a quotient of scale 28 fits.
+            bits = System.Decimal.GetBits(ycutscale(zadecimal, zanipsc & 0x7f));
             low = (uint)(0xffffffff) & bits[0];
             mid = (uint)(0xffffffff) & bits[1];
             mantissa = low | mid << 32;
@@ -246,7 +247,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
             int moved = 0;
 
 
-            bits = System.Decimal.GetBits(zadecimalval);
+            bits = System.Decimal.GetBits(ycutscale(zadecimalval, zanipsc & 0x7f));
             low = (uint)(0xffffffff) & bits[0];
             mid = (uint)(0xffffffff) & bits[1];
             mantissa = low | mid << 32;
@@ -352,7 +353,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
             byte[] digits = new byte[19];
             int moved = 0;
 
-            bits = System.Decimal.GetBits(zadecimalval);
+            bits = System.Decimal.GetBits(ycutscale(zadecimalval, zanipsc & 0x7f));
             low = (uint)(0xffffffff) & bits[0];
             mid = (uint)(0xffffffff) & bits[1];
             mantissa = low | mid << 32;
@@ -455,7 +456,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
             int moved = 0;
             byte[] digits = new byte[19];
 
-            bits = System.Decimal.GetBits(zadecimalval);
+            bits = System.Decimal.GetBits(ycutscale(zadecimalval, zanipsc & 0x7f));
             low = (uint)(0xffffffff) & bits[0];
             mid = (uint)(0xffffffff) & bits[1];
             mantissa = low | mid << 32;
@@ -565,7 +566,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
             int moved = 0;
 
 
-            bits = Decimal.GetBits(zadecimalval);
+            bits = Decimal.GetBits(ycutscale(zadecimalval, zanipsc & 0x7f));
 
             low = (uint)(0xffffffff) & bits[0];
             mid = (uint)(0xffffffff) & bits[1];
@@ -671,6 +672,21 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
             }
 
             return moved;
+        }
+
+        /// <summary>
+        /// Returns zadecimal cut down, without rounding, to zascale decimals when it has more, as
+        /// the routines above keep only that many; otherwise zadecimal itself. A value the field
+        /// holds then fits the 19-byte digit buffer and the low 64 bits those routines read,
+        /// whatever its scale. Example: 2/3 at scale 28 with zascale 2 gives 0.66.
+        /// </summary>
+        internal static decimal ycutscale(decimal zadecimal, uint zascale)
+        {
+            if (((System.Decimal.GetBits(zadecimal)[3] >> 16) & 0xFF) <= zascale)
+            {
+                return zadecimal;
+            }
+            return Decimal.Round(zadecimal - zadecimal % new decimal(1, 0, 0, false, (byte)zascale), (int)zascale);
         }
 
         /// <summary>
