@@ -454,11 +454,11 @@ namespace Pelvitia.COBOL.Runtime.SQL
 
             string oSqlState = null;
             string oSqlmsg = null;
-            int xSqlcode = 0;
+            int xSqlcode = zaexpcode;
 
 
-            // Only the two known codes set a message. For any other code oSqlState stays null, and
-            // the SQLSTATE branch below would pass null to GetBytes.
+            // Only the two known codes set a state and a message. For any other code both stay
+            // null, SQLSTATE keeps the zeros written above and SQLCODE takes the code itself.
             if (zaexpcode == SqlEOF)
             {
                 oSqlState = "99999";
@@ -480,7 +480,14 @@ namespace Pelvitia.COBOL.Runtime.SQL
                 switch (zaSqlBlock.zsSystem[i].SqlCommonInfoKind)
                 {
                     case SqlCommonInfo.ZCSQLSTT:    // SQLSTATE[4:K](ｼｽﾃﾑ用)
-                        oThreadInfo.tsSqlState = System.Text.Encoding.ASCII.GetBytes(oSqlState);
+                        if (oSqlState != null)
+                        {
+                            oThreadInfo.tsSqlState = System.Text.Encoding.ASCII.GetBytes(oSqlState);
+                        }
+                        else
+                        {
+                            continue;
+                        }
                         ByteBlock.Copy(zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Block, zaSqlBlock.zsSystem[i].SqlHostVarCOBOL.Offset,
                             oThreadInfo.tsSqlState, 0, 5);
                         break;
