@@ -2147,7 +2147,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ODBC
 
                         try
                         {
-                            wTypeChar = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(4);
+                            wTypeChar = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(System.IntPtr.Size);
                         }
                         catch (System.Exception e)
                         {
