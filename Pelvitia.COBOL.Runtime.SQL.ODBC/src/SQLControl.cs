@@ -588,12 +588,14 @@ namespace Pelvitia.COBOL.Runtime.SQL.ODBC
                 {
                     // Under close-or-delete behavior the server has already closed or deleted the
                     // cursors, so the local state has to follow. Plain cursors (state 2) are
-                    // dropped. Prepared cursors (state 3) go back to prepared (state 1), so they
-                    // can be reopened without preparing again.
+                    // dropped. Prepared cursors (state 3) go back to prepared (state 1) under close
+                    // behavior, so they can be reopened without preparing again; under delete
+                    // behavior the prepared statement is gone too, so they are dropped like plain
+                    // cursors.
                     if (dwCmtMode == SqlOdbcConst.ZC_SQL_CB_CLOSE || dwCmtMode == SqlOdbcConst.ZC_SQL_CB_DELETE)
                     {
-                        // Plain cursors are collected first and removed from atsSqlUnits after the
-                        // loop, because removing entries from a Hashtable while enumerating it
+                        // Dropped cursors are collected first and removed from atsSqlUnits after
+                        // the loop, because removing entries from a Hashtable while enumerating it
                         // would throw.
                         List<SqlUnit> CloseSqlUnit = new List<SqlUnit>();
                         // close cursor
@@ -649,7 +651,8 @@ namespace Pelvitia.COBOL.Runtime.SQL.ODBC
                                             return -1;
                                         }
                                     }
-                                    sqlunit.atsCursorPrepareState = 1u;
+                                    sqlunit.atsCursorPrepareState = SqlConst.ZC_CURSOR_PREPARE_STATE_CLOSE;
+                                    CloseSqlUnit.Add(sqlunit);
                                     sqlunit.atsCursorTranClose = true;
                                 }
                                 // The unit is looked up again by handle, which finds the same
