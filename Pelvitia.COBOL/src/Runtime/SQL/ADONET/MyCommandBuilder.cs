@@ -37,6 +37,8 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
             sqlDbTypes.Add("boolean", SqlDbType.Bit);
             sqlDbTypes.Add("char", SqlDbType.Char);
             sqlDbTypes.Add("datetime", SqlDbType.DateTime);
+            sqlDbTypes.Add("datetime2", SqlDbType.DateTime2);
+            sqlDbTypes.Add("datetimeoffset", SqlDbType.DateTimeOffset);
             sqlDbTypes.Add("date", SqlDbType.DateTime);
             sqlDbTypes.Add("decimal", SqlDbType.Decimal);
             sqlDbTypes.Add("numeric", SqlDbType.Decimal);
@@ -65,6 +67,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
             sqlDbTypes.Add("varbinary", SqlDbType.VarBinary);
             sqlDbTypes.Add("varchar", SqlDbType.VarChar);
             sqlDbTypes.Add("variant", SqlDbType.Variant);
+            sqlDbTypes.Add("sql_variant", SqlDbType.Variant);
             sqlDbTypes.Add("object", SqlDbType.Variant);
             sqlDbTypes.Add("xml", SqlDbType.Xml);
 
@@ -176,7 +179,7 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
                   "       sys.parameters.name as [name]," +
                   "       sys.parameters.parameter_id as [ordinal]," +
                   "       sys.parameters.is_output as [is_output]," +
-                  "       sys.types.name as [type_name]," +
+                  "       isnull(type_name(sys.types.system_type_id), sys.types.name) as [type_name]," +
                   "       sys.parameters.precision as [precision]," +
                   "       sys.parameters.scale as [scale]" +
                   "  from " +
@@ -220,15 +223,17 @@ namespace Pelvitia.COBOL.Runtime.SQL.ADONET
                      p.Direction = ParameterDirection.Input;
                   }
                   // The lowercased name is used only for the lookup. UdtTypeName below takes the
-                  // catalog spelling unchanged.
+                  // catalog spelling unchanged. type_name is the name of the type the parameter's
+                  // type is built on, so an alias type such as sysname is looked up as its base
+                  // type (nvarchar); a CLR type has no such base (TYPE_NAME gives NULL) and keeps
+                  // its own name.
                   String typeName = dr.GetString(dr.GetOrdinal("type_name")).ToLower();
                   if (sqlDbTypes.ContainsKey(typeName)) {
                      p.SqlDbType = sqlDbTypes[typeName];
                   }
                   else {
                      // Any name missing from the map is sent as a user-defined type under its
-                     // catalog name. Alias types such as user-defined types based on built-ins
-                     // also fall here, because the join uses user_type_id.
+                     // catalog name.
                      p.SqlDbType = SqlDbType.Udt;
                      p.UdtTypeName = dr.GetString(dr.GetOrdinal("type_name"));
                   }
