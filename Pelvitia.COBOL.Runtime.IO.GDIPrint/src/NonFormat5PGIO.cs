@@ -3054,7 +3054,8 @@ namespace Pelvitia.COBOL.Runtime.IO.GDIPrint
 				        zfovlps = zrtrnval;
 				        fwsgdi.fwsbflst = new ZSWLT(zfovlps);
 				        // Builds the linked list of FOPR_WORKPARA nodes, each with a 64 KB buffer;
-				        // each node is marshalled before the next one is linked to it.
+				        // each node is marshalled with its buffer, and again once the next one is
+				        // linked to it.
 				        for (zfovlpl = 1;zfovlpl<=zfovlps;zfovlpl++) {
 				            try {
 				                buf = Marshal.AllocCoTaskMem(Marshal.SizeOf(tmppara));
@@ -3067,6 +3068,7 @@ namespace Pelvitia.COBOL.Runtime.IO.GDIPrint
                                fwsgdi.fwsseqpa = buf;
                             } else {
                                tmppara2.nextpara = buf;
+                               Marshal.StructureToPtr(tmppara2, buf3, false);
                             }
                             try {
 				                buf2 = Marshal.AllocHGlobal(ZC64KARA);
@@ -3076,7 +3078,9 @@ namespace Pelvitia.COBOL.Runtime.IO.GDIPrint
 				            }
                             fwsgdi.fwsbflst.zsprtsqa[zfovlpl-1] = buf2;
 					        tmppara.pwork = buf2;
+                            Marshal.StructureToPtr(tmppara, buf, false);
 					        tmppara2 = tmppara;
+					        buf3 = buf;
 							fwsgdi.fwsbflst.zslstnum = (UInt32)zfovlpl;
 				        }
 					}
