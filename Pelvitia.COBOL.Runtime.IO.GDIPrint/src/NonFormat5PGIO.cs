@@ -2019,7 +2019,7 @@ namespace Pelvitia.COBOL.Runtime.IO.GDIPrint
 		        }
 
                 /***** デフォルトＤＥＶモードをコピー *****/
-				fwsgdi.fwsindma = fwsgdi.fwsdvdma;
+				fwsgdi.fwsindma = fwsgdi.fwsdvdma.Clone();
 
      			 /***** CopyCount         *****/
      			 if( ((CTLICM)zadvptr).ctliic == 0) {

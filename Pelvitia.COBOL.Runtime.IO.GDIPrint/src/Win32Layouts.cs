@@ -18,6 +18,12 @@ namespace Pelvitia.COBOL.Runtime.IO.GDIPrint
         [FieldOffset(56)] public short dmDefaultSource;
         [FieldOffset(60)] public short dmColor;
         [FieldOffset(62)] public short dmDuplex;
+
+        /// <summary>A copy of these settings, to be changed without changing these.</summary>
+        internal DEVMODE Clone()
+        {
+            return (DEVMODE)MemberwiseClone();
+        }
     }
 
     /// <summary>
