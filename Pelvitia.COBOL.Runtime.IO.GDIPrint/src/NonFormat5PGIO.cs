@@ -2668,7 +2668,10 @@ namespace Pelvitia.COBOL.Runtime.IO.GDIPrint
 				}
 
                 /* 制御文に従いドキュメントを開始し直す */
-                yputcntl(zaili, zafm1cma, zadvptr, zadocnam);
+                zartnval = yputcntl(zaili, zafm1cma, zadvptr, zadocnam);
+				if (zartnval != 0) {
+					return zartnval;
+				}
 
 				// Without driver registration, the overlay is loaded and drawn through the GDI
 				// library instead.
@@ -2693,6 +2696,9 @@ namespace Pelvitia.COBOL.Runtime.IO.GDIPrint
 
                 /* 制御文に従いドキュメントを開始し直す */
                 zartnval = yputcntl(zaili, zafm1cma, zadvptr, zadocnam);
+				if( zartnval != 0 ) {
+					return zartnval;
+				}
 
 				if( (fwsgdi.fwsprtfa.zgpibit1 & 0x08) == 0) {
 	            	zartnval = yputfovl(zaili, zafm1cma, ((CTLIS)zadvptr).ctlisfov[0], ZCOVLALL);

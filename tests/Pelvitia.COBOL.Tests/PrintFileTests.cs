@@ -23,6 +23,9 @@ namespace Pelvitia.COBOL.Tests
         /// </summary>
         private const byte LINES = 0x00, PAGE = 0x01, BEFORE = 0x08;
 
+        /// <summary>fm1stprm[1] of WRITE of a control record (I1, S1) to a printer.</summary>
+        private const byte CONTROL = 0x10;
+
         /// <summary>A main program of the 85 standard.</summary>
         private static class Program1
         {
@@ -73,9 +76,9 @@ namespace Pelvitia.COBOL.Tests
         }
 
         /// <summary>A print file without FORMAT, ADVANCING and LINAGE given, its name in a DD name.</summary>
-        private static byte[] Report(string dd)
+        private static byte[] Report(string dd, int length = 20)
         {
-            return new FileDescription(0x08, FMB1cm.FC2SQN, 20, 1, "REPORT-FILE", dd).Put(3, new byte[] { 0x03 }).Extension(new byte[4]).Bytes;
+            return new FileDescription(0x08, FMB1cm.FC2SQN, length, 1, "REPORT-FILE", dd).Put(3, new byte[] { 0x03 }).Extension(new byte[4]).Bytes;
         }
 
         /// <summary>
@@ -147,6 +150,33 @@ namespace Pelvitia.COBOL.Tests
             Assert.Equal("0000000000000000000000|30|90", result);
             Assert.Equal("document PFPGM1\npage 1\n0 400 TITLE\n0 600 LINE 1\n0 700 LINE 2\n0 800 LINE 3\n0 1200 LINE 4\n0 1300 LINE 5\n0 1400 LINE 6\n"
                 + "page 2\n0 400 TOTAL\n0 500 END\n", File.ReadAllText(Path.Combine(Dir, "TESTPRT.txt")));
+        }
+
+        /// <summary>
+        /// An I1 or S1 control record starts the printer's document again; when the new document
+        /// cannot start (the printer's output folder is gone), the WRITE fails with that failure,
+        /// its message key naming StartDoc.
+        /// </summary>
+        [Theory]
+        [InlineData("I10       000", 61)]
+        [InlineData("S10   001", 13)]
+        public void FailedRestartFailsTheControlRecord(string record, int length)
+        {
+            Set("PELVITIA_PRINTERS", "TESTPRT");
+            Set("PELVITIA_PRINTOUT", Dir);
+            Set("PFPRT4", "PRTNAME:TESTPRT");
+            string key = null;
+            string result = Run.In(Program1.Lia, ili =>
+            {
+                PrintFile1 f = new PrintFile1(ili, Report("PFPRT4", 80));
+                string log = f.Open() + f.Write("A", LINES, 1);
+                Set("PELVITIA_PRINTOUT", Path.Combine(Dir, "gone"));
+                log += f.Write(record.PadRight(length), CONTROL);
+                key = f.Fmb.fm1insch;
+                return log + f.Close();
+            });
+            Assert.Equal("00009000", result);
+            Assert.EndsWith("(StartDoc)", key);
         }
 
         /// <summary>
