@@ -250,7 +250,7 @@ namespace Pelvitia.COBOL.Runtime.IO.GDIPrint
                     if (((LineSequentialFile)zafm1cma).fs1itmlref[relpos].PrtAtrTable != null)
                     {
                         // Without a CDO, the first attribute set applies. With one, its first byte
-                        // picks a set from 1 up. Values above the set count are error 16.
+                        // picks a set from 1 up. Values of 0 or above the set count are error 16.
                         if (((LineSequentialFile)zafm1cma).fs1itmlref[relpos].PrtCDO.Block == null)
                         {
                             zvnchrwk.zvpmdtbl = new ECPMDTBL(((LineSequentialFile)zafm1cma).fs1itmlref[relpos].PrtAtrTable, ((LineSequentialFile)zafm1cma).fs1itmlref[relpos].PrtAtrTableList[0]);
@@ -258,7 +258,7 @@ namespace Pelvitia.COBOL.Runtime.IO.GDIPrint
                         else
                         {
                             nrc = ((LineSequentialFile)zafm1cma).fs1itmlref[relpos].PrtCDO.Block[((LineSequentialFile)zafm1cma).fs1itmlref[relpos].PrtCDO.Offset];
-                            if (nrc > ((LineSequentialFile)zafm1cma).fs1itmlref[relpos].PrtAtrTableList.Length || nrc < 0)
+                            if (nrc > ((LineSequentialFile)zafm1cma).fs1itmlref[relpos].PrtAtrTableList.Length || nrc < 1)
                             {
                                 return 16;      //* 属性CDOの値が属性の数を超えている場合はエラー
                             }

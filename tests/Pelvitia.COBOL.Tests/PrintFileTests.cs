@@ -180,6 +180,32 @@ namespace Pelvitia.COBOL.Tests
         }
 
         /// <summary>
+        /// A record with a print item whose attribute sets are chosen by a CDO (from 1): a CDO
+        /// holding 0 fails the WRITE with a status, as one above the set count does; the file
+        /// closes.
+        /// </summary>
+        [Fact]
+        public void ZeroAttributeCdoFailsTheWrite()
+        {
+            Set("PELVITIA_PRINTERS", "TESTPRT");
+            Set("PELVITIA_PRINTOUT", Dir);
+            Set("PFPRT5", "PRTNAME:TESTPRT");
+            string result = Run.In(Program1.Lia, ili =>
+            {
+                PrintFile1 f = new PrintFile1(ili, Report("PFPRT5"));
+                LineSequentialFile file = (LineSequentialFile)f.Fmb;
+                PrtItemInformation item = new PrtItemInformation(2, 4, new COBOLData(new byte[1], 0, 1), new byte[14], 0, 0);
+                item.PrtAtrTableList = new int[1];
+                string log = f.Open();
+                file.fs1itmlref = new[] { item };
+                file.fs1itmnm = 1;
+                file.fs1recif = 0x80;
+                return log + f.Write("B ITEM", LINES, 1) + f.Close();
+            });
+            Assert.Equal("009000", result);
+        }
+
+        /// <summary>
         /// A default FCB (@DefaultFCB_Name) whose text ends in a cut keyword: the first WRITE to
         /// the printer fails with a status, as for any FCB it cannot read, and the file closes.
         /// </summary>
