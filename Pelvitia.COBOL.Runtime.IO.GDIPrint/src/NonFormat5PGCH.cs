@@ -782,8 +782,7 @@ namespace Pelvitia.COBOL.Runtime.IO.GDIPrint
 
             if ((zanchrwk.zvpmdtbl.pmfntflg & 0x80) != 0)
             {
-                nrc2 = ycrtdynf(zaili, zafm1cma, zanchrwk.zvpmdtbl, out fnthandle);
-                fntkbn = (sbyte)ZCVCTLFT;
+                nrc2 = ycrtdynf(zaili, zafm1cma, zanchrwk.zvpmdtbl, out fnthandle, out fntkbn);
                 if (nrc2 != 0)
                 {
                     return nrc2;
@@ -1655,10 +1654,11 @@ namespace Pelvitia.COBOL.Runtime.IO.GDIPrint
             SelectObject(fwa.fwshdc, hdc);       /* 出力途中でﾌｫﾝﾄを削除されるとエラーとなるため、近傍関数実行前に予めﾌｫﾝﾄを差し替えておく */
 
             // Delete a font only if this call created it and nothing else holds it. That means a
-            // device-font path with zoom or magnification, which went through ycrtfont, or a
-            // ycrtvfnt or ycrtdynf font when zgfontf is 0. Cached handles and stored handles are
-            // kept.
-            if ((fntkbn == ZCDEVCFT && (zanchrwk.zvpmdtbl.pmchrzom != 0 || zanchrwk.zvpmdtbl.pmchrmag != 0)) ||
+            // font ycrtdynf built from a configured name (kind 0), a device-font path with zoom or
+            // magnification, which went through ycrtfont, or a ycrtvfnt font when zgfontf is 0.
+            // Cached handles and stored handles are kept.
+            if (fntkbn == 0 ||
+                (fntkbn == ZCDEVCFT && (zanchrwk.zvpmdtbl.pmchrzom != 0 || zanchrwk.zvpmdtbl.pmchrmag != 0)) ||
                 (fntkbn == ZCVCTLFT && ((PGDI)zaili.ILIRCBA.RCBWPCBA.PCBGPGDI).zgfontf == 0))
             {
                 nrc = DeleteObject(fnthandle);
@@ -2701,9 +2701,10 @@ namespace Pelvitia.COBOL.Runtime.IO.GDIPrint
 
         /// <summary>
         /// Builds a font named by the font table entry FONT-nnn for this item's font number. It
-        /// falls back to the system faces when no name is set.
+        /// falls back to the system faces when no name is set. zafntkbn tells the kind of the font
+        /// got: 0 for one built here, else ZCVCTLFT or ZCDEVCFT as for the system face used.
         /// </summary>
-        private static Int32 ycrtdynf(ILI zaili, FMB1cm zafm1cma, ECPMDTBL zaprtmda, out IntPtr zahfont)
+        private static Int32 ycrtdynf(ILI zaili, FMB1cm zafm1cma, ECPMDTBL zaprtmda, out IntPtr zahfont, out sbyte zafntkbn)
         {
             Int32 nrc, lfHeight, lfWidth, charsize;
             string unfwrkar, strtwrk, stylwrk;
@@ -2711,6 +2712,7 @@ namespace Pelvitia.COBOL.Runtime.IO.GDIPrint
             FWApswGDI fwa = ((FWApswGDI)((FWApsw)zafm1cma.fm1fwa).fwsfwapsw);
             ZSLPARAM lParam = new ZSLPARAM();
             zahfont = IntPtr.Zero;
+            zafntkbn = 0;
             strtwrk = null;
 
             // 文字サイズの指定
@@ -2879,7 +2881,7 @@ namespace Pelvitia.COBOL.Runtime.IO.GDIPrint
                     {
                         if ((fwa.fwsfntyp & 0x80) != 0)
                         {
-
+                            zafntkbn = (sbyte)ZCVCTLFT;
                             nrc = ycrtvfnt(zaili, fwa.fwsmlgft,
                                                (ushort)charsize, zaprtmda.pmchratr,
                                                zaprtmda.pmchrzom, zaprtmda.pmchrmag,
@@ -2887,6 +2889,7 @@ namespace Pelvitia.COBOL.Runtime.IO.GDIPrint
                         }
                         else
                         {
+                            zafntkbn = (sbyte)ZCDEVCFT;
                             if ((zaprtmda.pmchrzom == 0) && (zaprtmda.pmchrmag == 0))
                             {
                                 nrc = yslctmnc(zafm1cma, (ushort)charsize, zaprtmda.pmchratr, out zahfont);
@@ -2902,11 +2905,13 @@ namespace Pelvitia.COBOL.Runtime.IO.GDIPrint
                     {
                         if ((fwa.fwsfntyp & 0x40) != 0)
                         {
+                            zafntkbn = (sbyte)ZCVCTLFT;
                             nrc = ycrtvfnt(zaili, fwa.fwstmlgf, (ushort)charsize, zaprtmda.pmchratr, zaprtmda.pmchrzom,
                                               zaprtmda.pmchrmag, ZCTMINCH, zafm1cma, out zahfont);
                         }
                         else
                         {
+                            zafntkbn = (sbyte)ZCDEVCFT;
                             if ((zaprtmda.pmchrzom == 0) && (zaprtmda.pmchrmag == 0))
                             {
                                 nrc = yslcttmn(zafm1cma, (ushort)charsize, zaprtmda.pmchratr, out zahfont);
