@@ -210,7 +210,7 @@ namespace Pelvitia.COBOL.Tests
                 Assert.Equal("Pelvitia.COBOL.Tests.dll", Text(module).TrimEnd());
                 COBOLData caller = Item(40);
                 Assert.Equal(1, CALLED.Procedure(caller));
-                Assert.Equal("Pelvitia.COBOL.Tests.dll", Text(caller).TrimEnd());
+                Assert.Equal("SUBRTEST", Text(caller).TrimEnd());
             });
         }
 

@@ -1,4 +1,5 @@
 using Pelvitia.COBOL.Runtime;
+using Pelvitia.COBOL.Runtime.ProgramControl;
 using System;
 using System.Diagnostics;
 using System.Reflection;
@@ -41,8 +42,10 @@ namespace Pelvitia.COBOL.Subroutines
 
                 MethodBase callingProgram = stackFrame.GetMethod();
 
-                // The module name of the caller is copied, not a program name.
-                Commons.CopyStrToCbl(callingProgram.Module.Name, zaPrgName);
+                // The caller's name is the program name its compiler gave it (its LIA), taken from
+                // the program that was current when this one was entered; blank if none was.
+                ILI callingIli = (ILI)Management.JMP1GRCB(1).RCBWSILI.Peek();
+                Commons.CopyStrToCbl(callingIli == null ? "" : callingIli.ILILIAA.LIAPGMA[callingIli.ILIPNMN], zaPrgName);
                 if (callingProgram.DeclaringType.Module.IsDefined(typeof(COBOLModuleAttribute), true))
                 // Check if target is COBOL Type
                 {
