@@ -301,6 +301,8 @@ namespace Pelvitia.COBOL.Tests
                 Assert.Equal(0, C_TOLOWER.Procedure(text, 3));
                 Assert.Equal("mixED CASE", Text(text));
                 Assert.Equal((short)-1, CBL_TOUPPER.Procedure(text, 11));
+                // A conversion code other than 1 (upper) or 2 (lower): -1.
+                Assert.Equal((short)-1, Pelvitia.COBOL.Subroutines.TextRoutines.CBR_UPPER_LOWER(3, text, 10));
 
                 COBOLData justified = Data("  ab      ");
                 Assert.Equal(0, C_JUSTIFY.Procedure(justified));

@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 namespace Pelvitia.COBOL.Subroutines {
   /// <summary>
-  /// Code 1 upper-cases and code 2 lower-cases; any other code fails when resArg is null.
+  /// Code 1 upper-cases and code 2 lower-cases; any other code returns -1.
   /// </summary>
   public static class TextRoutines {
 
@@ -56,6 +56,8 @@ namespace Pelvitia.COBOL.Subroutines {
           case 2:
             resArg = param1.ToLower();
             break;
+          default:
+            return (-1);
         }
       } catch {
         return (-1);
