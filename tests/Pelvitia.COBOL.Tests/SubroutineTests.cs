@@ -180,6 +180,31 @@ namespace Pelvitia.COBOL.Tests
             });
         }
 
+        /// <summary>
+        /// C$TOLOWER in a UTF-8 program under a Turkish culture, where dotted capital I (2 bytes)
+        /// lowers to i (1 byte): -1, and the field is left as it was.
+        /// </summary>
+        [Fact]
+        public void CaseChangeThatShortensTheText()
+        {
+            System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("tr-TR");
+            try
+            {
+                UTF8TEST.Procedure(ili =>
+                {
+                    byte[] city = System.Text.Encoding.UTF8.GetBytes("\u0130STANBUL");
+                    COBOLData text = new COBOLData((byte[])city.Clone(), 0, city.Length);
+                    Assert.Equal(-1, C_TOLOWER.Procedure(text, (short)city.Length));
+                    Assert.Equal(city, text.Block);
+                });
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
         /// <summary>CBL_SPLIT_FILENAME then CBL_JOIN_FILENAME give the name back; C$MYFILE and C$CALLEDBY name the caller.</summary>
         [Fact]
         public void FileNameRoutines()

@@ -64,11 +64,11 @@ namespace Pelvitia.COBOL.Subroutines {
       }
 
       buff = rcb.RCBWCILI.ILILIAA.LIAENCODING_X.GetBytes(resArg);
-      if (buff.Length > zaStringLength) {
+      // A case change that alters the byte count (longer would overrun the length, shorter would
+      // leave old bytes after it) returns -1 and leaves the field as it was.
+      if (buff.Length != zaStringLength) {
         return (-1);
       }
-      // The converted bytes are written from the start of the field; a case change that alters the
-      // byte count changes how many bytes are written.
       Buffer.BlockCopy(buff, 0, zaString.Block, zaString.Offset, buff.Length);
 
       return 0;
