@@ -387,6 +387,8 @@ namespace Pelvitia.COBOL.Tests
                 // Flag 0x40 runs the line through the shell.
                 Assert.Equal(3, C_SYSTEM.Procedure(Data("exit 3".PadRight(40)), 0x40));
                 Assert.Equal(-1, C_SYSTEM.Procedure(Data(new string(' ', 40))));
+                // Flag 0x100 inherits the handles: the shell's standard output is this process's.
+                Assert.Equal(0, C_SYSTEM.Procedure(Data("test /proc/$$/fd/1 -ef /proc/$PPID/fd/1".PadRight(60)), 0x140));
                 // C$RUN does not wait for the command.
                 Assert.Equal(0, C_RUN.Procedure(Data("touch " + made + " ")));
                 Assert.Equal(-1, C_RUN.Procedure(Data(Path.Combine(Dir, "no-such-command") + " ")));

@@ -281,12 +281,13 @@ namespace Pelvitia.COBOL.Subroutines {
 
 				using (Process p = new Process())
 				{
-					// Handle (Redirect / Inherit) its input/output
+					// Inherit: the child uses this process's input/output; nothing here would read
+					// or close redirected pipes.
 					if ((zaFlag & ZC_SYSTEM_FLAG_INHERIT_HANDLES) != 0)
 					{
-						p.StartInfo.RedirectStandardError = true;
-						p.StartInfo.RedirectStandardInput = true;
-						p.StartInfo.RedirectStandardOutput = true;
+						p.StartInfo.RedirectStandardError = false;
+						p.StartInfo.RedirectStandardInput = false;
+						p.StartInfo.RedirectStandardOutput = false;
 					}
 
 					// Check For Window state
