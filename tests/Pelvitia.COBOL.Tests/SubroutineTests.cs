@@ -229,6 +229,13 @@ namespace Pelvitia.COBOL.Tests
                 // A join field shorter than the name: status 1.
                 Bin(10, 2).Block.CopyTo(parms.Block, 22);
                 Assert.Equal((short)1, CBL_JOIN_FILENAME.Procedure(parms, joined, name, name, name));
+                // A directory whose name only begins like a device name (CON) is no device.
+                Bin(30, 2).Block.CopyTo(parms.Block, 22);
+                name = Data("CONFIG/sub/prog.cbl ");
+                Assert.Equal((short)0, CBL_SPLIT_FILENAME.Procedure(parms, name));
+                joined = Item(30);
+                Assert.Equal((short)0, CBL_JOIN_FILENAME.Procedure(parms, joined, name, name, name));
+                Assert.Equal("CONFIG/sub/prog.cbl", Text(joined).TrimEnd());
 
                 COBOLData module = Item(40);
                 Assert.Equal(1, C_MYFILE.Procedure(module));

@@ -732,12 +732,12 @@ namespace Pelvitia.COBOL.Subroutines
 
                 // Description comparing at RESERVE PORT
                 byte[] wsCmpDev = null;
-                // A candidate is checked only on its leading bytes against each reserved name, so
-                // "CONX" also matches "CON". A match makes the device name alone the whole result.
+                // A candidate matches a reserved name only when it is that name in full, so
+                // "CONFIG" is not "CON". A match makes the device name alone the whole result.
                 for (wsReservedCount = 0; wsReservedCount < wsReservFlag; wsReservedCount++) {
                     wsCmpDev = new byte[wsReservedPort[wsReservedCount].Length];
                     Buffer.BlockCopy(wsUNCName, 0, wsCmpDev, 0, wsCmpDev.Length);
-                    if (wsCmpDev.SequenceEqual(wsReservedPort[wsReservedCount])) {
+                    if (CBL_BYTELEN(wsUNCName) == wsCmpDev.Length && wsCmpDev.SequenceEqual(wsReservedPort[wsReservedCount])) {
                         Buffer.BlockCopy(wsUNCName, 0, wsDeviceName, 0, CBL_BYTELEN(wsUNCName));
                         wsSrcFlag = 1;
                         break;
