@@ -236,6 +236,12 @@ namespace Pelvitia.COBOL.Tests
                 joined = Item(30);
                 Assert.Equal((short)0, CBL_JOIN_FILENAME.Procedure(parms, joined, name, name, name));
                 Assert.Equal("CONFIG/sub/prog.cbl", Text(joined).TrimEnd());
+                // A directory with no separator in it is joined with '/'.
+                name = Data("data/prog.cbl ");
+                Assert.Equal((short)0, CBL_SPLIT_FILENAME.Procedure(parms, name));
+                joined = Item(30);
+                Assert.Equal((short)0, CBL_JOIN_FILENAME.Procedure(parms, joined, name, name, name));
+                Assert.Equal("data/prog.cbl", Text(joined).TrimEnd());
 
                 COBOLData module = Item(40);
                 Assert.Equal(1, C_MYFILE.Procedure(module));

@@ -979,7 +979,7 @@ namespace Pelvitia.COBOL.Subroutines
                     return 1;
                 }
             }
-            return 0;
+            return -1;
         }
         
     }
