@@ -249,6 +249,8 @@ namespace Pelvitia.COBOL.Tests
                 COBOLData caller = Item(40);
                 Assert.Equal(1, CALLED.Procedure(caller));
                 Assert.Equal("SUBRTEST", Text(caller).TrimEnd());
+                // Called by name: the method JMP1DYNA finds is invoked, and the caller is still COBOL.
+                Assert.Equal(1, (int)typeof(BYNAME).GetMethod("Procedure").Invoke(null, new object[] { caller }));
             });
         }
 
@@ -280,6 +282,21 @@ namespace Pelvitia.COBOL.Tests
             internal static int Procedure(COBOLData caller)
             {
                 return Run.In(lia, ili => C_CALLEDBY.Procedure(caller));
+            }
+        }
+
+        /// <summary>A subprogram as the compiler writes one (see examples/Greet) asking for its caller.</summary>
+        private static class BYNAME
+        {
+            private static readonly LIA lia = Describe("BYNAME", typeof(BYNAME), main: false);
+
+            public static int Procedure(COBOLData caller)
+            {
+                ILI ili = new ILI(0, lia);
+                int code = Management.JMP1PLAN(ili, 0);
+                int status = C_CALLEDBY.Procedure(caller);
+                Management.JMP1PLAN(ili, code);
+                return status;
             }
         }
 

@@ -46,7 +46,9 @@ namespace Pelvitia.COBOL.Subroutines
                 // the program that was current when this one was entered; blank if none was.
                 ILI callingIli = (ILI)Management.JMP1GRCB(1).RCBWSILI.Peek();
                 Commons.CopyStrToCbl(callingIli == null ? "" : callingIli.ILILIAA.LIAPGMA[callingIli.ILIPNMN], zaPrgName);
-                if (callingProgram.DeclaringType.Module.IsDefined(typeof(COBOLModuleAttribute), true))
+                // A calling program on the run unit's stack is COBOL too when a CALL by name puts
+                // the reflection invoke in frame 2.
+                if (callingIli != null || callingProgram.DeclaringType.Module.IsDefined(typeof(COBOLModuleAttribute), true))
                 // Check if target is COBOL Type
                 {
                     return CALL_STATUS_CALLEDBY_COBOL;
