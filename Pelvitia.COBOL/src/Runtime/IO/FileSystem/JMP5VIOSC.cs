@@ -192,8 +192,9 @@ namespace Pelvitia.COBOL.Runtime.IO.FileSystem
                 }
 
                 /// <summary>
-                /// The hook for an open that fails with code 32516. The default marks the block
-                /// failed with bit 128; an override may clear that to let the open go on.
+                /// The hook for an open that fails with code 32516; its return value is ignored. The
+                /// default marks the block failed with bit 128; the open fails either way, as the
+                /// negative result of yopnsys stands.
                 /// </summary>
                 public virtual int override_open_after_NOENTRY(ACBX zsacbx)
                 {
