@@ -81,6 +81,14 @@ namespace Pelvitia.COBOL.Tests
             return new FileDescription(0x08, FMB1cm.FC2SQN, length, 1, "REPORT-FILE", dd).Put(3, new byte[] { 0x03 }).Extension(new byte[4]).Bytes;
         }
 
+        /// <summary>The printer TESTPRT, printing into Dir, named in the DD name dd.</summary>
+        private void TestPrinter(string dd)
+        {
+            Set("PELVITIA_PRINTERS", "TESTPRT");
+            Set("PELVITIA_PRINTOUT", Dir);
+            Set(dd, "PRTNAME:TESTPRT");
+        }
+
         /// <summary>
         /// A report written to the text file the DD name names, with AFTER ADVANCING 1, 2 and
         /// PAGE, and LINAGE 5 LINES, TOP 1, BOTTOM 2: a line that does not fit the body moves to
@@ -136,9 +144,7 @@ namespace Pelvitia.COBOL.Tests
         [Fact]
         public void ReportToPrinter()
         {
-            Set("PELVITIA_PRINTERS", "TESTPRT");
-            Set("PELVITIA_PRINTOUT", Dir);
-            Set("PFPRT1", "PRTNAME:TESTPRT");
+            TestPrinter("PFPRT1");
             Set("PFPRT2", "PRTNAME:NOSUCHPRT");
             string result = Run.In(Program1.Lia, ili =>
             {
@@ -162,9 +168,7 @@ namespace Pelvitia.COBOL.Tests
         [InlineData("S10   001", 13)]
         public void FailedRestartFailsTheControlRecord(string record, int length)
         {
-            Set("PELVITIA_PRINTERS", "TESTPRT");
-            Set("PELVITIA_PRINTOUT", Dir);
-            Set("PFPRT4", "PRTNAME:TESTPRT");
+            TestPrinter("PFPRT4");
             string key = null;
             string result = Run.In(Program1.Lia, ili =>
             {
@@ -187,9 +191,7 @@ namespace Pelvitia.COBOL.Tests
         [Fact]
         public void ZeroAttributeCdoFailsTheWrite()
         {
-            Set("PELVITIA_PRINTERS", "TESTPRT");
-            Set("PELVITIA_PRINTOUT", Dir);
-            Set("PFPRT5", "PRTNAME:TESTPRT");
+            TestPrinter("PFPRT5");
             string result = Run.In(Program1.Lia, ili =>
             {
                 PrintFile1 f = new PrintFile1(ili, Report("PFPRT5"));
@@ -215,9 +217,7 @@ namespace Pelvitia.COBOL.Tests
         [InlineData("CH1(4),C")]
         public void CutFcbFailsTheFirstWrite(string fcb)
         {
-            Set("PELVITIA_PRINTERS", "TESTPRT");
-            Set("PELVITIA_PRINTOUT", Dir);
-            Set("PFPRT3", "PRTNAME:TESTPRT");
+            TestPrinter("PFPRT3");
             Set("@DefaultFCB_Name", "FCBTST");
             Set("FCBTST", fcb);
             string result = Run.In(Program1.Lia, ili =>

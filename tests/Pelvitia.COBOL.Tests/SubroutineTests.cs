@@ -205,6 +205,16 @@ namespace Pelvitia.COBOL.Tests
             }
         }
 
+        /// <summary>CBL_SPLIT_FILENAME of the path, then CBL_JOIN_FILENAME of its pieces into a 30-byte item: the joined text.</summary>
+        private static string SplitAndJoin(COBOLData parms, string path)
+        {
+            COBOLData name = Data(path + " ");
+            COBOLData joined = Item(30);
+            Assert.Equal((short)0, CBL_SPLIT_FILENAME.Procedure(parms, name));
+            Assert.Equal((short)0, CBL_JOIN_FILENAME.Procedure(parms, joined, name, name, name));
+            return Text(joined).TrimEnd();
+        }
+
         /// <summary>CBL_SPLIT_FILENAME then CBL_JOIN_FILENAME give the name back; C$MYFILE and C$CALLEDBY name the caller.</summary>
         [Fact]
         public void FileNameRoutines()
@@ -229,19 +239,11 @@ namespace Pelvitia.COBOL.Tests
                 // A join field shorter than the name: status 1.
                 Bin(10, 2).Block.CopyTo(parms.Block, 22);
                 Assert.Equal((short)1, CBL_JOIN_FILENAME.Procedure(parms, joined, name, name, name));
-                // A directory whose name only begins like a device name (CON) is no device.
                 Bin(30, 2).Block.CopyTo(parms.Block, 22);
-                name = Data("CONFIG/sub/prog.cbl ");
-                Assert.Equal((short)0, CBL_SPLIT_FILENAME.Procedure(parms, name));
-                joined = Item(30);
-                Assert.Equal((short)0, CBL_JOIN_FILENAME.Procedure(parms, joined, name, name, name));
-                Assert.Equal("CONFIG/sub/prog.cbl", Text(joined).TrimEnd());
+                // A directory whose name only begins like a device name (CON) is no device.
+                Assert.Equal("CONFIG/sub/prog.cbl", SplitAndJoin(parms, "CONFIG/sub/prog.cbl"));
                 // A directory with no separator in it is joined with '/'.
-                name = Data("data/prog.cbl ");
-                Assert.Equal((short)0, CBL_SPLIT_FILENAME.Procedure(parms, name));
-                joined = Item(30);
-                Assert.Equal((short)0, CBL_JOIN_FILENAME.Procedure(parms, joined, name, name, name));
-                Assert.Equal("data/prog.cbl", Text(joined).TrimEnd());
+                Assert.Equal("data/prog.cbl", SplitAndJoin(parms, "data/prog.cbl"));
 
                 COBOLData module = Item(40);
                 Assert.Equal(1, C_MYFILE.Procedure(module));
